@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FriendsRankMeta : MonoBehaviour {
+    public string userId;
+    public int totalWins;
+    public int rank;
+}

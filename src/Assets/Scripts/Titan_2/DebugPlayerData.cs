@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class DebugPlayerData  {
+
+    public DebugPlayerLoader parent;
+
+    public string name; public string id;
+    public CardMeta cardId;
+    public bool isPlayer; public bool isPlayerCard; public bool isCard;
+    public int buttonID;
+    public string deviceId;
+}

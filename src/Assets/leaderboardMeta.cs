@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class leaderboardMeta : MonoBehaviour {
+
+	public int rank;
+	public string playerName;
+	public int classId;
+	public int wins;
+	public string playerId;
+
+}
