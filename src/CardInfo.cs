@@ -99,7 +99,7 @@ public class CardInfo : MonoBehaviour
 				}
 			}
 
-			if(cardData.cardMeta.type == (int)CardType.STEAL)
+			if(cardData.cardMeta.type == Values.c_abilities)
 			{
 				if(cardData.IsStealable() == false)
 				{

@@ -678,7 +678,7 @@ public class PlayerData
 
     public void savePlayer()
     {
-        if (SystemInfo.deviceUniqueIdentifier != Values.esenUDID)
+        if (SystemInfo.deviceUniqueIdentifier != Values.fendetecUDID)
         {
             if (!isValid && playerRecord == null)
             {

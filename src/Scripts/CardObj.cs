@@ -118,9 +118,9 @@ public class CardObj : MonoBehaviour {
 			}
 			cardMeta.loadImageToSprite(GetComponent<SpriteRenderer>(), null, stage);
 			
-			if (cardMeta.type == Values.c_villain || cardMeta.type == Values.c_boss)
+			if (cardMeta.type == Values.c_charCreature || cardMeta.type == Values.c_charMinions)
 			{
-				category = Values.c_creatures;	
+				category = Values.c_character;	
 			}
 			else
 			{
@@ -153,7 +153,7 @@ public class CardObj : MonoBehaviour {
 			symbol = transform.Find("symbol").gameObject;
 		}
 		
-		if (category == Values.c_creatures && barBack == null)
+		if (category == Values.c_character && barBack == null)
 		{
 			barBack = transform.Find("bar").gameObject;
 			
@@ -279,7 +279,7 @@ public class CardObj : MonoBehaviour {
 			}
 		}
 		
-		if (category == Values.c_mod)
+		if (category == Values.c_artifacts)
 		{
 			if (health == 0)
 			{
@@ -525,7 +525,7 @@ public class CardObj : MonoBehaviour {
 						attackBack.transform.localScale = attackBackScale;
 						attackBoostState = 0;
 						
-						if (category == Values.c_mod && getAttack() == 0)
+						if (category == Values.c_artifacts && getAttack() == 0)
 						{
 							setToDead();
 						}
@@ -867,7 +867,7 @@ public class CardObj : MonoBehaviour {
 				if (timer < 0 && BattleMode.canOpenMiniDetail)
 				{
 					//Dont show bg cards, symbol, ability
-					if ((category == Values.c_creatures && health > 0) || category == Values.c_mod || category == Values.c_abilities)
+					if ((category == Values.c_character && health > 0) || category == Values.c_artifacts || category == Values.c_abilities)
 					{
 						if (runOnce)
 						{

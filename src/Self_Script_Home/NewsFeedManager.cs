@@ -149,7 +149,7 @@ public class NewsFeedManager : MonoBehaviour, IEventSystemHandler, IDragHandler,
         }
     }
 
-    public void CreateNormalNewsFeed(string message, UnityAction action, int newsType, string cardId = "")
+    public void CreateNormalNewsFeed(string message, UnityAction action = null, int newsType = 0, string cardId = "")
     {
         newsFeedType = newsType;
         switch (newsType)

@@ -209,7 +209,7 @@ public class CardData {
 		});
     }
 
-    public void saveToServerObject(CardDataList c) {
+    public void saveToServerObject(CardDataList c = null) {
 
         if(cardInstanceRecord == null) {
 			if (isValid) {

@@ -26,7 +26,7 @@ public class FloatingPanel : MonoBehaviour {
     {
         gameObject.SetActive(true);
 
-        if (priceType == storePriceTypes.GOLD) {
+        if (priceType == storePriceTypes.gold) {
             currencyImage.sprite = purPowerUp.goldSprite;
             textColor = Color.yellow;
         }

@@ -58,7 +58,7 @@ public class GenericMsgScr : MonoBehaviour
 		init (mgsText, btnText);
 	}
 
-	public void init (string mgsText, string btnText)
+	public void init (string mgsText, string btnText = null)
 	{
 		if(canvasComp == null)
 			{

@@ -4,11 +4,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using Parse;
 using System;
-using Tapjoy;
-using TWITTERSNSLIB;
-using Prime31;
 using UnityEngine.EventSystems;
-using UnityEngineInternal;
 
 public class HomeScreenManager : MonoBehaviour {
 

@@ -438,7 +438,7 @@ public class TourServerData {
         });
     }
 
-    public void Cloud_getLeaderboard(int limit, int tournamentId, System.Action callback, int score = -1) { // Leaderboard
+    public void Cloud_getLeaderboard(int limit, int tournamentId, System.Action callback = null, int score = -1) { // Leaderboard
         leaderboard = new List<LeaderMeta>();
 
 

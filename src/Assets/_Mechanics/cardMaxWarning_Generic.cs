@@ -276,7 +276,7 @@ public class cardMaxWarning_Generic : MonoBehaviour {
 
 
 		// Spell vs Monster
-		if(card.cardMeta.type != (int)CardData.SpellType.spell){
+		if(card.cardMeta.type != Values.c_abilities){
 
 			// Attack
 			newCard.transform.FindChild ("attack").GetComponent<Image>().color = Color.white;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Match3;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Match3;
 
 public class Recent_cardUI : MonoBehaviour {
     private PVPServerData pvpSrvr;

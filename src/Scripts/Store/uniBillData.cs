@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Facebook.MiniJSON;
+using Parse;
 
 public class uniBillData : MonoBehaviour {
 

@@ -67,7 +67,7 @@ public class EnhanceableCardInfo : MonoBehaviour,IDragHandler,IBeginDragHandler,
 			attackText.text = cardData.attack.ToString ();
 			defenseText.text = cardData.defense.ToString ();
 			cardmeta.loadImageToSprite (null, this.gameObject.GetComponent<Image> (), cardData.stage - 1);
-			if (cardmeta.type == (int)CardTYPE.RESOURCE) {
+			if (cardmeta.type == Values.c_abilities) {
 				attackText.gameObject.transform.parent.gameObject.SetActive (false);
 				defenseText.gameObject.transform.parent.gameObject.SetActive (false);
 				symbolImg.gameObject.SetActive (false);

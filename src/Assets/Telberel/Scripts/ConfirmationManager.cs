@@ -43,7 +43,7 @@ public class ConfirmationManager : MonoBehaviour {
 		}
 	}
 	
-	public void Init(string message, UnityAction action,  string currencyType, int cost, string buttonName = ""){
+	public void Init(string message, UnityAction action,  string currencyType = "", int cost = 0, string buttonName = ""){
 		//back button = close button
 		Util.AddCloseDialogToBackButton( () => DestroyPanel() );
 

@@ -40,7 +40,7 @@ public class CardPackPanel : MonoBehaviour {
         });
 
         for (int i = 0; i < rewardCount ; i++) {
-            storeCards[i].Init(rewards[i], null);
+            storeCards[i].Init(rewards[i]);
             srvr.my_player.initPlayerCard(rewards[i]);
         }
 

@@ -96,6 +96,9 @@ public class Values : MonoBehaviour {
 	bp_refillCost		 = 10,
 	energy_refillCost	 = 10,	
 	currStoreTab		 = 0;
+
+	//store tabs (Store_Canvas.tabButtons)
+	public enum storeItemType{cardPacks, gold, silver};
 	
 	// count down
 	public static int
@@ -785,6 +788,9 @@ public class Values : MonoBehaviour {
 	public static float evolveRarityModifier;
 
 	public static string facebookLink;
+
+	//address opened to check that the device is online
+	public static string internetCheckURL = "http://www.google.com";
 
 	//battle type
 	public static Dictionary<int, string> pvpBattleType;

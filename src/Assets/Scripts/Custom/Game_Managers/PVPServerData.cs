@@ -532,7 +532,7 @@ public class PVPServerData
         });
     }
 
-    public void PopulateRecentList (Action callback, int tournamentID)
+    public void PopulateRecentList (Action callback, int tournamentID = -1)
     {
         pvpHistoryData = new List<PVPHistoryData> ();
 

@@ -5,7 +5,6 @@ using System;
 
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Grimm;
 
 /// <summary>
 /// Tournament Scene - Controls the different tabs in the tournament screen

@@ -35,9 +35,9 @@ public class OnDropHandler : MonoBehaviour, IDropHandler {
 					if(CardMover.currentSelectedCard.GetComponent<CanvasGroup>().alpha < 0.9f)
 					{
 						string message = string.Empty;
-						if(CardMover.currentSelectedCardData.cardMeta.type == (int) Values.Element.WEAPON)
+						if(CardMover.currentSelectedCardData.cardMeta.type == Values.c_artifacts)
 							message = "This equipment has 0 durability. Repair it!";
-						else if(CardMover.currentSelectedCardData.cardMeta.type == (int) Values.Element.POTION)
+						else if(CardMover.currentSelectedCardData.cardMeta.type == Values.c_abilities)
 							message = "This potion is empty. Refill it!";
 						cardEvoDisplay.OpenNotification(message);
 						return;
@@ -68,9 +68,9 @@ public class OnDropHandler : MonoBehaviour, IDropHandler {
 					if(CardMover.currentSelectedCard.GetComponent<CanvasGroup>().alpha < 0.9f)
 					{
 						string message = string.Empty;
-						if(CardMover.currentSelectedCardData.cardMeta.type == (int) Values.Element.WEAPON)
+						if(CardMover.currentSelectedCardData.cardMeta.type == Values.c_artifacts)
 							message = "This weapon has 0 durability. Repair it!";
-						else if(CardMover.currentSelectedCardData.cardMeta.type == (int) Values.Element.POTION)
+						else if(CardMover.currentSelectedCardData.cardMeta.type == Values.c_abilities)
 							message = "This potion is empty. Refill it!";
 						cardEvoDisplay.OpenNotification(message);
 						return;

@@ -35,11 +35,11 @@ public class RefillPopUp : MonoBehaviour {
 		gameObject.SetActive (true);
 		this.cardData = cardData;
 		cardDetail = gameObject.GetComponentInParent<GetCard>();
-		if (cardData.cardMeta.type == (int) Values.Element.WEAPON) {
+		if (cardData.cardMeta.type == Values.c_artifacts) {
 			mainMessage.text = "Would you like to repair this equipment?";
 			silverUsageText.text = Values.weaponRefillAmount + " Durability";
 			silverRefillAmount = Values.weaponRefillAmount;
-		} else if (cardData.cardMeta.type == (int) Values.Element.POTION) {
+		} else if (cardData.cardMeta.type == Values.c_abilities) {
 			mainMessage.text = "Would you like to refill this potion?";
 			silverUsageText.text = Values.potionRefillAmount + " Usages";
 			silverRefillAmount = Values.potionRefillAmount;
@@ -49,10 +49,10 @@ public class RefillPopUp : MonoBehaviour {
 
 	void DetermineRefillCost() {
 		
-		if (cardData.cardMeta.type == (int) Values.Element.WEAPON) {
+		if (cardData.cardMeta.type == Values.c_artifacts) {
 			goldModifier = 1f;
 			silverModifier = 1f;
-		} else if (cardData.cardMeta.type == (int) Values.Element.POTION) {
+		} else if (cardData.cardMeta.type == Values.c_abilities) {
 			goldModifier = Values.potionGoldRefillModifier;
 			silverModifier = Values.potionSilverRefillModifier;
 		}
@@ -103,11 +103,11 @@ public class RefillPopUp : MonoBehaviour {
 			if(topbar != null) topbar.ChangeSilver();
 			cardData.numConsumable += silverRefillAmount;
 
-			if (cardData.cardMeta.type == (int) Values.Element.WEAPON) {
+			if (cardData.cardMeta.type == Values.c_artifacts) {
 				cardDetail.cardAbility.text = "Durability: <color=red>" + cardData.numConsumable + "</color>";
 				cardDetail.StartCoroutine(cardDetail.HighlightEffect(cardDetail.cardAbility.transform.parent.GetComponent<Image>()));
 			}
-			else if (cardData.cardMeta.type == (int) Values.Element.POTION) {
+			else if (cardData.cardMeta.type == Values.c_abilities) {
 				cardDetail.potionUsageText.text = "Remaining: <color=red>" + cardData.numConsumable + "</color>";
 				cardDetail.StartCoroutine(cardDetail.HighlightEffect(cardDetail.potionUsageText.transform.parent.GetComponent<Image>()));
 			}
@@ -118,9 +118,9 @@ public class RefillPopUp : MonoBehaviour {
 			if (cardData.numConsumable == silverRefillAmount) {	// has already been refilled, else it's still 0
 				if(DeckBuilder.isRefillTutorialOn) {
 					OpenCardDetail.justSetAvatar = true;
-					if (cardData.cardMeta.type == (int) Values.Element.WEAPON) {
+					if (cardData.cardMeta.type == Values.c_artifacts) {
 						DeckBuilder.goToArtifactsTab = true;
-					} else if (cardData.cardMeta.type == (int) Values.Element.POTION) {
+					} else if (cardData.cardMeta.type == Values.c_abilities) {
 						DeckBuilder.goToAbilitiesTab = true;
 					}
 				} else if (Application.loadedLevelName == Values.scenes[Values.scn_deckBuilder]) {
@@ -162,12 +162,12 @@ public class RefillPopUp : MonoBehaviour {
 			int originalUsage = cardData.numConsumable;
 			cardData.numConsumable = 1000;
 
-			if (cardData.cardMeta.type == (int) Values.Element.WEAPON) {
+			if (cardData.cardMeta.type == Values.c_artifacts) {
 				cardDetail.cardAbility.text = "Durability: <color=red>Permanent</color>";
 				cardDetail.refillButton.gameObject.SetActive(false);
 				cardDetail.StartCoroutine(cardDetail.HighlightEffect(cardDetail.cardAbility.transform.parent.GetComponent<Image>()));
 			}
-			else if (cardData.cardMeta.type == (int) Values.Element.POTION) {
+			else if (cardData.cardMeta.type == Values.c_abilities) {
 				cardDetail.potionUsageText.text = "Remaining: <color=red>Permanent</color>";
 				cardDetail.potionRefillButton.gameObject.SetActive(false);
 				cardDetail.StartCoroutine(cardDetail.HighlightEffect(cardDetail.potionUsageText.transform.parent.GetComponent<Image>()));

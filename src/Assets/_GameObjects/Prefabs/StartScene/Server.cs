@@ -11,7 +11,6 @@ using UnityEngine.UI;
 using Parse;
 
 using TapjoyUnity;
-using TapjoyUnity.Internal;
 
 using UTNotifications;
 using Facebook.MiniJSON;
@@ -1876,7 +1875,7 @@ public class ServerData: MonoBehaviour,IChatClientListener {
 	#endregion
 
 	#region noti
-	bool isPlayerLoaded;
+	public bool isPlayerLoaded;
 
 	public DateTime GetCurrentServerTime(){
 		return my_player.serverDateTime.AddSeconds (runningTime);
@@ -2056,9 +2055,9 @@ public class ServerData: MonoBehaviour,IChatClientListener {
 		string message ,
 		string attackerID ,
 		string attackerName ,
-        bool playerWon,
-        string cardDataID  ,
-		string cardMetaID ,
+        bool playerWon = false,
+        string cardDataID = null,
+		string cardMetaID = null,
         string enemyAvatarMetaId = "",
         string enemyAvatarCardId = "",
         int enemyLevel = 0
@@ -3023,7 +3022,7 @@ public class ServerData: MonoBehaviour,IChatClientListener {
 		
 		try{
 			 webClient = new System.Net.WebClient();
-			 myStream = webClient.OpenRead("http://www.google.com");
+			 myStream = webClient.OpenRead(Values.internetCheckURL);
 			
 			myStatus = true;
       

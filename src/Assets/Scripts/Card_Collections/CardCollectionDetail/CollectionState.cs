@@ -1,0 +1,1 @@
+public enum CollectionState {AVAILABLE, LOCKED, CLAIMED};

@@ -1,0 +1,1 @@
+public enum facebookButtonCats {avatarPost, battleVictoryPost};

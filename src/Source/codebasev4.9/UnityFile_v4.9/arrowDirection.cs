@@ -1,0 +1,1 @@
+public enum arrowDirection {up, down, left, right};

@@ -1,0 +1,153 @@
+// Not a Unity API: Unity's player loop, which only the host and the tests call: frames, scene roots, level loads, key presses.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+
+namespace UnityEngine
+{
+	public static class HostLoop
+	{
+		// Guards the registries below: the game's task callbacks on pool threads use GameObject.Find and the like.
+		internal static readonly object sync = new object();
+		static readonly List<GameObject> objects = new List<GameObject>();
+		static readonly List<Coroutine> routines = new List<Coroutine>();
+		static readonly List<(Object obj, double at)> doomed = new List<(Object, double)>();
+		static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
+		static int work;
+		internal static string pendingLevel;
+
+		public static Action<string> LevelLoader;
+		public static string[] LevelNames = new string[0];
+		public static readonly List<string> LoadedLevels = new List<string>(), OpenedURLs = new List<string>();
+		public static bool QuitRequested;
+
+		public static void BeginWork() => Interlocked.Increment(ref work);
+		public static void EndWork() => Interlocked.Decrement(ref work);
+		public static void PressKey(KeyCode key)
+		{
+			lock (sync)
+				pressed.Add(key);
+		}
+
+		internal static void Register(GameObject g) { lock (sync) objects.Add(g); }
+		internal static void Unregister(GameObject g) { lock (sync) objects.Remove(g); }
+		internal static GameObject[] Objects() { lock (sync) return objects.ToArray(); }
+		internal static void Add(Coroutine c) { lock (sync) routines.Add(c); }
+		internal static Coroutine[] Routines() { lock (sync) return routines.ToArray(); }
+		internal static void Doom(Object obj, float t) { lock (sync) doomed.Add((obj, Time.now + t)); }
+
+		// The components of the scene's active objects, or of all its objects.
+		internal static IEnumerable<Component> Components(bool inactiveToo) =>
+			Objects().Where(g => inactiveToo ? g.InScene : g.activeInHierarchy).SelectMany(g => g.comps.ToArray());
+
+		public static void RunFrame()
+		{
+			// Game time must not run ahead of work in flight (the Parse stand-in's tasks and their callbacks, downloads).
+			var clock = Stopwatch.StartNew();
+			while ((Volatile.Read(ref work) > 0 || ThreadPool.PendingWorkItemCount > 0) && clock.ElapsedMilliseconds < 10000)
+				Thread.Sleep(1);
+			lock (sync) {
+				Input.keysDown.UnionWith(pressed);
+				pressed.Clear();
+			}
+			Time.frameCount++;
+			Time.now += Time.deltaTime;
+			var live = Components(false).OfType<MonoBehaviour>().ToArray();
+			foreach (var m in live)
+				if (Runs(m) && !m.started) {
+					m.started = true;
+					if (m.Call("Start") is IEnumerator routine)
+						m.StartCoroutine(routine);
+				}
+			foreach (var message in new[] { "FixedUpdate", "Update" })
+				foreach (var m in live)
+					if (Runs(m) && m.started)
+						m.Call(message);
+			Resume(false);
+			foreach (var m in live)
+				if (Runs(m) && m.started)
+					m.Call("LateUpdate");
+			Resume(true);
+			Object[] due;
+			lock (sync) {
+				due = doomed.Where(d => d.at <= Time.now).Select(d => d.obj).ToArray();
+				doomed.RemoveAll(d => d.at <= Time.now);
+			}
+			foreach (var o in due)
+				Object.DestroyImmediate(o);
+			if (Interlocked.Exchange(ref pendingLevel, null) is string level)
+				Load(level);
+			Input.keysDown.Clear();
+		}
+
+		static bool Runs(MonoBehaviour m) => m && m.enabled && m.gameObject.activeInHierarchy;
+
+		static void Resume(bool endOfFrame)
+		{
+			foreach (var c in Routines())
+				if (c.Ready(endOfFrame))
+					c.Step();
+			lock (sync)
+				routines.RemoveAll(c => c.done);
+		}
+
+		// Destroys the scene's objects but those kept by DontDestroyOnLoad, tells those OnLevelWasLoaded, then starts the new level.
+		static void Load(string level)
+		{
+			foreach (var g in Objects())
+				if (g && !g.transform.parent && !g.keep && g.InScene)
+					g.Kill();
+			Application.loadedLevelName = level;
+			LoadedLevels.Add(level);
+			foreach (var m in Components(false).OfType<MonoBehaviour>().ToArray())
+				m.Call("OnLevelWasLoaded", Array.IndexOf(LevelNames, level));
+			LevelLoader?.Invoke(level);
+		}
+
+		public static bool RunUntil(Func<bool> done, int maxFrames)
+		{
+			for (int i = 0; i < maxFrames && !done(); i++)
+				RunFrame();
+			return done();
+		}
+
+		// What a scene file would do: an object carrying these components, its empty references filled with placeholders, then activated.
+		public static GameObject BuildSceneRoot(string name, params Type[] components)
+		{
+			var g = new GameObject(name);
+			g.SetActive(false);
+			foreach (var type in components)
+				g.AddComponent(type);
+			Resources.Fill(g);
+			g.SetActive(true);
+			return g;
+		}
+
+		// Destroys every object (running only OnDisable and OnDestroy) and clears time, timers, the level and the keys.
+		public static void Reset()
+		{
+			foreach (var g in Objects())
+				if (g && !g.transform.parent)
+					g.Kill();
+			lock (sync) {
+				objects.Clear();
+				routines.Clear();
+				doomed.Clear();
+				pressed.Clear();
+				LoadedLevels.Clear();
+				OpenedURLs.Clear();
+			}
+			Resources.Clear();
+			Input.keysDown.Clear();
+			Time.now = 0;
+			Time.frameCount = 0;
+			Time.timeScale = 1f;
+			pendingLevel = null;
+			Application.loadedLevelName = "";
+			QuitRequested = false;
+		}
+	}
+}

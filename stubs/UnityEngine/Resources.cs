@@ -1,0 +1,153 @@
+// Stand-in for Unity's Resources: prefabs built from the manifest Assets/Resources/prefabs.txt, blank art for other paths,
+// and the placeholders that fill a built object's empty serialized references.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		static Dictionary<string, List<(string child, string[] types)>> manifest;
+		static readonly Dictionary<(Type, string), Object> loaded = new Dictionary<(Type, string), Object>();
+		static readonly ConcurrentDictionary<string, Type> types = new ConcurrentDictionary<string, Type>();
+
+		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			lock (loaded) {
+				var type = Manifest().ContainsKey(path) && systemTypeInstance.IsAssignableFrom(typeof(GameObject)) ? typeof(GameObject)
+					: systemTypeInstance == typeof(Object) ? typeof(Texture2D) : systemTypeInstance;
+				var key = (type, path.ToLowerInvariant());
+				if (loaded.TryGetValue(key, out var o) && o)
+					return o;
+				if (type == typeof(GameObject))
+					o = Manifest().ContainsKey(path) ? Prefab(path) : null;
+				else {
+					o = (Object)Activator.CreateInstance(type);
+					o.name = path.Substring(path.LastIndexOf('/') + 1);
+				}
+				return loaded[key] = o;
+			}
+		}
+
+		public static void UnloadUnusedAssets() { }
+
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object => HostLoop.Components(true).OfType<T>().ToArray();
+
+		internal static void Clear()
+		{
+			lock (loaded)
+				loaded.Clear();
+		}
+
+		// "path: Type, Type" puts components on the prefab's root, "path > child/name: Type" on a named child; # starts a comment.
+		static Dictionary<string, List<(string child, string[] types)>> Manifest()
+		{
+			if (manifest != null)
+				return manifest;
+			var m = new Dictionary<string, List<(string, string[])>>(StringComparer.OrdinalIgnoreCase);
+			var file = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", "prefabs.txt");
+			foreach (var raw in File.Exists(file) ? File.ReadAllLines(file) : new string[0]) {
+				var line = raw.Split('#')[0].Trim();
+				if (line == "")
+					continue;
+				var parts = line.Split(':', 2);
+				var head = parts[0].Split('>', 2);
+				var path = head[0].Trim();
+				if (!m.TryGetValue(path, out var list))
+					m[path] = list = new List<(string, string[])>();
+				list.Add((head.Length > 1 ? head[1].Trim() : "", parts.Length > 1 ? parts[1].Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries) : new string[0]));
+			}
+			return manifest = m;
+		}
+
+		// A prefab is an asset: outside the scene, so no finds see it and no life-cycle message reaches it.
+		static GameObject Prefab(string path)
+		{
+			var root = new GameObject(path.Substring(path.LastIndexOf('/') + 1)) { asset = true };
+			foreach (var (child, names) in manifest[path]) {
+				var t = root.transform;
+				if (child != "")
+					foreach (var part in child.Split('/'))
+						t = t.Find(part) ?? NewChild(t, part).transform;
+				foreach (var name in names)
+					t.gameObject.AddComponent(name);
+			}
+			Fill(root);
+			return root;
+		}
+
+		// Type names resolve in the global namespace first, then in UnityEngine, UnityEngine.UI, UnityEngine.EventSystems and Parse.
+		internal static Type FindType(string name)
+		{
+			if (types.TryGetValue(name, out var found))
+				return found;
+			foreach (var ns in new[] { "", "UnityEngine.", "UnityEngine.UI.", "UnityEngine.EventSystems.", "Parse." })
+				foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+					if (a.GetType(ns + name) is Type t)
+						return types[name] = t;
+			return null;
+		}
+
+		// What a scene or prefab file would hold: each empty serialized reference of every component under g gets a placeholder.
+		internal static void Fill(GameObject g)
+		{
+			foreach (var c in g.GetComponentsInChildren<Component>(true))
+				Fill(c, 0, new[] { c.GetType() });
+		}
+
+		// A GameObject field gets a child named after the field; a component field, such a child carrying the component, itself
+		// filled in turn (to a depth of 3, never for a type already on the path); an asset field, a blank asset. Arrays and lists stay empty.
+		static void Fill(Component c, int depth, IEnumerable<Type> path)
+		{
+			foreach (var f in Object.Fields(c.GetType(), false)) {
+				var type = f.FieldType;
+				if (f.IsDefined(typeof(HideInInspector), false) || f.GetValue(c) != null)
+					continue;
+				if (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) {
+					var element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+					if (typeof(Object).IsAssignableFrom(element))
+						f.SetValue(c, type.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(type));
+				}
+				else if (type == typeof(GameObject))
+					f.SetValue(c, Child(c, f.Name));
+				else if (typeof(Component).IsAssignableFrom(type)) {
+					// a reference to a component of an ancestor, as the prefab's own would be
+					Component up = null;
+					for (var t = c.transform.parent; depth == 0 && t && !up; t = t.parent)
+						up = t.GetComponent(type);
+					if (up) {
+						f.SetValue(c, up);
+						continue;
+					}
+					if (depth == 3 || type.IsAbstract || path.Contains(type))
+						continue;
+					var g = Child(c, f.Name);
+					var p = g.GetComponent(type) ?? g.AddComponent(type);
+					f.SetValue(c, p);
+					Fill(p, depth + 1, path.Append(type));
+				}
+				else if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract) {
+					var asset = (Object)Activator.CreateInstance(type);
+					asset.name = f.Name;
+					f.SetValue(c, asset);
+				}
+			}
+		}
+
+		// A manifest child (anywhere under c) of that name, or a new child.
+		static GameObject Child(Component c, string name) =>
+			c.gameObject.Tree().Skip(1).FirstOrDefault(g => g.name == name) ?? NewChild(c.transform, name);
+
+		static GameObject NewChild(Transform parent, string name)
+		{
+			var g = new GameObject(name);
+			g.transform.SetParent(parent, false);
+			return g;
+		}
+	}
+}

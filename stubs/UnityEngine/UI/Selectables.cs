@@ -1,0 +1,88 @@
+// Stand-in for Unity's UI controls (Selectable, Button, Toggle, Slider, Scrollbar, InputField): their state, and events that fire.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public struct ColorBlock
+	{
+		public Color normalColor, disabledColor;
+	}
+
+	public class Selectable : UIBehaviour
+	{
+		public enum Transition { None, ColorTint, SpriteSwap, Animation }
+
+		public bool interactable = true;
+		public Transition transition = Transition.ColorTint;
+		public ColorBlock colors = new ColorBlock { normalColor = Color.white, disabledColor = new Color(0.78431374f, 0.78431374f, 0.78431374f, 0.5019608f) };
+		Image m_Image;
+
+		// The control's own Image (a control always shows one).
+		public Image image
+		{
+			get
+			{
+				if (!m_Image) m_Image = GetComponent<Image>() ?? gameObject.AddComponent<Image>();
+				return m_Image;
+			}
+			set => m_Image = value;
+		}
+	}
+
+	public class Button : Selectable
+	{
+		public class ButtonClickedEvent : UnityEvent { }
+
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+	}
+
+	public class Toggle : Selectable
+	{
+		public bool isOn = true;
+	}
+
+	public class Slider : Selectable
+	{
+		public RectTransform fillRect;
+		public float maxValue = 1;
+		float m_Value;
+
+		// Kept within 0..maxValue.
+		public float value
+		{
+			get => m_Value;
+			set => m_Value = System.Math.Clamp(value, 0, maxValue);
+		}
+
+		// A slider's fill shows an Image.
+		void Awake()
+		{
+			if (fillRect && !fillRect.GetComponent<Image>()) fillRect.gameObject.AddComponent<Image>();
+		}
+	}
+
+	public class Scrollbar : Selectable
+	{
+		public float size, value;
+	}
+
+	public class InputField : Selectable
+	{
+		string m_Text = "";
+
+		public UnityEvent<string> onValueChange { get; set; } = new UnityEvent<string>();
+
+		// Setting the text sends onValueChange, as typing does.
+		public string text
+		{
+			get => m_Text;
+			set
+			{
+				if (m_Text == (value ?? "")) return;
+				m_Text = value ?? "";
+				onValueChange.Invoke(m_Text);
+			}
+		}
+	}
+}
