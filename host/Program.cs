@@ -51,6 +51,8 @@ public static class Program
 		HostLoop.LevelNames = Values.scenes;
 		HostLoop.LevelLoader = StartScene;
 		Application.loadedLevelName = scene;
+		// the first scene's sound object, which the game keeps across scenes and finds by name
+		HostLoop.BuildSceneRoot("soundObj", typeof(AudioSource), typeof(GameSound));
 		StartScene(scene);
 	}
 
@@ -67,6 +69,12 @@ public static class Program
 		HomeScreenManager home = go.GetComponent<HomeScreenManager>();
 		if (home != null) {
 			home.mainPanel.gameObject.AddComponent<Canvas>();
+			new GameObject("Text").AddComponent<Text>().transform.SetParent(home.dailyQuestNoti.transform, false);
+			// the news feed's content sits in a scroll view's viewport
+			Transform viewport = new GameObject("Viewport").transform;
+			viewport.SetParent(new GameObject("News Scroll View").AddComponent<ScrollRect>().transform, false);
+			viewport.parent.SetParent(home.mainPanel, false);
+			home.newsFeedScrollPanel.SetParent(viewport, false);
 			home.topBarCanvas = HostLoop.BuildSceneRoot("TopBar_Canvas", typeof(Canvas), typeof(TopBar_Canvas)).GetComponent<Canvas>();
 		}
 	}

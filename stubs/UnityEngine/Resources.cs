@@ -127,6 +127,9 @@ namespace UnityEngine
 					if (depth == 3 || type.IsAbstract || path.Contains(type))
 						continue;
 					var g = Child(c, f.Name);
+					// the game's own windows and helpers wait inactive until its code opens them
+					if (type.IsSubclassOf(typeof(MonoBehaviour)) && type.Assembly != typeof(Object).Assembly && g.comps.Count == 1)
+						g.SetActive(false);
 					var p = g.GetComponent(type) ?? g.AddComponent(type);
 					f.SetValue(c, p);
 					Fill(p, depth + 1, path.Append(type));
