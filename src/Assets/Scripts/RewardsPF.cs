@@ -55,7 +55,7 @@ public class RewardsPF : MonoBehaviour {
 		if (player.addXPAndCheckLevelup(xp)) {
 			GiveLevelUpIncentives();
 		}
-		if (rewardCardId != null) {
+		if (!string.IsNullOrEmpty(rewardCardId)) {
 			CreateRewardCard(rewardCardId);
 		}
 		player.savePlayer();

@@ -1,0 +1,33 @@
+using System.Linq;
+using Parse;
+using UnityEngine;
+using Xunit;
+
+// The start: the home screen loads the sample player from the server, as the host runs it.
+public class StartTests
+{
+	[Fact]
+	public void HomeScreenLoadsThePlayerFromTheServer()
+	{
+		World.Start();
+		World.Load();
+		TopBar_Canvas top = World.Find<TopBar_Canvas>();
+		Assert.Equal("HexHunter", top.playerNameText.text);
+		Assert.Equal("250", top.goldText.text);
+		Assert.Equal("4200", top.silverText.text);
+		Assert.Equal("lvl 6", top.levelText.text);
+		Assert.True(World.Find<HomeScreenManager>().newsFeedScrollPanel.childCount > 0);
+		Assert.Contains(StandInServer.Calls, c => c.Name == "loadUserData");
+	}
+
+	[Fact]
+	public void OfflineTheGameShowsTheConnectionError()
+	{
+		World.Start();
+		Values.internetCheckURL = "http://127.0.0.1:1/";
+		World.Frames(120);
+		Assert.False(World.Server.internetConnected);
+		GenericMsgScr message = GameObject.Find(Values.internetErrorObjName).GetComponent<GenericMsgScr>();
+		Assert.NotNull(message);
+	}
+}

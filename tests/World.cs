@@ -1,0 +1,56 @@
+using System.IO;
+using System.Reflection;
+using Parse;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as the host does, on a fresh engine and the server data given (the sample when none is given).
+public static class World
+{
+	static System.Net.HttpListener online;
+	static string onlineURL;
+
+	public static string Data(string name) => Path.Combine(System.AppContext.BaseDirectory, "data", name);
+
+	// A device that played before as the sample player, online, at the scene given.
+	public static void Start(string scene = "HomeScreen", string data = null, bool returning = true)
+	{
+		Reset(data);
+		if (returning)
+			PlayerPrefs.SetString("playerID", "pHexHunter");
+		Program.StartGame(scene);
+	}
+
+	public static void Reset(string data = null)
+	{
+		HostLoop.Reset();
+		PlayerPrefs.DeleteAll();
+		StandInServer.Load(data);
+		StandInServer.Calls.Clear();
+		// a new process: what ServerData.restartGame resets, and the home screen's first-run flags
+		foreach (string flag in new[] { "runOnce", "loadOnce", "loadAnotherOnce", "justRestart" })
+			typeof(ServerData).GetField(flag, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		HomeScreenManager.loaded = false;
+		HomeScreenManager.showOnce = true;
+		if (online == null) {
+			online = Program.AnswerConnectivityCheck();
+			onlineURL = Values.internetCheckURL;
+		}
+		Values.internetCheckURL = onlineURL;
+	}
+
+	// Runs frames until the scene has loaded its startup data (and the home screen its feed); fails the test otherwise.
+	public static void Load(string scene = "HomeScreen")
+	{
+		Assert.True(HostLoop.RunUntil(() => Program.Loaded(scene), 60 * 120), scene + " did not load");
+		HostLoop.RunUntil(() => false, 30);
+	}
+
+	public static void Frames(int n) => HostLoop.RunUntil(() => false, n);
+
+	public static T Find<T>() where T : Object => Object.FindObjectOfType(typeof(T)) as T;
+
+	public static ServerData Server => Find<ServerData>();
+}
