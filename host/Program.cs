@@ -65,9 +65,14 @@ public static class Program
 			return;
 		}
 		Debug.Log("Host: starting scene " + scene);
-		GameObject go = HostLoop.BuildSceneRoot(scene, root);
-		HomeScreenManager home = go.GetComponent<HomeScreenManager>();
-		if (home != null) {
+		HostLoop.BuildSceneRoot(scene, go => Wire(scene, go), root);
+	}
+
+	// What the scene file holds that the code reaches through another object, set before the scene wakes.
+	static void Wire(string scene, GameObject go)
+	{
+		if (scene == "HomeScreen") {
+			HomeScreenManager home = go.GetComponent<HomeScreenManager>();
 			home.mainPanel.gameObject.AddComponent<Canvas>();
 			new GameObject("Text").AddComponent<Text>().transform.SetParent(home.dailyQuestNoti.transform, false);
 			// the news feed's content sits in a scroll view's viewport

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -13,6 +14,18 @@ public static class World
 	static string onlineURL;
 
 	public static string Data(string name) => Path.Combine(System.AppContext.BaseDirectory, "data", name);
+
+	// The sample world with an edit (e.g. another cloud answer), written to a temporary file for the Parse stand-in.
+	public static string SampleWith(System.Action<JsonNode> edit)
+	{
+		JsonNode root = JsonNode.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Parse", "server-data.json")));
+		edit(root);
+		string dir = Directory.CreateTempSubdirectory("grimm-test").FullName;
+		Directory.CreateSymbolicLink(Path.Combine(dir, "files"), Path.Combine(System.AppContext.BaseDirectory, "Parse", "files"));
+		string path = Path.Combine(dir, "server-data.json");
+		File.WriteAllText(path, root.ToJsonString());
+		return path;
+	}
 
 	// A device that played before as the sample player, online, at the scene given.
 	public static void Start(string scene = "HomeScreen", string data = null, bool returning = true)

@@ -115,13 +115,17 @@ namespace UnityEngine
 		}
 
 		// What a scene file would do: an object carrying these components, its empty references filled with placeholders, then activated.
-		public static GameObject BuildSceneRoot(string name, params Type[] components)
+		public static GameObject BuildSceneRoot(string name, params Type[] components) => BuildSceneRoot(name, null, components);
+
+		// The same, with the references that the scene file sets (wire) filled in before the object wakes.
+		public static GameObject BuildSceneRoot(string name, Action<GameObject> wire, params Type[] components)
 		{
 			var g = new GameObject(name);
 			g.SetActive(false);
 			foreach (var type in components)
 				g.AddComponent(type);
 			Resources.Fill(g);
+			wire?.Invoke(g);
 			g.SetActive(true);
 			return g;
 		}
