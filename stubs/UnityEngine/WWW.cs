@@ -23,6 +23,8 @@ namespace UnityEngine
 				try
 				{
 					if (url.StartsWith("file://")) data = File.ReadAllBytes(url.Substring(7));
+					// no run reaches outside this machine: an outside host answers as an unreachable one does
+					else if (!new Uri(url).IsLoopback) throw new HttpRequestException("Cannot resolve destination host");
 					else
 					{
 						using var response = await http.GetAsync(url);
