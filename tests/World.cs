@@ -45,8 +45,16 @@ public static class World
 		// a new process: what ServerData.restartGame resets, and the home screen's first-run flags
 		foreach (string flag in new[] { "runOnce", "loadOnce", "loadAnotherOnce", "justRestart" })
 			typeof(ServerData).GetField(flag, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		Util.backButtonLastScene = Util.backButtonCurrentScene = Values.scenes[Values.scn_homeScreen];
 		HomeScreenManager.loaded = false;
 		HomeScreenManager.showOnce = true;
+		DeckBuilder.canOpenCard = true; // a drag leaves it false until the next tap
+		// the Twitter listener keeps the first of its kind: the new home screen's is that first one
+		typeof(TwitterSNSListener).GetField("_instanceFound", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		// a new process has no billing listeners: each uniBillData.InitUnibill adds its own
+		foreach (FieldInfo f in typeof(Unibiller).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+			if (typeof(System.Delegate).IsAssignableFrom(f.FieldType))
+				f.SetValue(null, null);
 		if (online == null) {
 			online = Program.AnswerConnectivityCheck();
 			onlineURL = Values.internetCheckURL;

@@ -10,8 +10,9 @@ namespace UnityEngine
 
 		public Sprite() => rect = new Rect(0, 0, texture.width, texture.height);
 
+		// a made sprite has an empty name, as Unity's does (the deck builder tells a loaded card image by it)
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) =>
-			new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+			new Sprite { name = "", texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
 
 		public Rect textureRect => rect;
 

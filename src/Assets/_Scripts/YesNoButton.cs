@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 
-// A yes/no question (prefab Prefabs/UI_Utilities/YesNoButton): YES runs the given action, NO closes the question.
+// A yes/no question (prefab Prefabs/UI_Utilities/YesNoButton): NO closes the question; the caller adds what YES
+// does (its action, then closing), as GetCard.ShowConfirmation does.
 // Not YesNoWindow, which is the store's purchase dialog for a StoreData.
 public class YesNoButton : MonoBehaviour {
 
@@ -13,7 +14,6 @@ public class YesNoButton : MonoBehaviour {
 	public void CreateButton(string message, Action yesAction)
 	{
 		messageText.text = message;
-		YesButton.onClick.AddListener(() => yesAction());
 		NoButton.onClick.AddListener(() => Destroy(gameObject));
 	}
 }

@@ -1,7 +1,12 @@
-// Stand-in for Unity's UnityEngine.EventSystems: UIBehaviour, the pointer and drag handler interfaces, PointerEventData.
+// Stand-in for Unity's UnityEngine.EventSystems: UIBehaviour, the input objects, the pointer and drag handler interfaces, PointerEventData.
 namespace UnityEngine.EventSystems
 {
 	public abstract class UIBehaviour : MonoBehaviour { }
+
+	// The input objects that the card detail adds by name when a scene has none: nothing to do here.
+	public class EventSystem : UIBehaviour { }
+	public class StandaloneInputModule : UIBehaviour { }
+	public class TouchInputModule : UIBehaviour { }
 
 	public interface IEventSystemHandler { }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }

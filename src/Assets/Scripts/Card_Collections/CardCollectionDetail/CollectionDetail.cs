@@ -89,6 +89,7 @@ public class CollectionDetail : MonoBehaviour
 
         collectionID = collection.objectID;
         collectionState = state;
+        rewardXP = collection.rewardXP; rewardGold = collection.rewardGold; rewardSilver = collection.rewardSilver;
 
         if (state == CollectionState.LOCKED)
         {

@@ -1,0 +1,234 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using Parse;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The store, the tournament, the PvP menu and the leaderboards, on the sample player as the host starts them.
+public class ArenaTests
+{
+	static PlayerData Player => World.Server.my_player;
+
+	static ParseObject Row(string className, string id) => StandInServer.Rows(className).First(r => r.ObjectId == id);
+
+	static bool Called(string name) => StandInServer.Calls.Any(c => c.Name == name);
+
+	static T Open<T>(string scene, string data = null) where T : Object
+	{
+		World.Start(scene, data);
+		World.Load(scene);
+		return World.Find<T>();
+	}
+
+	// The sample player low on blood points and energy (spent at the server's clock), with this much gold.
+	static string Low(int gold, int bp = 2) => World.SampleWith(root => {
+		JsonNode p = root["classes"]["player"][0];
+		p["gold"] = gold;
+		p["bloodPointsCurrent"] = bp;
+		p["energyCurrent"] = 5;
+		p["LastBPUsedAt"]["iso"] = "2026-12-10T12:00:00.000Z";
+		p["LastEnergyUsedAt"]["iso"] = "2026-12-10T12:00:00.000Z";
+	});
+
+	// The pack's tab, its buy button, then YES.
+	static Store_Canvas Buy(string packId, string data = null)
+	{
+		Store_Canvas store = Open<Store_Canvas>("Store", data);
+		int tab = (int)World.Server.store.storeData.First(s => s.packId == packId).type;
+		store.OnButtonPressTab(store.tabButtons[tab]);
+		store.scrollRectPanels[tab].GetComponentsInChildren<Store_Object>().First(s => s.storeData.packId == packId).OnButtonPress();
+		store.MakePurchase();
+		World.Frames(200);
+		return store;
+	}
+
+	[Theory]
+	[InlineData("goldCardPack_1", 200, 4200, 3)]
+	[InlineData("silverCardPack_1", 250, 2700, 2)]
+	public void BuyingACardPackSpendsItsPriceAndAddsItsCards(string pack, int gold, int silver, int locks)
+	{
+		Store_Canvas store = Buy(pack);
+		Assert.Equal(5, store.storeCards.Count(c => c.gameObject.activeSelf));
+		Assert.Equal(15, Player.GetCardTotal());
+		Assert.Equal(new[] { "a_freeze", "c_hank", "c_monroe", "c_reaper", "w_kanabo" }, StandInServer.Rows("playerCards").Skip(17).Select(r => r.Get<ParseObject>("cardsId").ObjectId).OrderBy(id => id));
+		Assert.Equal(new[] { gold, silver, locks }, new[] { Player.gold, Player.silver, Player.locks });
+		ParseObject row = Row("player", "pHexHunter");
+		Assert.Equal(new[] { gold, silver }, new[] { row.Get<int>("gold"), row.Get<int>("silver") });
+		Assert.Contains(StandInServer.Calls, c => c.Name == "getCardPacks" && (string)c.Parameters["cardPackId"] == World.Server.store.storeData.First(s => s.packId == pack).objectId);
+	}
+
+	[Theory]
+	[InlineData(false, 250)]
+	[InlineData(true, 450)]
+	public void ARealMoneyPackCreditsGoldOnlyWhenPaid(bool paid, int gold)
+	{
+		if (paid)
+			StandInStore.MarkPaid("goldPack202_0715");
+		Buy("goldPack202_0715");
+		Assert.Equal(gold, Player.gold);
+		Assert.Equal(paid, StandInServer.Rows("purchaseHistory").Single().Get<bool>("saleSuccess"));
+		Assert.Equal(paid, Called("AddCurrency"));
+		if (!paid)
+			Assert.Equal("Purchase Failed : USER_CANCELLED", World.Find<TopBar_Canvas>().MessagePanel_Text.text);
+	}
+
+	[Theory]
+	[InlineData("bpRefill", 220, 10, 5)]
+	[InlineData("energyRefill", 230, 2, 20)]
+	public void ARefillFillsItsBarForGold(string pack, int gold, int bp, int energy)
+	{
+		Buy(pack, Low(250));
+		Assert.Equal(new[] { gold, bp, energy }, new[] { Player.gold, Player.bloodPoints_current, Player.energy_current });
+		Assert.Equal(gold, Row("player", "pHexHunter").Get<int>("gold"));
+	}
+
+	[Theory]
+	[InlineData("goldCardPack_1")]
+	[InlineData("bpRefill")]
+	public void WithoutEnoughGoldNothingIsBoughtAndTheStoreOffersGold(string pack)
+	{
+		Buy(pack, Low(10));
+		Assert.Equal(new[] { 10, 2, 10 }, new[] { Player.gold, Player.bloodPoints_current, Player.GetCardTotal() });
+		Assert.False(Called("getCardPacks"));
+		Assert.True(World.Find<TopBar_Canvas>().storeMessage.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheCurrentTournamentListsItsOpponents()
+	{
+		TournamentScene tour = Open<TournamentScene>("TourMenu");
+		World.Frames(30);
+		Assert.Equal(new[] { "Hexenbiest\nLevel 9", "Fuchsbau\nLevel 2" }, tour.tourOpponentPanel.GetComponentsInChildren<PVP_cardUI>().Select(c => c.levelText.text));
+		Assert.StartsWith("<color=red>Time Left:\n</color>9 days", tour.tourTitleSubHeadingInfo.text);
+		Assert.Contains(StandInServer.Calls, c => c.Name == "tmt_GetPVPList" && (int)c.Parameters["tournamentId"] == 12);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void RegisteringJoinsTheTournamentWhenTheServerAccepts(bool accepted)
+	{
+		string data = World.SampleWith(root => {
+			root["functions"]["tmt_GetCurrentTournament"]["userInfo"] = null;
+			root["functions"]["tmt_RegisterForTournament"]["registered"] = accepted;
+			root["functions"]["tmt_RegisterForTournament"]["message"] = accepted ? "Registered" : "The tournament is full.";
+		});
+		TournamentScene tour = Open<TournamentScene>("TourMenu", data);
+		Assert.Equal("Winter Hunt", tour.tournamentTitleText.text);
+		Assert.True(tour.registationBtn.activeInHierarchy);
+		tour.OnButton_RegisterForEvent();
+		World.Frames(60);
+		Assert.Equal(accepted, World.Server.tourServerData.isRegisteredForTournament);
+		Assert.Equal(accepted ? "Registered" : "The tournament is full.", World.Find<ConfirmationManager>().mainMessage.text);
+		Assert.Equal(accepted ? 2 : 0, tour.tourOpponentPanel.GetComponentsInChildren<PVP_cardUI>().Length);
+	}
+
+	[Fact]
+	public void TheRankTabShowsTheLeaderboardAroundThePlayer()
+	{
+		TournamentScene tour = Open<TournamentScene>("TourMenu");
+		tour.OnPress_Rank();
+		World.Frames(60);
+		Assert.Equal("YOUR RANK: 2", tour.yourRankText.text);
+		Assert.Equal(new[] { "HexHunter", "Hexenbiest", "Eisbiber" }, tour.playerRankPanel.GetComponentsInChildren<RankItem>().Select(r => r.userNameText.text));
+		Assert.True(Called("tmt_GetLeaderboardAroundPlayer"));
+	}
+
+	[Fact]
+	public void ThePrizesTabListsTheTournamentsAwards()
+	{
+		TournamentScene tour = Open<TournamentScene>("TourMenu");
+		tour.OnPress_Prizes();
+		Assert.Equal(new[] { "500", "100", "10" }, tour.prizeMainPanel.GetComponentsInChildren<PrizePanel>().Select(p => p.goldText.text));
+	}
+
+	[Fact]
+	public void AFinishedTournamentsAwardIsClaimedOnTheHomeScreen()
+	{
+		TournamentScene tour = Open<TournamentScene>("TourMenu", World.SampleWith(root => root["classes"]["tournaments"][0]["endDate"]["iso"] = "2026-12-09T00:00:00.000Z"));
+		Assert.True(tour.claimRewardButton.gameObject.activeInHierarchy);
+		tour.ClaimTournamentReward();
+		World.Load();
+		World.Frames(60);
+		World.Find<ConfirmationManager>().okButton.onClick.Invoke();
+		World.Frames(120);
+		Assert.Equal(new[] { 350, 6200 }, new[] { Player.gold, Player.silver });
+		ParseObject user = Row("tournamentUsers", "tu_12");
+		Assert.True(user.Get<bool>("gotReward"));
+		Assert.Equal("a_fire", user.Get<string>("rewardId"));
+		Assert.Equal(2, user.Get<int>("battleRank"));
+	}
+
+	[Fact]
+	public void ThePvPMenuListsOpponentsInRange()
+	{
+		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
+		World.Frames(30);
+		Assert.Equal(new[] { "Hexenbiest\nLevel 9", "Eisbiber\nLevel 5" }, pvp.defaultPlayerPanel.GetComponentsInChildren<PVP_cardUI>().Select(c => c.levelText.text));
+		Assert.True(Called("loadPVPUsers"));
+	}
+
+	[Fact]
+	public void TheRecentTabShowsThePlayersBattles()
+	{
+		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
+		pvp.Battle_Recent_OnPress();
+		World.Frames(60);
+		Assert.Equal(new[] { "You attacked <color=#C12B05ff>Eisbiber</color> You Won", "You were attacked by <color=#C12B05ff>Blutbad</color> You Lost" },
+			pvp.scrollPanelList[1].GetComponentsInChildren<Recent_cardUI>().Select(r => r.playerNameText.text + " " + r.victoryText.text));
+	}
+
+	// The first opponent's card, then YES on the match panel.
+	static void Challenge(string scene, string data = null)
+	{
+		World.Start(scene, data);
+		World.Load(scene);
+		World.Find<PVP_cardUI>().GetComponent<Button>().onClick.Invoke();
+		World.Find<Rematch_panel>().OnButtonYes();
+		World.Frames(60);
+	}
+
+	[Theory]
+	[InlineData("PVPMenu", -1)]
+	[InlineData("TourMenu", 12)]
+	public void ChoosingAnOpponentStartsABattleForABloodPoint(string scene, int tourId)
+	{
+		Challenge(scene);
+		Assert.Equal("Battle", HostLoop.LoadedLevels.Last());
+		Assert.Equal(Player.bloodPoints_max - 1, Player.bloodPoints_current);
+		ParseObject battle = StandInServer.Rows("PVPHistory").Single();
+		Assert.Equal("pHexenbst", battle.Get<ParseObject>("enemyId").ObjectId);
+		Assert.Equal(tourId, battle.ContainsKey("tourId") ? battle.Get<int>("tourId") : -1);
+	}
+
+	[Fact]
+	public void WithoutBloodPointsNoBattleStarts()
+	{
+		Challenge("PVPMenu", Low(250, 0));
+		Assert.Empty(HostLoop.LoadedLevels);
+		Assert.False(Called("getPVPOpponentData"));
+		Assert.True(World.Find<TopBar_Canvas>().purchaseMessage.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheLeaderboardListsTheDailyRanks()
+	{
+		leaderboards_UI board = Open<leaderboards_UI>("LeaderBoards");
+		World.Frames(30);
+		Assert.Equal(new[] { "1 Hexenbiest 9", "2 HexHunter 5" }, board.leaderboardPanel.GetComponentsInChildren<leaderboard_PlayerPanel>().Select(p => p.rankText.text + " " + p.playerNameText.text + " " + p.winsText.text));
+	}
+
+	[Theory]
+	[InlineData("Store")]
+	[InlineData("TourMenu")]
+	[InlineData("PVPMenu")]
+	[InlineData("LeaderBoards")]
+	public void TheBackButtonReturnsHome(string scene)
+	{
+		Open<BackButton>(scene).OnBackButtonPressed();
+		World.Frames(2);
+		Assert.Equal(new[] { "HomeScreen" }, HostLoop.LoadedLevels);
+		Assert.NotNull(World.Find<HomeScreenManager>());
+	}
+}

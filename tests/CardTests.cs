@@ -1,0 +1,288 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using Parse;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// The card scenes: the deck builder ("MY CARDS"), the card collections, the evolve and the enhance screens.
+public class CardTests
+{
+	static DeckBuilder Deck(string data = null)
+	{
+		World.Start("DeckBuilder", data);
+		World.Load("DeckBuilder");
+		return World.Find<DeckBuilder>();
+	}
+
+	static PlayerData Player => ServerData.Instance.my_player;
+
+	static CardMover Card(Transform panel, string id) =>
+		panel.Cast<Transform>().Select(t => t.GetComponent<CardMover>()).First(c => c.cardData.cardDataObjectId == id);
+
+	// The sample world with one row edited.
+	static string Sample(string className, string id, System.Action<JsonNode> edit) =>
+		World.SampleWith(w => edit(w["classes"][className].AsArray().First(r => (string)r["objectId"] == id)));
+
+	static ParseObject Row(string className, string id) => StandInServer.Rows(className).FirstOrDefault(r => r.ObjectId == id);
+
+	// A tap on a card: it opens (or in sell mode selects) a moment later.
+	static void Tap(CardMover card)
+	{
+		card.OnPointerUp(new PointerEventData());
+		World.Frames(10);
+	}
+
+	// A finger drags the card up or down and lets it go over a panel.
+	static void Drag(CardMover card, Transform onto)
+	{
+		PointerEventData data = new PointerEventData();
+		card.OnPointerDown(data);
+		card.OnBeginDrag(data);
+		data.position = new Vector2(0, 100);
+		card.OnDrag(data);
+		World.Frames(1);
+		onto.GetComponent<OnDropHandler>().OnDrop(data);
+		card.OnEndDrag(data);
+		World.Frames(10);
+	}
+
+	[Fact]
+	public void TappingACardOpensItsDetail()
+	{
+		DeckBuilder deck = Deck();
+		Tap(Card(deck.characterPanel, "pc_hank"));
+		GetCard detail = GameObject.Find("CardDetailCanvas").GetComponent<GetCard>();
+		Assert.Equal("Card Name: <color=red>Hank Griffin</color>", detail.cardName.text);
+		Assert.Equal("Attack: <color=red>22</color>", detail.cardAttack.text);
+	}
+
+	[Fact]
+	public void DraggingACardIntoTheDeckAndBackSavesIt()
+	{
+		DeckBuilder deck = Deck();
+		CardMover hank = Card(deck.characterPanel, "pc_hank");
+		Drag(hank, deck.characterDeckPanel);
+		Assert.Equal(deck.characterDeckPanel, hank.transform.parent);
+		Assert.True(Player.myDeck.Cards.ContainsKey("pc_hank"));
+		Assert.True(Row("playerCards", "pc_hank").Get<bool>("inDeck"));
+		Assert.Equal(Player.myDeck.Cards.Values.Sum(c => c.attack + c.defense), Row("player", "pHexHunter").Get<int>("DeckPower"));
+		Drag(hank, deck.characterPanel);
+		Assert.True(Player.myCards.Cards.ContainsKey("pc_hank"));
+		Assert.False(Row("playerCards", "pc_hank").Get<bool>("inDeck"));
+	}
+
+	[Fact]
+	public void SellingSelectedCardsPaysTheirSilver()
+	{
+		DeckBuilder deck = Deck();
+		int silver = Player.silver;
+		deck.SellMode();
+		Tap(Card(deck.characterPanel, "pc_hank"));
+		Tap(Card(deck.characterPanel, "pc_monroe2"));
+		Assert.True(deck.sellButton.interactable);
+		deck.SellSelectedCards();
+		World.Frames(10);
+		Assert.Equal(silver + Util.GetSilverValue(10) + Util.GetSilverValue(30), Player.silver);
+		Assert.Equal(Player.silver, Row("player", "pHexHunter").Get<int>("silver"));
+		Assert.Null(Row("playerCards", "pc_hank"));
+		Assert.Equal(0, deck.characterPanel.childCount);
+	}
+
+	[Fact]
+	public void RefillingAWeaponWithSilverRestoresItsDurability()
+	{
+		DeckBuilder deck = Deck();
+		World.Find<TabSelecting>().ArtifactsTab();
+		Tap(Card(deck.artifactsDeckPanel, "pc_crossbow"));
+		GetCard detail = GameObject.Find("CardDetailCanvas").GetComponent<GetCard>();
+		int silver = Player.silver;
+		detail.RefillButton();
+		detail.refillPopUp.GetComponent<RefillPopUp>().SilverRefill();
+		World.Frames(10);
+		Assert.Equal(silver - Values.commonSilverRefillCost, Player.silver);
+		Assert.Equal(3 + Values.weaponRefillAmount, Row("playerCards", "pc_crossbow").Get<int>("numConsumable"));
+	}
+
+	[Fact]
+	public void TheBackButtonGoesHome()
+	{
+		Deck();
+		World.Find<BackButton>().OnBackButtonPressed();
+		World.Load();
+		Assert.Contains("HomeScreen", HostLoop.LoadedLevels);
+		Assert.NotNull(World.Find<HomeScreenManager>());
+		Assert.Null(World.Find<DeckBuilder>());
+	}
+
+	static CardCollectionsManager Collections(string data = null)
+	{
+		World.Start("CardCollections", data);
+		World.Load("CardCollections");
+		return World.Find<CardCollectionsManager>();
+	}
+
+	static CollectionDetail Shown(GameObject panel, string id) =>
+		panel.GetComponentsInChildren<CollectionDetail>().First(c => c.collectionID == id);
+
+	[Fact]
+	public void TheCollectionsShowWhatThePlayerHolds()
+	{
+		CardCollectionsManager collections = Collections();
+		collections.GoToClaim();
+		Assert.Equal("3/3 COLLECTED", Shown(collections.claimedPanel, "col_arsenal").collectedText.text);
+		collections.GoToLimited();
+		CollectionDetail wesen = Shown(collections.limitedPanel, "col_wesen");
+		Assert.Equal("Wesen of Portland", wesen.collectionName.text);
+		Assert.False(wesen.claimButton.interactable); // no Blutbad yet
+	}
+
+	[Fact]
+	public void ClaimingACompletedCollectionGivesItsReward()
+	{
+		CardCollectionsManager collections = Collections(World.SampleWith(w => w["classes"]["playerCollections"] = new JsonArray()));
+		CollectionDetail arsenal = Shown(collections.availablePanel, "col_arsenal");
+		Assert.True(arsenal.claimButton.interactable);
+		int gold = Player.gold, silver = Player.silver;
+		arsenal.claimButton.GetComponent<ClaimCollectionReward>().ClaimButton();
+		World.Frames(30);
+		Assert.Equal(collections.claimedPanel.transform, arsenal.transform.parent);
+		// 500 silver, 10 gold and 30 xp, which take the player to level 7 and its bonus
+		LeveledUpIncentiveMeta bonus = Values.levelUpIncentives[7];
+		Assert.Equal(7, Player.level);
+		Assert.Equal(gold + 10 + bonus.levelUpGold, Player.gold);
+		Assert.Equal(silver + 500 + bonus.levelUpSilver, Row("player", "pHexHunter").Get<int>("silver"));
+		Assert.Contains(StandInServer.Rows("playerCollections"), r => r.Get<ParseObject>("card_collectionId").ObjectId == "col_arsenal");
+		Assert.Contains(StandInServer.Rows("playerCards"), r => r.Get<ParseObject>("cardsId").ObjectId == "a_freeze" && r.Get<ParseObject>("playerId").ObjectId == "pHexHunter");
+	}
+
+	// The evolve or enhance screen, opened on the card the deck builder chose.
+	static T Opened<T>(string scene, string card, string data = null) where T : Object
+	{
+		World.Start(scene, data);
+		PlayerPrefs.SetString("CardDataID", card);
+		World.Load(scene);
+		return World.Find<T>();
+	}
+
+	static void Confirm()
+	{
+		World.Find<ConfirmationManager>().actionButton.onClick.Invoke();
+		World.Frames(10);
+	}
+
+	[Fact]
+	public void EvolvingMergesTwoCardsIntoTheNextStage()
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe");
+		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		int silver = Player.silver;
+		evolution.ShowEvolveConfirmation();
+		Confirm();
+		Assert.Equal(silver - Values.evolveCost, Row("player", "pHexHunter").Get<int>("silver"));
+		ParseObject monroe = Row("playerCards", "pc_monroe");
+		Assert.Equal(2, monroe.Get<int>("stage"));
+		Assert.True(monroe.Get<bool>("isEvolving"));
+		Assert.Null(Row("playerCards", "pc_monroe2"));
+	}
+
+	[Fact]
+	public void EnhancingSacrificesCardsForLevels()
+	{
+		EnhancementManager enhancement = Opened<EnhancementManager>("EnhanceScreen", "pc_monroe");
+		foreach (EnhanceCardInfo card in enhancement.enhanceCardPanel.GetComponentsInChildren<EnhanceCardInfo>())
+			if (card.cardData.cardDataObjectId == "pc_hank" || card.cardData.cardDataObjectId == "pc_reaper")
+				card.OnCardTap();
+		int silver = Player.silver;
+		enhancement.ShowEnhanceConfirmation();
+		Confirm();
+		World.Frames(60 * 20); // the burning animation
+		// a level each, costing more from level 5 to 6 to 7; a tenth of Hank's 22 and Reaper's 28 attack
+		Assert.Equal(silver - 2 * Values.enhanceCost - 9 * Values.enhanceCostDelta, Row("player", "pHexHunter").Get<int>("silver"));
+		ParseObject monroe = Row("playerCards", "pc_monroe");
+		Assert.Equal(7, monroe.Get<int>("level"));
+		Assert.Equal(40 + 2 + 2, monroe.Get<int>("attack"));
+		Assert.Null(Row("playerCards", "pc_hank"));
+		Assert.Null(Row("playerCards", "pc_reaper"));
+		Assert.False(enhancement.layoverScreen.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AnEmptyWeaponStaysOutOfTheDeck()
+	{
+		DeckBuilder deck = Deck(Sample("playerCards", "pc_kanabo", c => { c["numConsumable"] = 0; c["isEvolving"] = false; }));
+		World.Find<TabSelecting>().ArtifactsTab();
+		CardMover kanabo = Card(deck.artifactsPanel, "pc_kanabo");
+		Drag(kanabo, deck.artifactsDeckPanel);
+		Assert.Equal(deck.artifactsPanel, kanabo.transform.parent);
+		Assert.Equal("This equipment has 0 durability. Repair it!", World.Find<CardEvolutionDisplay>().notiText.text);
+		Assert.False(Row("playerCards", "pc_kanabo").Get<bool>("inDeck"));
+	}
+
+	[Fact]
+	public void TheAvatarCardCannotBeSold()
+	{
+		DeckBuilder deck = Deck();
+		deck.SellMode();
+		Tap(Card(deck.characterDeckPanel, "pc_nick"));
+		Assert.Empty(deck.listOfSelectedCards);
+		Assert.False(deck.sellButton.interactable);
+		Assert.Equal("You cannot sell your avatar card", World.Find<CardEvolutionDisplay>().notiText.text);
+	}
+
+	[Fact]
+	public void WithoutSilverARefillOpensTheStoreAndGoldMakesItPermanent()
+	{
+		DeckBuilder deck = Deck(Sample("player", "pHexHunter", p => p["silver"] = 0));
+		World.Find<TabSelecting>().ArtifactsTab();
+		Tap(Card(deck.artifactsDeckPanel, "pc_crossbow"));
+		GetCard detail = GameObject.Find("CardDetailCanvas").GetComponent<GetCard>();
+		detail.RefillButton();
+		RefillPopUp refill = detail.refillPopUp.GetComponent<RefillPopUp>();
+		refill.SilverRefill();
+		Assert.True(World.Find<TopBar_Canvas>().storeMessage.gameObject.activeSelf);
+		Assert.Equal(3, Player.myDeck.Cards["pc_crossbow"].numConsumable);
+		refill.PermanentRefill();
+		World.Frames(10);
+		Assert.Equal(250 - Values.commonGoldRefillCost, Player.gold);
+		Assert.Equal(1000, Row("playerCards", "pc_crossbow").Get<int>("numConsumable"));
+	}
+
+	[Fact]
+	public void ACardWithoutATwinCannotEvolve()
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_hank");
+		Assert.Empty(evolution.evolvableCards);
+		Assert.StartsWith("You don't have any card of the same type", evolution.checkStatusText.text);
+		Assert.True(evolution.spinButton.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void EvolvingNeedsAConnectionAndTheSilver()
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe", Sample("player", "pHexHunter", p => p["silver"] = 100));
+		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		string online = Values.internetCheckURL;
+		Values.internetCheckURL = "http://127.0.0.1:1/";
+		evolution.ShowEvolveConfirmation();
+		Assert.False(World.Server.internetConnected);
+		Values.internetCheckURL = online;
+		evolution.ShowEvolveConfirmation();
+		Assert.True(evolution.topBar.storeMessage.gameObject.activeSelf);
+		Assert.Null(World.Find<ConfirmationManager>());
+		Assert.Equal(1, Player.myDeck.Cards["pc_monroe"].stage);
+		Assert.Equal(100, Player.silver);
+	}
+
+	[Fact]
+	public void EnhancingStopsAtTheStagesMaximumLevel()
+	{
+		EnhancementManager enhancement = Opened<EnhancementManager>("EnhanceScreen", "pc_monroe", Sample("playerCards", "pc_monroe", c => c["level"] = 9)); // one short of stage 1's 10
+		EnhanceCardInfo[] cards = enhancement.enhanceCardPanel.GetComponentsInChildren<EnhanceCardInfo>();
+		cards[0].OnCardTap();
+		cards[1].OnCardTap();
+		Assert.Equal(new[] { cards[0].cardData }, enhancement.chosenCards);
+		Assert.Equal("This card is already at the maximum level for its stage.", World.Find<ConfirmationManager>().mainMessage.text);
+	}
+}

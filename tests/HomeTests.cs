@@ -1,0 +1,313 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Parse;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The home screen's own jobs and windows, on the sample player as the host starts them.
+public class HomeTests
+{
+	static HomeScreenManager Home(string data = null)
+	{
+		World.Start(data: data);
+		World.Load();
+		return World.Find<HomeScreenManager>();
+	}
+
+	static PlayerData Player => World.Server.my_player;
+	static TopBar_Canvas Top => World.Find<TopBar_Canvas>();
+	static ParseObject PlayerRow() => StandInServer.Rows("player").First(p => p.ObjectId == "pHexHunter");
+	static NewsFeedManager[] Feed(HomeScreenManager home) => home.newsFeedScrollPanel.GetComponentsInChildren<NewsFeedManager>();
+	static NewsFeedManager Item(HomeScreenManager home, string text) => Feed(home).FirstOrDefault(n => n.newsFeedText.text.Contains(text));
+	static JsonNode Row(JsonNode root, string cls, string id) => root["classes"][cls].AsArray().First(r => (string)r["objectId"] == id);
+	static string Sample(string cls, string id, string field, JsonNode value) => World.SampleWith(r => Row(r, cls, id)[field] = value);
+	static JsonNode Date(string iso) => new JsonObject { ["__type"] = "Date", ["iso"] = iso };
+
+	[Fact]
+	public void TheNewsFeedShowsThePlayersNotifications()
+	{
+		HomeScreenManager home = Home();
+		Assert.Equal("You were attacked", Item(home, "You lost to <color=#C70000ff>Blutbad</color>").headlineText.text);
+		Assert.NotNull(Item(home, "Eisbiber</color> and lost a card"));
+		Assert.Equal("New Facebook Friend", Item(home, "Rosa Fuchs").headlineText.text);
+		Assert.Contains("ReportProgress " + Values.ach_tutorialAndroid + " 100", Social.calls);
+	}
+
+	[Fact]
+	public void TheSameNotificationTwiceShowsOnce()
+	{
+		HomeScreenManager home = Home(World.SampleWith(r => {
+			JsonNode copy = Row(r, "playerNotification", "nt_1").DeepClone();
+			copy["objectId"] = "nt_1b";
+			copy["createdAt"] = "2026-12-10T08:00:00.000Z";
+			r["classes"]["playerNotification"].AsArray().Add(copy);
+		}));
+		Assert.Single(Player.listOfNotis, n => n.attackerName == "Blutbad");
+		Assert.Single(Feed(home), n => n.newsFeedText.text.Contains("Blutbad"));
+	}
+
+	[Fact]
+	public void OpeningAnAttackShowsTheRematchAndRemovesTheNotification()
+	{
+		HomeScreenManager home = Home();
+		Item(home, "Blutbad").OnPointerUp(null);
+		World.Frames(5);
+		Assert.Equal("Blutbad", World.Find<Rematch_panel>().enemyNameText.text);
+		Assert.Null(Item(home, "Blutbad"));
+		Assert.DoesNotContain(Player.listOfNotis, n => n.attackerName == "Blutbad");
+		Assert.DoesNotContain(StandInServer.Rows("playerNotification"), r => r.ObjectId == "nt_1");
+	}
+
+	static DailyRewardPanel OpenDailyReward(HomeScreenManager home)
+	{
+		Feed(home).First(n => n.newsFeedType == Values.n_dailyReward).OnPointerUp(null);
+		World.Frames(3);
+		return World.Find<DailyReward>().mainPanel.GetComponentsInChildren<DailyRewardPanel>().FirstOrDefault(d => d.claimButton.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheThirdDayInARowGivesGoldSilverAndACard()
+	{
+		HomeScreenManager home = Home();
+		int freezes = Player.myCards.Cards.Values.Count(c => c.cardMetaId == "a_freeze");
+		DailyRewardPanel today = OpenDailyReward(home);
+		Assert.Equal("DAY 3", today.dayText.text);
+		today.claimButton.onClick.Invoke();
+		World.Frames(300);
+		Assert.Equal(250 + 30, PlayerRow().Get<int>("gold"));
+		Assert.Equal(4200 + 300, PlayerRow().Get<int>("silver"));
+		Assert.Equal(3, PlayerRow().Get<int>("consDailyReceived"));
+		Assert.Equal(freezes + 1, Player.myCards.Cards.Values.Count(c => c.cardMetaId == "a_freeze"));
+		Assert.DoesNotContain(Feed(home), n => n.newsFeedType == Values.n_dailyReward);
+	}
+
+	[Fact]
+	public void AMissedDayStartsTheDailyRewardOverAndTodaysIsClaimedOnce()
+	{
+		HomeScreenManager home = Home(Sample("player", "pHexHunter", "DailyRewardReceivedAt", Date("2026-12-07T08:30:00.000Z")));
+		DailyRewardPanel today = OpenDailyReward(home);
+		Assert.Equal("DAY 1", today.dayText.text);
+		today.claimButton.onClick.Invoke();
+		World.Frames(120);
+		Assert.Equal(250 + 10, PlayerRow().Get<int>("gold"));
+		Assert.Equal("260", Top.goldText.text);
+		Assert.DoesNotContain(World.Find<DailyReward>().mainPanel.GetComponentsInChildren<DailyRewardPanel>(), d => d.claimButton.gameObject.activeSelf);
+	}
+
+	static DailyQuest[] Quests() => World.Find<DailyQuestManager>().mainPanel.GetComponentsInChildren<DailyQuest>();
+
+	[Fact]
+	public void ADoneDailyQuestGivesItsRewardAndTheNextQuestOfItsKind()
+	{
+		Home();
+		DailyQuest[] rows = Quests();
+		Assert.Equal(new[] { true, false, false }, rows.Select(q => q.claimButton.interactable));
+		rows[0].claimButton.onClick.Invoke();
+		World.Frames(300);
+		Assert.Equal(4200 + 150, PlayerRow().Get<int>("silver"));
+		Assert.Equal("Spice Master", rows[0].nameText.text);
+		Assert.Equal("3/6", rows[0].progressText.text);
+		Assert.Equal(new[] { "dq_match3b", "dq_winpvp", "dq_evolve" }, PlayerRow().Get<IList<string>>("dailyQuests"));
+	}
+
+	[Fact]
+	public void WithoutANextQuestTheClaimedRowCloses()
+	{
+		Home(World.SampleWith(r => r["functions"].AsObject().Remove("GetNewDailyQuest")));
+		DailyQuest done = Quests()[0];
+		done.claimButton.onClick.Invoke();
+		World.Frames(300);
+		Assert.False(done.gameObject.activeSelf);
+		Assert.Equal(4200 + 150, Player.silver);
+		Assert.Equal(new[] { "dq_winpvp", "dq_evolve" }, Player.dailyQuests);
+	}
+
+	static string[] Lines(ChatManager chat) =>
+		chat.globalChatPanel.transform.Cast<Transform>().Select(l => l.Find("Username").GetComponent<Text>().text + ": " + l.Find("Message").GetComponent<Text>().text).ToArray();
+
+	[Fact]
+	public void AChatMessageReachesTheChannelAndShowsAsALine()
+	{
+		Home().OpenChatWindow();
+		World.Frames(30);
+		ChatManager chat = World.Find<ChatManager>();
+		Assert.Equal(new[] { "Eisbiber: Not me, I just lost my Frost Hex.", "Hexenbiest: Anyone up for a tournament fight?" }, Lines(chat));
+		foreach (string message in new[] { "  ", "Anyone seen the Hexenbiest?" }) {	// a blank one is not sent
+			chat.chatInputField.text = message;
+			chat.SendChatMessage();
+			World.Frames(10);
+		}
+		Assert.Equal(3, Lines(chat).Length);
+		Assert.Equal("HexHunter: Anyone seen the Hexenbiest?", Lines(chat).Last());
+		Assert.Single(StandInServer.Calls, c => c.Name == "SaveChatToServer" && (string)c.Parameters["message"] == "Anyone seen the Hexenbiest?");
+	}
+
+	[Fact]
+	public void TheRewardWindowGivesACardAndTheLevelUp()
+	{
+		HomeScreenManager home = Home();
+		int cardRows = StandInServer.Rows("playerCards").Count;
+		home.CreateRewardWindow(100, 5, (int)System.Math.Ceiling(Player.getXpFromLevel(6)) - Player.xp, true, "c_hank");
+		World.Frames(600);
+		ParseObject row = PlayerRow();
+		Assert.Equal(7, row.Get<int>("level"));
+		Assert.Equal(250 + 5 + 15, row.Get<int>("gold"));	// and level 7's gold and silver
+		Assert.Equal(4200 + 100 + 600, row.Get<int>("silver"));
+		Assert.Equal(cardRows + 1, StandInServer.Rows("playerCards").Count);
+		Assert.NotNull(World.Find<CardSpread>());
+	}
+
+	[Fact]
+	public void TheFeaturedCardsFollowTheServersPriorityAndOpenTheirCard()
+	{
+		HomeScreenManager home = Home();
+		FeaturedCard[] cards = home.featuredCardMainPanel.GetComponentsInChildren<FeaturedCard>();
+		Assert.Equal(new[] { Values.f_store, Values.f_cardDetail, Values.f_tournament }, cards.Select(c => c.featuredType));
+		cards[1].GetComponent<Button>().onClick.Invoke();
+		World.Frames(60);
+		Assert.NotNull(GameObject.Find("CardDetailCanvas"));
+		Assert.Contains(World.Find<GetCard>().cardMetaObjectID, new[] { "c_nick", "c_monroe", "aEsi4MwcN5" });
+	}
+
+	[Fact]
+	public void TheStoreHoldsTheActivePacksAsTheServerSellsThem()
+	{
+		Home();
+		StoreData[] packs = World.Server.store.storeData.ToArray();
+		Assert.Equal(StandInServer.Rows("inAppStore").Count(r => r.Get<bool>("isActive")), packs.Length);
+		StoreData gold = packs.Single(p => p.packId == "goldCardPack_1");
+		Assert.Equal((storePriceTypes.gold, 50f, true, 40f, 4), (gold.priceType, gold.price, gold.onSale, gold.salePrice, gold.saleItemValue));
+		StoreData starter = packs.Single(p => p.packId == "cardComboStarter_07202015");
+		Assert.Equal((storePriceTypes.realMoney, storePackType.featured, "st_goldcp", 1), (starter.priceType, starter.storeType, starter.extraCardPackId, starter.locksInCardPack));
+	}
+
+	[Fact]
+	public void MyCardsLoadsTheDeckBuilder()
+	{
+		Home().ChangeToScene(Values.scn_deckBuilder);
+		World.Frames(5);
+		Assert.Equal("DeckBuilder", HostLoop.LoadedLevels.Last());
+		Assert.NotNull(World.Find<DeckBuilder>());
+	}
+
+	// the top bar's energy window (SpecialStoreMessage), once the bar has stopped moving
+	static SpecialStoreMessage OpenEnergyWindow()
+	{
+		Player.energy_current = 5;
+		Top.ChangeEnergy();
+		World.Frames(200);
+		Top.OnButtonPressAdEng();
+		World.Frames(2);
+		return Top.specialStoreMessage;
+	}
+
+	static void RefillBloodPoints(HomeScreenManager home)
+	{
+		Player.bloodPoints_current = 2;
+		Top.ChangeBP();
+		home.LoadBloodPointRefill();
+		Top.purchaseMessage.OnButtonYes();
+	}
+
+	[Fact]
+	public void TheTopBarRefillsSpendGold()
+	{
+		RefillBloodPoints(Home());
+		OpenEnergyWindow().RefillButton();
+		World.Frames(10);
+		ParseObject row = PlayerRow();
+		Assert.Equal((10, 20), (row.Get<int>("bloodPointsCurrent"), row.Get<int>("energyCurrent")));
+		Assert.Equal(250 - Values.bp_refillCost - Values.energy_refillCost, row.Get<int>("gold"));
+	}
+
+	[Fact]
+	public void ARefillWithoutEnoughGoldAsksToBuyGold()
+	{
+		RefillBloodPoints(Home(Sample("player", "pHexHunter", "gold", 5)));
+		World.Frames(10);
+		Assert.True(Top.storeMessage.gameObject.activeSelf);
+		Assert.Equal((2, 5), (Player.bloodPoints_current, Player.gold));
+	}
+
+	[Fact]
+	public void TheGoldTweetFailsAndTheWindowSaysSo()
+	{
+		Home();
+		SpecialStoreMessage window = OpenEnergyWindow();
+		window.TweetButton();
+		World.Frames(30);
+		Assert.Equal(Values.goldTweetMessage + " " + Values.twitterDownloadLink, TwitterSNS.Instance().posts.Last());
+		Assert.Equal("Tweet failed. Please try again", Top.MessagePanel_Text.text);
+		Assert.True(window.refillButton.interactable);
+		Assert.Equal(250, Player.gold);
+	}
+
+	[Fact]
+	public void FacebookSignInIsCancelled()
+	{
+		Home();
+		OpenEnergyWindow().FBInviteFriend();
+		World.Frames(2);
+		World.Find<ConfirmationManager>().okButton.onClick.Invoke();	// "connect this account with facebook?"
+		World.Frames(5);
+		Assert.False(Player.fb_loggedIn);
+		Assert.Null(World.Find<ConfirmationManager>());
+	}
+
+	// the card detail of the sample's Kanabo, still evolving for a while
+	static GetCard OpenEvolvingCard(string gold)
+	{
+		Home(Sample("playerCards", "pc_kanabo", "evolveDate", Date("2026-12-10T11:59:00.000Z"))).OpenCard(Player.myCards.Cards["pc_kanabo"]);
+		World.Frames(60);
+		GetCard card = World.Find<GetCard>();
+		card.goldCostText.text = gold;
+		card.ShowConfirmation();
+		return card;
+	}
+
+	[Fact]
+	public void EvolvingNowAsksFirstAndChargesOnce()
+	{
+		OpenEvolvingCard("30");
+		World.Find<YesNoButton>().YesButton.onClick.Invoke();
+		World.Frames(5);
+		Assert.Equal(220, PlayerRow().Get<int>("gold"));
+		Assert.False(Player.myCards.Cards["pc_kanabo"].isEvolving);
+		Assert.Null(World.Find<YesNoButton>());
+		Assert.Null(GameObject.Find("CardDetailCanvas"));
+	}
+
+	[Fact]
+	public void SayingNoOrLackingGoldLeavesTheCardEvolving()
+	{
+		GetCard card = OpenEvolvingCard("30");
+		World.Find<YesNoButton>().NoButton.onClick.Invoke();
+		World.Frames(5);
+		Assert.Null(World.Find<YesNoButton>());
+		card.goldCostText.text = "300";
+		card.ShowConfirmation();
+		Assert.Null(World.Find<YesNoButton>());
+		Assert.True(Player.myCards.Cards["pc_kanabo"].isEvolving);
+		Assert.Equal(250, Player.gold);
+	}
+
+	[Fact]
+	public void ARewardCardOverTheLimitMustBePaidForWithASoldCard()
+	{
+		HomeScreenManager home = Home(Sample("player", "pHexHunter", "inventorySlot", 11));
+		home.CreateRewardWindow(0, 0, 0, false, "c_hank");	// the window pages through five cards not in the deck
+		home.CreateRewardWindow(0, 0, 0, false, "c_monroe");
+		World.Frames(300);
+		cardMaxWarning_Generic window = Top.cardMaxWindow;
+		Assert.True(window.gameObject.activeSelf);
+		window.cardButtons[0].GetComponent<Button>().onClick.Invoke();
+		Assert.True(window.sellButton.interactable);
+		window.OnButton_Sell();
+		World.Frames(5);
+		Assert.Equal(11, Player.GetCardTotal());
+		Assert.True(PlayerRow().Get<int>("silver") > 4200);
+		Assert.False(window.gameObject.activeSelf);
+	}
+}

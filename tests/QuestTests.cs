@@ -1,0 +1,256 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using Parse;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// A new player's avatar and name, the episode selection, the quest map, the hidden-object game and the scenes' back buttons.
+public class QuestTests
+{
+	// A device that never played: loadUserData makes it a new player, with the starter cards and no avatar or name.
+	static string NewPlayer(bool nameTaken) => World.SampleWith(d => {
+		d["classes"]["player"].AsArray().Add(JsonNode.Parse("{\"objectId\":\"pNew\",\"createdAt\":\"2026-12-10T12:00:00.000Z\",\"username\":\"\","
+			+ "\"level\":1,\"xp\":0,\"gold\":20,\"silver\":500,\"energyCurrent\":20,\"energyMax\":20,\"bloodPointsCurrent\":10,\"bloodPointsMax\":10}"));
+		JsonNode load = d["functions"]["loadUserData"];
+		load["result"] = 0;
+		load["player"]["objectId"] = "pNew";
+		foreach (string count in new[] { "card_count", "questsCount", "collectionsCount" })
+			load[count] = 0;
+		d["functions"]["validateUsername"]["isUnique"] = !nameTaken;
+	});
+
+	// The new player plays as a guest, reveals the starter cards, takes the second character as avatar and comes to the name.
+	static ChooseAvatar ToNamePanel(bool nameTaken = false)
+	{
+		World.Start(data: NewPlayer(nameTaken), returning: false);
+		Assert.True(HostLoop.RunUntil(() => World.Find<ChooseAvatar>() != null, 3000));
+		ChooseAvatar avatar = World.Find<ChooseAvatar>();
+		World.Frames(2);
+		avatar.PlayAsGuest();
+		Assert.True(HostLoop.RunUntil(() => avatar.revealText.text == "REVEAL", 3000));
+		avatar.RevealButton();
+		Assert.Equal("CHOOSE AVATAR", avatar.revealText.text);
+		avatar.RevealButton();
+		avatar.NextAvatar(1);
+		avatar.SelectAvatar();
+		return avatar;
+	}
+
+	static ParseObject Row(string className, string id) => StandInServer.Rows(className).Single(r => r.ObjectId == id);
+
+	[Fact]
+	public void ANewPlayerChoosesAnAvatarAndANameAndReachesHome()
+	{
+		ChooseAvatar avatar = ToNamePanel();
+		avatar.nameInputField.text = " New Hunter ";
+		avatar.SubmitName();
+		Assert.True(HostLoop.RunUntil(() => World.Find<HomeScreenManager>() != null, 3000));
+		Assert.Equal(new[] { "ChooseAvatar", "HomeScreen" }, HostLoop.LoadedLevels);
+		ParseObject player = Row("player", "pNew");
+		Assert.Equal("New Hunter", player.Get<string>("username"));
+		Assert.Equal("c_monroe", player.Get<ParseObject>("avatarCardMetaId").ObjectId);
+		Assert.NotNull(World.Server.my_player.myDeck.getCardbyID(player.Get<ParseObject>("avatarCardId").ObjectId));
+		Assert.Equal("pNew", PlayerPrefs.GetString("playerID"));
+	}
+
+	[Fact]
+	public void ANameMustBeLettersDigitsAndSpacesAndFree()
+	{
+		ChooseAvatar avatar = ToNamePanel(nameTaken: true);
+		avatar.nameInputField.text = "Hex!";
+		avatar.SubmitName();
+		World.Frames(2);
+		Assert.True(avatar.nameTakenObject.activeSelf);
+		Assert.DoesNotContain(StandInServer.Calls, c => c.Name == "validateUsername");
+		avatar.nameInputField.text = "HexHunter";
+		avatar.SubmitName();
+		World.Frames(10);
+		Assert.True(avatar.nameTakenObject.activeSelf && avatar.nameInputField.interactable);
+		Assert.Contains(StandInServer.Calls, c => c.Name == "validateUsername" && (string)c.Parameters["username"] == "HexHunter");
+		Assert.Equal("ChooseAvatar", Application.loadedLevelName);
+		Assert.Equal("", Row("player", "pNew").Get<string>("username"));
+	}
+
+	[Fact]
+	public void ChoosingAnEpisodeOpensItsQuestMap()
+	{
+		World.Start("EpisodeSelection");
+		World.Load("EpisodeSelection");
+		World.Find<GenerateEpisodes>().episodes.Single(b => b.name == "Episode 1").GetComponent<Button>().onClick.Invoke();
+		World.Load("Quests");
+		Assert.Equal("Quests", HostLoop.LoadedLevels.Single());
+		Assert.Equal("Episode 2", World.Find<Quests>().titleText.text);
+	}
+
+	// Every quest of the season won with all three rewards.
+	static string SeasonDone() => World.SampleWith(d => {
+		JsonArray rows = d["classes"]["playerQuests"].AsArray();
+		JsonNode load = d["functions"]["loadUserData"];
+		foreach (string quest in new[] { "qm_s1e2q1", "qm_s1e2q2" }) {
+			JsonNode row = rows[0].DeepClone();
+			row["objectId"] = quest;
+			row["questId"]["objectId"] = quest;
+			rows.Add(row);
+			load["playerQuests"].AsArray().Add(JsonNode.Parse("{\"__type\":\"Pointer\",\"className\":\"playerQuests\",\"objectId\":\"" + quest + "\"}"));
+		}
+		foreach (JsonNode row in rows)
+			row["rewardsArray"] = rows[0]["rewardsArray"].DeepClone();
+		load["questsCount"] = 5;
+	});
+
+	static GenerateEpisodes PressSeasonReset(string data = null)
+	{
+		World.Start("EpisodeSelection", data);
+		World.Load("EpisodeSelection");
+		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
+		// the season reset button shows its cost
+		episodes.episodes.First(b => b.GetComponentsInChildren<Text>(true)[0].text == "100").GetComponent<Button>().onClick.Invoke();
+		return episodes;
+	}
+
+	[Fact]
+	public void ResettingAFinishedSeasonCostsGoldAndReloadsIt()
+	{
+		GenerateEpisodes episodes = PressSeasonReset(SeasonDone());
+		Assert.StartsWith("Are you sure", episodes.twoBtnDialog.mgsTextMesh.text);
+		episodes.twoBtnDialog.returnOnClose(); // yes
+		World.Frames(10);
+		Assert.Contains(StandInServer.Calls, c => c.Name == "resetSeason" && (int)c.Parameters["cost"] == 100);
+		Assert.Equal(150, World.Server.my_player.gold);
+		Assert.Equal("Season Reset Complete.", episodes.tutorialMsgScr.mgsTextMesh.text);
+		episodes.tutorialMsgScr.returnOnClose();
+		World.Frames(2);
+		Assert.Equal("EpisodeSelection", HostLoop.LoadedLevels.Single());
+	}
+
+	[Fact]
+	public void ASeasonResetsOnlyOnceAllItsRewardsAreWon()
+	{
+		GenerateEpisodes episodes = PressSeasonReset();
+		Assert.StartsWith("Season Reset will allow", episodes.tutorialMsgScr.mgsTextMesh.text);
+		Assert.False(episodes.twoBtnDialog.gameObject.activeSelf);
+		Assert.DoesNotContain(StandInServer.Calls, c => c.Name == "resetSeason");
+	}
+
+	// A tap that hits a collider so tagged (the popup's play button, its arrows).
+	static RaycastHit Tap(string tag)
+	{
+		BoxCollider hit = new GameObject(tag).AddComponent<BoxCollider>();
+		hit.tag = tag;
+		return new RaycastHit { collider = hit };
+	}
+
+	// On the quest map (for a player with the energy given), the location's building opens its popup; it turns to the quest's page and plays it.
+	static void PlayQuest(string location, int page, int? energy = null)
+	{
+		World.Start("Quests");
+		PlayerPrefs.SetInt("showHiddenObjectTutorial", 0);
+		World.Load("Quests");
+		World.Server.my_player.energy_current = energy ?? World.Server.my_player.energy_current;
+		PopupObj popup = ((BuildingObj[])Object.FindObjectsOfType(typeof(BuildingObj))).Single(b => b.locationData?.name == location).popUp;
+		popup.show();
+		World.Frames(30);
+		for (int i = 0; i < page; i++)
+			popup.checkPopupCollision(Tap("arrowRight"));
+		popup.checkPopupCollision(Tap("playBtn"));
+		World.Frames(2);
+	}
+
+	[Fact]
+	public void StartingAQuestSpendsEnergyAndLoadsItsMiniGame()
+	{
+		PlayQuest("Exotic Spice Shop", 0);
+		Assert.Equal("Match3", HostLoop.LoadedLevels.Single()); // no root class: nothing starts
+		Assert.Null(World.Find<Quests>());
+		Assert.Equal(18, World.Server.my_player.energy_current);
+		Assert.Equal(18, Row("player", "pHexHunter").Get<int>("energyCurrent"));
+		Assert.Equal(5, Row("playerQuests", "pq_1").Get<int>("numAttempts"));
+	}
+
+	[Fact]
+	public void AQuestWithoutEnoughEnergyOffersARefill()
+	{
+		PlayQuest("Exotic Spice Shop", 0, energy: 1);
+		Assert.Empty(HostLoop.LoadedLevels);
+		Assert.True(World.Find<TopBar_Canvas>().specialStoreMessage.gameObject.activeSelf);
+		Assert.Equal(1, World.Server.my_player.energy_current);
+	}
+
+	// The hidden-object quest of the spice shop, played from the quest map until its items are to be found.
+	static HiddenGame ToHiddenObject()
+	{
+		PlayQuest("Exotic Spice Shop", 1);
+		World.Load("HiddenObject");
+		HiddenGame game = World.Find<HiddenGame>();
+		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
+		return game;
+	}
+
+	[Fact]
+	public void WinningTheHiddenObjectGameGrantsItsReward()
+	{
+		HiddenGame game = ToHiddenObject();
+		PlayerData player = World.Server.my_player;
+		int silver = player.silver, gold = player.gold, cards = player.GetCardTotal();
+		game.Cheat(); // every item found: no ray hits anything here, so no tap can find them one by one
+		World.Frames(600);
+		Assert.Equal("VICTORY", game.rewardWindow.resultText.text);
+		Assert.Equal(gold + 1, player.gold);
+		Assert.Equal(silver + 100, Row("player", "pHexHunter").Get<int>("silver"));
+		Assert.Equal(cards + 1, player.GetCardTotal());
+		Assert.Equal(2, Row("playerQuests", "pq_2").Get<int>("numWins"));
+		game.rewardWindow.CloseRewardsWindow();
+		World.Frames(2);
+		Assert.Equal("Quests", HostLoop.LoadedLevels.Last());
+	}
+
+	[Fact]
+	public void OutOfTimeMoreTimeCostsGoldElseTheGameIsLost()
+	{
+		HiddenGame game = ToHiddenObject();
+		PlayerData player = World.Server.my_player;
+		int silver = player.silver;
+		Assert.True(HostLoop.RunUntil(() => game.outOfTimeDialog.gameObject.activeSelf, 60 * 125));
+		game.outOfTimeDialog.close();
+		game.outOfTimeDialog.returnOnClose2(); // yes: a minute more for gold
+		World.Frames(60 * 30);
+		Assert.Equal("00:30", game.timeMesh.text);
+		Assert.Equal(250 - Values.bonusTimeGoldCost, Row("player", "pHexHunter").Get<int>("gold"));
+		Assert.True(HostLoop.RunUntil(() => game.outOfTimeDialog.gameObject.activeSelf, 60 * 35));
+		game.outOfTimeDialog.returnOnClose(); // no
+		World.Frames(600);
+		Assert.Equal("DEFEAT", game.rewardWindow.resultText.text);
+		Assert.Equal(silver + 50, player.silver);
+		Assert.Equal(1, Row("playerQuests", "pq_2").Get<int>("numLoses"));
+	}
+
+	[Theory]
+	[InlineData("EpisodeSelection", "MainMenu")]
+	[InlineData("Quests", "EpisodeSelection")]
+	[InlineData("HiddenObject", "HomeScreen")] // started here: the back history holds the home screen
+	[InlineData("Debug", "MainMenu")]
+	[InlineData("TestScreen", "MainMenu")]
+	[InlineData("MainMenu", "EpisodeSelection")]
+	public void BackAndMenuButtonsLoadTheirScene(string scene, string to)
+	{
+		World.Start(scene);
+		World.Load(scene);
+		if (scene == "EpisodeSelection")
+			World.Find<GenerateEpisodes>().EpisodeSelectionBackButton();
+		if (scene == "Quests")
+			World.Find<Quests>().backBtn.GetComponent<BackButton>().OnBackButtonPressed();
+		if (scene == "HiddenObject") {
+			World.Find<HiddenGame>().backBtn.OnBackButtonPressed();
+			World.Find<GenericMsgScr>().returnOnClose2(); // "leave?" yes
+		}
+		if (scene == "Debug")
+			World.Find<DebugPlayerLoader>().OnButtonPressBack();
+		if (scene == "TestScreen")
+			World.Find<Test>().QuiteScene();
+		if (scene == "MainMenu")
+			World.Find<MainMenu>().ChangeToScene(Values.scn_epiSelection);
+		World.Frames(2);
+		Assert.Equal(to, HostLoop.LoadedLevels.Single());
+	}
+}
