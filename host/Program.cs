@@ -10,32 +10,11 @@ using UnityEngine.UI;
 
 public static class Program
 {
-	// Scene name (Values.scenes) to the component on that scene's root. Match3, Battle and
-	// WheelOfFortune have no root class in these scripts: loading them is recorded and nothing starts.
-	public static readonly Dictionary<string, Type> Scenes = new Dictionary<string, Type> {
-		{ "HomeScreen", typeof(HomeScreenManager) }, { "ChooseAvatar", typeof(ChooseAvatar) },
-		{ "DeckBuilder", typeof(DeckBuilder) }, { "CardCollections", typeof(CardCollectionsManager) },
-		{ "EvolveScreen", typeof(EvolutionManager) }, { "EnhanceScreen", typeof(EnhancementManager) },
-		{ "Store", typeof(Store_Canvas) }, { "TourMenu", typeof(TournamentScene) },
-		{ "PVPMenu", typeof(PVPMain_Canvas) }, { "LeaderBoards", typeof(leaderboards_Main) },
-		{ "EpisodeSelection", typeof(GenerateEpisodes) }, { "Quests", typeof(Quests) },
-		{ "HiddenObject", typeof(HiddenGame) }, { "Debug", typeof(DebugPlayerLoader) },
-		{ "TestScreen", typeof(Test) }, { "MainMenu", typeof(MainMenu) },
-	};
-
-	// The other components on a scene's root, where the code reaches them through it.
-	static readonly Dictionary<string, Type[]> Helpers = new Dictionary<string, Type[]> {
-		{ "DeckBuilder", new[] { typeof(TabSelecting), typeof(OpenCardDetail), typeof(CardEvolutionDisplay), typeof(MyCardTutorial), typeof(EnhanceStatusDisplay), typeof(DeckSorting) } },
-		{ "CardCollections", new[] { typeof(CardCollectionTutorial), typeof(OpenCardDetail) } },
-		{ "EvolveScreen", new[] { typeof(EvolutionTutorial) } }, { "EnhanceScreen", new[] { typeof(EnhancementTutorial) } },
-		{ "HomeScreen", new[] { typeof(OpenCardDetail) } },
-	};
-
 	public static int Main(string[] args)
 	{
 		string scene = args.Length > 0 ? args[0] : "HomeScreen";
-		if (!Scenes.ContainsKey(scene)) {
-			Console.Error.WriteLine("Unknown scene " + scene + "; scenes: " + string.Join(", ", Scenes.Keys));
+		if (!Scenes.Roots.ContainsKey(scene)) {
+			Console.Error.WriteLine("Unknown scene " + scene + "; scenes: " + string.Join(", ", Scenes.Roots.Keys));
 			return 2;
 		}
 		using (HttpListener online = AnswerConnectivityCheck()) {
@@ -59,8 +38,10 @@ public static class Program
 		HostLoop.LevelNames = Values.scenes;
 		HostLoop.LevelLoader = StartScene;
 		Application.loadedLevelName = scene;
-		// the first scene's sound object, which the game keeps across scenes and finds by name
+		// the first scene's sound and music objects, which the game keeps across scenes and finds by name (blank clips)
 		HostLoop.BuildSceneRoot("soundObj", typeof(AudioSource), typeof(GameSound));
+		HostLoop.BuildSceneRoot("musicObj", go => go.GetComponent<GameMusic>().audioClips = Enum.GetNames(typeof(Values.musicNames))
+			.Select(clip => Resources.Load<AudioClip>("Music/" + clip)).ToArray(), typeof(AudioSource), typeof(GameMusic));
 		StartScene(scene);
 	}
 
@@ -68,304 +49,14 @@ public static class Program
 	public static void StartScene(string scene)
 	{
 		Type root;
-		if (!Scenes.TryGetValue(scene, out root)) {
+		if (!Scenes.Roots.TryGetValue(scene, out root)) {
 			Debug.Log("Host: scene " + scene + " has no root class here; nothing starts");
 			return;
 		}
 		Debug.Log("Host: starting scene " + scene);
 		Type[] helpers;
-		Helpers.TryGetValue(scene, out helpers);
-		HostLoop.BuildSceneRoot(scene, go => Wire(scene, go), new[] { root }.Concat(helpers ?? Type.EmptyTypes).ToArray());
-	}
-
-	// What the scene file holds that the code reaches through another object, set before the scene wakes.
-	static void Wire(string scene, GameObject go)
-	{
-		if (scene == "HomeScreen") {
-			HomeScreenManager home = go.GetComponent<HomeScreenManager>();
-			home.mainPanel.gameObject.AddComponent<Canvas>();
-			home.mainPanel.name = "Canvas"; // the news feed's panels open on it by name
-			HostLoop.BuildSceneRoot("TwitterSNSListener", typeof(TwitterSNSListener)); // the plugin's answers reach the windows through it
-			new GameObject("Text").AddComponent<Text>().transform.SetParent(home.dailyQuestNoti.transform, false);
-			// the news feed's content sits in a scroll view's viewport
-			Transform viewport = new GameObject("Viewport").transform;
-			viewport.SetParent(new GameObject("News Scroll View").AddComponent<ScrollRect>().transform, false);
-			viewport.parent.SetParent(home.mainPanel, false);
-			home.newsFeedScrollPanel.SetParent(viewport, false);
-			TopBar_Canvas top = TopBar();
-			home.topBarCanvas = top.GetComponent<Canvas>();
-			// the top bar's card limit window pages through the player's cards five at a time, and copies a card for each one picked to sell
-			GameObject[] cards = Enumerable.Range(0, 6).Select(i => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DeckBuilder/cardUI"))).ToArray();
-			foreach (GameObject card in cards) {
-				card.AddComponent<Button>();
-				card.transform.SetParent(top.cardMaxWindow.playerCardsPanel.transform, false);
-			}
-			top.cardMaxWindow.cardButtons = cards.Take(5).ToArray();
-			(top.cardMaxWindow.cardSellButton = cards[5]).SetActive(false);
-		}
-		if (scene == "Store") {
-			// a tab each: its button, a scroll view whose content fits the packs, a sale badge; a window a reward screen
-			Store_Canvas store = go.GetComponent<Store_Canvas>();
-			store.topBar = TopBar().gameObject;
-			store.backBttn.AddComponent<BackButton>().tag = "UI"; // the device's back key finds it
-			for (int i = 0; i < 4; i++) {
-				store.tabButtons.Add(TabButton(go.transform, "Tab " + i));
-				ScrollRect view = Part<ScrollRect>(go.transform, "Scroll View " + i);
-				view.content.gameObject.AddComponent<ContentSizeFitter>();
-				store.scrollRectPanels.Add(view.gameObject);
-				store.saleImagePanels.Add(Part<Transform>(go.transform, "Sale " + i).gameObject);
-			}
-			store.costSprites = new[] { new Sprite(), new Sprite(), null }; // gold, silver; real money shows no coin
-			store.rewardSprites = new Sprite[10];
-			Func<string, GameObject[]> windows = name => new[] { Part<Transform>(go.transform, name + " 0").gameObject, Part<Transform>(go.transform, name + " 1").gameObject };
-			store.rewardsPanels = windows("Rewards");
-			store.match3ParentPanel = windows("Match3 Panel");
-			store.match3PowerUpPanel = windows("Match3 PowerUps");
-			store.memoryParentPanel = windows("Memory Panel");
-			store.memoryPowerUpPanel = windows("Memory PowerUps");
-			for (int i = 0; i < store.storeCards.Length; i++)
-				store.storeCards[i] = Part<Store_Card>(store.rewardsPanels[0].transform, "Card " + i);
-			store.cardPackObject = store.goldSilverObject = store.extrasPanelObject = Resources.Load<GameObject>("Prefabs/Store/Store_Object");
-			// the purchase question, opened and closed through its cost image and its yes button
-			Transform question = Part<Transform>(go.transform, "YesNo Panel");
-			store.yesNoCostImage.transform.SetParent(question, false);
-			store.yesNoButton.transform.SetParent(question, false);
-			question.gameObject.SetActive(false);
-		}
-		if (scene == "PVPMenu") {
-			// the canvas, whose blocker the cards find by name; a tab each: its button and a scroll view of cards
-			go.name = "PVPMain_Canvas";
-			Part<Transform>(go.transform, "blocker").gameObject.SetActive(false);
-			PVPMain_Canvas pvp = go.GetComponent<PVPMain_Canvas>();
-			pvp.topBar = TopBar();
-			pvp.backButton.AddComponent<BackButton>().tag = "UI";
-			pvp.showOpponentText.text = "SHOW STRONGER"; // the toggle's first label
-			pvp.PVPRecentObject = Resources.Load<GameObject>("Prefabs/PVPMain/Recent_Object");
-			// the rematch panel's loading screen fades its image and text
-			pvp.rematchPanel.loadScreen.gameObject.AddComponent<Image>();
-			Part<Text>(pvp.rematchPanel.loadScreen.transform, "Text");
-			for (int i = 0; i < 4; i++) {
-				pvp.UIButtons.Add(TabButton(go.transform, "Tab " + i));
-				ScrollRect view = Part<ScrollRect>(go.transform, "Scroll View " + i);
-				pvp.scrollPanelList.Add(view.gameObject);
-				(i == 0 ? pvp.defaultPlayerPanel : view.content.gameObject).AddComponent<GridLayoutGroup>().transform.SetParent(view.transform, false);
-			}
-			// the stronger opponents wait hidden in the first tab
-			pvp.strongerPlayerPanel.AddComponent<GridLayoutGroup>().transform.SetParent(pvp.scrollPanelList[0].transform, false);
-			pvp.strongerPlayerPanel.SetActive(false);
-		}
-		if (scene == "TourMenu") {
-			// the "Scripts" object; the canvas with its blocker, found by name; a tab each as in the PvP menu
-			go.name = "Scripts";
-			TournamentScene tour = go.GetComponent<TournamentScene>();
-			tour.mainPanel.name = "Tournament_Canvas";
-			Part<Transform>(tour.mainPanel.transform, "blocker").gameObject.SetActive(false);
-			TopBar();
-			Part<BackButton>(go.transform, "BackButton").tag = "UI";
-			tour.showButton.AddComponent<Text>().text = "SHOW STRONGER";
-			tour.cardUI = Resources.Load<GameObject>("Prefabs/PVPMain/NewPlayer_Object");
-			tour.PVPRecentObject = Resources.Load<GameObject>("Prefabs/PVPMain/Recent_Object");
-			// a rank row marks the player's own with its image; the rematch panel's loading screen fades an image and a text
-			tour.rankItem.gameObject.AddComponent<Image>();
-			tour.rematchPanel.loadScreen.gameObject.AddComponent<Image>();
-			Part<Text>(tour.rematchPanel.loadScreen.transform, "Text");
-			// the rank and countdown texts sit on bars that the code shows and hides; the rank bar is a button
-			tour.yourRankText.transform.SetParent(Part<Button>(go.transform, "Rank Bar").transform, false);
-			tour.tourTitleSubHeadingInfo.transform.SetParent(Part<Transform>(go.transform, "SubHeading Bar"), false);
-			GameObject[] lists = { tour.tourOpponentPanel, null, tour.rankPanel, tour.prizeMainPanel };
-			for (int i = 0; i < 4; i++) {
-				tour.UIButtons.Add(TabButton(go.transform, "Tab " + i));
-				ScrollRect view = Part<ScrollRect>(go.transform, "Scroll View " + i);
-				tour.scrollPanelList.Add(view.gameObject);
-				(lists[i] ?? view.content.gameObject).AddComponent<VerticalLayoutGroup>().transform.SetParent(view.transform, false);
-			}
-			// the stronger opponents and the ranks around the player wait hidden in the first and third tab
-			foreach (GameObject list in new[] { tour.strongerTourOpponentPanel, tour.playerRankPanel }) {
-				list.AddComponent<VerticalLayoutGroup>().transform.SetParent(tour.scrollPanelList[list == tour.playerRankPanel ? 2 : 0].transform, false);
-				list.SetActive(false);
-			}
-		}
-		if (scene == "LeaderBoards") {
-			// the scene's list is drawn by leaderboards_UI beside the empty root class: a player panel a row
-			leaderboards_UI board = go.AddComponent<leaderboards_UI>();
-			board.leaderboardPanel = Part<VerticalLayoutGroup>(go.transform, "Leaderboard Panel").gameObject;
-			board.playerPanel = Resources.Load<GameObject>("Prefabs/Leaderboards/PlayerPanel");
-			Part<BackButton>(go.transform, "BackButton").tag = "UI";
-		}
-		if (scene == "DeckBuilder") {
-			// the scene's "Script" object; the deck panels sit in the upper scroll view, the inventory in the lower, a tab each
-			go.name = "Script";
-			DeckBuilder deck = go.GetComponent<DeckBuilder>();
-			TabSelecting tabs = go.GetComponent<TabSelecting>();
-			CardEvolutionDisplay evolve = go.GetComponent<CardEvolutionDisplay>();
-			deck.canvas.name = "Canvas";
-			new GameObject("CardCount Text");
-			(evolve.deckPanel = tabs.topScrollPanel.gameObject).name = "Deck Panel";
-			(evolve.cardPanel = tabs.botScrollPanel.gameObject).name = "PanelAllCards";
-			string[] kinds = { "Character", "Abilities", "Artifacts" };
-			Transform[] decks = { deck.characterDeckPanel, deck.abilitiesDeckPanel, deck.artifactsDeckPanel };
-			Transform[] cards = { deck.characterPanel, deck.abilitiesPanel, deck.artifactsPanel };
-			GameObject[][] panels = new GameObject[3][];
-			for (int i = 0; i < 3; i++) {
-				decks[i].name = kinds[i] + " PanelDeck";
-				decks[i].SetParent(evolve.deckPanel.transform, false);
-				cards[i].name = kinds[i] + " Scroll Panel";
-				cards[i].SetParent(evolve.cardPanel.transform, false);
-				panels[i] = new[] { decks[i].gameObject, cards[i].gameObject };
-				foreach (GameObject panel in panels[i])
-					panel.AddComponent<OnDropHandler>(); // where a dragged card lands
-			}
-			tabs.characterPanels = panels[0];
-			tabs.abilitiesPanels = panels[1];
-			tabs.artifactsPanels = panels[2];
-			TopBar();
-			Part<BackButton>(go.transform, "BackButton").tag = "UI";
-		}
-		if (scene == "CardCollections") {
-			// the scene's "Script" object; each tab's list sits in its own scroll view above a "Load More" row
-			go.name = "Script";
-			CardCollectionsManager collections = go.GetComponent<CardCollectionsManager>();
-			GameObject[] lists = { collections.availablePanel, collections.lockedPanel, collections.claimedPanel, collections.limitedPanel };
-			Button[] tabs = { collections.availableButton, collections.lockedButton, collections.claimedButton, collections.limitedButton };
-			for (int i = 0; i < 4; i++) {
-				lists[i].transform.SetParent(Part<ScrollRect>(go.transform, lists[i].name + " Scroll View").transform, false);
-				Part<Button>(lists[i].transform, "Load More Panel");
-				Part<Text>(tabs[i].transform, "Text");
-			}
-			Part<Text>(collections.limitedNotiImage.transform, "Text");
-			// the collection panel prefab's card slots, an array that its manifest lines cannot set
-			CollectionDetail panel = Resources.Load<GameObject>("Prefabs/CardCollections/Collection Panel").GetComponent<CollectionDetail>();
-			panel.cards = panel.cardPanel.GetComponentsInChildren<Image>(true);
-		}
-		if (scene == "EvolveScreen" || scene == "EnhanceScreen") {
-			// the "Script" object; the card that the deck builder chose (a device keeps it), the sample player's Monroe at first
-			go.name = "Script";
-			if (!PlayerPrefs.HasKey("CardDataID"))
-				PlayerPrefs.SetString("CardDataID", "pc_monroe");
-		}
-		if (scene == "EvolveScreen") {
-			// the shown cards fade; the evolvable cards are copies of a card kept on an inactive shelf
-			EvolutionManager evolution = go.GetComponent<EvolutionManager>();
-			evolution.topBar = TopBar();
-			Transform shelf = Part<Transform>(go.transform, "Shelf");
-			shelf.gameObject.SetActive(false);
-			EvolveCardInfo template = Part<EvolveCardInfo>(shelf, "eCard");
-			evolution.eCard = template.gameObject;
-			foreach (EvolveCardInfo card in new[] { evolution.evolveCardInfo, evolution.evolvingCardInfo, template })
-				Faded(card.gameObject, card.selectedText);
-			evolution.evolvingCardInfo.gameObject.SetActive(true);
-			Timed(go.transform, evolution.timePanel, evolution.hour, evolution.timerText, evolution.SelectACardText);
-		}
-		if (scene == "EnhanceScreen") {
-			EnhancementManager enhancement = go.GetComponent<EnhancementManager>();
-			enhancement.topBar = TopBar();
-			// an enhanceable card waits unticked
-			Resources.Load<GameObject>("Prefabs/EnhanceScreen/Enhanceable Card").GetComponent<EnhanceCardInfo>().checkMark.SetActive(false);
-			// the other sacrificed cards stack behind the chosen one: two slots, each an empty frame, then a card
-			for (int i = 0; i < 2; i++) {
-				Transform slot = Part<Transform>(go.transform, "Stack " + i);
-				slot.gameObject.SetActive(false);
-				Part<Transform>(slot, "Frame");
-				enhancement.stackOfCards.Add(Part<EnhanceCardInfo>(slot, "Card"));
-			}
-			foreach (EnhanceCardInfo card in enhancement.stackOfCards.Append(enhancement.enhanceCardInfo).Append(enhancement.enhancingCardInfo))
-				Faded(card.gameObject, card.selectedText);
-			// the burning of the sacrificed cards, with the two cards that stack under the one burnt first
-			EnhanceAnimationController burning = Part<EnhanceAnimationController>(go.transform, "Enhance Animation");
-			burning.gameObject.SetActive(false);
-			for (int i = 0; i < 2; i++)
-				burning.stackOfCards.Add(Part<SpriteRenderer>(burning.transform, "Stacked " + i).gameObject);
-			enhancement.enhanceAnimation = burning.gameObject;
-			enhancement.enhancingCardInfo.gameObject.SetActive(true);
-			Timed(go.transform, enhancement.timePanel, enhancement.hour, enhancement.timerText, enhancement.SelectACardText);
-		}
-		if (scene == "EpisodeSelection") {
-			// the episode button prefab, the season reset button's too; the message windows
-			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
-			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
-			Wrapped(episodes.tutorialMsgScr, episodes.twoBtnDialog);
-		}
-		if (scene == "Quests") {
-			// the "Scripts" object and the top bar, found by name; the video popup's parts; the back button; a building spot a location
-			go.name = "Scripts";
-			Quests quests = go.GetComponent<Quests>();
-			TopBar();
-			Wrapped(quests.genericMsgScr);
-			Part<btnWobble>(quests.videoPopupObj.transform, "playButton");
-			Part<SpriteRenderer>(quests.videoPopupObj.transform, "episodeImage");
-			quests.episodeText.gameObject.AddComponent<TextMeshWrap>();
-			quests.animLockBuildObj = null; // left empty in the scene: the code sets them (unlock animation, open popup)
-			quests.activePopup = null;
-			quests.backBtn.AddComponent<BackButton>();
-			quests.bldArr_pos = Enumerable.Range(0, 3).Select(i => Part<BuildingObj>(go.transform, "Building " + i)).ToArray();
-		}
-		if (scene == "HiddenObject") {
-			// the clock and heart that hold the time and turns; the fading meshes; the windows (the reward window's
-			// card parts are found by name); six spots for the items to find
-			HiddenGame game = go.GetComponent<HiddenGame>();
-			game.timeMesh.transform.SetParent(Part<Transform>(go.transform, "clock"), false);
-			game.turnsMesh.transform.SetParent(Part<Transform>(go.transform, "heart"), false);
-			game.removedTimeFadeOut.gameObject.AddComponent<TextMesh>();
-			game.removedTimeFadeOut.gameObject.AddComponent<Renderer>();
-			game.introBG.AddComponent<SpriteRenderer>();
-			game.introBG.AddComponent<FadeOut>();
-			Wrapped(game.outOfTimeDialog, game.youNeedDialog, game.tutorialPanelScr, game.tutorialGenericMsgScr);
-			game.rewardWindow = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Reward/rewardWindow"))).GetComponent<RewardsPF>();
-			game.shownItemPosArr = Enumerable.Range(0, 6).Select(i => Part<Transform>(go.transform, "Item " + i).gameObject).ToArray();
-		}
-		if (scene == "Debug") {
-			// the player button prefab, a labelled button; the card type button's label
-			DebugPlayerLoader debug = go.GetComponent<DebugPlayerLoader>();
-			debug.playerIDButton = Resources.Load<GameObject>("Prefabs/Debug/PlayerIDButton").GetComponent<Button>();
-			Part<Text>(debug.cardTypeSortButton.transform, "Text");
-		}
-	}
-
-	// An object of the scene under parent, carrying T and more, its references filled as the scene file's are.
-	static T Part<T>(Transform parent, string name, params Type[] more) where T : Component
-	{
-		GameObject g = HostLoop.BuildSceneRoot(name, more.Prepend(typeof(T)).ToArray());
-		g.transform.SetParent(parent, false);
-		return g.GetComponent<T>();
-	}
-
-	// The top bar canvas, found by name; its refill question shows the price's coin (storePriceTypes).
-	static TopBar_Canvas TopBar()
-	{
-		TopBar_Canvas top = HostLoop.BuildSceneRoot("TopBar_Canvas", typeof(Canvas), typeof(TopBar_Canvas)).GetComponent<TopBar_Canvas>();
-		top.purchaseMessage.costImages = new Sprite[3];
-		return top;
-	}
-
-	// Message windows, whose texts the code wraps.
-	static void Wrapped(params GenericMsgScr[] windows)
-	{
-		foreach (GenericMsgScr window in windows)
-			window.mgsTextMesh.gameObject.AddComponent<TextMeshWrap>();
-	}
-
-	// A tab: a button whose image and label the code recolours.
-	static Button TabButton(Transform parent, string name)
-	{
-		Button tab = Part<Button>(parent, name, typeof(Image));
-		Part<Text>(tab.transform, "Text");
-		return tab;
-	}
-
-	// A card of the evolve and enhance screens: an image that fades in a layout, a label ("IN DECK") that it shows.
-	static void Faded(GameObject card, GameObject label)
-	{
-		card.AddComponent<Image>().gameObject.AddComponent<CanvasGroup>().gameObject.AddComponent<LayoutElement>();
-		label.AddComponent<Text>();
-	}
-
-	// The evolve and enhance timers: the code hides a timer's panel, the countdown's or the speed-up's own; a card's
-	// slot says "SELECT A CARD" until one is chosen, then what became of it.
-	static void Timed(Transform root, GameObject timePanel, Text hour, Text timerText, GameObject slotLabel)
-	{
-		slotLabel.AddComponent<Text>();
-		hour.transform.SetParent(timePanel.transform, false);
-		timerText.transform.SetParent(Part<Transform>(root, "Speed Up Timer"), false);
+		Scenes.Helpers.TryGetValue(scene, out helpers);
+		HostLoop.BuildSceneRoot(scene, go => Scenes.Wire(scene, go), new[] { root }.Concat(helpers ?? Type.EmptyTypes).ToArray());
 	}
 
 	public static bool Loaded(string scene)

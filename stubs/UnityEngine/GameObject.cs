@@ -55,6 +55,8 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(componentType);
 			c.gameObject = this;
 			comps.Add(c);
+			if (c is TextMesh && !GetComponent<Renderer>())
+				AddComponent(typeof(MeshRenderer)); // as Unity's TextMesh requires
 			if (c is MonoBehaviour m && activeInHierarchy)
 				m.Activate(true);
 			return c;

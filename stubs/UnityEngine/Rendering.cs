@@ -44,6 +44,8 @@ namespace UnityEngine
 
 	public class TrailRenderer : Renderer { }
 
+	public class MeshRenderer : Renderer { }
+
 	public class TextMesh : Component
 	{
 		public string text = "";
