@@ -28,6 +28,7 @@ public class StartTests
 		World.Frames(120);
 		Assert.False(World.Server.internetConnected);
 		GenericMsgScr message = GameObject.Find(Values.internetErrorObjName).GetComponent<GenericMsgScr>();
-		Assert.NotNull(message);
+		// the window's text is word-wrapped to its width
+		Assert.Equal("Internet Connection Error.\nPlease check your connection\nand try again.", message.mgsTextMesh.text);
 	}
 }
