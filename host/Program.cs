@@ -1,12 +1,10 @@
 // The start: does Unity's part for the game and no more. It builds a scene's root object (the
 // scenes themselves are not written), runs the frames, and answers the game's connectivity check.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static class Program
 {
@@ -45,7 +43,7 @@ public static class Program
 		StartScene(scene);
 	}
 
-	// Builds the scene's root object; references that the code reaches through another object are wired here.
+	// Builds the scene's root object with its helpers; Scenes.Wire sets what the scene file holds.
 	public static void StartScene(string scene)
 	{
 		Type root;
