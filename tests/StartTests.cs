@@ -16,6 +16,8 @@ public class StartTests
 		Assert.Equal("250", top.goldText.text);
 		Assert.Equal("4200", top.silverText.text);
 		Assert.Equal("lvl 6", top.levelText.text);
+		Assert.Equal("20/20", top.energyText.text.Trim());
+		Assert.Equal("10/10", top.bpText.text.Trim());
 		Assert.True(World.Find<HomeScreenManager>().newsFeedScrollPanel.childCount > 0);
 		Assert.Contains(StandInServer.Calls, c => c.Name == "loadUserData");
 	}
