@@ -10,7 +10,7 @@ public class ArenaTests
 {
 	static PlayerData Player => World.Server.my_player;
 
-	static ParseObject Row(string className, string id) => StandInServer.Rows(className).First(r => r.ObjectId == id);
+	static ParseObject Row(string className, string id) => World.Row(className, id);
 
 	static bool Called(string name) => StandInServer.Calls.Any(c => c.Name == name);
 

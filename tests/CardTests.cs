@@ -25,7 +25,7 @@ public class CardTests
 	static string Sample(string className, string id, System.Action<JsonNode> edit) =>
 		World.SampleWith(w => edit(w["classes"][className].AsArray().First(r => (string)r["objectId"] == id)));
 
-	static ParseObject Row(string className, string id) => StandInServer.Rows(className).FirstOrDefault(r => r.ObjectId == id);
+	static ParseObject Row(string className, string id) => World.Row(className, id);
 
 	// A tap on a card: it opens (or in sell mode selects) a moment later.
 	static void Tap(CardMover card)

@@ -37,7 +37,7 @@ public class QuestTests
 		return avatar;
 	}
 
-	static ParseObject Row(string className, string id) => StandInServer.Rows(className).Single(r => r.ObjectId == id);
+	static ParseObject Row(string className, string id) => World.Row(className, id);
 
 	[Fact]
 	public void ANewPlayerChoosesAnAvatarAndANameAndReachesHome()

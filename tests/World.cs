@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using Parse;
@@ -12,8 +13,6 @@ public static class World
 {
 	static System.Net.HttpListener online;
 	static string onlineURL;
-
-	public static string Data(string name) => Path.Combine(System.AppContext.BaseDirectory, "data", name);
 
 	// The sample world with an edit (e.g. another cloud answer), written to a temporary file for the Parse stand-in.
 	public static string SampleWith(System.Action<JsonNode> edit)
@@ -74,4 +73,7 @@ public static class World
 	public static T Find<T>() where T : Object => Object.FindObjectOfType(typeof(T)) as T;
 
 	public static ServerData Server => Find<ServerData>();
+
+	// The stored row of that class and id, as the game last saved it (null once deleted).
+	public static ParseObject Row(string className, string id) => StandInServer.Rows(className).SingleOrDefault(r => r.ObjectId == id);
 }
