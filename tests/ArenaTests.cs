@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Parse;
@@ -200,6 +201,10 @@ public class ArenaTests
 		ParseObject battle = StandInServer.Rows("PVPHistory").Single();
 		Assert.Equal("pHexenbst", battle.Get<ParseObject>("enemyId").ObjectId);
 		Assert.Equal(tourId, battle.ContainsKey("tourId") ? battle.Get<int>("tourId") : -1);
+		// the player's deck is stored as the enemy's is: player-card ids, then meta ids
+		Assert.Equal(new[] { "pc_nick", "pc_monroe", "pc_rosalee", "pc_reaper", "pc_tincture", "pc_crossbow" }, battle.Get<IList<string>>("playerDeckIds"));
+		Assert.Equal(new[] { "c_nick", "c_monroe", "c_rosalee", "c_reaper", "cQToYC91EU", "w_crossbow" }, battle.Get<IList<string>>("playerDeckMetaIds"));
+		Assert.Equal(new[] { "pc_hex_renard", "pc_hex_blutbad", "pc_hex_fire" }, battle.Get<IList<string>>("enemyDeckIds"));
 	}
 
 	[Fact]

@@ -271,8 +271,8 @@ public class PVPServerData
         //grab the user's deck
         foreach (KeyValuePair<string, CardData> pair in srvr.my_player.myDeck.Cards) {
             CardData card = pair.Value;
-            pvpOpponentData.playerDeckIds.Add (card.cardMetaId);
-            pvpOpponentData.playerDeckMetaIds.Add (card.cardDataObjectId);
+            pvpOpponentData.playerDeckIds.Add (card.cardDataObjectId);
+            pvpOpponentData.playerDeckMetaIds.Add (card.cardMetaId);
         }
 
         // Create the pvpHistory
