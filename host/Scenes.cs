@@ -104,6 +104,11 @@ public static class Scenes
 			// the stronger opponents wait hidden in the first tab
 			pvp.strongerPlayerPanel.AddComponent<GridLayoutGroup>().transform.SetParent(pvp.scrollPanelList[0].transform, false);
 			pvp.strongerPlayerPanel.SetActive(false);
+			// the search: a field's text and its button; the alert that no one was found, with its text, hidden
+			Text searchField = Part<Text>(go.transform, "Search Field");
+			pvp.searchButton.AddComponent<Button>().onClick.AddListener(() => pvp.OnButtonSearch(searchField));
+			Part<Text>(pvp.alertMessage.transform, "Text");
+			pvp.alertMessage.SetActive(false);
 		}
 		if (scene == "TourMenu") {
 			// the "Scripts" object; the canvas with its blocker, found by name; a tab each as in the PvP menu

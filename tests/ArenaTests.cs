@@ -207,6 +207,22 @@ public class ArenaTests
 		Assert.Equal(new[] { "pc_hex_renard", "pc_hex_blutbad", "pc_hex_fire" }, battle.Get<IList<string>>("enemyDeckIds"));
 	}
 
+	[Theory]
+	[InlineData("Grimmster")]
+	[InlineData("Blutbad")] // a bot is not found by name
+	public void SearchingForAPlayerWhoIsNotThereSaysSo(string name)
+	{
+		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
+		World.Frames(30);
+		pvp.transform.Find("Search Field").GetComponent<Text>().text = name;
+		pvp.searchButton.GetComponent<Button>().onClick.Invoke();
+		World.Frames(30);
+		Assert.True(pvp.alertMessage.activeInHierarchy);
+		Assert.Equal("Unable to find a player with that name", pvp.alertMessage.GetComponentInChildren<Text>().text);
+		Assert.False(pvp.loading.activeInHierarchy);
+		Assert.False(pvp.rematchPanel.gameObject.activeInHierarchy);
+	}
+
 	[Fact]
 	public void WithoutBloodPointsNoBattleStarts()
 	{
