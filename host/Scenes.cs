@@ -140,6 +140,11 @@ public static class Scenes
 				list.AddComponent<VerticalLayoutGroup>().transform.SetParent(tour.scrollPanelList[list == tour.playerRankPanel ? 2 : 0].transform, false);
 				list.SetActive(false);
 			}
+			// the register button, the registered text and the claim button wait hidden on the registration panel
+			foreach (GameObject part in new[] { tour.registationBtn, tour.userRegisteredText.gameObject, tour.claimRewardButton.gameObject }) {
+				part.transform.SetParent(tour.tourRegisterPanel.transform, false);
+				part.SetActive(false);
+			}
 		}
 		if (scene == "LeaderBoards") {
 			// the scene's list is drawn by leaderboards_UI beside the empty root class: a player panel a row

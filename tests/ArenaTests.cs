@@ -125,6 +125,25 @@ public class ArenaTests
 		Assert.Equal(accepted ? 2 : 0, tour.tourOpponentPanel.GetComponentsInChildren<PVP_cardUI>().Length);
 	}
 
+	// the register button, the registered text and the claim button, as the tournament and the player's place in it have them
+	[Theory]
+	[InlineData(null, null, false, false, false)] // registered, running: the opponents instead
+	[InlineData("userInfo", null, true, false, false)] // not registered
+	[InlineData("startDate", "2026-12-15T00:00:00.000Z", false, true, false)] // registered, not started
+	[InlineData("endDate", "2026-12-09T00:00:00.000Z", false, false, true)] // registered, over
+	public void TheRegistrationPanelShowsWhatThePlayersPlaceCalls(string field, string date, bool register, bool registered, bool claim)
+	{
+		string data = field == null ? null : World.SampleWith(root => {
+			if (date == null)
+				root["functions"]["tmt_GetCurrentTournament"][field] = null;
+			else
+				root["classes"]["tournaments"][0][field]["iso"] = date;
+		});
+		TournamentScene tour = Open<TournamentScene>("TourMenu", data);
+		World.Frames(30);
+		Assert.Equal(new[] { register, registered, claim }, new[] { tour.registationBtn, tour.userRegisteredText.gameObject, tour.claimRewardButton.gameObject }.Select(g => g.activeInHierarchy));
+	}
+
 	[Fact]
 	public void TheRankTabShowsTheLeaderboardAroundThePlayer()
 	{
