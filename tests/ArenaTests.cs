@@ -123,6 +123,8 @@ public class ArenaTests
 		Assert.Equal(accepted, World.Server.tourServerData.isRegisteredForTournament);
 		Assert.Equal(accepted ? "Registered" : "The tournament is full.", World.Find<ConfirmationManager>().mainMessage.text);
 		Assert.Equal(accepted ? 2 : 0, tour.tourOpponentPanel.GetComponentsInChildren<PVP_cardUI>().Length);
+		// the Recent and Rank tabs open once registered
+		Assert.Equal(new[] { accepted, accepted }, new[] { tour.UIButtons[1].interactable, tour.UIButtons[2].interactable });
 	}
 
 	// the register button, the registered text and the claim button, as the tournament and the player's place in it have them

@@ -666,6 +666,7 @@ public class TournamentScene : MonoBehaviour
         if (tournamentStarted)
         {
             showOpponentsList();
+            EnableAllTabs();
         }
         else
         {
