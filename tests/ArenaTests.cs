@@ -254,6 +254,20 @@ public class ArenaTests
 	}
 
 	[Fact]
+	public void EachVisitToTheLeaderboardListsTheDailyRanksOnce()
+	{
+		World.Start();
+		World.Load();
+		for (int visit = 0; visit < 3; visit++) {
+			World.Find<HomeScreenManager>().ChangeToScene(Values.scn_leaderboardScreen);
+			World.Frames(60);
+			Assert.Equal(new[] { "Hexenbiest", "HexHunter" }, World.Find<leaderboards_UI>().leaderboardPanel.GetComponentsInChildren<leaderboard_PlayerPanel>().Select(p => p.playerNameText.text));
+			World.Find<BackButton>().OnBackButtonPressed();
+			World.Load();
+		}
+	}
+
+	[Fact]
 	public void TheLeaderboardListsTheDailyRanks()
 	{
 		leaderboards_UI board = Open<leaderboards_UI>("LeaderBoards");

@@ -1845,6 +1845,7 @@ public class ServerData: MonoBehaviour,IChatClientListener {
 
 	public void LoadLeaderboards_Daily(){
 		Debug.Log("Retrieving Leaderboards : Daily");
+		my_player.leaderboard_DailyMeta.Clear ();
 
 		ParseQuery<ParseObject> query = ParseObject.GetQuery ("leaderboards_Daily");
 		query.FindAsync ().ContinueWith (t => {
