@@ -109,6 +109,8 @@ public static class Scenes
 			pvp.searchButton.AddComponent<Button>().onClick.AddListener(() => pvp.OnButtonSearch(searchField));
 			Part<Text>(pvp.alertMessage.transform, "Text");
 			pvp.alertMessage.SetActive(false);
+			// an opponent's card shows its bonus badge only when it has a bonus
+			Resources.Load<GameObject>("Prefabs/PVPMain/NewPlayer_Object").GetComponent<PVP_cardUI>().bonusPanel.SetActive(false);
 		}
 		if (scene == "TourMenu") {
 			// the "Scripts" object; the canvas with its blocker, found by name; a tab each as in the PvP menu
@@ -145,6 +147,7 @@ public static class Scenes
 				part.transform.SetParent(tour.tourRegisterPanel.transform, false);
 				part.SetActive(false);
 			}
+			tour.cardUI.GetComponent<PVP_cardUI>().bonusPanel.SetActive(false);
 		}
 		if (scene == "LeaderBoards") {
 			// the scene's list is drawn by leaderboards_UI beside the empty root class: a player panel a row

@@ -245,6 +245,14 @@ public class ArenaTests
 	}
 
 	[Fact]
+	public void OnlyOpponentsWithABonusShowTheBonusBadge()
+	{
+		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
+		World.Frames(30);
+		Assert.Equal(new[] { "+2", null }, pvp.defaultPlayerPanel.GetComponentsInChildren<PVP_cardUI>().Select(c => c.bonusPanel.activeInHierarchy ? c.bonusText.text : null));
+	}
+
+	[Fact]
 	public void WithoutBloodPointsNoBattleStarts()
 	{
 		Challenge("PVPMenu", Low(250, 0));
