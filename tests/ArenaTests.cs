@@ -228,6 +228,31 @@ public class ArenaTests
 		Assert.Equal(new[] { "pc_hex_renard", "pc_hex_blutbad", "pc_hex_fire" }, battle.Get<IList<string>>("enemyDeckIds"));
 	}
 
+	[Fact]
+	public void RevengeOnTheBotFromTheNewsFeedStartsABattleWithoutOfferingFriendship()
+	{
+		World.Start();
+		World.Load();
+		World.Find<HomeScreenManager>().newsFeedScrollPanel.GetComponentsInChildren<NewsFeedManager>().First(n => n.newsFeedText.text.Contains("Blutbad")).OnPointerUp(null);
+		World.Frames(5);
+		Rematch_panel rematch = World.Find<Rematch_panel>();
+		Assert.Equal("REMATCH?", rematch.rematchText.text);
+		Assert.False(rematch.addFriendButton.activeInHierarchy);
+		// YES fades in the panel's loading screen, without an error in the log
+		System.IO.TextWriter log = System.Console.Error;
+		System.IO.StringWriter errors = new System.IO.StringWriter();
+		System.Console.SetError(errors);
+		try {
+			rematch.OnButtonYes();
+			World.Frames(60);
+		} finally {
+			System.Console.SetError(log);
+		}
+		Assert.Equal("", errors.ToString());
+		Assert.Equal("Battle", HostLoop.LoadedLevels.Last());
+		Assert.Equal("kbqNSQakBp", StandInServer.Rows("PVPHistory").Single().Get<ParseObject>("enemyId").ObjectId);
+	}
+
 	[Theory]
 	[InlineData("Grimmster")]
 	[InlineData("Blutbad")] // a bot is not found by name
