@@ -13,6 +13,7 @@ namespace UnityEngine
 		static Dictionary<string, List<(string child, string[] types)>> manifest;
 		static readonly Dictionary<(Type, string), Object> loaded = new Dictionary<(Type, string), Object>();
 		static readonly ConcurrentDictionary<string, Type> types = new ConcurrentDictionary<string, Type>();
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object> placeholders = new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object>();
 
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 		public static Object Load(string path) => Load(path, typeof(Object));
@@ -142,9 +143,14 @@ namespace UnityEngine
 			}
 		}
 
-		// A manifest child (anywhere under c) of that name, or a new child.
-		static GameObject Child(Component c, string name) =>
-			c.gameObject.Tree().Skip(1).FirstOrDefault(g => g.name == name) ?? NewChild(c.transform, name);
+		// A child of c's object of that name, or a manifest child anywhere under it (not another component's placeholder), or a new child.
+		static GameObject Child(Component c, string name)
+		{
+			var g = c.gameObject.Tree().Skip(1).FirstOrDefault(g => g.name == name && (g.transform.parent == c.transform || !placeholders.TryGetValue(g, out _)));
+			if (!g)
+				placeholders.Add(g = NewChild(c.transform, name), null);
+			return g;
+		}
 
 		static GameObject NewChild(Transform parent, string name)
 		{
