@@ -45,6 +45,8 @@ public static class Scenes
 			home.newsFeedScrollPanel.SetParent(viewport, false);
 			TopBar_Canvas top = TopBar();
 			home.topBarCanvas = top.GetComponent<Canvas>();
+			UnityEngine.Object.DestroyImmediate(home.chatButton);
+			home.chatButton = Chat(home.mainPanel, home.mainPanel.gameObject).gameObject;
 			// the top bar's card limit window pages through the player's cards five at a time, and copies a card for each one picked to sell
 			GameObject[] cards = Enumerable.Range(0, 6).Select(i => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DeckBuilder/cardUI"))).ToArray();
 			foreach (GameObject card in cards) {
@@ -235,6 +237,12 @@ public static class Scenes
 			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
 			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
 			Wrapped(episodes.tutorialMsgScr, episodes.twoBtnDialog);
+			// the chat button sits on its own canvas; opening the chat stops the back button and the season arrows (colliders)
+			Transform canvas = Part<Canvas>(go.transform, "Canvas").transform;
+			ChatButton chat = Chat(canvas, canvas.gameObject);
+			chat.backButton = episodes.backBtn.gameObject;
+			(chat.arrowLeft = episodes.seasonArrowLeft.gameObject).AddComponent<BoxCollider>();
+			(chat.arrowRight = episodes.seasonArrowRight.gameObject).AddComponent<BoxCollider>();
 		}
 		if (scene == "Quests") {
 			// the "Scripts" object and the top bar, found by name; the video popup's parts; the back button; a building spot a location
@@ -290,6 +298,15 @@ public static class Scenes
 		TopBar_Canvas top = HostLoop.BuildSceneRoot("TopBar_Canvas", typeof(Canvas), typeof(TopBar_Canvas)).GetComponent<TopBar_Canvas>();
 		top.purchaseMessage.costImages = new Sprite[3];
 		return top;
+	}
+
+	// The chat button, which opens the chat panel on the panel given; its unread badge waits hidden.
+	static ChatButton Chat(Transform parent, GameObject mainPanel)
+	{
+		ChatButton chat = Part<ChatButton>(parent, "chatButton", typeof(Button));
+		chat.chatNotification.SetActive(false);
+		chat.GetComponent<Button>().onClick.AddListener(() => chat.OpenChat(mainPanel));
+		return chat;
 	}
 
 	// Message windows, whose texts the code wraps.

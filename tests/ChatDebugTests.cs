@@ -1,0 +1,51 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using ExitGames.Client.Photon;
+using ExitGames.Client.Photon.Chat;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The chat button and window, the device's back key, the Debug and Test screens, the gold tweet's cooldown.
+public class ChatDebugTests
+{
+	static ChatButton Open(string scene)
+	{
+		World.Start(scene);
+		World.Load(scene);
+		return World.Find<ChatButton>();
+	}
+
+	[Fact]
+	public void AnotherPlayersMessageShowsTheBadgeAndTheChatButtonOpensTheGlobalChannel()
+	{
+		ChatButton button = Open("HomeScreen");
+		Assert.False(button.chatNotification.activeInHierarchy);
+		ChatClient eisbiber = new ChatClient(World.Server, ConnectionProtocol.Udp); // another device, online in the global channel
+		eisbiber.Connect("", "1.0", new AuthenticationValues { UserId = "Eisbiber||c_rosalee" });
+		eisbiber.PublishMessage(Values.globalChannel, "Who is up for a fight?");
+		World.Frames(3);
+		Assert.True(button.chatNotification.activeInHierarchy);
+		button.GetComponent<Button>().onClick.Invoke();
+		World.Frames(60);
+		ChatManager chat = World.Find<ChatManager>();
+		Assert.False(button.chatNotification.activeInHierarchy);
+		Assert.True(chat.globalChatPanel.activeInHierarchy);
+		Assert.Contains(chat.globalChatPanel.GetComponentsInChildren<Text>(), t => t.text == "Who is up for a fight?");
+		eisbiber.Disconnect();
+	}
+
+	[Fact]
+	public void TheEpisodeSelectionsChatButtonOpensTheSeasonChannel()
+	{
+		ChatButton button = Open("EpisodeSelection");
+		button.GetComponent<Button>().onClick.Invoke();
+		World.Frames(60);
+		ChatManager chat = World.Find<ChatManager>();
+		Assert.True(chat.season1ChatPanel.activeInHierarchy);
+		Assert.False(chat.globalChatPanel.activeInHierarchy);
+		Assert.Contains(Values.season1Channel, World.Server.my_player.chatSubscribedChannels);
+		Assert.False(World.Find<GenerateEpisodes>().backBtn.enabled);
+	}
+
+}
