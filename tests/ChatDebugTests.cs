@@ -48,4 +48,17 @@ public class ChatDebugTests
 		Assert.False(World.Find<GenerateEpisodes>().backBtn.enabled);
 	}
 
+	[Fact]
+	public void TheBackKeyClosesTheChatWindow()
+	{
+		ChatButton button = Open("HomeScreen");
+		button.GetComponent<Button>().onClick.Invoke();
+		World.Frames(60);
+		HostLoop.PressKey(KeyCode.Escape);
+		World.Frames(3);
+		Assert.Null(World.Find<ChatManager>());
+		Assert.True(button.GetComponent<Button>().interactable);
+		Assert.False(HostLoop.QuitRequested);
+	}
+
 }

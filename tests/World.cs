@@ -45,6 +45,7 @@ public static class World
 		foreach (string flag in new[] { "runOnce", "loadOnce", "loadAnotherOnce", "justRestart" })
 			typeof(ServerData).GetField(flag, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Util.backButtonLastScene = Util.backButtonCurrentScene = Values.scenes[Values.scn_homeScreen];
+		Util.ResetPhysicalBackButton(); // the back key has no window to close
 		HomeScreenManager.loaded = false;
 		HomeScreenManager.showOnce = true;
 		DeckBuilder.canOpenCard = true; // a drag leaves it false until the next tap

@@ -35,6 +35,7 @@ public class ChatManager : MonoBehaviour {
 			srvr.chatClient.Subscribe(new string[] { channels[channelIdx] }, Values.chatLimit);
 		}
 		StartCoroutine(ShowHistory());
+		Util.AddCloseDialogToBackButton(CloseChat);
 	}
 
 	IEnumerator ShowHistory () {
@@ -109,5 +110,6 @@ public class ChatManager : MonoBehaviour {
 			chatButton.GetComponent<Button>().interactable = true;
 		}
 		Destroy(gameObject);
+		Util.ResetPhysicalBackButton();
 	}
 }
