@@ -186,6 +186,7 @@ public static class Scenes
 				Part<Text>(tabs[i].transform, "Text");
 			}
 			Part<Text>(collections.limitedNotiImage.transform, "Text");
+			Part<BackButton>(go.transform, "BackButton").tag = "UI";
 			// the collection panel prefab's card slots, an array that its manifest lines cannot set
 			CollectionDetail panel = Resources.Load<GameObject>("Prefabs/CardCollections/Collection Panel").GetComponent<CollectionDetail>();
 			panel.cards = panel.cardPanel.GetComponentsInChildren<Image>(true);
@@ -208,6 +209,7 @@ public static class Scenes
 				Faded(card.gameObject, card.selectedText);
 			evolution.evolvingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, evolution.timePanel, evolution.hour, evolution.timerText, evolution.SelectACardText);
+			(go.GetComponent<EvolutionTutorial>().backButton = Part<Button>(go.transform, "BackButton", typeof(BackButton))).tag = "UI"; // the back button, which the tutorial stops
 		}
 		if (scene == "EnhanceScreen") {
 			EnhancementManager enhancement = go.GetComponent<EnhancementManager>();
@@ -231,12 +233,14 @@ public static class Scenes
 			enhancement.enhanceAnimation = burning.gameObject;
 			enhancement.enhancingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, enhancement.timePanel, enhancement.hour, enhancement.timerText, enhancement.SelectACardText);
+			(go.GetComponent<EnhancementTutorial>().backButton = Part<Button>(go.transform, "BackButton", typeof(BackButton))).tag = "UI"; // the back button, which the tutorial stops
 		}
 		if (scene == "EpisodeSelection") {
 			// the episode button prefab, the season reset button's too; the message windows
 			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
 			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
 			Wrapped(episodes.tutorialMsgScr, episodes.twoBtnDialog);
+			episodes.backBtn.gameObject.AddComponent<BackButton>();
 			// the chat button sits on its own canvas; opening the chat stops the back button and the season arrows (colliders)
 			Transform canvas = Part<Canvas>(go.transform, "Canvas").transform;
 			ChatButton chat = Chat(canvas, canvas.gameObject);

@@ -61,4 +61,18 @@ public class ChatDebugTests
 		Assert.False(HostLoop.QuitRequested);
 	}
 
+	[Theory]
+	[InlineData("CardCollections", "HomeScreen")]
+	[InlineData("EpisodeSelection", "HomeScreen")]
+	[InlineData("EvolveScreen", "DeckBuilder")]
+	[InlineData("EnhanceScreen", "DeckBuilder")]
+	public void TheBackKeyLeavesTheScene(string scene, string to)
+	{
+		World.Start(scene);
+		World.Load(scene);
+		HostLoop.PressKey(KeyCode.Escape);
+		World.Frames(3);
+		Assert.Equal(new[] { to }, HostLoop.LoadedLevels);
+	}
+
 }
