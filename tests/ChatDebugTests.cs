@@ -75,4 +75,25 @@ public class ChatDebugTests
 		Assert.Equal(new[] { to }, HostLoop.LoadedLevels);
 	}
 
+	static string[] Buttons(GameObject panel) => panel.GetComponentsInChildren<DebugPlayerButton>().Select(b => b.PlayerData.name).ToArray();
+
+	// The Debug scene, once it lists the players and the selected player's cards.
+	static DebugPlayerLoader Debug()
+	{
+		Open("Debug");
+		DebugPlayerLoader debug = World.Find<DebugPlayerLoader>();
+		Assert.True(HostLoop.RunUntil(() => Buttons(debug.playerPanel).Length > 0 && Buttons(debug.playersCardsPanel).Length > 0, 120));
+		return debug;
+	}
+
+	[Fact]
+	public void TheDebugSceneListsThePlayersAndTheirCards()
+	{
+		for (int start = 0; start < 6; start++) { // the players' and the cards' answers come in either order
+			DebugPlayerLoader debug = Debug();
+			Assert.Equal(new[] { "HexHunter", "Blutbad", "Eisbiber", "Fuchsbau", "Hexenbiest" }, Buttons(debug.playerPanel));
+			Assert.Contains("Nick Burkhardt", Buttons(debug.playersCardsPanel));
+		}
+	}
+
 }

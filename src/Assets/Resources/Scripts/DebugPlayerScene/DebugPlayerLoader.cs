@@ -364,8 +364,8 @@ public class DebugPlayerLoader : MonoBehaviour {
 		}
 
 		DebugOutput("Populating Buttons for " + parent.name);
-		createPlayerButtons = false;
-		createPlayerCardButtons = false;
+		if (parent == playerPanel) createPlayerButtons = false;
+		if (parent == playersCardsPanel) createPlayerCardButtons = false;
 
 
 		foreach (DebugPlayerData pid in data) {
