@@ -96,4 +96,17 @@ public class ChatDebugTests
 		}
 	}
 
+	[Theory]
+	[InlineData("HexHunter", true)]
+	[InlineData("Hexenbiest", false)] // not Hexenbiest's card: it stays
+	public void TheDebugSceneRemovesTheSelectedPlayersCard(string player, bool removed)
+	{
+		DebugPlayerLoader debug = Debug();
+		debug.playerPanel.GetComponentsInChildren<DebugPlayerButton>().Single(b => b.PlayerData.name == player).OnButtonPressLoadCards();
+		debug.playersCardsPanel.GetComponentsInChildren<DebugPlayerButton>().Single(b => b.PlayerData.id == "pc_monroe").OnButtonPressLoadCards();
+		debug.OnButtonPressRemoveCard();
+		World.Frames(10);
+		Assert.Equal(removed, World.Row("playerCards", "pc_monroe") == null);
+	}
+
 }

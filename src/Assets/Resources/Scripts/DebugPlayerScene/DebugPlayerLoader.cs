@@ -312,8 +312,8 @@ public class DebugPlayerLoader : MonoBehaviour {
 
 		//query to pull all players in the database
 		Parse.ParseQuery<Parse.ParseObject> PlayerQuery = Parse.ParseObject.GetQuery("player");
-		PlayerQuery.WhereExists("username");
-		PlayerQuery.Limit(1000);
+		PlayerQuery = PlayerQuery.WhereExists("username");
+		PlayerQuery = PlayerQuery.Limit(1000);
 		
 		PlayerQuery.FindAsync().ContinueWith( t => {
 			IEnumerable<Parse.ParseObject> playerObject = t.Result;
@@ -417,7 +417,7 @@ public class DebugPlayerLoader : MonoBehaviour {
 
 		//create playerCard query. fins at playerid and objectid
 		Parse.ParseQuery<Parse.ParseObject> query = Parse.ParseObject.GetQuery("playerCards");
-		query.WhereEqualTo("playerId", player);
+		query = query.WhereEqualTo("playerId", player);
 
 		query.GetAsync(firstSavedID).ContinueWith( t => {
 			Parse.ParseObject tPlayerCard = t.Result;
