@@ -109,4 +109,16 @@ public class ChatDebugTests
 		Assert.Equal(removed, World.Row("playerCards", "pc_monroe") == null);
 	}
 
+	[Fact]
+	public void APlayerWithoutCardsOrStarterCardsLosesTheDeviceId()
+	{
+		World.Start(data: World.SampleWith(r => {
+			r["functions"]["loadUserData"]["card_count"] = 0;
+			r["functions"]["loadUserData"].AsObject().Remove("starterCards");
+		}));
+		World.Frames(30);
+		Assert.Null(World.Row("player", "pHexHunter").Get<string>("unityDeviceID"));
+		Assert.Null(World.Row("player", "pHexHunter").Get<string>("facebookId"));
+	}
+
 }

@@ -1029,7 +1029,7 @@ public class ServerData: MonoBehaviour,IChatClientListener {
                             Debug.Log("Default Cards Initialized");
                         }else{ //don't create new account!! --> problem: earlier release! did not have starter cards!
                             player["facebookId"] = null;
-                            player["unityDeviceId"] = null;
+                            player["unityDeviceID"] = null;
                                 player.SaveAsync().ContinueWith(r => {
                                     newUsersNoCardError = true;
                                 });
