@@ -121,4 +121,24 @@ public class ChatDebugTests
 		Assert.Null(World.Row("player", "pHexHunter").Get<string>("facebookId"));
 	}
 
+	[Fact]
+	public void TheTestScreensCardButtonsShowDeleteAndMakeAvatarTheChosenCard()
+	{
+		World.Start("TestScreen");
+		World.Load("TestScreen");
+		Test test = World.Find<Test>();
+		PlayerData player = World.Server.my_player;
+		string[] cards = player.myCards.Cards.Keys.ToArray();
+		test.showNextPlayerCard();
+		World.Frames(30);
+		Assert.NotNull(test.sr.sprite);
+		Assert.Same(player.myCards.Cards[cards[1]].cardMeta.sprites[0], test.sr.sprite);
+		test.assignPlayerCurrentAvatarCard();
+		World.Frames(10);
+		Assert.Equal(cards[1], World.Row("player", "pHexHunter").Get<Parse.ParseObject>("avatarCardId").ObjectId);
+		test.deleteCard();
+		World.Frames(10);
+		Assert.Null(World.Row("playerCards", cards[1]));
+	}
+
 }

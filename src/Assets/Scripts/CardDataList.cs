@@ -45,7 +45,7 @@ public class CardDataList : IEnumerable{
     }
 
     public CardData getCard(int i) {
-        return null;
+        return new List<CardData>(Cards.Values)[i];
     }
     
     
