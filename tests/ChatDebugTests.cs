@@ -141,4 +141,21 @@ public class ChatDebugTests
 		Assert.Null(World.Row("playerCards", cards[1]));
 	}
 
+	static JsonNode Row(JsonNode root, string cls, string id) => root["classes"][cls].AsArray().First(r => (string)r["objectId"] == id);
+
+	[Fact]
+	public void AGoldTweetWaitsADay()
+	{
+		World.Start(data: World.SampleWith(r => Row(r, "player", "pHexHunter")["goldTweetedTime"] = new JsonObject { ["__type"] = "Date", ["iso"] = "2026-12-10T11:00:00.000Z" }));
+		World.Load();
+		TopBar_Canvas top = World.Find<TopBar_Canvas>();
+		World.Server.my_player.energy_current = 5;
+		top.ChangeEnergy();
+		World.Frames(200);
+		top.OnButtonPressAdEng();
+		World.Frames(2);
+		Assert.StartsWith("<color=red></color>22:5", top.specialStoreMessage.timerText.text);
+		Assert.False(top.specialStoreMessage.tweetButton.interactable);
+		Assert.True(top.specialStoreMessage.timerPanel.activeInHierarchy);
+	}
 }
