@@ -231,17 +231,15 @@ public static class Scenes
 			Timed(go.transform, enhancement.timePanel, enhancement.hour, enhancement.timerText, enhancement.SelectACardText);
 		}
 		if (scene == "EpisodeSelection") {
-			// the episode button prefab, the season reset button's too; the message windows
+			// the episode button prefab, the season reset button's too
 			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
 			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
-			Wrapped(episodes.tutorialMsgScr, episodes.twoBtnDialog);
 		}
 		if (scene == "Quests") {
 			// the "Scripts" object and the top bar, found by name; the video popup's parts; the back button; a building spot a location
 			go.name = "Scripts";
 			Quests quests = go.GetComponent<Quests>();
 			TopBar();
-			Wrapped(quests.genericMsgScr);
 			Part<btnWobble>(quests.videoPopupObj.transform, "playButton");
 			Part<SpriteRenderer>(quests.videoPopupObj.transform, "episodeImage");
 			quests.episodeText.gameObject.AddComponent<TextMeshWrap>();
@@ -264,7 +262,6 @@ public static class Scenes
 			game.removedTimeFadeOut.gameObject.AddComponent<Renderer>();
 			game.introBG.AddComponent<SpriteRenderer>();
 			game.introBG.AddComponent<FadeOut>();
-			Wrapped(game.outOfTimeDialog, game.youNeedDialog, game.tutorialPanelScr, game.tutorialGenericMsgScr);
 			game.rewardWindow = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Reward/rewardWindow"))).GetComponent<RewardsPF>();
 			game.shownItemPosArr = Enumerable.Range(0, 6).Select(i => Part<Transform>(go.transform, "Item " + i).gameObject).ToArray();
 		}
@@ -290,13 +287,6 @@ public static class Scenes
 		TopBar_Canvas top = HostLoop.BuildSceneRoot("TopBar_Canvas", typeof(Canvas), typeof(TopBar_Canvas)).GetComponent<TopBar_Canvas>();
 		top.purchaseMessage.costImages = new Sprite[3];
 		return top;
-	}
-
-	// Message windows, whose texts the code wraps.
-	static void Wrapped(params GenericMsgScr[] windows)
-	{
-		foreach (GenericMsgScr window in windows)
-			window.mgsTextMesh.gameObject.AddComponent<TextMeshWrap>();
 	}
 
 	// A tab: a button whose image and label the code recolours.

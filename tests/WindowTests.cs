@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -18,7 +19,7 @@ public class WindowTests
 		Assert.StartsWith("WE COULD NOT FIND ANY OPPONENTS", pvp.messageText.text);
 		Assert.True(pvp.messageText.gameObject.activeInHierarchy);
 		pvp.Battle_Friends_OnPress();
-		World.Frames(60);
+		HostLoop.RunUntil(() => pvp.messageText.text == "NO FRIENDS HAVE BEEN ADDED", 600);
 		Assert.Equal("NO FRIENDS HAVE BEEN ADDED", pvp.messageText.text);
 		Assert.True(pvp.messageText.gameObject.activeInHierarchy);
 	}
@@ -32,5 +33,51 @@ public class WindowTests
 		TournamentScene tour = World.Find<TournamentScene>();
 		Assert.Equal("There is currently no active Tournament. Please check back later.", tour.messageText.text);
 		Assert.True(tour.messageText.gameObject.activeInHierarchy);
+	}
+
+	// A window's button, tapped once the window has opened.
+	static void Tap(GenericMsgScr window)
+	{
+		World.Frames(60);
+		Assert.True(window.closeMsgBtn.gameObject.activeInHierarchy);
+		window.closeMsgBtn.SendMessage("OnMouseDown");
+		World.Frames(2);
+	}
+
+	[Fact]
+	public void RestartAfterTheConnectionErrorRestartsTheGame()
+	{
+		World.Start();
+		Values.internetCheckURL = "http://127.0.0.1:1/";
+		World.Frames(120);
+		GenericMsgScr message = GameObject.Find(Values.internetErrorObjName).GetComponent<GenericMsgScr>();
+		Assert.Equal("Restart", message.buttonTextMesh.text);
+		Tap(message);
+		Assert.Equal(new[] { "HomeScreen" }, HostLoop.LoadedLevels);
+	}
+
+	[Fact]
+	public void AForceUpgradeShowsItsWindowAndUpdateOpensTheStore()
+	{
+		World.Start(data: World.SampleWith(root => root["classes"]["Config"].AsArray().Single(c => (string)c["parameter"] == "forceUpgradeVersionAndroid")["value"] = "200"));
+		World.Load();
+		GenericMsgScr window = World.Find<HomeScreenManager>().genericMsgScr;
+		Assert.True(window.gameObject.activeInHierarchy);
+		Assert.Contains("\n", window.mgsTextMesh.text); // wrapped to the window's width
+		Assert.Equal("UPDATE", window.buttonTextMesh.text);
+		Tap(window);
+		Assert.Equal(new[] { "https://play.example/grimm" }, HostLoop.OpenedURLs);
+	}
+
+	[Fact]
+	public void TheEvolveTutorialsOkTakesItToItsNextStep()
+	{
+		World.Start("EvolveScreen", World.SampleWith(root => root["classes"]["player"][0]["evolveTutDone"] = false));
+		World.Load("EvolveScreen");
+		GenericMsgScr window = World.Find<EvolutionTutorial>().genericMessage;
+		Assert.Equal("Welcome to card evolution!\nHere you can fuse two of the\nsame cards to create a\nstronger card", window.mgsTextMesh.text);
+		Tap(window);
+		Assert.Equal("Now select this card to start\nthe evolution.", window.mgsTextMesh.text);
+		Assert.False(window.closeMsgBtn.gameObject.activeInHierarchy); // a step without a button
 	}
 }

@@ -78,6 +78,7 @@ namespace UnityEngine
 				foreach (var name in names)
 					t.gameObject.AddComponent(name);
 			}
+			loaded[(typeof(GameObject), path.ToLowerInvariant())] = root; // a placeholder within copies it as it is so far
 			Fill(root);
 			return root;
 		}
@@ -127,7 +128,7 @@ namespace UnityEngine
 					}
 					if (depth == 3 || type.IsAbstract || path.Contains(type))
 						continue;
-					var g = Child(c, f.Name);
+					var g = Child(c, f.Name, type);
 					// the game's own windows and helpers wait inactive until its code opens them
 					if (type.IsSubclassOf(typeof(MonoBehaviour)) && type.Assembly != typeof(Object).Assembly && g.comps.Count == 1)
 						g.SetActive(false);
@@ -143,14 +144,29 @@ namespace UnityEngine
 			}
 		}
 
-		// A child of c's object of that name, or a manifest child anywhere under it (not another component's placeholder), or a new child.
-		static GameObject Child(Component c, string name)
+		// A child of c's object of that name, or a manifest child under it (not what lies in another field's placeholder), or a new
+		// child: for one of the game's scripts, an inactive copy of the manifest's prefab whose root carries it, as a scene file holds one.
+		static GameObject Child(Component c, string name, Type type = null)
 		{
-			var g = c.gameObject.Tree().Skip(1).FirstOrDefault(g => g.name == name && (g.transform.parent == c.transform || !placeholders.TryGetValue(g, out _)));
-			if (!g)
-				placeholders.Add(g = NewChild(c.transform, name), null);
+			var g = Own(c.transform).FirstOrDefault(o => o.name == name);
+			if (g)
+				return g;
+			var prefab = type == null || type.Assembly == typeof(Object).Assembly ? null : Manifest().FirstOrDefault(m => m.Value.Any(e => e.child == "" && e.types.Contains(type.Name))).Key;
+			if (prefab != null) {
+				var asset = Load<GameObject>(prefab);
+				asset.active = false;
+				g = Object.Instantiate(asset);
+				asset.active = true;
+				g.name = name;
+				g.transform.SetParent(c.transform, false);
+			}
+			placeholders.Add(g = g ?? NewChild(c.transform, name), null);
 			return g;
 		}
+
+		// The children of t and, below them, the manifest's (what lies in a placeholder is that placeholder's own).
+		static IEnumerable<GameObject> Own(Transform t) =>
+			t.children.SelectMany(x => placeholders.TryGetValue(x.gameObject, out _) ? new[] { x.gameObject } : Own(x).Prepend(x.gameObject));
 
 		static GameObject NewChild(Transform parent, string name)
 		{
