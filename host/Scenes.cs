@@ -236,10 +236,9 @@ public static class Scenes
 			(go.GetComponent<EnhancementTutorial>().backButton = Part<Button>(go.transform, "BackButton", typeof(BackButton))).tag = "UI"; // the back button, which the tutorial stops
 		}
 		if (scene == "EpisodeSelection") {
-			// the episode button prefab, the season reset button's too; the message windows
+			// the episode button prefab, the season reset button's too
 			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
 			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
-			Wrapped(episodes.tutorialMsgScr, episodes.twoBtnDialog);
 			episodes.backBtn.gameObject.AddComponent<BackButton>();
 			// the chat button sits on its own canvas; opening the chat stops the back button and the season arrows (colliders)
 			Transform canvas = Part<Canvas>(go.transform, "Canvas").transform;
@@ -253,7 +252,6 @@ public static class Scenes
 			go.name = "Scripts";
 			Quests quests = go.GetComponent<Quests>();
 			TopBar();
-			Wrapped(quests.genericMsgScr);
 			Part<btnWobble>(quests.videoPopupObj.transform, "playButton");
 			Part<SpriteRenderer>(quests.videoPopupObj.transform, "episodeImage");
 			quests.episodeText.gameObject.AddComponent<TextMeshWrap>();
@@ -276,7 +274,6 @@ public static class Scenes
 			game.removedTimeFadeOut.gameObject.AddComponent<Renderer>();
 			game.introBG.AddComponent<SpriteRenderer>();
 			game.introBG.AddComponent<FadeOut>();
-			Wrapped(game.outOfTimeDialog, game.youNeedDialog, game.tutorialPanelScr, game.tutorialGenericMsgScr);
 			game.rewardWindow = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Reward/rewardWindow"))).GetComponent<RewardsPF>();
 			game.shownItemPosArr = Enumerable.Range(0, 6).Select(i => Part<Transform>(go.transform, "Item " + i).gameObject).ToArray();
 		}
@@ -311,13 +308,6 @@ public static class Scenes
 		chat.chatNotification.SetActive(false);
 		chat.GetComponent<Button>().onClick.AddListener(() => chat.OpenChat(mainPanel));
 		return chat;
-	}
-
-	// Message windows, whose texts the code wraps.
-	static void Wrapped(params GenericMsgScr[] windows)
-	{
-		foreach (GenericMsgScr window in windows)
-			window.mgsTextMesh.gameObject.AddComponent<TextMeshWrap>();
 	}
 
 	// A tab: a button whose image and label the code recolours.
