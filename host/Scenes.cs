@@ -209,7 +209,7 @@ public static class Scenes
 				Faded(card.gameObject, card.selectedText);
 			evolution.evolvingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, evolution.timePanel, evolution.hour, evolution.timerText, evolution.SelectACardText);
-			(go.GetComponent<EvolutionTutorial>().backButton = Part<Button>(go.transform, "BackButton", typeof(BackButton))).tag = "UI"; // the back button, which the tutorial stops
+			go.GetComponent<EvolutionTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
 		}
 		if (scene == "EnhanceScreen") {
 			EnhancementManager enhancement = go.GetComponent<EnhancementManager>();
@@ -233,7 +233,7 @@ public static class Scenes
 			enhancement.enhanceAnimation = burning.gameObject;
 			enhancement.enhancingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, enhancement.timePanel, enhancement.hour, enhancement.timerText, enhancement.SelectACardText);
-			(go.GetComponent<EnhancementTutorial>().backButton = Part<Button>(go.transform, "BackButton", typeof(BackButton))).tag = "UI"; // the back button, which the tutorial stops
+			go.GetComponent<EnhancementTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
 		}
 		if (scene == "EpisodeSelection") {
 			// the episode button prefab, the season reset button's too
