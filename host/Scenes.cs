@@ -45,6 +45,8 @@ public static class Scenes
 			home.newsFeedScrollPanel.SetParent(viewport, false);
 			TopBar_Canvas top = TopBar();
 			home.topBarCanvas = top.GetComponent<Canvas>();
+			UnityEngine.Object.DestroyImmediate(home.chatButton);
+			home.chatButton = Chat(home.mainPanel, home.mainPanel.gameObject).gameObject;
 			// the top bar's card limit window pages through the player's cards five at a time, and copies a card for each one picked to sell
 			GameObject[] cards = Enumerable.Range(0, 6).Select(i => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DeckBuilder/cardUI"))).ToArray();
 			foreach (GameObject card in cards) {
@@ -197,6 +199,7 @@ public static class Scenes
 				Part<Text>(tabs[i].transform, "Text");
 			}
 			Part<Text>(collections.limitedNotiImage.transform, "Text");
+			Part<BackButton>(go.transform, "BackButton").tag = "UI";
 			// the collection panel prefab's card slots, an array that its manifest lines cannot set
 			CollectionDetail panel = Resources.Load<GameObject>("Prefabs/CardCollections/Collection Panel").GetComponent<CollectionDetail>();
 			panel.cards = panel.cardPanel.GetComponentsInChildren<Image>(true);
@@ -219,6 +222,7 @@ public static class Scenes
 				Faded(card.gameObject, card.selectedText);
 			evolution.evolvingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, evolution.timePanel, evolution.hour, evolution.timerText, evolution.SelectACardText);
+			go.GetComponent<EvolutionTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
 		}
 		if (scene == "EnhanceScreen") {
 			EnhancementManager enhancement = go.GetComponent<EnhancementManager>();
@@ -242,19 +246,25 @@ public static class Scenes
 			enhancement.enhanceAnimation = burning.gameObject;
 			enhancement.enhancingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, enhancement.timePanel, enhancement.hour, enhancement.timerText, enhancement.SelectACardText);
+			go.GetComponent<EnhancementTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
 		}
 		if (scene == "EpisodeSelection") {
-			// the episode button prefab, the season reset button's too; the message windows
+			// the episode button prefab, the season reset button's too
 			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
 			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
-			Wrapped(episodes.tutorialMsgScr, episodes.twoBtnDialog);
+			episodes.backBtn.gameObject.AddComponent<BackButton>();
+			// the chat button sits on its own canvas; opening the chat stops the back button and the season arrows (colliders)
+			Transform canvas = Part<Canvas>(go.transform, "Canvas").transform;
+			ChatButton chat = Chat(canvas, canvas.gameObject);
+			chat.backButton = episodes.backBtn.gameObject;
+			(chat.arrowLeft = episodes.seasonArrowLeft.gameObject).AddComponent<BoxCollider>();
+			(chat.arrowRight = episodes.seasonArrowRight.gameObject).AddComponent<BoxCollider>();
 		}
 		if (scene == "Quests") {
 			// the "Scripts" object and the top bar, found by name; the video popup's parts; the back button; a building spot a location
 			go.name = "Scripts";
 			Quests quests = go.GetComponent<Quests>();
 			TopBar();
-			Wrapped(quests.genericMsgScr);
 			Part<btnWobble>(quests.videoPopupObj.transform, "playButton");
 			Part<SpriteRenderer>(quests.videoPopupObj.transform, "episodeImage");
 			quests.episodeText.gameObject.AddComponent<TextMeshWrap>();
@@ -277,7 +287,6 @@ public static class Scenes
 			game.removedTimeFadeOut.gameObject.AddComponent<Renderer>();
 			game.introBG.AddComponent<SpriteRenderer>();
 			game.introBG.AddComponent<FadeOut>();
-			Wrapped(game.outOfTimeDialog, game.youNeedDialog, game.tutorialPanelScr, game.tutorialGenericMsgScr);
 			game.rewardWindow = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Reward/rewardWindow"))).GetComponent<RewardsPF>();
 			game.shownItemPosArr = Enumerable.Range(0, 6).Select(i => Part<Transform>(go.transform, "Item " + i).gameObject).ToArray();
 		}
@@ -305,11 +314,13 @@ public static class Scenes
 		return top;
 	}
 
-	// Message windows, whose texts the code wraps.
-	static void Wrapped(params GenericMsgScr[] windows)
+	// The chat button, which opens the chat panel on the panel given; its unread badge waits hidden.
+	static ChatButton Chat(Transform parent, GameObject mainPanel)
 	{
-		foreach (GenericMsgScr window in windows)
-			window.mgsTextMesh.gameObject.AddComponent<TextMeshWrap>();
+		ChatButton chat = Part<ChatButton>(parent, "chatButton", typeof(Button));
+		chat.chatNotification.SetActive(false);
+		chat.GetComponent<Button>().onClick.AddListener(() => chat.OpenChat(mainPanel));
+		return chat;
 	}
 
 	// A tab: a button whose image and label the code recolours.
