@@ -235,6 +235,7 @@ public static class Scenes
 			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
 			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
 			Wrapped(episodes.tutorialMsgScr, episodes.twoBtnDialog);
+			TopBar(); // a refused season reset opens its store prompt
 		}
 		if (scene == "Quests") {
 			// the "Scripts" object and the top bar, found by name; the video popup's parts; the back button; a building spot a location
@@ -252,6 +253,8 @@ public static class Scenes
 			UnityEngine.Object.DestroyImmediate(building.popUp.gameObject);
 			UnityEngine.Object.DestroyImmediate(building.quests.gameObject);
 			quests.backBtn.AddComponent<BackButton>();
+			quests.titleArrowLeft.gameObject.AddComponent<BoxCollider>(); // the title arrows are tapped
+			quests.titleArrowRight.gameObject.AddComponent<BoxCollider>();
 			quests.bldArr_pos = Enumerable.Range(0, 3).Select(i => Part<BuildingObj>(go.transform, "Building " + i)).ToArray();
 		}
 		if (scene == "HiddenObject") {

@@ -84,7 +84,9 @@ public class QuestTests
 	}
 
 	// Every quest of the season won with all three rewards.
-	static string SeasonDone() => World.SampleWith(d => {
+	static string SeasonDone() => World.SampleWith(SeasonDoneEdit);
+
+	static void SeasonDoneEdit(JsonNode d) {
 		JsonArray rows = d["classes"]["playerQuests"].AsArray();
 		JsonNode load = d["functions"]["loadUserData"];
 		foreach (string quest in new[] { "qm_s1e2q1", "qm_s1e2q2" }) {
@@ -97,7 +99,7 @@ public class QuestTests
 		foreach (JsonNode row in rows)
 			row["rewardsArray"] = rows[0]["rewardsArray"].DeepClone();
 		load["questsCount"] = 5;
-	});
+	}
 
 	static GenerateEpisodes PressSeasonReset(string data = null)
 	{
@@ -223,6 +225,81 @@ public class QuestTests
 		Assert.Equal("DEFEAT", game.rewardWindow.resultText.text);
 		Assert.Equal(silver + 50, player.silver);
 		Assert.Equal(1, Row("playerQuests", "pq_2").Get<int>("numLoses"));
+	}
+
+	// Seasons 2 and 3 of one episode each (a copy of season 1's last quest) after the sample's season 1.
+	static string ThreeSeasons() => World.SampleWith(d => {
+		JsonArray quests = d["classes"]["QuestMap"].AsArray();
+		foreach (int season in new[] { 2, 3 }) {
+			JsonNode row = quests[4].DeepClone();
+			row["objectId"] = "qm_s" + season + "e1q1";
+			row["season"] = season;
+			row["season_label"] = "Season " + season;
+			row["Episode"] = 1;
+			quests.Add(row);
+			d["functions"]["getAllMetadata"]["quests"].AsArray().Add(JsonNode.Parse("{\"__type\":\"Pointer\",\"className\":\"QuestMap\",\"objectId\":\"qm_s" + season + "e1q1\"}"));
+		}
+	});
+
+	// A tap on the quest map (its title arrows, its buildings) once the map is idle, as Quests.Update hands it on.
+	static void TapMap(Quests quests, Component target)
+	{
+		Assert.True(HostLoop.RunUntil(() => quests.state == Quests.s_map, 600));
+		Assert.True(target.gameObject.activeInHierarchy);
+		quests.SendMessage("checkMapCollision", new RaycastHit { collider = target.GetComponent<Collider>() });
+		World.Frames(2);
+	}
+
+	[Fact]
+	public void TheSeasonArrowsReachEverySeasonAndNoFurther()
+	{
+		World.Start("Quests", ThreeSeasons());
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		Assert.True(HostLoop.RunUntil(() => quests.state == Quests.s_map, 600));
+		Assert.False(quests.titleArrowLeft.gameObject.activeSelf); // season 1's first episode: nothing before it
+		for (int i = 0; i < 3; i++)
+			TapMap(quests, quests.titleArrowRight);
+		Assert.Equal(("Season 3", "Episode 1"), (quests.seasonText.text, quests.titleText.text));
+		Assert.True(HostLoop.RunUntil(() => quests.state == Quests.s_map, 600));
+		Assert.False(quests.titleArrowRight.gameObject.activeSelf);
+		quests.backBtn.GetComponent<BackButton>().OnBackButtonPressed();
+		World.Load("EpisodeSelection");
+		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
+		Assert.Equal("Season 3", episodes.seasonText.text);
+		Assert.True(episodes.seasonArrowLeft.gameObject.activeSelf);
+		Assert.False(episodes.seasonArrowRight.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void WithoutAnEventSeasonTheFirstSeasonHasNoLeftArrow()
+	{
+		World.Start("EpisodeSelection");
+		World.Load("EpisodeSelection");
+		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
+		Assert.Equal("Season 1", episodes.seasonText.text);
+		Assert.False(episodes.seasonArrowLeft.gameObject.activeSelf);
+		Assert.False(episodes.seasonArrowRight.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ARefusedSeasonResetOffersTheGoldStore()
+	{
+		GenerateEpisodes episodes = PressSeasonReset(World.SampleWith(d => {
+			SeasonDoneEdit(d);
+			d["functions"]["resetSeason"] = JsonNode.Parse("{\"result\":\"Not enough gold\"}");
+		}));
+		episodes.twoBtnDialog.returnOnClose(); // yes
+		World.Frames(10);
+		StoreMessage prompt = World.Find<TopBar_Canvas>().storeMessage;
+		Assert.True(prompt.gameObject.activeInHierarchy);
+		Assert.Equal(("You need more", "STORE"), (prompt.text.text, prompt.buttonText.text));
+		prompt.OnButtonPressStore();
+		World.Load("Store");
+		Assert.Equal("Store", HostLoop.LoadedLevels.Last());
+		Store_Canvas store = World.Find<Store_Canvas>();
+		Assert.False(store.tabButtons[1].interactable); // the gold tab is open
+		Assert.Equal(250, World.Server.my_player.gold);
 	}
 
 	[Theory]

@@ -55,7 +55,7 @@ public class ServerData: MonoBehaviour,IChatClientListener {
     
     public CollectionMetaList all_collections = new CollectionMetaList();
 
-	public int eventSeasonCountOffset =1;
+	public int eventSeasonCountOffset =0;
 	//Quests
 	public Dictionary<int, SeasonMeta> seasonsDict = new Dictionary<int, SeasonMeta>();
 
