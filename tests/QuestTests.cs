@@ -283,6 +283,19 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void TheSeasonsTrophiesCountTheRewardsReceived()
+	{
+		World.Start("EpisodeSelection");
+		World.Load("EpisodeSelection");
+		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
+		Assert.Equal(new[] { "Episode 0", "Episode 1", "Season Reward", "Season Reward", "EpisodeButton(Clone)" }, episodes.episodes.Select(b => b.name));
+		Assert.Equal(new[] { "0/3 Mid Season Rewards", "0/3 Season Rewards" }, episodes.episodes.Skip(2).Take(2).Select(b => b.transform.Find("Info").GetComponent<Text>().text));
+		Assert.Equal("100", episodes.episodes[4].GetComponentInChildren<Text>().text); // the season reset's cost
+		episodes.episodes[3].GetComponent<Button>().onClick.Invoke();
+		Assert.EndsWith("You have received 0/3 Season Rewards", episodes.tutorialMsgScr.mgsTextMesh.text.Replace("\n", " ")); // wrapped
+	}
+
+	[Fact]
 	public void ARefusedSeasonResetOffersTheGoldStore()
 	{
 		GenerateEpisodes episodes = PressSeasonReset(World.SampleWith(d => {
