@@ -150,7 +150,7 @@ public class QuestTests
 		PlayerPrefs.SetInt("showHiddenObjectTutorial", 0);
 		World.Load("Quests");
 		World.Server.my_player.energy_current = energy ?? World.Server.my_player.energy_current;
-		PopupObj popup = ((BuildingObj[])Object.FindObjectsOfType(typeof(BuildingObj))).Single(b => b.locationData?.name == location).popUp;
+		PopupObj popup = Building(location).popUp;
 		popup.show();
 		World.Frames(30);
 		for (int i = 0; i < page; i++)
@@ -269,6 +269,24 @@ public class QuestTests
 		Assert.Equal("Season 3", episodes.seasonText.text);
 		Assert.True(episodes.seasonArrowLeft.gameObject.activeSelf);
 		Assert.False(episodes.seasonArrowRight.gameObject.activeSelf);
+	}
+
+	// The building of that location on the quest map.
+	static BuildingObj Building(string location) => ((BuildingObj[])Object.FindObjectsOfType(typeof(BuildingObj))).Single(b => b.locationData?.name == location);
+
+	[Fact]
+	public void ThePopupsArrowTurnsToTheLocationsNextQuest()
+	{
+		World.Start("Quests");
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		TapMap(quests, Building("Exotic Spice Shop"));
+		PopupObj popup = quests.activePopup;
+		Assert.Equal(("Match 3", "Rewards: 3/3"), (popup.heading.text, popup.rewards.text));
+		popup.checkPopupCollision(Tap("arrowRight"));
+		World.Frames(2);
+		Assert.True(popup.gameObject.activeInHierarchy);
+		Assert.Equal(("Hidden Object", "Rewards: 1/3"), (popup.heading.text, popup.rewards.text));
 	}
 
 	[Fact]

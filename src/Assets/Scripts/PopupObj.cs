@@ -107,9 +107,6 @@ public class PopupObj : MonoBehaviour {
 			CardMeta cm = srvr.cardsMetaList[subLocationData.rewardsList[i]];
 			cm.loadImageToSprite( rewardsImgs[i], null );
 		}
-
-		// tell the popup to hide itself after it's done positioning itself
-		gameObject.SetActive(false);
 	}
 
 	public void init( BuildingObj activeBlding, LocationMeta locationData, Quests quest, int curPageIdx) {
