@@ -253,7 +253,8 @@ public static class Scenes
 			UnityEngine.Object.DestroyImmediate(building.popUp.gameObject);
 			UnityEngine.Object.DestroyImmediate(building.quests.gameObject);
 			quests.backBtn.AddComponent<BackButton>();
-			quests.titleArrowLeft.gameObject.AddComponent<BoxCollider>(); // the title arrows are tapped
+			quests.titleArrowLeft.gameObject.AddComponent<BoxCollider>(); // the title arrows are tapped; the left one moves back
+			quests.titleArrowLeft.isLeft = true;
 			quests.titleArrowRight.gameObject.AddComponent<BoxCollider>();
 			quests.bldArr_pos = Enumerable.Range(0, 3).Select(i => Part<BuildingObj>(go.transform, "Building " + i)).ToArray();
 		}

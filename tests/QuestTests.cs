@@ -290,6 +290,21 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void TheLeftTitleArrowGoesBackAndALockedSeasonNamesItsLevel()
+	{
+		World.Start("Quests", ThreeSeasons());
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		for (int i = 0; i < 3; i++)
+			TapMap(quests, quests.titleArrowRight);
+		TapMap(quests, quests.titleArrowLeft);
+		Assert.Equal(("Season 2", "Episode 1"), (quests.seasonText.text, quests.titleText.text));
+		TapMap(quests, Building("Black Forest"));
+		Assert.True(quests.genericMsgScr.gameObject.activeInHierarchy);
+		Assert.StartsWith("Reach level 8 to unlock this season.", quests.genericMsgScr.mgsTextMesh.text.Replace("\n", " "));
+	}
+
+	[Fact]
 	public void WithoutAnEventSeasonTheFirstSeasonHasNoLeftArrow()
 	{
 		World.Start("EpisodeSelection");

@@ -164,7 +164,6 @@ public class Quests : MonoBehaviour {
 			player.seasonIdx = seasonIdx;
 		}
 
-		msgSeasonLock = "Reach level " + Util.getSeasonLevelUnlockValue(player.seasonIdx) + " to unlock this season. To level up play Battle or Quest mode.";
 		episodeLockIdx = srvr.getLockEpisodeIdx(player.seasonIdx);
 		Debug.Log("episodeLockIdx=" +episodeLockIdx);
 		
@@ -568,6 +567,7 @@ public class Quests : MonoBehaviour {
 				}
 			}
 		}
+		msgSeasonLock = "Reach level " + Util.getSeasonLevelUnlockValue(player.seasonIdx) + " to unlock this season. To level up play Battle or Quest mode.";
 
 		initArrows();
 		
