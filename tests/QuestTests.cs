@@ -305,6 +305,16 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void TheUnlockAnimationFadesInTheNewQuestBadge()
+	{
+		World.Start("Quests");
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		Assert.True(HostLoop.RunUntil(() => quests.state == Quests.s_map, 600)); // the precinct, the first unfinished location, unlocks
+		Assert.Equal(1f, GameObject.Find("newQuest(Clone)").renderer.material.color.a);
+	}
+
+	[Fact]
 	public void WithoutAnEventSeasonTheFirstSeasonHasNoLeftArrow()
 	{
 		World.Start("EpisodeSelection");
