@@ -144,9 +144,9 @@ public class QuestTests
 	}
 
 	// On the quest map (for a player with the energy given), the location's building opens its popup; it turns to the quest's page and plays it.
-	static void PlayQuest(string location, int page, int? energy = null)
+	static void PlayQuest(string location, int page, int? energy = null, string data = null)
 	{
-		World.Start("Quests");
+		World.Start("Quests", data);
 		PlayerPrefs.SetInt("showHiddenObjectTutorial", 0);
 		World.Load("Quests");
 		World.Server.my_player.energy_current = energy ?? World.Server.my_player.energy_current;
@@ -180,9 +180,9 @@ public class QuestTests
 	}
 
 	// The hidden-object quest of the spice shop, played from the quest map until its items are to be found.
-	static HiddenGame ToHiddenObject()
+	static HiddenGame ToHiddenObject(string data = null)
 	{
-		PlayQuest("Exotic Spice Shop", 1);
+		PlayQuest("Exotic Spice Shop", 1, data: data);
 		World.Load("HiddenObject");
 		HiddenGame game = World.Find<HiddenGame>();
 		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
@@ -205,6 +205,18 @@ public class QuestTests
 		game.rewardWindow.CloseRewardsWindow();
 		World.Frames(2);
 		Assert.Equal("Quests", HostLoop.LoadedLevels.Last());
+	}
+
+	[Theory]
+	[InlineData(2)]
+	[InlineData(3)]
+	[InlineData(4)]
+	[InlineData(5)]
+	public void EveryBackgroundCanBePlayed(int background)
+	{
+		HiddenGame game = ToHiddenObject(World.SampleWith(d => d["classes"]["QuestMap"][1]["hiddenObjItems"][0] = background));
+		Assert.Equal("0/6", game.itemsMesh.text);
+		Assert.Equal(6, Object.FindObjectsOfType(typeof(HOScript)).Length); // the intro reached "Go!" with six items to find
 	}
 
 	[Fact]
