@@ -260,7 +260,7 @@ public static class Scenes
 		}
 		if (scene == "HiddenObject") {
 			// the clock and heart that hold the time and turns; the fading meshes; the windows (the reward window's
-			// card parts are found by name); six spots for the items to find
+			// card parts are found by name; its three stars); six spots for the items to find
 			HiddenGame game = go.GetComponent<HiddenGame>();
 			game.timeMesh.transform.SetParent(Part<Transform>(go.transform, "clock"), false);
 			game.turnsMesh.transform.SetParent(Part<Transform>(go.transform, "heart"), false);
@@ -270,6 +270,7 @@ public static class Scenes
 			game.introBG.AddComponent<FadeOut>();
 			Wrapped(game.outOfTimeDialog, game.youNeedDialog, game.tutorialPanelScr, game.tutorialGenericMsgScr);
 			game.rewardWindow = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Reward/rewardWindow"))).GetComponent<RewardsPF>();
+			game.rewardWindow.starObjects = Enumerable.Range(1, 3).Select(i => Part<SpriteRenderer>(game.rewardWindow.transform, "star" + i).gameObject).ToArray();
 			game.shownItemPosArr = Enumerable.Range(0, 6).Select(i => Part<Transform>(go.transform, "Item " + i).gameObject).ToArray();
 		}
 		if (scene == "Debug") {

@@ -198,6 +198,8 @@ public class QuestTests
 		game.Cheat(); // every item found: no ray hits anything here, so no tap can find them one by one
 		World.Frames(600);
 		Assert.Equal("VICTORY", game.rewardWindow.resultText.text);
+		Assert.Equal(3, game.rewardWindow.starObjects.Count(star => star.activeInHierarchy)); // won in no time
+		Assert.Equal(3, Row("playerQuests", "pq_2").Get<int>("numStars"));
 		Assert.Equal(gold + 1, player.gold);
 		Assert.Equal(silver + 100, Row("player", "pHexHunter").Get<int>("silver"));
 		Assert.Equal(cards + 1, player.GetCardTotal());
