@@ -221,6 +221,30 @@ public class QuestTests
 		Assert.Equal(6, Object.FindObjectsOfType(typeof(HOScript)).Length); // the intro reached "Go!" with six items to find
 	}
 
+	// The season done but the spice shop's first quest, here a hidden-object game, whose third reward is the season's last; two season rounds claimed.
+	[Theory]
+	[InlineData(2, true)]
+	[InlineData(1, false)] // the win brings its second reward: the third round is not reached
+	public void TheSeasonsLastRewardBringsTheSeasonRewardCard(int rewards, bool roundReached)
+	{
+		PlayQuest("Exotic Spice Shop", 0, data: World.SampleWith(d => {
+			SeasonDoneEdit(d);
+			d["classes"]["QuestMap"][0]["minigame"] = 2;
+			d["classes"]["QuestMap"][0]["hiddenObjItems"] = new JsonArray(1);
+			d["classes"]["playerQuests"][0]["rewardsArray"] = new JsonArray(new[] { "c_hank", "cQToYC91EU" }.Take(rewards).Select(r => (JsonNode)r).ToArray());
+			d["classes"]["player"][0]["seasonRewardClaimed"] = new JsonArray(2);
+		}));
+		World.Load("HiddenObject");
+		HiddenGame game = World.Find<HiddenGame>();
+		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
+		game.Cheat();
+		bool shown = HostLoop.RunUntil(() => (World.Find<LevelUpCard>()?.titleText.text ?? "") != "", 600); // revealed
+		Assert.Equal(roundReached, shown);
+		if (shown)
+			Assert.Equal("Season 1\n 3/3 Rewards Completed", World.Find<LevelUpCard>().titleText.text);
+		Assert.Equal(roundReached ? new[] { 3, 0 } : new[] { 2 }, Row("player", "pHexHunter").Get<System.Collections.Generic.IList<int>>("seasonRewardClaimed"));
+	}
+
 	[Fact]
 	public void OutOfTimeMoreTimeCostsGoldElseTheGameIsLost()
 	{

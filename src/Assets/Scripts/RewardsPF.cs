@@ -89,6 +89,17 @@ public class RewardsPF : MonoBehaviour {
 		ShowStars(stars);
 		this.restart = restart;
 		replayButton.SetActive(!isTutorial);
+		AddSeasonReward(Values.lU_seasonMiddleReward, player.seasonMiddleRewardClmd, true);
+		AddSeasonReward(Values.lU_seasonReward, player.seasonRewardClaimed, false);
+	}
+
+	//the season's rewards reach its next unclaimed round: the spread shows that round's card, which claims it (LevelUpCard)
+	void AddSeasonReward (int type, List<int> claimed, bool midSeason) {
+		int season = player.seasonIdx;
+		if (season > 0 && player.isSeasonRewardsComplete(ServerData.Instance, season, (claimed.Count >= season ? claimed[season - 1] : 0) + 1, midSeason) > 0) {
+			levelUpCards = levelUpCards ?? new List<int>();
+			levelUpCards.Add(type);
+		}
 	}
 
 	void ShowStars (int count) {
