@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Parse;
@@ -86,7 +87,8 @@ public class QuestTests
 	// Every quest of the season won with all three rewards.
 	static string SeasonDone() => World.SampleWith(SeasonDoneEdit);
 
-	static void SeasonDoneEdit(JsonNode d) {
+	static void SeasonDoneEdit(JsonNode d)
+	{
 		JsonArray rows = d["classes"]["playerQuests"].AsArray();
 		JsonNode load = d["functions"]["loadUserData"];
 		foreach (string quest in new[] { "qm_s1e2q1", "qm_s1e2q2" }) {
@@ -135,6 +137,50 @@ public class QuestTests
 		Assert.DoesNotContain(StandInServer.Calls, c => c.Name == "resetSeason");
 	}
 
+	[Fact]
+	public void WithoutAnEventSeasonTheFirstSeasonHasNoLeftArrow()
+	{
+		World.Start("EpisodeSelection");
+		World.Load("EpisodeSelection");
+		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
+		Assert.Equal("Season 1", episodes.seasonText.text);
+		Assert.False(episodes.seasonArrowLeft.gameObject.activeSelf);
+		Assert.False(episodes.seasonArrowRight.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheSeasonsTrophiesCountTheRewardsReceived()
+	{
+		World.Start("EpisodeSelection");
+		World.Load("EpisodeSelection");
+		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
+		Assert.Equal(new[] { "Episode 0", "Episode 1", "Season Reward", "Season Reward", "EpisodeButton(Clone)" }, episodes.episodes.Select(b => b.name));
+		Assert.Equal(new[] { "0/3 Mid Season Rewards", "0/3 Season Rewards" }, episodes.episodes.Skip(2).Take(2).Select(b => b.transform.Find("Info").GetComponent<Text>().text));
+		Assert.Equal("100", episodes.episodes[4].GetComponentInChildren<Text>().text); // the season reset's cost
+		episodes.episodes[3].GetComponent<Button>().onClick.Invoke();
+		Assert.EndsWith("You have received 0/3 Season Rewards", episodes.tutorialMsgScr.mgsTextMesh.text.Replace("\n", " ")); // wrapped
+	}
+
+	[Fact]
+	public void ARefusedSeasonResetOffersTheGoldStore()
+	{
+		GenerateEpisodes episodes = PressSeasonReset(World.SampleWith(d => {
+			SeasonDoneEdit(d);
+			d["functions"]["resetSeason"] = JsonNode.Parse("{\"result\":\"Not enough gold\"}");
+		}));
+		episodes.twoBtnDialog.returnOnClose(); // yes
+		World.Frames(10);
+		StoreMessage prompt = World.Find<TopBar_Canvas>().storeMessage;
+		Assert.True(prompt.gameObject.activeInHierarchy);
+		Assert.Equal(("You need more", "STORE"), (prompt.text.text, prompt.buttonText.text));
+		prompt.OnButtonPressStore();
+		World.Load("Store");
+		Assert.Equal("Store", HostLoop.LoadedLevels.Last());
+		Store_Canvas store = World.Find<Store_Canvas>();
+		Assert.False(store.tabButtons[1].interactable); // the gold tab is open
+		Assert.Equal(250, World.Server.my_player.gold);
+	}
+
 	// A tap that hits a collider so tagged (the popup's play button, its arrows).
 	static RaycastHit Tap(string tag)
 	{
@@ -177,92 +223,6 @@ public class QuestTests
 		Assert.Empty(HostLoop.LoadedLevels);
 		Assert.True(World.Find<TopBar_Canvas>().specialStoreMessage.gameObject.activeSelf);
 		Assert.Equal(1, World.Server.my_player.energy_current);
-	}
-
-	// The hidden-object quest of the spice shop, played from the quest map until its items are to be found.
-	static HiddenGame ToHiddenObject(string data = null)
-	{
-		PlayQuest("Exotic Spice Shop", 1, data: data);
-		World.Load("HiddenObject");
-		HiddenGame game = World.Find<HiddenGame>();
-		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
-		return game;
-	}
-
-	[Fact]
-	public void WinningTheHiddenObjectGameGrantsItsReward()
-	{
-		HiddenGame game = ToHiddenObject();
-		PlayerData player = World.Server.my_player;
-		int silver = player.silver, gold = player.gold, cards = player.GetCardTotal();
-		game.Cheat(); // every item found: no ray hits anything here, so no tap can find them one by one
-		World.Frames(600);
-		Assert.Equal("VICTORY", game.rewardWindow.resultText.text);
-		Assert.Equal(3, game.rewardWindow.starObjects.Count(star => star.activeInHierarchy)); // won in no time
-		Assert.Equal(3, Row("playerQuests", "pq_2").Get<int>("numStars"));
-		Assert.Equal(gold + 1, player.gold);
-		Assert.Equal(silver + 100, Row("player", "pHexHunter").Get<int>("silver"));
-		Assert.Equal(cards + 1, player.GetCardTotal());
-		Assert.Equal(2, Row("playerQuests", "pq_2").Get<int>("numWins"));
-		game.rewardWindow.CloseRewardsWindow();
-		World.Frames(2);
-		Assert.Equal("Quests", HostLoop.LoadedLevels.Last());
-	}
-
-	[Theory]
-	[InlineData(2)]
-	[InlineData(3)]
-	[InlineData(4)]
-	[InlineData(5)]
-	public void EveryBackgroundCanBePlayed(int background)
-	{
-		HiddenGame game = ToHiddenObject(World.SampleWith(d => d["classes"]["QuestMap"][1]["hiddenObjItems"][0] = background));
-		Assert.Equal("0/6", game.itemsMesh.text);
-		Assert.Equal(6, Object.FindObjectsOfType(typeof(HOScript)).Length); // the intro reached "Go!" with six items to find
-	}
-
-	// The season done but the spice shop's first quest, here a hidden-object game, whose third reward is the season's last; two season rounds claimed.
-	[Theory]
-	[InlineData(2, true)]
-	[InlineData(1, false)] // the win brings its second reward: the third round is not reached
-	public void TheSeasonsLastRewardBringsTheSeasonRewardCard(int rewards, bool roundReached)
-	{
-		PlayQuest("Exotic Spice Shop", 0, data: World.SampleWith(d => {
-			SeasonDoneEdit(d);
-			d["classes"]["QuestMap"][0]["minigame"] = 2;
-			d["classes"]["QuestMap"][0]["hiddenObjItems"] = new JsonArray(1);
-			d["classes"]["playerQuests"][0]["rewardsArray"] = new JsonArray(new[] { "c_hank", "cQToYC91EU" }.Take(rewards).Select(r => (JsonNode)r).ToArray());
-			d["classes"]["player"][0]["seasonRewardClaimed"] = new JsonArray(2);
-		}));
-		World.Load("HiddenObject");
-		HiddenGame game = World.Find<HiddenGame>();
-		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
-		game.Cheat();
-		bool shown = HostLoop.RunUntil(() => (World.Find<LevelUpCard>()?.titleText.text ?? "") != "", 600); // revealed
-		Assert.Equal(roundReached, shown);
-		if (shown)
-			Assert.Equal("Season 1\n 3/3 Rewards Completed", World.Find<LevelUpCard>().titleText.text);
-		Assert.Equal(roundReached ? new[] { 3, 0 } : new[] { 2 }, Row("player", "pHexHunter").Get<System.Collections.Generic.IList<int>>("seasonRewardClaimed"));
-	}
-
-	[Fact]
-	public void OutOfTimeMoreTimeCostsGoldElseTheGameIsLost()
-	{
-		HiddenGame game = ToHiddenObject();
-		PlayerData player = World.Server.my_player;
-		int silver = player.silver;
-		Assert.True(HostLoop.RunUntil(() => game.outOfTimeDialog.gameObject.activeSelf, 60 * 125));
-		game.outOfTimeDialog.close();
-		game.outOfTimeDialog.returnOnClose2(); // yes: a minute more for gold
-		World.Frames(60 * 30);
-		Assert.Equal("00:30", game.timeMesh.text);
-		Assert.Equal(250 - Values.bonusTimeGoldCost, Row("player", "pHexHunter").Get<int>("gold"));
-		Assert.True(HostLoop.RunUntil(() => game.outOfTimeDialog.gameObject.activeSelf, 60 * 35));
-		game.outOfTimeDialog.returnOnClose(); // no
-		World.Frames(600);
-		Assert.Equal("DEFEAT", game.rewardWindow.resultText.text);
-		Assert.Equal(silver + 50, player.silver);
-		Assert.Equal(1, Row("playerQuests", "pq_2").Get<int>("numLoses"));
 	}
 
 	// Seasons 2 and 3 of one episode each (a copy of season 1's last quest) after the sample's season 1.
@@ -352,48 +312,92 @@ public class QuestTests
 		Assert.Equal(1f, GameObject.Find("newQuest(Clone)").renderer.material.color.a);
 	}
 
-	[Fact]
-	public void WithoutAnEventSeasonTheFirstSeasonHasNoLeftArrow()
+	// The hidden-object quest of the spice shop, played from the quest map until its items are to be found.
+	static HiddenGame ToHiddenObject(string data = null)
 	{
-		World.Start("EpisodeSelection");
-		World.Load("EpisodeSelection");
-		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
-		Assert.Equal("Season 1", episodes.seasonText.text);
-		Assert.False(episodes.seasonArrowLeft.gameObject.activeSelf);
-		Assert.False(episodes.seasonArrowRight.gameObject.activeSelf);
+		PlayQuest("Exotic Spice Shop", 1, data: data);
+		World.Load("HiddenObject");
+		HiddenGame game = World.Find<HiddenGame>();
+		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
+		return game;
 	}
 
 	[Fact]
-	public void TheSeasonsTrophiesCountTheRewardsReceived()
+	public void WinningTheHiddenObjectGameGrantsItsReward()
 	{
-		World.Start("EpisodeSelection");
-		World.Load("EpisodeSelection");
-		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
-		Assert.Equal(new[] { "Episode 0", "Episode 1", "Season Reward", "Season Reward", "EpisodeButton(Clone)" }, episodes.episodes.Select(b => b.name));
-		Assert.Equal(new[] { "0/3 Mid Season Rewards", "0/3 Season Rewards" }, episodes.episodes.Skip(2).Take(2).Select(b => b.transform.Find("Info").GetComponent<Text>().text));
-		Assert.Equal("100", episodes.episodes[4].GetComponentInChildren<Text>().text); // the season reset's cost
-		episodes.episodes[3].GetComponent<Button>().onClick.Invoke();
-		Assert.EndsWith("You have received 0/3 Season Rewards", episodes.tutorialMsgScr.mgsTextMesh.text.Replace("\n", " ")); // wrapped
+		HiddenGame game = ToHiddenObject();
+		PlayerData player = World.Server.my_player;
+		int silver = player.silver, gold = player.gold, cards = player.GetCardTotal();
+		game.Cheat(); // every item found: no ray hits anything here, so no tap can find them one by one
+		World.Frames(600);
+		Assert.Equal("VICTORY", game.rewardWindow.resultText.text);
+		Assert.Equal(3, game.rewardWindow.starObjects.Count(star => star.activeInHierarchy)); // won in no time
+		Assert.Equal(3, Row("playerQuests", "pq_2").Get<int>("numStars"));
+		Assert.Equal(gold + 1, player.gold);
+		Assert.Equal(silver + 100, Row("player", "pHexHunter").Get<int>("silver"));
+		Assert.Equal(cards + 1, player.GetCardTotal());
+		Assert.Equal(2, Row("playerQuests", "pq_2").Get<int>("numWins"));
+		game.rewardWindow.CloseRewardsWindow();
+		World.Frames(2);
+		Assert.Equal("Quests", HostLoop.LoadedLevels.Last());
 	}
 
-	[Fact]
-	public void ARefusedSeasonResetOffersTheGoldStore()
+	[Theory]
+	[InlineData(2)]
+	[InlineData(3)]
+	[InlineData(4)]
+	[InlineData(5)]
+	public void EveryBackgroundCanBePlayed(int background)
 	{
-		GenerateEpisodes episodes = PressSeasonReset(World.SampleWith(d => {
+		HiddenGame game = ToHiddenObject(World.SampleWith(d => d["classes"]["QuestMap"][1]["hiddenObjItems"][0] = background));
+		Assert.Equal("0/6", game.itemsMesh.text);
+		Assert.Equal(6, Object.FindObjectsOfType(typeof(HOScript)).Length); // the intro reached "Go!" with six items to find
+	}
+
+	// The season done but the spice shop's first quest, here a hidden-object game, whose third reward is the season's last; two season rounds claimed.
+	[Theory]
+	[InlineData(2, true)]
+	[InlineData(1, false)] // the win brings its second reward: the third round is not reached
+	public void TheSeasonsLastRewardBringsTheSeasonRewardCard(int rewards, bool roundReached)
+	{
+		PlayQuest("Exotic Spice Shop", 0, data: World.SampleWith(d => {
 			SeasonDoneEdit(d);
-			d["functions"]["resetSeason"] = JsonNode.Parse("{\"result\":\"Not enough gold\"}");
+			d["classes"]["QuestMap"][0]["minigame"] = 2;
+			d["classes"]["QuestMap"][0]["hiddenObjItems"] = new JsonArray(1);
+			JsonArray won = d["classes"]["playerQuests"][0]["rewardsArray"].AsArray();
+			while (won.Count > rewards)
+				won.RemoveAt(won.Count - 1);
+			d["classes"]["player"][0]["seasonRewardClaimed"] = new JsonArray(2);
 		}));
-		episodes.twoBtnDialog.returnOnClose(); // yes
-		World.Frames(10);
-		StoreMessage prompt = World.Find<TopBar_Canvas>().storeMessage;
-		Assert.True(prompt.gameObject.activeInHierarchy);
-		Assert.Equal(("You need more", "STORE"), (prompt.text.text, prompt.buttonText.text));
-		prompt.OnButtonPressStore();
-		World.Load("Store");
-		Assert.Equal("Store", HostLoop.LoadedLevels.Last());
-		Store_Canvas store = World.Find<Store_Canvas>();
-		Assert.False(store.tabButtons[1].interactable); // the gold tab is open
-		Assert.Equal(250, World.Server.my_player.gold);
+		World.Load("HiddenObject");
+		HiddenGame game = World.Find<HiddenGame>();
+		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
+		game.Cheat();
+		bool shown = HostLoop.RunUntil(() => (World.Find<LevelUpCard>()?.titleText.text ?? "") != "", 600); // revealed
+		Assert.Equal(roundReached, shown);
+		if (shown)
+			Assert.Equal("Season 1\n 3/3 Rewards Completed", World.Find<LevelUpCard>().titleText.text);
+		Assert.Equal(roundReached ? new[] { 3, 0 } : new[] { 2 }, Row("player", "pHexHunter").Get<IList<int>>("seasonRewardClaimed"));
+	}
+
+	[Fact]
+	public void OutOfTimeMoreTimeCostsGoldElseTheGameIsLost()
+	{
+		HiddenGame game = ToHiddenObject();
+		PlayerData player = World.Server.my_player;
+		int silver = player.silver;
+		Assert.True(HostLoop.RunUntil(() => game.outOfTimeDialog.gameObject.activeSelf, 60 * 125));
+		game.outOfTimeDialog.close();
+		game.outOfTimeDialog.returnOnClose2(); // yes: a minute more for gold
+		World.Frames(60 * 30);
+		Assert.Equal("00:30", game.timeMesh.text);
+		Assert.Equal(250 - Values.bonusTimeGoldCost, Row("player", "pHexHunter").Get<int>("gold"));
+		Assert.True(HostLoop.RunUntil(() => game.outOfTimeDialog.gameObject.activeSelf, 60 * 35));
+		game.outOfTimeDialog.returnOnClose(); // no
+		World.Frames(600);
+		Assert.Equal("DEFEAT", game.rewardWindow.resultText.text);
+		Assert.Equal(silver + 50, player.silver);
+		Assert.Equal(1, Row("playerQuests", "pq_2").Get<int>("numLoses"));
 	}
 
 	[Theory]
