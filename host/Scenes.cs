@@ -231,10 +231,9 @@ public static class Scenes
 			Timed(go.transform, enhancement.timePanel, enhancement.hour, enhancement.timerText, enhancement.SelectACardText);
 		}
 		if (scene == "EpisodeSelection") {
-			// the episode button prefab, the season reset button's too; the message windows
+			// the episode button prefab, the season reset button's too
 			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
 			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
-			Wrapped(episodes.tutorialMsgScr, episodes.twoBtnDialog);
 			TopBar(); // a refused season reset opens its store prompt
 		}
 		if (scene == "Quests") {
@@ -242,7 +241,6 @@ public static class Scenes
 			go.name = "Scripts";
 			Quests quests = go.GetComponent<Quests>();
 			TopBar();
-			Wrapped(quests.genericMsgScr);
 			Part<btnWobble>(quests.videoPopupObj.transform, "playButton");
 			Part<SpriteRenderer>(quests.videoPopupObj.transform, "episodeImage");
 			quests.episodeText.gameObject.AddComponent<TextMeshWrap>();
@@ -268,7 +266,6 @@ public static class Scenes
 			game.removedTimeFadeOut.gameObject.AddComponent<Renderer>();
 			game.introBG.AddComponent<SpriteRenderer>();
 			game.introBG.AddComponent<FadeOut>();
-			Wrapped(game.outOfTimeDialog, game.youNeedDialog, game.tutorialPanelScr, game.tutorialGenericMsgScr);
 			game.rewardWindow = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Reward/rewardWindow"))).GetComponent<RewardsPF>();
 			game.rewardWindow.starObjects = Enumerable.Range(1, 3).Select(i => Part<SpriteRenderer>(game.rewardWindow.transform, "star" + i).gameObject).ToArray();
 			game.shownItemPosArr = Enumerable.Range(0, 6).Select(i => Part<Transform>(go.transform, "Item " + i).gameObject).ToArray();
@@ -295,13 +292,6 @@ public static class Scenes
 		TopBar_Canvas top = HostLoop.BuildSceneRoot("TopBar_Canvas", typeof(Canvas), typeof(TopBar_Canvas)).GetComponent<TopBar_Canvas>();
 		top.purchaseMessage.costImages = new Sprite[3];
 		return top;
-	}
-
-	// Message windows, whose texts the code wraps.
-	static void Wrapped(params GenericMsgScr[] windows)
-	{
-		foreach (GenericMsgScr window in windows)
-			window.mgsTextMesh.gameObject.AddComponent<TextMeshWrap>();
 	}
 
 	// A tab: a button whose image and label the code recolours.
