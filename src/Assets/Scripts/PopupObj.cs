@@ -107,6 +107,7 @@ public class PopupObj : MonoBehaviour {
 			CardMeta cm = srvr.cardsMetaList[subLocationData.rewardsList[i]];
 			cm.loadImageToSprite( rewardsImgs[i], null );
 		}
+
 	}
 
 	public void init( BuildingObj activeBlding, LocationMeta locationData, Quests quest, int curPageIdx) {
