@@ -381,6 +381,33 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void AnEventSeasonsQuestHasNoSeasonRewards()
+	{
+		World.Start("Quests", World.SampleWith(d => {
+			for (int i = 0; i < 3; i++) // the first episode becomes an event season's
+				d["classes"]["QuestMap"][i]["season"] = 0;
+		}));
+		PlayerPrefs.SetInt("showHiddenObjectTutorial", 0);
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		TapMap(quests, quests.titleArrowLeft);
+		Assert.Equal(0, World.Server.my_player.seasonIdx);
+		PopupObj popup = Building("Exotic Spice Shop").popUp;
+		popup.show();
+		World.Frames(30);
+		popup.checkPopupCollision(Tap("arrowRight"));
+		popup.checkPopupCollision(Tap("playBtn"));
+		World.Load("HiddenObject");
+		HiddenGame game = World.Find<HiddenGame>();
+		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
+		game.Cheat();
+		World.Frames(600);
+		Assert.True(game.rewardWindow.nextButton.activeInHierarchy); // the window waits for next
+		Assert.Null(World.Find<LevelUpCard>());
+		Assert.Equal(2, Row("playerQuests", "pq_2").Get<int>("numWins"));
+	}
+
+	[Fact]
 	public void OutOfTimeMoreTimeCostsGoldElseTheGameIsLost()
 	{
 		HiddenGame game = ToHiddenObject();
