@@ -184,9 +184,19 @@ public static class Scenes
 				Part<Text>(tabs[i].transform, "Text");
 			}
 			Part<Text>(collections.limitedNotiImage.transform, "Text");
-			// the collection panel prefab's card slots, an array that its manifest lines cannot set
+			// the collection panel prefab's card slots, an array that its manifest lines cannot set; a slot's card starts faded
+			// (a missing card) and opens the panel's sub-menu panel, which waits hidden; the sub-menu is a prefab of its own
 			CollectionDetail panel = Resources.Load<GameObject>("Prefabs/CardCollections/Collection Panel").GetComponent<CollectionDetail>();
 			panel.cards = panel.cardPanel.GetComponentsInChildren<Image>(true);
+			foreach (Image card in panel.cards) {
+				card.color = new Color(1f, 1f, 1f, 0.3f);
+				card.GetComponent<CardInfo>().subMenuPanel = panel.subMenuPanel;
+			}
+			panel.subMenuPanel.SetActive(false);
+			panel.subMenu = Resources.Load<GameObject>("Prefabs/CardCollections/Card SubMenu");
+			// the top bar; the canvas whose background holds the battle-for-cards window
+			TopBar();
+			Part<Transform>(Part<Canvas>(go.transform, "Canvas").transform, "Background");
 		}
 		if (scene == "EvolveScreen" || scene == "EnhanceScreen") {
 			// the "Script" object; the card that the deck builder chose (a device keeps it), the sample player's Monroe at first

@@ -1,0 +1,80 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using Parse;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The card collections (viewing, claiming, stealing a missing card) and the store, on the sample player as the host starts them.
+public class StoreTests
+{
+	static PlayerData Player => World.Server.my_player;
+
+	static ParseObject Row(string className, string id) => World.Row(className, id);
+
+	// Grimm's Arsenal, unclaimed, missing Dragon's Breath (an ability card that Hexenbiest holds), with this many blood points.
+	static string Stealable(int bp = 10, bool found = true) => World.SampleWith(w => {
+		w["classes"]["card_collection"][1]["card3"]["objectId"] = "a_fire";
+		w["classes"]["playerCollections"] = new JsonArray();
+		JsonNode p = w["classes"]["player"][0];
+		p["bloodPointsCurrent"] = bp;
+		p["LastBPUsedAt"]["iso"] = "2026-12-10T12:00:00.000Z";
+		w["functions"]["getPlayerToSteal"]["chosenCard"]["objectId"] = "pc_hex_fire";
+		w["functions"]["getPlayerToSteal"]["found"] = found;
+	});
+
+	static CardCollectionsManager Collections(string data = null)
+	{
+		World.Start("CardCollections", data);
+		World.Load("CardCollections");
+		return World.Find<CardCollectionsManager>();
+	}
+
+	static CollectionDetail Shown(GameObject panel, string id) =>
+		panel.GetComponentsInChildren<CollectionDetail>().First(c => c.collectionID == id);
+
+	// The missing card's sub-menu, then BATTLE FOR CARD: the window that finds a victim.
+	static BattleForCardsPanel BattleForCard(string data)
+	{
+		CollectionDetail arsenal = Shown(Collections(data).availablePanel, "col_arsenal");
+		arsenal.cards[2].GetComponent<CardInfo>().OpenCard();
+		World.Frames(30);
+		CardCollectionSubMenu sub = World.Find<CardCollectionSubMenu>();
+		Assert.True(sub.gameObject.activeInHierarchy);
+		Assert.Null(GameObject.Find("CardDetailCanvas"));
+		sub.OpenBattleForCards();
+		World.Frames(60);
+		return World.Find<BattleForCardsPanel>();
+	}
+
+	[Fact]
+	public void StealingAMissingCardSpendsBloodPointsShieldsTheVictimAndStartsTheBattle()
+	{
+		BattleForCardsPanel steal = BattleForCard(Stealable());
+		Assert.Equal(new[] { "Hexenbiest", "Level 9", "2" }, new[] { steal.enemyName.text, steal.enemyLevel.text, steal.buttonText.text });
+		steal.yesButton.onClick.Invoke();
+		World.Frames(200);
+		Assert.Equal("Battle", HostLoop.LoadedLevels.Last());
+		Assert.Equal(8, Player.bloodPoints_current);
+		Assert.True(Row("player", "pHexenbst").Get<System.DateTime>("ShieldedUntil") > new System.DateTime(2026, 12, 1));
+		Assert.Equal("pHexenbst", StandInServer.Rows("PVPHistory").Single().Get<ParseObject>("enemyId").ObjectId);
+	}
+
+	[Fact]
+	public void WithTooFewBloodPointsTheStealOffersARefill()
+	{
+		BattleForCardsPanel steal = BattleForCard(Stealable(1));
+		steal.yesButton.onClick.Invoke();
+		World.Frames(60);
+		Assert.Empty(HostLoop.LoadedLevels);
+		Assert.True(World.Find<TopBar_Canvas>().purchaseMessage.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void WithoutAVictimTheStealSaysNoPlayerFound()
+	{
+		BattleForCardsPanel steal = BattleForCard(Stealable(found: false));
+		Assert.Equal("No player found", steal.waitPanel.GetComponentInChildren<Text>().text);
+		Assert.True(steal.waitPanel.activeInHierarchy);
+	}
+}
