@@ -194,6 +194,7 @@ public static class Scenes
 			}
 			panel.subMenuPanel.SetActive(false);
 			panel.subMenu = Resources.Load<GameObject>("Prefabs/CardCollections/Card SubMenu");
+			panel.buttonImage = panel.claimButton.GetComponent<Image>(); // the claim button's own image, hidden once claimed
 			// the top bar; the canvas whose background holds the battle-for-cards window
 			TopBar();
 			Part<Transform>(Part<Canvas>(go.transform, "Canvas").transform, "Background");

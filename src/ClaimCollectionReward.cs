@@ -55,7 +55,7 @@ public class ClaimCollectionReward : MonoBehaviour
 		OpenRewardWindow ();
 
 		cardCollectionPanel.availableCollections.Remove (collectionDetail.collMeta);
-		cardCollectionPanel.claimedCollections.Add (collectionDetail.collMeta);
+		cardCollectionPanel.claimedCollections.Insert (0, collectionDetail.collMeta);
 		
 		collectionDetail.collectionState = CollectionState.CLAIMED;
 		collectionDetail.UpdateCollectionState (collectionDetail.collectionState);

@@ -77,4 +77,59 @@ public class StoreTests
 		Assert.Equal("No player found", steal.waitPanel.GetComponentInChildren<Text>().text);
 		Assert.True(steal.waitPanel.activeInHierarchy);
 	}
+
+	static JsonObject Pointer(string className, string id) => new JsonObject { ["__type"] = "Pointer", ["className"] = className, ["objectId"] = id };
+
+	// The sample with Grimm's Arsenal unclaimed and n more collections like it ("Collection i"), the player holding the first `claimed`.
+	static string MoreCollections(int n, int claimed) => World.SampleWith(w => {
+		JsonArray rows = new JsonArray(), ids = new JsonArray();
+		for (int i = 0; i < n; i++) {
+			JsonNode col = w["classes"]["card_collection"][1].DeepClone();
+			col["objectId"] = "col_" + i;
+			col["name"] = "Collection " + i;
+			w["classes"]["card_collection"].AsArray().Add(col);
+			w["functions"]["getAllMetadata"]["collection"].AsArray().Add(Pointer("card_collection", "col_" + i));
+			if (i < claimed) {
+				rows.Add(new JsonObject { ["objectId"] = "pcol_" + i, ["playerId"] = Pointer("player", "pHexHunter"), ["card_collectionId"] = Pointer("card_collection", "col_" + i) });
+				ids.Add(Pointer("playerCollections", "pcol_" + i));
+			}
+		}
+		w["classes"]["playerCollections"] = rows;
+		w["functions"]["loadUserData"]["playerCollections"] = ids;
+		w["functions"]["loadUserData"]["collectionsCount"] = claimed;
+	});
+
+	static string[] Names(GameObject panel) => panel.GetComponentsInChildren<CollectionDetail>().Select(c => c.collectionName.text).ToArray();
+
+	[Fact]
+	public void AClaimedCollectionCannotBeClaimedAgain()
+	{
+		CardCollectionsManager collections = Collections(MoreCollections(0, 0));
+		CollectionDetail arsenal = Shown(collections.availablePanel, "col_arsenal");
+		arsenal.claimButton.GetComponent<ClaimCollectionReward>().ClaimButton();
+		World.Frames(30);
+		collections.GoToClaim();
+		Assert.Same(arsenal, Shown(collections.claimedPanel, "col_arsenal"));
+		Assert.False(arsenal.claimButton.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void AClaimBeforeTheClaimedTabOpensShowsEachClaimedCollectionOnce()
+	{
+		CardCollectionsManager collections = Collections(MoreCollections(1, 1));
+		Shown(collections.availablePanel, "col_arsenal").claimButton.GetComponent<ClaimCollectionReward>().ClaimButton();
+		World.Frames(30);
+		collections.GoToClaim();
+		Assert.Equal(new[] { "Collection 0", "Grimm's Arsenal" }, Names(collections.claimedPanel).OrderBy(n => n));
+	}
+
+	[Fact]
+	public void LoadMoreAddsTwoCollections()
+	{
+		CardCollectionsManager collections = Collections(MoreCollections(8, 8));
+		collections.GoToClaim();
+		Assert.Equal(5, Names(collections.claimedPanel).Length);
+		collections.claimedPanel.transform.Find("Load More Panel").GetComponentInChildren<Button>().onClick.Invoke();
+		Assert.Equal(new[] { "Collection 0", "Collection 1", "Collection 2", "Collection 3", "Collection 4", "Collection 5", "Collection 6" }, Names(collections.claimedPanel));
+	}
 }

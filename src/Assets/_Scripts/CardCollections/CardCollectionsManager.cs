@@ -454,7 +454,7 @@ public class CardCollectionsManager : MonoBehaviour {
             startIndex = curNumOfChild - 1;
 
             if(remaining > total) {
-                endIndex = startIndex + total + 1;
+                endIndex = startIndex + total;
             }
             else {
                 endIndex = collections.Count;
