@@ -43,16 +43,7 @@ public static class Scenes
 			viewport.SetParent(new GameObject("News Scroll View").AddComponent<ScrollRect>().transform, false);
 			viewport.parent.SetParent(home.mainPanel, false);
 			home.newsFeedScrollPanel.SetParent(viewport, false);
-			TopBar_Canvas top = TopBar();
-			home.topBarCanvas = top.GetComponent<Canvas>();
-			// the top bar's card limit window pages through the player's cards five at a time, and copies a card for each one picked to sell
-			GameObject[] cards = Enumerable.Range(0, 6).Select(i => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DeckBuilder/cardUI"))).ToArray();
-			foreach (GameObject card in cards) {
-				card.AddComponent<Button>();
-				card.transform.SetParent(top.cardMaxWindow.playerCardsPanel.transform, false);
-			}
-			top.cardMaxWindow.cardButtons = cards.Take(5).ToArray();
-			(top.cardMaxWindow.cardSellButton = cards[5]).SetActive(false);
+			home.topBarCanvas = TopBar().GetComponent<Canvas>();
 		}
 		if (scene == "Store") {
 			// a tab each: its button, a scroll view whose content fits the packs, a sale badge; a window a reward screen
@@ -300,6 +291,14 @@ public static class Scenes
 	{
 		TopBar_Canvas top = HostLoop.BuildSceneRoot("TopBar_Canvas", typeof(Canvas), typeof(TopBar_Canvas)).GetComponent<TopBar_Canvas>();
 		top.purchaseMessage.costImages = new Sprite[3];
+		// the card limit window pages through the player's cards five at a time, and copies a card for each one picked to sell
+		GameObject[] cards = Enumerable.Range(0, 6).Select(i => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DeckBuilder/cardUI"))).ToArray();
+		foreach (GameObject card in cards) {
+			card.AddComponent<Button>();
+			card.transform.SetParent(top.cardMaxWindow.playerCardsPanel.transform, false);
+		}
+		top.cardMaxWindow.cardButtons = cards.Take(5).ToArray();
+		(top.cardMaxWindow.cardSellButton = cards[5]).SetActive(false);
 		return top;
 	}
 

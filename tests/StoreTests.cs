@@ -132,4 +132,30 @@ public class StoreTests
 		collections.claimedPanel.transform.Find("Load More Panel").GetComponentInChildren<Button>().onClick.Invoke();
 		Assert.Equal(new[] { "Collection 0", "Collection 1", "Collection 2", "Collection 3", "Collection 4", "Collection 5", "Collection 6" }, Names(collections.claimedPanel));
 	}
+
+	// The store, the pack's tab, its buy button, then YES.
+	static Store_Canvas Buy(string packId, string data = null)
+	{
+		World.Start("Store", data);
+		World.Load("Store");
+		Store_Canvas store = World.Find<Store_Canvas>();
+		int tab = (int)World.Server.store.storeData.First(s => s.packId == packId).type;
+		store.OnButtonPressTab(store.tabButtons[tab]);
+		store.scrollRectPanels[tab].GetComponentsInChildren<Store_Object>().First(s => s.storeData.packId == packId).OnButtonPress();
+		store.MakePurchase();
+		World.Frames(200);
+		return store;
+	}
+
+	[Fact]
+	public void OverTheCardCapClaimingAPackOpensTheCardLimitWindow()
+	{
+		Store_Canvas store = Buy("goldCardPack_1", World.SampleWith(w => w["classes"]["player"][0]["inventorySlot"] = 12));
+		store.OnButtonPressClaim(); // REVEAL
+		store.OnButtonPressClaim(); // CLAIM
+		cardMaxWarning_Generic window = World.Find<TopBar_Canvas>().cardMaxWindow;
+		Assert.True(window.gameObject.activeInHierarchy);
+		Assert.StartsWith("You have exceeded the maximum number of cards you can own.\n Select 3 card(s) to sell.", window.titleText.text);
+		Assert.True(window.cardButtons.All(b => b.activeSelf));
+	}
 }
