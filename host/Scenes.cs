@@ -56,6 +56,7 @@ public static class Scenes
 				view.content.gameObject.AddComponent<ContentSizeFitter>();
 				store.scrollRectPanels.Add(view.gameObject);
 				store.saleImagePanels.Add(Part<Transform>(go.transform, "Sale " + i).gameObject);
+				store.saleImagePanels[i].SetActive(false); // shown for a tab with a pack on sale
 			}
 			store.costSprites = new[] { new Sprite(), new Sprite(), null }; // gold, silver; real money shows no coin
 			store.rewardSprites = new Sprite[10];
@@ -65,9 +66,16 @@ public static class Scenes
 			store.match3PowerUpPanel = windows("Match3 PowerUps");
 			store.memoryParentPanel = windows("Memory Panel");
 			store.memoryPowerUpPanel = windows("Memory PowerUps");
+			// a power-up result: its icon and its name and count, copied from a hidden one
+			store.powerUpPanel = windows("PowerUp Result");
+			foreach (GameObject result in store.powerUpPanel) {
+				Part<Text>(result.transform, "Text", typeof(Image));
+				result.SetActive(false);
+			}
 			for (int i = 0; i < store.storeCards.Length; i++)
 				store.storeCards[i] = Part<Store_Card>(store.rewardsPanels[0].transform, "Card " + i);
 			store.cardPackObject = store.goldSilverObject = store.extrasPanelObject = Resources.Load<GameObject>("Prefabs/Store/Store_Object");
+			store.cardPackObject.GetComponent<Store_Object>().featuredPanel.SetActive(false); // shown for a featured pack
 			// the purchase question, opened and closed through its cost image and its yes button
 			Transform question = Part<Transform>(go.transform, "YesNo Panel");
 			store.yesNoCostImage.transform.SetParent(question, false);

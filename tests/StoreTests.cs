@@ -158,4 +158,18 @@ public class StoreTests
 		Assert.StartsWith("You have exceeded the maximum number of cards you can own.\n Select 3 card(s) to sell.", window.titleText.text);
 		Assert.True(window.cardButtons.All(b => b.activeSelf));
 	}
+
+	[Fact]
+	public void OnlyFeaturedPacksAndTabsWithASaleAreMarked()
+	{
+		Store_Canvas store = Buy("powerUps4");
+		// the power-ups bought: three common and one elite, each shown with its count
+		Text[] results = store.match3PowerUpPanel[1].GetComponentsInChildren<Text>();
+		Assert.Equal(4, results.Sum(t => int.Parse(t.text.Split('\n')[1])));
+		Assert.True(results[0].gameObject.activeInHierarchy);
+		Assert.Equal(new[] { true, false, false, false }, store.saleImagePanels.Select(p => p.activeSelf));
+		store.OnButtonPressTab(store.tabButtons[0]);
+		Assert.Equal(new[] { "cardComboStarter_07202015", "goldCardPack_1" }, store.GetComponentsInChildren<Store_Object>(true)
+			.Where(s => s.featuredPanel.activeSelf).Select(s => s.storeData.packId).OrderBy(id => id));
+	}
 }
