@@ -44,7 +44,7 @@ public class ArenaTests
 	}
 
 	[Theory]
-	[InlineData("goldCardPack_1", 200, 4200, 3)]
+	[InlineData("goldCardPack_1", 210, 4200, 3)]
 	[InlineData("silverCardPack_1", 250, 2700, 2)]
 	public void BuyingACardPackSpendsItsPriceAndAddsItsCards(string pack, int gold, int silver, int locks)
 	{

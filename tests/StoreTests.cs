@@ -172,4 +172,12 @@ public class StoreTests
 		Assert.Equal(new[] { "cardComboStarter_07202015", "goldCardPack_1" }, store.GetComponentsInChildren<Store_Object>(true)
 			.Where(s => s.featuredPanel.activeSelf).Select(s => s.storeData.packId).OrderBy(id => id));
 	}
+
+	[Fact]
+	public void APackOnSaleAsksAndChargesItsSalePrice()
+	{
+		Store_Canvas store = Buy("goldCardPack_1");
+		Assert.Equal(new[] { "40", "Winter sale: 20% off!" }, new[] { store.yesNoCostText.text, store.yesNoMessageText.text });
+		Assert.Equal(210, Row("player", "pHexHunter").Get<int>("gold"));
+	}
 }
