@@ -180,4 +180,14 @@ public class StoreTests
 		Assert.Equal(new[] { "40", "Winter sale: 20% off!" }, new[] { store.yesNoCostText.text, store.yesNoMessageText.text });
 		Assert.Equal(210, Row("player", "pHexHunter").Get<int>("gold"));
 	}
+
+	[Fact]
+	public void EveryRealMoneyPackIsOfferedAndAnswersUnpaid()
+	{
+		Buy("silverPack5000");
+		Assert.Equal("Purchase Failed : USER_CANCELLED", World.Find<TopBar_Canvas>().MessagePanel_Text.text);
+		ParseObject row = StandInServer.Rows("purchaseHistory").Single();
+		Assert.Equal(("silverPack5000", false), (row.Get<string>("packId"), row.Get<bool>("saleSuccess")));
+		Assert.Equal(4200, Player.silver);
+	}
 }

@@ -2,6 +2,7 @@
 // service that knows the game's products and answers every purchase unpaid, unless a test marked the product paid.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 using UnityEngine;
 
@@ -28,9 +29,9 @@ public class PurchaseFailedEvent {
 }
 
 public static class Unibiller {
-	// The products the game's code names (Values.powerUpPurchasePackId's default, Store_Canvas's starter pack);
-	// a real project lists them in Unibill's inventory file. A store pack is bought through the product of its packId.
-	static readonly string[] inventory = { "goldPack202_0715", "cardComboStarter_07202015" };
+	// The inventory: every real-money pack (priceType 2) that the game's store sells, read from the server's store rows
+	// as a real project lists them in Unibill's inventory file. A store pack is bought through the product of its packId.
+	static string[] Inventory() => Parse.StandInServer.Rows("inAppStore").Where(r => r.Get<int>("priceType") == 2).Select(r => r.Get<string>("packId")).ToArray();
 
 	public static PurchasableItem[] AllPurchasableItems { get; private set; } = new PurchasableItem[0];
 	public static string[] Errors { get; } = new string[0];
@@ -41,7 +42,7 @@ public static class Unibiller {
 	public static event Action<bool> onTransactionsRestored;
 
 	public static void Initialise(object runtimeProducts) {
-		AllPurchasableItems = Array.ConvertAll(inventory, id => new PurchasableItem { Id = id, name = id, localizedTitle = id });
+		AllPurchasableItems = Array.ConvertAll(Inventory(), id => new PurchasableItem { Id = id, name = id, localizedTitle = id });
 		onBillerReady?.Invoke(UnibillState.SUCCESS);
 	}
 
