@@ -44,6 +44,12 @@ public static class Scenes
 			viewport.parent.SetParent(home.mainPanel, false);
 			home.newsFeedScrollPanel.SetParent(viewport, false);
 			home.topBarCanvas = TopBar().GetComponent<Canvas>();
+			// the carousel's card pack window: its card slots (an array that its manifest lines cannot set), the power-up icon
+			// that it copies beside itself, the power-up and lock panels, all hidden until a pack is opened
+			CardPackPanel pack = Resources.Load<GameObject>("Prefabs/Store/CardPack_Panel_new").GetComponent<CardPackPanel>();
+			pack.storeCards = pack.GetComponentsInChildren<Store_Card>(true);
+			foreach (GameObject hidden in pack.storeCards.Select(c => c.gameObject).Append(pack.powerUpObj).Append(pack.match3PowerUpPanel).Append(pack.lockPanel))
+				hidden.SetActive(false);
 		}
 		if (scene == "Store") {
 			// a tab each: its button, a scroll view whose content fits the packs, a sale badge; a window a reward screen

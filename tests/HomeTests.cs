@@ -179,7 +179,7 @@ public class HomeTests
 		Assert.Equal(StandInServer.Rows("inAppStore").Count(r => r.Get<bool>("isActive")), packs.Length);
 		StoreData gold = packs.Single(p => p.packId == "goldCardPack_1");
 		Assert.Equal((storePriceTypes.gold, 40f, true, 40f, 4), (gold.priceType, gold.price, gold.onSale, gold.salePrice, gold.saleItemValue));
-		StoreData starter = packs.Single(p => p.packId == "cardComboStarter_07202015");
+		StoreData starter = packs.Single(p => p.packId == "cardCombo_12102026");
 		Assert.Equal((storePriceTypes.realMoney, storePackType.featured, "st_goldcp", 1), (starter.priceType, starter.storeType, starter.extraCardPackId, starter.locksInCardPack));
 	}
 

@@ -169,7 +169,7 @@ public class StoreTests
 		Assert.True(results[0].gameObject.activeInHierarchy);
 		Assert.Equal(new[] { true, false, false, false }, store.saleImagePanels.Select(p => p.activeSelf));
 		store.OnButtonPressTab(store.tabButtons[0]);
-		Assert.Equal(new[] { "cardComboStarter_07202015", "goldCardPack_1" }, store.GetComponentsInChildren<Store_Object>(true)
+		Assert.Equal(new[] { "cardCombo_12102026", "goldCardPack_1" }, store.GetComponentsInChildren<Store_Object>(true)
 			.Where(s => s.featuredPanel.activeSelf).Select(s => s.storeData.packId).OrderBy(id => id));
 	}
 
@@ -189,5 +189,32 @@ public class StoreTests
 		ParseObject row = StandInServer.Rows("purchaseHistory").Single();
 		Assert.Equal(("silverPack5000", false), (row.Get<string>("packId"), row.Get<bool>("saleSuccess")));
 		Assert.Equal(4200, Player.silver);
+	}
+
+	[Fact]
+	public void APaidCarouselCardPackGivesItsCardsPowerUpsAndLock()
+	{
+		// a player created yesterday, to whom the home screen's carousel offers the starter combo; none of twelve kinds of
+		// power-ups yet, so that the random ones given are seldom the first kinds
+		World.Start("HomeScreen", World.SampleWith(w => {
+			JsonNode p = w["classes"]["player"][0];
+			p["createdAt"] = "2026-12-09T12:00:00.000Z";
+			foreach (string kind in new[] { "m3CommonPU", "m3ElitePU" })
+				p[kind] = new JsonArray(Enumerable.Range(0, 12).Select(i => (JsonNode)0).ToArray());
+		}));
+		World.Load();
+		int[] common = Player.m3CommonPowerUps.ToArray(), elite = Player.m3ElitePowerUps.ToArray();
+		StandInStore.MarkPaid("cardCombo_12102026");
+		Object.FindObjectsOfType(typeof(FeaturedCard)).Cast<FeaturedCard>().Single(c => c.featuredMeta.linkType == Values.f_specialStore).GetComponent<Button>().onClick.Invoke();
+		World.Frames(300);
+		CardPackPanel pack = World.Find<CardPackPanel>();
+		Assert.Equal(5, pack.storeCards.Count(c => c.gameObject.activeSelf));
+		Assert.Equal(15, Player.GetCardTotal());
+		Assert.Equal(("1", 3), (pack.lockPanel.GetComponentInChildren<Text>().text, Player.locks));
+		// two common and one elite power-up, each shown with its own icon
+		Sprite[] icons = Enumerable.Range(0, common.Length).Where(i => Player.m3CommonPowerUps[i] > common[i]).Select(i => Store_Canvas.PowerUpSprite(false, i, false))
+			.Concat(Enumerable.Range(0, elite.Length).Where(i => Player.m3ElitePowerUps[i] > elite[i]).Select(i => Store_Canvas.PowerUpSprite(true, i, false))).ToArray();
+		Assert.Equal(3, Player.m3CommonPowerUps.Sum() + Player.m3ElitePowerUps.Sum() - common.Sum() - elite.Sum());
+		Assert.Equal(icons.Select(s => s ?? pack.powerUpObj.GetComponent<Image>().sprite), pack.match3PowerUpPanel.GetComponentsInChildren<Image>().Select(i => i.overrideSprite));
 	}
 }

@@ -133,8 +133,8 @@ public class CardPackPanel : MonoBehaviour {
                     pu.GetComponentInChildren<Image>().overrideSprite = Store_Canvas.PowerUpSprite(false, powerUpNum, false);
                     pu.transform.SetParent(powerUpObj.transform.parent.transform);
                     pu.transform.localScale = Vector3.one;
-                    powerUpNum++;
                 }
+                powerUpNum++;
             }
 
             powerUpNum = 0;
@@ -147,8 +147,8 @@ public class CardPackPanel : MonoBehaviour {
                     pu.GetComponentInChildren<Image>().overrideSprite = Store_Canvas.PowerUpSprite(true, powerUpNum, false);
                     pu.transform.SetParent(powerUpObj.transform.parent.transform);
                     pu.transform.localScale = Vector3.one;
-                    powerUpNum++;
                 }
+                powerUpNum++;
             }
         }
     }
