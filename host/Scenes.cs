@@ -81,7 +81,9 @@ public static class Scenes
 			for (int i = 0; i < store.storeCards.Length; i++)
 				store.storeCards[i] = Part<Store_Card>(store.rewardsPanels[0].transform, "Card " + i);
 			store.cardPackObject = store.goldSilverObject = store.extrasPanelObject = Resources.Load<GameObject>("Prefabs/Store/Store_Object");
-			store.cardPackObject.GetComponent<Store_Object>().featuredPanel.SetActive(false); // shown for a featured pack
+			Store_Object pack = store.cardPackObject.GetComponent<Store_Object>();
+			pack.featuredPanel.SetActive(false); // shown for a featured pack
+			pack.buyButton.transform.Find("arrow").gameObject.SetActive(false); // the store tutorial's arrow, shown on the starter pack
 			// the purchase question, opened and closed through its cost image and its yes button
 			Transform question = Part<Transform>(go.transform, "YesNo Panel");
 			store.yesNoCostImage.transform.SetParent(question, false);

@@ -217,4 +217,33 @@ public class StoreTests
 		Assert.Equal(3, Player.m3CommonPowerUps.Sum() + Player.m3ElitePowerUps.Sum() - common.Sum() - elite.Sum());
 		Assert.Equal(icons.Select(s => s ?? pack.powerUpObj.GetComponent<Image>().sprite), pack.match3PowerUpPanel.GetComponentsInChildren<Image>().Select(i => i.overrideSprite));
 	}
+
+	[Fact]
+	public void TheStoreTutorialBuysTheStarterPackFirst()
+	{
+		// a new player told to go to the store with the 500 gold just given
+		World.Start("HomeScreen", World.SampleWith(w => {
+			w["classes"]["player"][0]["mainTutProgress"] = 5;
+			w["classes"]["player"][0]["gold"] = 500;
+		}));
+		World.Load();
+		HomeScreenManager home = World.Find<HomeScreenManager>();
+		Assert.StartsWith("500 gold has been given to you", home.genericMsgScr.mgsTextMesh.text);
+		home.ChangeToScene(Values.scn_storeScreen);
+		World.Load("Store");
+		World.Frames(30);
+		Store_Canvas store = World.Find<Store_Canvas>();
+		Assert.True(store.genericMessage.gameObject.activeInHierarchy);
+		Assert.StartsWith("Welcome to the store.", store.genericMessage.mgsTextMesh.text);
+		// the starter pack first, pointed at; the others greyed
+		Store_Object[] packs = store.scrollRectPanels[0].GetComponentsInChildren<Store_Object>();
+		Assert.Equal("cardComboStarter_07202015", packs[0].storeData.packId);
+		Assert.True(packs[0].buyButton.transform.Find("arrow").gameObject.activeInHierarchy);
+		Assert.All(packs.Skip(1), p => Assert.Equal(0.3f, p.GetComponent<CanvasGroup>().alpha));
+		packs[0].OnButtonPress();
+		store.MakePurchase();
+		World.Frames(200);
+		Assert.Equal((0, 15), (Player.gold, Player.GetCardTotal()));
+		Assert.Equal(Player.t_myCards, Row("player", "pHexHunter").Get<int>("mainTutProgress"));
+	}
 }
