@@ -198,12 +198,15 @@ public static class Scenes
 			foreach (Image card in panel.cards) {
 				card.color = new Color(1f, 1f, 1f, 0.3f);
 				card.GetComponent<CardInfo>().subMenuPanel = panel.subMenuPanel;
+				card.transform.Find("new").gameObject.SetActive(false);
+				card.transform.Find("lock").gameObject.SetActive(false);
 			}
 			panel.subMenuPanel.SetActive(false);
 			panel.subMenu = Resources.Load<GameObject>("Prefabs/CardCollections/Card SubMenu");
 			panel.buttonImage = panel.claimButton.GetComponent<Image>(); // the claim button's own image, hidden once claimed
-			// the top bar; the canvas whose background holds the battle-for-cards window
+			// the top bar; the canvas whose background holds the battle-for-cards window; the tutorial's arrow is a sprite
 			TopBar();
+			go.GetComponent<CardCollectionTutorial>().arrow.gameObject.AddComponent<SpriteRenderer>();
 			Part<Transform>(Part<Canvas>(go.transform, "Canvas").transform, "Background");
 		}
 		if (scene == "EvolveScreen" || scene == "EnhanceScreen") {

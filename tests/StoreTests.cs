@@ -246,4 +246,80 @@ public class StoreTests
 		Assert.Equal((0, 15), (Player.gold, Player.GetCardTotal()));
 		Assert.Equal(Player.t_myCards, Row("player", "pHexHunter").Get<int>("mainTutProgress"));
 	}
+
+	// A player at one of the collection tutorials (its flag unset), with Grimm's Arsenal holding the player's Healing Tincture
+	// (a potion) and missing Dragon's Breath; the tutorial's message and its OK button.
+	static CardCollectionTutorial Tutorial(string flag) => Collections(World.SampleWith(w => {
+		w["classes"]["card_collection"][1]["card1"]["objectId"] = "cQToYC91EU";
+		w["classes"]["card_collection"][1]["card3"]["objectId"] = "a_fire";
+		w["classes"]["playerCollections"] = new JsonArray();
+		w["classes"]["player"][0][flag] = false;
+		w["functions"]["getPlayerToSteal"]["chosenCard"]["objectId"] = "pc_hex_fire";
+	})).GetComponent<CardCollectionTutorial>();
+
+	static string Says(CardCollectionTutorial tut) => tut.genericMessage.gameObject.activeInHierarchy ? tut.genericMessage.mgsTextMesh.text.Replace("\n", " ") : null;
+
+	static void Ok(CardCollectionTutorial tut)
+	{
+		tut.genericMessage.closeMsgBtn.SendMessage("OnMouseDown");
+		World.Frames(30);
+	}
+
+	// The card the tutorial points at, tapped.
+	static void Tap(GameObject card)
+	{
+		card.GetComponentInChildren<CardInfo>().OpenCard();
+		World.Frames(90);
+	}
+
+	[Fact]
+	public void TheSpinnerTutorialLeadsToTheWheelForTheMissingCard()
+	{
+		CardCollectionTutorial tut = Tutorial("spinnerTutDone");
+		Assert.StartsWith("Welcome to the Card Collection!", Says(tut));
+		Ok(tut);
+		Assert.StartsWith("You can collect cards by playing quests", Says(tut));
+		Ok(tut);
+		Assert.Equal("Let's try collecting this card with some wheel spinning. Tap on this card.", Says(tut));
+		Tap(tut.grayedOutCard);
+		Assert.Equal("Tap SPIN TO COLLECT to go to the wheel spinner", Says(tut));
+		World.Find<CardCollectionSubMenu>().SpinButton();
+		World.Frames(30);
+		Assert.Equal(("WheelOfFortune", "a_fire"), (HostLoop.LoadedLevels.Last(), Player.wheelCardSelectedId));
+	}
+
+	[Fact]
+	public void TheStealingTutorialFindsAVictimAndStartsTheBattle()
+	{
+		CardCollectionTutorial tut = Tutorial("cardStealingTutDone");
+		Assert.StartsWith("You have learned spinning.", Says(tut));
+		Ok(tut);
+		Assert.Equal("Tap this card to bring up its submenu.", Says(tut));
+		Tap(tut.grayedOutCard);
+		Assert.Equal("Tap BATTLE FOR CARD to find a player to steal", Says(tut));
+		World.Find<CardCollectionSubMenu>().OpenBattleForCards();
+		World.Frames(60);
+		BattleForCardsPanel steal = World.Find<BattleForCardsPanel>();
+		Assert.Equal("Hexenbiest", steal.enemyName.text);
+		Assert.False(steal.noButton.gameObject.activeSelf);
+		steal.yesButton.onClick.Invoke();
+		World.Frames(200);
+		Assert.Equal("Battle", HostLoop.LoadedLevels.Last());
+		Assert.True(Row("player", "pHexHunter").Get<bool>("cardStealingTutDone"));
+	}
+
+	[Fact]
+	public void TheLockTutorialLocksTheOwnedPotion()
+	{
+		CardCollectionTutorial tut = Tutorial("lockTutDone");
+		Assert.StartsWith("Your potion card can be stolen by another player", Says(tut));
+		Tap(tut.ownedCard);
+		Assert.Equal("Tap on lock to protect your card from being stolen", Says(tut));
+		World.Find<GetCard>().lockButton.onClick.Invoke();
+		World.Frames(60);
+		Assert.False(tut.enabled);
+		Assert.Null(Says(tut));
+		Assert.True(Row("playerCards", "pc_tincture").Get<System.DateTime>("lockedUntil") > new System.DateTime(2026, 12, 10));
+		Assert.True(Row("player", "pHexHunter").Get<bool>("lockTutDone"));
+	}
 }
