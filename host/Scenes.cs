@@ -44,6 +44,8 @@ public static class Scenes
 			viewport.parent.SetParent(home.mainPanel, false);
 			home.newsFeedScrollPanel.SetParent(viewport, false);
 			home.topBarCanvas = TopBar().GetComponent<Canvas>();
+			UnityEngine.Object.DestroyImmediate(home.chatButton);
+			home.chatButton = Chat(home.mainPanel, home.mainPanel.gameObject).gameObject;
 			// the carousel's card pack window: its card slots (an array that its manifest lines cannot set), the power-up icon
 			// that it copies beside itself, the power-up and lock panels, all hidden until a pack is opened
 			CardPackPanel pack = Resources.Load<GameObject>("Prefabs/Store/CardPack_Panel_new").GetComponent<CardPackPanel>();
@@ -191,6 +193,7 @@ public static class Scenes
 				Part<Text>(tabs[i].transform, "Text");
 			}
 			Part<Text>(collections.limitedNotiImage.transform, "Text");
+			Part<BackButton>(go.transform, "BackButton").tag = "UI";
 			// the collection panel prefab's card slots, an array that its manifest lines cannot set; a slot's card starts faded
 			// (a missing card) and opens the panel's sub-menu panel, which waits hidden; the sub-menu is a prefab of its own
 			CollectionDetail panel = Resources.Load<GameObject>("Prefabs/CardCollections/Collection Panel").GetComponent<CollectionDetail>();
@@ -227,6 +230,7 @@ public static class Scenes
 				Faded(card.gameObject, card.selectedText);
 			evolution.evolvingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, evolution.timePanel, evolution.hour, evolution.timerText, evolution.SelectACardText);
+			go.GetComponent<EvolutionTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
 		}
 		if (scene == "EnhanceScreen") {
 			EnhancementManager enhancement = go.GetComponent<EnhancementManager>();
@@ -250,11 +254,19 @@ public static class Scenes
 			enhancement.enhanceAnimation = burning.gameObject;
 			enhancement.enhancingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, enhancement.timePanel, enhancement.hour, enhancement.timerText, enhancement.SelectACardText);
+			go.GetComponent<EnhancementTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
 		}
 		if (scene == "EpisodeSelection") {
 			// the episode button prefab, the season reset button's too
 			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
 			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
+			episodes.backBtn.gameObject.AddComponent<BackButton>();
+			// the chat button sits on its own canvas; opening the chat stops the back button and the season arrows (colliders)
+			Transform canvas = Part<Canvas>(go.transform, "Canvas").transform;
+			ChatButton chat = Chat(canvas, canvas.gameObject);
+			chat.backButton = episodes.backBtn.gameObject;
+			(chat.arrowLeft = episodes.seasonArrowLeft.gameObject).AddComponent<BoxCollider>();
+			(chat.arrowRight = episodes.seasonArrowRight.gameObject).AddComponent<BoxCollider>();
 		}
 		if (scene == "Quests") {
 			// the "Scripts" object and the top bar, found by name; the video popup's parts; the back button; a building spot a location
@@ -316,6 +328,15 @@ public static class Scenes
 		top.cardMaxWindow.cardButtons = cards.Take(5).ToArray();
 		(top.cardMaxWindow.cardSellButton = cards[5]).SetActive(false);
 		return top;
+	}
+
+	// The chat button, which opens the chat panel on the panel given; its unread badge waits hidden.
+	static ChatButton Chat(Transform parent, GameObject mainPanel)
+	{
+		ChatButton chat = Part<ChatButton>(parent, "chatButton", typeof(Button));
+		chat.chatNotification.SetActive(false);
+		chat.GetComponent<Button>().onClick.AddListener(() => chat.OpenChat(mainPanel));
+		return chat;
 	}
 
 	// A tab: a button whose image and label the code recolours.
