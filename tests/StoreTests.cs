@@ -56,7 +56,7 @@ public class StoreTests
 		World.Frames(200);
 		Assert.Equal("Battle", HostLoop.LoadedLevels.Last());
 		Assert.Equal(8, Player.bloodPoints_current);
-		Assert.True(Row("player", "pHexenbst").Get<System.DateTime>("ShieldedUntil") > new System.DateTime(2026, 12, 1));
+		Assert.True(Row("player", "pHexenbst").Get<System.DateTime>("ShieldedUntil") > new System.DateTime(2026, 12, 10));
 		Assert.Equal("pHexenbst", StandInServer.Rows("PVPHistory").Single().Get<ParseObject>("enemyId").ObjectId);
 	}
 
