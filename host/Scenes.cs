@@ -53,6 +53,8 @@ public static class Scenes
 			}
 			top.cardMaxWindow.cardButtons = cards.Take(5).ToArray();
 			(top.cardMaxWindow.cardSellButton = cards[5]).SetActive(false);
+			// the loading panel's steps
+			Part<LoadingText>(home.loadingPanel.transform, "LoadingText");
 		}
 		if (scene == "Store") {
 			// a tab each: its button, a scroll view whose content fits the packs, a sale badge; a window a reward screen

@@ -310,4 +310,29 @@ public class HomeTests
 		Assert.True(PlayerRow().Get<int>("silver") > 4200);
 		Assert.False(window.gameObject.activeSelf);
 	}
+
+
+	[Fact]
+	public void TheLoadingPanelShowsTheStepsInOrder()
+	{
+		World.Start();
+		LoadingText loading = World.Find<LoadingText>();
+		List<string> shown = new List<string>();
+		float slider = 0;
+		World.Frames(1);
+		HostLoop.RunUntil(() => {
+			if (!loading.processText.gameObject.activeInHierarchy)
+				return true;
+			if (shown.LastOrDefault() != loading.processText.text)
+				shown.Add(loading.processText.text);
+			slider = loading.slider.value;
+			return false;
+		}, 60 * 120);
+		// the steps in order, as far as the server got while the panel showed
+		string[] steps = { "Loading Config Data...", "Loading Constants...", "Loading MetaData...", "Loading Player Data...", "Loading Daily News...",
+			"Loading Facebook...", "Loading Store...", "Loading Featured Cards...", "Loading Daily Quest...", "Done Loading" };
+		Assert.Equal(steps.Take(shown.Count), shown);
+		Assert.True(shown.Count > 0 && slider > 0);
+		Assert.StartsWith("LOADING.", loading.loadingText.text);
+	}
 }
