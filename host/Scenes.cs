@@ -55,6 +55,35 @@ public static class Scenes
 			(top.cardMaxWindow.cardSellButton = cards[5]).SetActive(false);
 			// the loading panel's steps
 			Part<LoadingText>(home.loadingPanel.transform, "LoadingText");
+			// the profile (its power-up totals; the rename window, opened by its edit button), opened by the top bar's name and level
+			ProfilePanel profile = Part<ProfilePanel>(home.mainPanel, "ProfilePanel");
+			UnityEngine.Object.DestroyImmediate(profile.topBar.gameObject);
+			profile.topBar = top;
+			profile.match3Totals = Enumerable.Range(0, 7).Select(i => Part<Text>(profile.transform, "Match3 Total " + i)).ToArray();
+			profile.memTotals = Enumerable.Range(0, 4).Select(i => Part<Text>(profile.transform, "Memory Total " + i)).ToArray();
+			foreach (Component part in new Component[] { profile.nameInputField, profile.nameYesButton, profile.nameTakenObject.transform })
+				part.transform.SetParent(profile.nameObject.transform, false);
+			profile.nameTakenObject.SetActive(false);
+			profile.nameObject.SetActive(false);
+			profile.nameYesButton.onClick.AddListener(profile.OnButton_ChangeName);
+			Button edit = Part<Button>(profile.transform, "Edit Name Button");
+			edit.onClick.AddListener(profile.OnButton_EditName);
+			edit.onClick.AddListener(() => profile.nameObject.SetActive(true));
+			profile.gameObject.SetActive(false);
+			top.addXPButton.onClick.AddListener(top.OnButtonPressAddXP);
+			top.addXPButton.onClick.AddListener(() => profile.gameObject.SetActive(true));
+			top.addXPButton.onClick.AddListener(profile.init);
+			// the settings window, opened by the settings button and closed by its own
+			SettingsWindow settings = Part<SettingsWindow>(home.mainPanel, "SettingsWindow");
+			UnityEngine.Object.DestroyImmediate(settings.homeScreen.gameObject);
+			settings.homeScreen = home;
+			Button close = Part<Button>(settings.transform, "Close Button");
+			close.onClick.AddListener(settings.OnButton_Close);
+			close.onClick.AddListener(() => settings.gameObject.SetActive(false));
+			settings.gameObject.SetActive(false);
+			Button open = Part<Button>(home.mainPanel, "Settings Button");
+			open.onClick.AddListener(home.OpenSetting);
+			open.onClick.AddListener(() => settings.gameObject.SetActive(true));
 		}
 		if (scene == "Store") {
 			// a tab each: its button, a scroll view whose content fits the packs, a sale badge; a window a reward screen

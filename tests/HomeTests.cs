@@ -335,4 +335,45 @@ public class HomeTests
 		Assert.True(shown.Count > 0 && slider > 0);
 		Assert.StartsWith("LOADING.", loading.loadingText.text);
 	}
+
+	static ProfilePanel OpenProfile()
+	{
+		Home();
+		Top.addXPButton.onClick.Invoke();	// the name on the top bar
+		World.Frames(2);
+		ProfilePanel profile = World.Find<ProfilePanel>();
+		profile.transform.Find("Edit Name Button").GetComponent<Button>().onClick.Invoke();
+		return profile;
+	}
+
+	[Fact]
+	public void TappingTheNameOpensTheProfileWhereTheNameIsChanged()
+	{
+		ProfilePanel profile = OpenProfile();
+		Assert.Equal(("HexHunter", "2"), (profile.username.text, profile.lockTotal.text));
+		Assert.Equal(new[] { "1", "0", "0", "2", "1", "0", "1" }, profile.match3Totals.Select(t => t.text));
+		profile.nameInputField.text = "Grimm Reaper";
+		profile.nameYesButton.onClick.Invoke();
+		World.Frames(5);
+		Assert.Equal("Grimm Reaper", PlayerRow().Get<string>("username"));
+		Assert.Single(StandInServer.Calls, c => c.Name == "validateUsername");
+		Assert.Equal("Grimm Reaper", Top.playerNameText.text);
+		Assert.False(profile.nameObject.activeInHierarchy);
+	}
+
+	[Theory]
+	[InlineData("Hex!Slayer")]
+	[InlineData("   ")]
+	public void AnEmptyOrForbiddenNameIsRefusedWithoutACall(string name)
+	{
+		ProfilePanel profile = OpenProfile();
+		profile.nameInputField.text = "";
+		Assert.False(profile.nameYesButton.interactable);
+		profile.nameInputField.text = name;
+		profile.nameYesButton.onClick.Invoke();
+		World.Frames(5);
+		Assert.True(profile.nameTakenObject.activeInHierarchy);
+		Assert.DoesNotContain(StandInServer.Calls, c => c.Name == "validateUsername");
+		Assert.Equal("HexHunter", PlayerRow().Get<string>("username"));
+	}
 }
