@@ -376,4 +376,18 @@ public class HomeTests
 		Assert.DoesNotContain(StandInServer.Calls, c => c.Name == "validateUsername");
 		Assert.Equal("HexHunter", PlayerRow().Get<string>("username"));
 	}
+
+	[Fact]
+	public void TheSettingsButtonOpensSettingsWhoseVolumeHoldsOnClose()
+	{
+		HomeScreenManager home = Home();
+		home.mainPanel.Find("Settings Button").GetComponent<Button>().onClick.Invoke();
+		World.Frames(2);
+		SettingsWindow settings = World.Find<SettingsWindow>();
+		settings.soundSlider.value = 0.3f;
+		settings.OnSlider_AdjustSound();	// the slider's drag
+		settings.transform.Find("Close Button").GetComponent<Button>().onClick.Invoke();
+		Assert.False(settings.gameObject.activeInHierarchy);
+		Assert.Equal(0.3f, GameObject.Find("soundObj").GetComponent<AudioSource>().volume);
+	}
 }

@@ -132,12 +132,12 @@ public class SettingsWindow : MonoBehaviour
 
     public void OnButton_Close()
     {
+        PlayerPrefs.SetFloat("soundSaved", soundSlider.value);
+        PlayerPrefs.SetFloat("musicSaved", musicSlider.value);
         if (sound)
         {
             sound.GetComponent<GameSound>().PlayButtonSound();
         }
-        PlayerPrefs.SetFloat("soundSaved", soundSlider.value);
-        PlayerPrefs.SetFloat("musicSaved", musicSlider.value);
     }
 
     public void OnButton_Support()
