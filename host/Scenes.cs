@@ -53,8 +53,9 @@ public static class Scenes
 			}
 			top.cardMaxWindow.cardButtons = cards.Take(5).ToArray();
 			(top.cardMaxWindow.cardSellButton = cards[5]).SetActive(false);
-			// the loading panel's steps
+			// the loading panel's steps; the daily reward button
 			Part<LoadingText>(home.loadingPanel.transform, "LoadingText");
+			home.dailyRewardButton.onClick.AddListener(home.ReceiveDailyReward);
 			// the profile (its power-up totals; the rename window, opened by its edit button), opened by the top bar's name and level
 			ProfilePanel profile = Part<ProfilePanel>(home.mainPanel, "ProfilePanel");
 			UnityEngine.Object.DestroyImmediate(profile.topBar.gameObject);

@@ -390,4 +390,19 @@ public class HomeTests
 		Assert.False(settings.gameObject.activeInHierarchy);
 		Assert.Equal(0.3f, GameObject.Find("soundObj").GetComponent<AudioSource>().volume);
 	}
+
+	[Fact]
+	public void TheDailyRewardButtonGivesOneDayAndTheTopBarShowsItAfterNext()
+	{
+		Home().dailyRewardButton.onClick.Invoke();
+		World.Frames(600);
+		ParseObject row = PlayerRow();
+		Assert.Equal((3, 250 + 30, 4200 + 300), (row.Get<int>("consDailyReceived"), row.Get<int>("gold"), row.Get<int>("silver")));
+		RewardsNextButton next = World.Find<RewardsNextButton>();
+		next.SendMessage("OnMouseUp");
+		World.Find<ConfirmationManager>().closeButton.onClick.Invoke();	// "Enjoying Grimm? Please rate us!"
+		next.SendMessage("OnMouseUp");
+		World.Frames(30);
+		Assert.Equal(("280", "4500"), (Top.goldText.text, Top.silverText.text));
+	}
 }

@@ -1192,6 +1192,7 @@ public class HomeScreenManager : MonoBehaviour {
 
 		int gold = DailyRewardGiven("gold");
 		int silver = DailyRewardGiven("silver");
+		player.consDailyReceived += 1;
 		if (player.consDailyReceived >= 5) {
 			player.consDailyReceived = 0;
 		}
@@ -1217,9 +1218,7 @@ public class HomeScreenManager : MonoBehaviour {
 		int timesPassed = (int)totalSeconds / (int)secondsInDay;
 
 		// Give consecutive if yesterday was the last time the user claimed reward i.e. didn't skip a day
-		if (timesPassed <= 1) {
-			player.consDailyReceived += 1;
-		} else if (timesPassed > 1) {
+		if (timesPassed > 1) {
 			player.consDailyReceived = 0;
 		}
 

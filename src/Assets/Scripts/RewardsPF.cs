@@ -208,6 +208,9 @@ public class RewardsPF : MonoBehaviour {
 		if (topBar) {
 			topBar.rewardsUp = false;
 			topBar.blocker.SetActive(false);
+			topBar.ChangeSilver();
+			topBar.ChangeGold();
+			topBar.ChangeXP();
 		}
 		Destroy(gameObject);
 	}
