@@ -405,4 +405,15 @@ public class HomeTests
 		World.Frames(30);
 		Assert.Equal(("280", "4500"), (Top.goldText.text, Top.silverText.text));
 	}
+
+	[Fact]
+	public void TwoLevelsAtOnceGiveEachLevelsRewardsAndTheBarShowsTheLevel()
+	{
+		HomeScreenManager home = Home();
+		home.CreateRewardWindow(0, 0, (int)System.Math.Ceiling(Player.getXpFromLevel(7)) - Player.xp, true, null);
+		World.Frames(600);
+		ParseObject row = PlayerRow();
+		Assert.Equal((8, 250 + 15, 4200 + 600), (row.Get<int>("level"), row.Get<int>("gold"), row.Get<int>("silver")));	// level 7's; level 8 has none
+		Assert.Equal("lvl 8", Top.levelText.text);
+	}
 }

@@ -52,8 +52,9 @@ public class RewardsPF : MonoBehaviour {
 
 		player.silver += silver;
 		player.gold += gold;
+		int oldLevel = player.level;
 		if (player.addXPAndCheckLevelup(xp)) {
-			GiveLevelUpIncentives();
+			GiveLevelUpIncentives(oldLevel);
 		}
 		if (!string.IsNullOrEmpty(rewardCardId)) {
 			CreateRewardCard(rewardCardId);
@@ -62,21 +63,24 @@ public class RewardsPF : MonoBehaviour {
 		SetState(s_drop);
 	}
 
-	void GiveLevelUpIncentives () {
+	void GiveLevelUpIncentives (int oldLevel) {
 		levelUpCards = new List<int> { Values.lU_gold };
 		if (player.CheckNewCollections()) {
 			levelUpCards.Add(Values.lU_newCollection);
 		}
 		LeveledUpIncentiveMeta incentive = null;
-		if (Values.levelUpIncentives != null) {
-			Values.levelUpIncentives.TryGetValue(player.level, out incentive);
-		}
-		if (incentive != null) {
-			levelUpGold = incentive.levelUpGold;
-			player.gold += levelUpGold;
-			player.silver += incentive.levelUpSilver;
-			if (incentive.unlockEvolve) levelUpCards.Add(Values.lU_evolve);
-			if (incentive.unlockEnhance) levelUpCards.Add(Values.lU_enhance);
+		for (int level = oldLevel + 1; level <= player.level; level++) {
+			incentive = null;
+			if (Values.levelUpIncentives != null) {
+				Values.levelUpIncentives.TryGetValue(level, out incentive);
+			}
+			if (incentive != null) {
+				levelUpGold += incentive.levelUpGold;
+				player.gold += incentive.levelUpGold;
+				player.silver += incentive.levelUpSilver;
+				if (incentive.unlockEvolve) levelUpCards.Add(Values.lU_evolve);
+				if (incentive.unlockEnhance) levelUpCards.Add(Values.lU_enhance);
+			}
 		}
 		if (incentive == null || !incentive.doNotRefill) {
 			player.energy_current = player.energy_max;

@@ -702,6 +702,7 @@ public class TopBar_Canvas : MonoBehaviour
             text.transform.localScale = new Vector2(size, size);
             size -= 0.1f;
         }
+        text.text = label;
         isAnimating = false;
     }
 
