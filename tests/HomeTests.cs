@@ -416,4 +416,16 @@ public class HomeTests
 		Assert.Equal((8, 250 + 15, 4200 + 600), (row.Get<int>("level"), row.Get<int>("gold"), row.Get<int>("silver")));	// level 7's; level 8 has none
 		Assert.Equal("lvl 8", Top.levelText.text);
 	}
+
+	[Fact]
+	public void AFailedMetadataAnswerIsAskedAgain()
+	{
+		World.Start(data: World.SampleWith(r => r["functions"].AsObject().Remove("getAllMetadata")));
+		Assert.True(HostLoop.RunUntil(() => StandInServer.Calls.Any(c => c.Name == "getAllMetadata"), 600));
+		World.Frames(5);
+		StandInServer.Load();	// the server is back
+		World.Load();
+		Assert.True(World.Server.allStartupDataLoaded);
+		Assert.Equal(2, StandInServer.Calls.Count(c => c.Name == "getAllMetadata"));
+	}
 }

@@ -1589,6 +1589,7 @@ public class ServerData: MonoBehaviour,IChatClientListener {
         addCloudGlobalParameters(parameters);
 
         Debug.Log("load all metadata (cloud) ...");
+        cloudMetaServerReturn = false;
 
         try{
             Debug.Log("Trying Cloud_loadAllMetaData");
