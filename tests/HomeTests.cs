@@ -311,7 +311,6 @@ public class HomeTests
 		Assert.False(window.gameObject.activeSelf);
 	}
 
-
 	[Fact]
 	public void TheLoadingPanelShowsTheStepsInOrder()
 	{
@@ -427,5 +426,13 @@ public class HomeTests
 		World.Load();
 		Assert.True(World.Server.allStartupDataLoaded);
 		Assert.Equal(2, StandInServer.Calls.Count(c => c.Name == "getAllMetadata"));
+	}
+
+	[Fact]
+	public void TheFeaturedStoreCardOpensTheStore()
+	{
+		Home().featuredCardMainPanel.GetComponentsInChildren<FeaturedCard>().First(c => c.featuredType == Values.f_store).GetComponent<Button>().onClick.Invoke();
+		World.Frames(5);
+		Assert.Equal("Store", HostLoop.LoadedLevels.Last());
 	}
 }
