@@ -74,10 +74,11 @@ public static class Scenes
 			top.addXPButton.onClick.AddListener(top.OnButtonPressAddXP);
 			top.addXPButton.onClick.AddListener(() => profile.gameObject.SetActive(true));
 			top.addXPButton.onClick.AddListener(profile.init);
-			// the settings window, opened by the settings button and closed by its own
+			// the settings window, opened by the settings button and closed by its own; its tutorial reset button
 			SettingsWindow settings = Part<SettingsWindow>(home.mainPanel, "SettingsWindow");
 			UnityEngine.Object.DestroyImmediate(settings.homeScreen.gameObject);
 			settings.homeScreen = home;
+			Part<Button>(settings.transform, "Reset Tutorial Button").onClick.AddListener(settings.OnButton_ResetTutorial);
 			Button close = Part<Button>(settings.transform, "Close Button");
 			close.onClick.AddListener(settings.OnButton_Close);
 			close.onClick.AddListener(() => settings.gameObject.SetActive(false));

@@ -376,18 +376,33 @@ public class HomeTests
 		Assert.Equal("HexHunter", PlayerRow().Get<string>("username"));
 	}
 
+	static SettingsWindow OpenSettings(HomeScreenManager home)
+	{
+		home.mainPanel.Find("Settings Button").GetComponent<Button>().onClick.Invoke();
+		World.Frames(2);
+		return World.Find<SettingsWindow>();
+	}
+
 	[Fact]
 	public void TheSettingsButtonOpensSettingsWhoseVolumeHoldsOnClose()
 	{
-		HomeScreenManager home = Home();
-		home.mainPanel.Find("Settings Button").GetComponent<Button>().onClick.Invoke();
-		World.Frames(2);
-		SettingsWindow settings = World.Find<SettingsWindow>();
+		SettingsWindow settings = OpenSettings(Home());
 		settings.soundSlider.value = 0.3f;
 		settings.OnSlider_AdjustSound();	// the slider's drag
 		settings.transform.Find("Close Button").GetComponent<Button>().onClick.Invoke();
 		Assert.False(settings.gameObject.activeInHierarchy);
 		Assert.Equal(0.3f, GameObject.Find("soundObj").GetComponent<AudioSource>().volume);
+	}
+
+	[Fact]
+	public void ResettingTheTutorialsStartsTheFirstOneOnTheHomeScreen()
+	{
+		HomeScreenManager home = Home();
+		OpenSettings(home).transform.Find("Reset Tutorial Button").GetComponent<Button>().onClick.Invoke();
+		World.Frames(5);
+		Assert.Equal(Player.t_mainMenu, Player.getTutorialState());
+		Assert.True(home.genericMsgScr.gameObject.activeInHierarchy);
+		Assert.Contains("welcome to", home.genericMsgScr.mgsTextMesh.text);
 	}
 
 	[Fact]
