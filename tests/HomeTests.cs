@@ -333,6 +333,7 @@ public class HomeTests
 		Assert.Equal(steps.Take(shown.Count), shown);
 		Assert.True(shown.Count > 0 && slider > 0);
 		Assert.StartsWith("LOADING.", loading.loadingText.text);
+		World.Load();
 	}
 
 	static ProfilePanel OpenProfile()
