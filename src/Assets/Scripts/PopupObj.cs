@@ -108,8 +108,6 @@ public class PopupObj : MonoBehaviour {
 			cm.loadImageToSprite( rewardsImgs[i], null );
 		}
 
-		// tell the popup to hide itself after it's done positioning itself
-		gameObject.SetActive(false);
 	}
 
 	public void init( BuildingObj activeBlding, LocationMeta locationData, Quests quest, int curPageIdx) {
