@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -86,22 +87,40 @@ namespace Parse {
 			return new ParseException(ParseException.ErrorCode.ObjectNotFound, "Object not found.");
 		}
 
-		// Runs a call's work off the frame, under the store's lock, counted as work in flight until its result is set.
+		// Runs a call's work off the frame, under the store's lock, from the next frame's start (the game hangs its ContinueWith
+		// callbacks on the task first), counted as work in flight until its result is set and those callbacks have run.
 		internal static Task<T> Run<T>(Func<T> work) {
-			HostLoop.BeginWork();
 			TaskCompletionSource<T> done = new TaskCompletionSource<T>();
-			Task.Run(() => {
+			HostLoop.BeginWork(() => Task.Run(() => {
 				try {
-					T result;
-					lock (Gate) result = work();
-					done.SetResult(result);
-				} catch (Exception e) {
-					done.SetException(e);
+					T result = default(T);
+					Exception error = null;
+					try {
+						lock (Gate) result = work();
+					} catch (Exception e) {
+						error = e;
+					}
+					Task[] callbacks = Callbacks(done.Task);
+					if (error == null)
+						done.SetResult(result);
+					else
+						done.SetException(error);
+					Task.WaitAll(callbacks, 10000);
+				} catch (AggregateException) {
 				} finally {
 					HostLoop.EndWork();
 				}
-			});
+			}));
 			return done.Task;
+		}
+
+		// The tasks of the continuations hung on a task (ContinueWith keeps them in the task's m_continuationObject).
+		static Task[] Callbacks(Task task) {
+			BindingFlags inner = BindingFlags.NonPublic | BindingFlags.Instance;
+			object hung = typeof(Task).GetField("m_continuationObject", inner).GetValue(task);
+			IEnumerable items = hung as IList ?? new[] { hung };
+			lock (items)
+				return items.Cast<object>().Select(c => c?.GetType().GetField("m_task", inner)?.GetValue(c) as Task).Where(t => t != null).ToArray();
 		}
 
 		internal static bool Same(object a, object b) {

@@ -16,6 +16,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> routines = new List<Coroutine>();
 		static readonly List<(Object obj, double at)> doomed = new List<(Object, double)>();
 		static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
+		static readonly List<Action> starts = new List<Action>();
 		static int work;
 		internal static string pendingLevel;
 
@@ -25,6 +26,13 @@ namespace UnityEngine
 		public static bool QuitRequested;
 
 		public static void BeginWork() => Interlocked.Increment(ref work);
+		// Work that starts between frames, once the game has hung its callbacks on it; in flight until it calls EndWork.
+		public static void BeginWork(Action start)
+		{
+			BeginWork();
+			lock (sync)
+				starts.Add(start);
+		}
 		public static void EndWork() => Interlocked.Decrement(ref work);
 		public static void PressKey(KeyCode key)
 		{
@@ -46,9 +54,7 @@ namespace UnityEngine
 		public static void RunFrame()
 		{
 			// Game time must not run ahead of work in flight (the Parse stand-in's tasks and their callbacks, downloads).
-			var clock = Stopwatch.StartNew();
-			while ((Volatile.Read(ref work) > 0 || ThreadPool.PendingWorkItemCount > 0) && clock.ElapsedMilliseconds < 10000)
-				Thread.Sleep(1);
+			Settle();
 			lock (sync) {
 				Input.keysDown.UnionWith(pressed);
 				pressed.Clear();
@@ -81,6 +87,24 @@ namespace UnityEngine
 			if (Interlocked.Exchange(ref pendingLevel, null) is string level)
 				Load(level);
 			Input.keysDown.Clear();
+		}
+
+		// Starts the work begun since the last frame, then waits until no work is in flight.
+		static void Settle()
+		{
+			var clock = Stopwatch.StartNew();
+			while (true) {
+				Action[] begun;
+				lock (sync) {
+					begun = starts.ToArray();
+					starts.Clear();
+				}
+				foreach (var start in begun)
+					start();
+				if ((Volatile.Read(ref work) == 0 && ThreadPool.PendingWorkItemCount == 0) || clock.ElapsedMilliseconds >= 10000)
+					return;
+				Thread.Sleep(1);
+			}
 		}
 
 		static bool Runs(MonoBehaviour m) => m && m.enabled && m.gameObject.activeInHierarchy;
@@ -133,6 +157,7 @@ namespace UnityEngine
 		// Destroys every object (running only OnDisable and OnDestroy) and clears time, timers, the level and the keys.
 		public static void Reset()
 		{
+			Settle(); // a new process has no work in flight from the last
 			foreach (var g in Objects())
 				if (g && !g.transform.parent)
 					g.Kill();
