@@ -285,4 +285,31 @@ public class CardTests
 		Assert.Equal(new[] { cards[0].cardData }, enhancement.chosenCards);
 		Assert.Equal("This card is already at the maximum level for its stage.", World.Find<ConfirmationManager>().mainMessage.text);
 	}
+
+	static GetCard Detail => GameObject.Find("CardDetailCanvas").GetComponent<GetCard>();
+
+	[Fact]
+	public void LockingACardProtectsIt()
+	{
+		DeckBuilder deck = Deck();
+		World.Find<TabSelecting>().AbilitesTab();
+		Tap(Card(deck.abilitiesPanel, "pc_frosthex"));
+		Detail.lockButton.onClick.Invoke();
+		World.Frames(10);
+		Assert.Equal("This card is now protected", World.Find<ConfirmationManager>().mainMessage.text);
+		Assert.Equal("locked", Detail.lockButton.GetComponentInChildren<Text>().text);
+		Assert.Equal(1, Row("player", "pHexHunter").Get<int>("locks"));
+		Assert.True(Row("playerCards", "pc_frosthex").Get<System.DateTime>("lockedUntil") > ServerData.Instance.GetCurrentServerTime());
+	}
+
+	[Fact]
+	public void ALockedCardShowsItsLock()
+	{
+		DeckBuilder deck = Deck(Sample("playerCards", "pc_frosthex", c => c["lockedUntil"]["iso"] = "2027-01-10T10:00:00.000Z"));
+		World.Find<TabSelecting>().AbilitesTab();
+		Tap(Card(deck.abilitiesPanel, "pc_frosthex"));
+		Assert.Equal("Locked", Detail.lockButton.GetComponentInChildren<Text>().text);
+		Assert.False(Detail.lockButton.interactable);
+		Assert.Equal("Type: Potion", Detail.cardType.text);
+	}
 }
