@@ -203,7 +203,7 @@ public static class Scenes
 			EvolveCardInfo template = Part<EvolveCardInfo>(shelf, "eCard");
 			evolution.eCard = template.gameObject;
 			foreach (EvolveCardInfo card in new[] { evolution.evolveCardInfo, evolution.evolvingCardInfo, template })
-				Faded(card.gameObject, card.selectedText);
+				Faded(card.gameObject, card.selectedText, card.attackText, card.defenseText);
 			evolution.evolvingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, evolution.timePanel, evolution.hour, evolution.timerText, evolution.SelectACardText);
 		}
@@ -307,11 +307,17 @@ public static class Scenes
 		return tab;
 	}
 
-	// A card of the evolve and enhance screens: an image that fades in a layout, a label ("IN DECK") that it shows.
-	static void Faded(GameObject card, GameObject label)
+	// A card of the evolve and enhance screens: an image that fades in a layout, a label ("IN DECK") that it shows,
+	// its attack and health texts each on a badge of its own, which the code hides for potions and weapons.
+	static void Faded(GameObject card, GameObject label, params Text[] badges)
 	{
 		card.AddComponent<Image>().gameObject.AddComponent<CanvasGroup>().gameObject.AddComponent<LayoutElement>();
 		label.AddComponent<Text>();
+		foreach (Text text in badges) {
+			Image badge = Part<Image>(card.transform, text.name + " Badge");
+			badge.transform.SetSiblingIndex(text.transform.GetSiblingIndex());
+			text.transform.SetParent(badge.transform, false);
+		}
 	}
 
 	// The evolve and enhance timers: the code hides a timer's panel, the countdown's or the speed-up's own; a card's

@@ -312,4 +312,28 @@ public class CardTests
 		Assert.False(Detail.lockButton.interactable);
 		Assert.Equal("Type: Potion", Detail.cardType.text);
 	}
+
+	// The sample world with a second card like that one, out of the deck.
+	static string Twin(string id) => World.SampleWith(w => {
+		JsonArray cards = w["classes"]["playerCards"].AsArray();
+		JsonNode twin = cards.First(r => (string)r["objectId"] == id).DeepClone();
+		twin["objectId"] = id + "2";
+		twin["inDeck"] = false;
+		cards.Add(twin);
+		w["functions"]["loadUserData"]["card_instances"].AsArray().Add(JsonNode.Parse("{\"__type\":\"Pointer\",\"className\":\"playerCards\",\"objectId\":\"" + id + "2\"}"));
+	});
+
+	[Theory]
+	[InlineData("pc_frosthex")] // a potion
+	[InlineData("pc_crossbow")] // a weapon
+	public void EvolvingAPotionOrAWeaponMergesItsTwin(string id)
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", id, Twin(id));
+		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		evolution.ShowEvolveConfirmation();
+		Confirm();
+		Assert.Equal(2, Row("playerCards", id).Get<int>("stage"));
+		Assert.Null(Row("playerCards", id + "2"));
+		Assert.True(evolution.evolvingCardInfo.transform.parent.gameObject.activeInHierarchy);
+	}
 }
