@@ -336,4 +336,12 @@ public class CardTests
 		Assert.Null(Row("playerCards", id + "2"));
 		Assert.True(evolution.evolvingCardInfo.transform.parent.gameObject.activeInHierarchy);
 	}
+
+	[Fact]
+	public void AnAbilityPastTheSymbolsShowsTheLastSymbol()
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_frosthex", Sample("cards", "a_freeze", c => c["abilityType"] = 15));
+		Assert.EndsWith("(Unknown)", evolution.cardNameText.text);
+		Assert.Equal("abRemoveCard", evolution.evolvingCardInfo.symbolImage.sprite.name);
+	}
 }

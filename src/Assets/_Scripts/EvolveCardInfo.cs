@@ -391,9 +391,9 @@ public class EvolveCardInfo : MonoBehaviour, IPointerDownHandler, IEventSystemHa
         if (img != null)
         {
             img.gameObject.SetActive(true);
-            if (abilitiesType < 0 || abilitiesType > Values.totalAbilities )
+            if (abilitiesType < 0 || abilitiesType >= Values.abilitiesSymbols.Length )
             {
-                abilitiesType = Values.totalAbilities;
+                abilitiesType = Values.abilitiesSymbols.Length - 1;
             }
             img.sprite = Resources.Load<Sprite>("Sprites/Abilities/" + Values.abilitiesSymbols[abilitiesType]);
         }
