@@ -169,6 +169,38 @@ public static class Scenes
 			tabs.characterPanels = panels[0];
 			tabs.abilitiesPanels = panels[1];
 			tabs.artifactsPanels = panels[2];
+			// the card evolution button, found by name, lights when an evolution is done; a tap stops it and opens the evolution view
+			CheckCardEvolution evolveButton = Part<CheckCardEvolution>(go.transform, "Card Evolution Button", typeof(Image), typeof(Button));
+			evolve.evolveButtonRect = (RectTransform)evolveButton.transform;
+			evolveButton.GetComponent<Button>().onClick.AddListener(evolveButton.StopPopping);
+			evolveButton.GetComponent<Button>().onClick.AddListener(evolve.GoToCardEvolution);
+			evolve.buttonName.transform.SetParent(evolveButton.transform, false);
+			evolve.buttonName.text = "EVOLVE";
+			// the evolution and enhancement views switch the scroll views' masks on and show panels of their own in them, hidden till then
+			EnhanceStatusDisplay enhance = go.GetComponent<EnhanceStatusDisplay>();
+			foreach (ScrollRect view in new[] { tabs.topScrollPanel, tabs.botScrollPanel })
+				view.gameObject.AddComponent<Mask>();
+			evolve.evolveDeckPanel.name = "Evolving Deck Panel";
+			foreach (GameObject panel in new[] { evolve.evolveDeckPanel, evolve.evolveCardPanel, enhance.enhancingDeckPanel }) {
+				panel.transform.SetParent((panel == evolve.evolveCardPanel ? evolve.cardPanel : evolve.deckPanel).transform, false);
+				panel.SetActive(false);
+			}
+			// an evolving card is a copy of a card kept on an inactive shelf, its countdown on the card's "evolving" label
+			Transform shelf = Part<Transform>(go.transform, "Shelf");
+			shelf.gameObject.SetActive(false);
+			(evolve.evolveInfoPanel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DeckBuilder/cardUI"))).transform.SetParent(shelf, false);
+			EvolvableCardInfo evolving = evolve.evolveInfoPanel.AddComponent<EvolvableCardInfo>();
+			evolving.hourText = evolve.evolveInfoPanel.transform.Find("Evolving Text Panel/Text").GetComponent<Text>();
+			evolving.evolvedTextPanel = evolve.evolveInfoPanel.transform.Find("Evolved Text Panel").gameObject;
+			// the enhancement view gathers the deck's characters and abilities into the inventory's panels
+			enhance.deckPanel = evolve.deckPanel;
+			enhance.characterDeckPanel = deck.characterDeckPanel.gameObject;
+			enhance.abilitiesDeckPanel = deck.abilitiesDeckPanel.gameObject;
+			enhance.characterCardPanel = deck.characterPanel.gameObject;
+			enhance.abilitiesCardPanel = deck.abilitiesPanel.gameObject;
+			enhance.topPanelScrollRect = tabs.topScrollPanel;
+			enhance.botPanelScrollRect = tabs.botScrollPanel;
+			(enhance.buttonName = Part<Text>(enhance.enhanceStatusButton.transform, "Text")).text = "enhance";
 			TopBar();
 			Part<BackButton>(go.transform, "BackButton").tag = "UI";
 		}

@@ -344,4 +344,55 @@ public class CardTests
 		Assert.EndsWith("(Unknown)", evolution.cardNameText.text);
 		Assert.Equal("abRemoveCard", evolution.evolvingCardInfo.symbolImage.sprite.name);
 	}
+
+	[Fact]
+	public void TheEvolutionButtonLightsWhenAnEvolutionIsDone()
+	{
+		Deck(Sample("playerCards", "pc_kanabo", c => c["evolveDate"]["iso"] = "2026-12-01T09:00:00.000Z"));
+		Button button = GameObject.Find("Card Evolution Button").GetComponent<Button>();
+		World.Frames(30);
+		Assert.True(button.GetComponent<Image>().color.g < 1f);
+		button.onClick.Invoke();
+		World.Frames(30);
+		Assert.False(DeckBuilder.isDoneEvolving);
+		Assert.Equal("MY DECK", World.Find<CardEvolutionDisplay>().buttonName.text);
+	}
+
+	static HomeScreenManager Home()
+	{
+		World.Start();
+		World.Load();
+		return World.Find<HomeScreenManager>();
+	}
+
+	[Fact]
+	public void TheEvolvingCardsNewsOpensTheEvolutionView()
+	{
+		HomeScreenManager home = Home();
+		home.newsFeedScrollPanel.GetComponentsInChildren<NewsFeedManager>().First(n => n.newsFeedText.text.Contains("Kanabo")).OnPointerUp(null);
+		World.Load("DeckBuilder");
+		CardEvolutionDisplay evolve = World.Find<CardEvolutionDisplay>();
+		Assert.Equal("MY EVOLVING CARDS", evolve.upperText.text);
+		Assert.Equal("MY DECK", evolve.buttonName.text);
+		Assert.True(evolve.evolveDeckPanel.activeInHierarchy);
+		Assert.Equal(new[] { "pc_kanabo" }, evolve.evolveDeckPanel.GetComponentsInChildren<EvolvableCardInfo>().Select(c => c.cardData.cardDataObjectId));
+		Assert.Equal(new[] { "pc_monroe", "pc_monroe2" }, evolve.evolveCardPanel.GetComponentsInChildren<EvolvableCardInfo>().Select(c => c.cardData.cardDataObjectId).OrderBy(id => id));
+	}
+
+	[Fact]
+	public void TheEnhancementViewShowsTheEnhancingAndEnhanceableCards()
+	{
+		World.Start(data: Sample("playerCards", "pc_rosalee", c => c["enhanceDate"] = JsonNode.Parse("{\"__type\":\"Date\",\"iso\":\"2026-12-10T11:30:00.000Z\"}")));
+		World.Load();
+		HomeScreenManager.LoadEnhance();
+		World.Load("DeckBuilder");
+		EnhanceStatusDisplay enhance = World.Find<EnhanceStatusDisplay>();
+		Assert.Equal("Enhancing Cards", enhance.myDeckText.text);
+		Assert.Equal("My Deck", enhance.buttonName.text);
+		Assert.True(enhance.enhancingDeckPanel.activeInHierarchy);
+		EnhanceableCardInfo rosalee = enhance.enhancingDeckPanel.GetComponentsInChildren<EnhanceableCardInfo>().Single();
+		Assert.Equal("pc_rosalee", rosalee.cardData.cardDataObjectId);
+		Assert.True(rosalee.enhanceTextPanel.activeInHierarchy); // enhancing takes no time: its countdown is done
+		Assert.Contains("pc_monroe", enhance.characterCardPanel.GetComponentsInChildren<EnhanceableCardInfo>().Select(c => c.cardData.cardDataObjectId));
+	}
 }

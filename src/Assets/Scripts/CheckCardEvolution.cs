@@ -58,7 +58,7 @@ public class CheckCardEvolution : MonoBehaviour {
 	IEnumerator Notification()
 	{
 		Color orgCol = buttonImage.color;
-		while (isDoneEvolving || isDoneEnhancing){
+		while (DeckBuilder.isDoneEvolving || DeckBuilder.isDoneEnhancing){
 			while (buttonImage.color.g != Color.red.g)
 			{
 				buttonImage.color = new Color(Mathf.MoveTowards(buttonImage.color.r, 255, Time.deltaTime), Mathf.MoveTowards(buttonImage.color.g, 0, Time.deltaTime), Mathf.MoveTowards(buttonImage.color.b, 0, Time.deltaTime));
