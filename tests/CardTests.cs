@@ -67,6 +67,7 @@ public class CardTests
 		Assert.Equal(deck.characterDeckPanel, hank.transform.parent);
 		Assert.True(Player.myDeck.Cards.ContainsKey("pc_hank"));
 		Assert.True(Row("playerCards", "pc_hank").Get<bool>("inDeck"));
+		Assert.Equal(10, Row("playerCards", "pc_hank").Get<int>("rarity"));
 		Assert.Equal(Player.myDeck.Cards.Values.Sum(c => c.attack + c.defense), Row("player", "pHexHunter").Get<int>("DeckPower"));
 		Drag(hank, deck.characterPanel);
 		Assert.True(Player.myCards.Cards.ContainsKey("pc_hank"));

@@ -84,6 +84,9 @@ public class CardData {
 		if (p.ContainsKey("defense"))
 			defense = p.Get<int>("defense");
 
+		if (p.ContainsKey("rarity"))
+			rarity = p.Get<int>("rarity");
+
 		cardDataObjectId = p.ObjectId;
 
         if (p.ContainsKey("cardsId")) {
