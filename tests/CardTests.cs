@@ -314,14 +314,17 @@ public class CardTests
 		Assert.Equal("Type: Potion", Detail.cardType.text);
 	}
 
-	// The sample world with a second card like that one, out of the deck.
-	static string Twin(string id) => World.SampleWith(w => {
+	// The sample world with a second card like each of those, out of the deck, and the player's inventory slots.
+	static string Twins(int slots, params string[] ids) => World.SampleWith(w => {
 		JsonArray cards = w["classes"]["playerCards"].AsArray();
-		JsonNode twin = cards.First(r => (string)r["objectId"] == id).DeepClone();
-		twin["objectId"] = id + "2";
-		twin["inDeck"] = false;
-		cards.Add(twin);
-		w["functions"]["loadUserData"]["card_instances"].AsArray().Add(JsonNode.Parse("{\"__type\":\"Pointer\",\"className\":\"playerCards\",\"objectId\":\"" + id + "2\"}"));
+		foreach (string id in ids) {
+			JsonNode twin = cards.First(r => (string)r["objectId"] == id).DeepClone();
+			twin["objectId"] = id + "2";
+			twin["inDeck"] = false;
+			cards.Add(twin);
+			w["functions"]["loadUserData"]["card_instances"].AsArray().Add(JsonNode.Parse("{\"__type\":\"Pointer\",\"className\":\"playerCards\",\"objectId\":\"" + id + "2\"}"));
+		}
+		w["classes"]["player"][0]["inventorySlot"] = slots;
 	});
 
 	[Theory]
@@ -329,7 +332,7 @@ public class CardTests
 	[InlineData("pc_crossbow")] // a weapon
 	public void EvolvingAPotionOrAWeaponMergesItsTwin(string id)
 	{
-		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", id, Twin(id));
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", id, Twins(55, id));
 		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
 		evolution.ShowEvolveConfirmation();
 		Confirm();
@@ -359,9 +362,9 @@ public class CardTests
 		Assert.Equal("MY DECK", World.Find<CardEvolutionDisplay>().buttonName.text);
 	}
 
-	static HomeScreenManager Home()
+	static HomeScreenManager Home(string data = null)
 	{
-		World.Start();
+		World.Start(data: data);
 		World.Load();
 		return World.Find<HomeScreenManager>();
 	}
@@ -395,5 +398,29 @@ public class CardTests
 		Assert.Equal("pc_rosalee", rosalee.cardData.cardDataObjectId);
 		Assert.True(rosalee.enhanceTextPanel.activeInHierarchy); // enhancing takes no time: its countdown is done
 		Assert.Contains("pc_monroe", enhance.characterCardPanel.GetComponentsInChildren<EnhanceableCardInfo>().Select(c => c.cardData.cardDataObjectId));
+	}
+
+	static string[] Shown(cardMaxWarning_Generic window) =>
+		window.cardButtons.Where(b => b.activeSelf).Select(b => b.transform.Find("attack").GetComponentInChildren<Text>().text).ToArray();
+
+	[Fact]
+	public void OverTheCardCapAPageShowsTheCardsThatAreThere()
+	{
+		Home(Twins(9)); // four cards in the inventory, one too many in all
+		cardMaxWarning_Generic window = World.Find<TopBar_Canvas>().cardMaxWindow;
+		Assert.True(window.gameObject.activeSelf);
+		Assert.Equal(new[] { "", "14", "22", "36" }, Shown(window).OrderBy(t => t));
+	}
+
+	[Fact]
+	public void PagingOverTheCardCapShowsTheNextCardsOnly()
+	{
+		Home(Twins(13, "pc_hank", "pc_frosthex", "pc_kanabo", "pc_monroe2")); // eight cards in the inventory
+		cardMaxWarning_Generic window = World.Find<TopBar_Canvas>().cardMaxWindow;
+		string[] first = Shown(window);
+		window.MoveSetForward();
+		string[] second = Shown(window);
+		Assert.Equal(3, second.Length);
+		Assert.Equal(new[] { "", "", "14", "14", "22", "22", "36", "36" }, first.Concat(second).OrderBy(t => t));
 	}
 }

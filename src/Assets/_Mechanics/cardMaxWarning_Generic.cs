@@ -201,7 +201,9 @@ public class cardMaxWarning_Generic : MonoBehaviour {
 	void SetupPlayerCards(){
 
 		int index = 0;
-		for(int x=prevSet; x < currentSet; x++){ 
+		foreach(GameObject obj in cardButtons)
+			obj.SetActive(false);
+		for(int x=prevSet; x < currentSet && x < cards.Count; x++){ 
 			PopulatePlayerPanel(cards[x], index); // load from start of prev set to end of set
 			index ++;
 		}
@@ -331,9 +333,6 @@ public class cardMaxWarning_Generic : MonoBehaviour {
 		// Update # of cards to sell
 		totalCardsToSellText.text = cardIdsToSell.Count + "/" + (ServerData.Instance.my_player.GetCardTotal() - player.inventorySlot) ;
 
-		// Check for enable disable pagination buttons
-		ForwardCheck();
-		BackwardCheck();
 
 		// Enable/disable sell button
 		if(cardIdsToSell.Count == (ServerData.Instance.my_player.GetCardTotal() - player.inventorySlot)){
