@@ -169,6 +169,7 @@ public static class Scenes
 			tabs.characterPanels = panels[0];
 			tabs.abilitiesPanels = panels[1];
 			tabs.artifactsPanels = panels[2];
+			go.GetComponent<DeckSorting>().attackIcon.SetActive(false); // the sort button shows one icon, the heart till it sorts by attack
 			// the card evolution button, found by name, lights when an evolution is done; a tap stops it and opens the evolution view
 			CheckCardEvolution evolveButton = Part<CheckCardEvolution>(go.transform, "Card Evolution Button", typeof(Image), typeof(Button));
 			evolve.evolveButtonRect = (RectTransform)evolveButton.transform;

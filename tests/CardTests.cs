@@ -423,4 +423,18 @@ public class CardTests
 		Assert.Equal(3, second.Length);
 		Assert.Equal(new[] { "", "", "14", "14", "22", "22", "36", "36" }, first.Concat(second).OrderBy(t => t));
 	}
+
+	[Fact]
+	public void TheSortButtonSortsByAttackThenByHealth()
+	{
+		DeckBuilder deck = Deck(Sample("playerCards", "pc_hank", c => c["defense"] = 50));
+		DeckSorting sorting = World.Find<DeckSorting>();
+		System.Func<string[]> order = () => deck.characterPanel.Cast<Transform>().Select(t => t.GetComponent<CardMover>().cardData.cardDataObjectId).ToArray();
+		sorting.FilterByButton();
+		Assert.Equal(new[] { "pc_monroe2", "pc_hank" }, order());
+		Assert.True(sorting.attackIcon.activeSelf);
+		sorting.FilterByButton();
+		Assert.Equal(new[] { "pc_hank", "pc_monroe2" }, order());
+		Assert.True(sorting.heartIcon.activeSelf);
+	}
 }
