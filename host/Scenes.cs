@@ -230,7 +230,7 @@ public static class Scenes
 		if (scene == "EvolveScreen") {
 			// the shown cards fade; the evolvable cards are copies of a card kept on an inactive shelf
 			EvolutionManager evolution = go.GetComponent<EvolutionManager>();
-			evolution.topBar = TopBar();
+			evolution.topBar = go.GetComponent<EvolutionTutorial>().topBar = TopBar();
 			Transform shelf = Part<Transform>(go.transform, "Shelf");
 			shelf.gameObject.SetActive(false);
 			EvolveCardInfo template = Part<EvolveCardInfo>(shelf, "eCard");

@@ -437,4 +437,52 @@ public class CardTests
 		Assert.Equal(new[] { "pc_hank", "pc_monroe2" }, order());
 		Assert.True(sorting.heartIcon.activeSelf);
 	}
+
+	// What a tutorial window says, its wrapped lines joined.
+	static string Said(GenericMsgScr window) => window.mgsTextMesh.text.Replace("\n", " ");
+
+	// A tutorial window's OK, tapped once the window has opened.
+	static void Ok(GenericMsgScr window)
+	{
+		World.Frames(60);
+		Assert.True(window.closeMsgBtn.gameObject.activeInHierarchy);
+		window.closeMsgBtn.SendMessage("OnMouseDown");
+		World.Frames(60);
+	}
+
+	[Fact]
+	public void TheMyCardsTutorialStepsThroughADragIntoTheDeck()
+	{
+		DeckBuilder deck = Deck(Sample("player", "pHexHunter", p => p["mainTutProgress"] = 4));
+		MyCardTutorial tutorial = World.Find<MyCardTutorial>();
+		Assert.Equal("The top panel shows cards in your deck which are used in battle.", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.Equal("The bottom panel shows cards in your inventory which are not used in battle", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.Equal("Let's drag a card from your inventory to your deck for battle", Said(tutorial.genericMessage_drag));
+		Drag(deck.characterPanel.GetChild(deck.characterPanel.childCount - 1).GetComponent<CardMover>(), deck.characterDeckPanel);
+		Assert.StartsWith("You have learned the basics of My Deck", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.False(DeckBuilder.isTutorialModeOn);
+		Assert.Equal(0, Row("player", "pHexHunter").Get<int>("mainTutProgress"));
+	}
+
+	[Fact]
+	public void TheEvolutionTutorialStepsThroughAnEvolution()
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe", Sample("player", "pHexHunter", p => p["evolveTutDone"] = false));
+		EvolutionTutorial tutorial = World.Find<EvolutionTutorial>();
+		Assert.StartsWith("Welcome to card evolution!", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.Equal("Now select this card to start the evolution.", Said(tutorial.genericMessage));
+		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		World.Frames(60);
+		Assert.Equal("Tap the EVOLVE button.", Said(tutorial.genericMessage));
+		Assert.True(Row("player", "pHexHunter").Get<bool>("evolveTutDone"));
+		Assert.Equal((4200 + Values.evolveCost).ToString(), evolution.topBar.silverText.text);
+		evolution.ShowEvolveConfirmation();
+		World.Frames(10);
+		Assert.Equal(2, Row("playerCards", "pc_monroe").Get<int>("stage"));
+		Assert.Equal(4200, Row("player", "pHexHunter").Get<int>("silver"));
+	}
 }
