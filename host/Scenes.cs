@@ -242,7 +242,7 @@ public static class Scenes
 		}
 		if (scene == "EnhanceScreen") {
 			EnhancementManager enhancement = go.GetComponent<EnhancementManager>();
-			enhancement.topBar = TopBar();
+			enhancement.topBar = go.GetComponent<EnhancementTutorial>().topBar = TopBar();
 			// an enhanceable card waits unticked
 			Resources.Load<GameObject>("Prefabs/EnhanceScreen/Enhanceable Card").GetComponent<EnhanceCardInfo>().checkMark.SetActive(false);
 			// the other sacrificed cards stack behind the chosen one: two slots, each an empty frame, then a card

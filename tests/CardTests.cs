@@ -485,4 +485,25 @@ public class CardTests
 		Assert.Equal(2, Row("playerCards", "pc_monroe").Get<int>("stage"));
 		Assert.Equal(4200, Row("player", "pHexHunter").Get<int>("silver"));
 	}
+
+	[Fact]
+	public void TheEnhancementTutorialStepsThroughAnEnhancement()
+	{
+		EnhancementManager enhancement = Opened<EnhancementManager>("EnhanceScreen", "pc_monroe", Sample("player", "pHexHunter", p => p["enhanceTutDone"] = false));
+		EnhancementTutorial tutorial = World.Find<EnhancementTutorial>();
+		Assert.StartsWith("Welcome to card enhancement!", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.StartsWith("The Bottom panel displays all the cards that can be sacrificed.", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.Equal("Tap on any of these cards at the bottom to start the enhancement.", Said(tutorial.genericMessage));
+		enhancement.enhanceCardPanel.GetComponentsInChildren<EnhanceCardInfo>().First(c => c.cardData.cardDataObjectId == "pc_hank").OnCardTap();
+		World.Frames(60);
+		Assert.Equal("Tap the ENHANCE button to begin the sacrifice.", Said(tutorial.genericMessage));
+		Assert.True(Row("player", "pHexHunter").Get<bool>("enhanceTutDone"));
+		enhancement.ShowEnhanceConfirmation();
+		World.Frames(60 * 20); // the burning animation
+		Assert.StartsWith("Congratulations! You have completed the card enhancement tutorial!", Said(tutorial.genericMessage));
+		Assert.Equal(6, Row("playerCards", "pc_monroe").Get<int>("level"));
+		Assert.Null(Row("playerCards", "pc_hank"));
+	}
 }

@@ -103,6 +103,7 @@ public class EnhancementTutorial : MonoBehaviour {
 	}
 	
 	public void EnableDisableCards(bool enable) {
+		enhanceManager = gameObject.GetComponent<EnhancementManager>();
 		foreach (Transform middlePanel in enhanceManager.enhanceCardPanel.transform) {
 			middlePanel.GetComponent<Button> ().enabled = enable;
 		}
