@@ -43,18 +43,15 @@ public static class Scenes
 			viewport.SetParent(new GameObject("News Scroll View").AddComponent<ScrollRect>().transform, false);
 			viewport.parent.SetParent(home.mainPanel, false);
 			home.newsFeedScrollPanel.SetParent(viewport, false);
-			TopBar_Canvas top = TopBar();
-			home.topBarCanvas = top.GetComponent<Canvas>();
+			home.topBarCanvas = TopBar().GetComponent<Canvas>();
 			UnityEngine.Object.DestroyImmediate(home.chatButton);
 			home.chatButton = Chat(home.mainPanel, home.mainPanel.gameObject).gameObject;
-			// the top bar's card limit window pages through the player's cards five at a time, and copies a card for each one picked to sell
-			GameObject[] cards = Enumerable.Range(0, 6).Select(i => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DeckBuilder/cardUI"))).ToArray();
-			foreach (GameObject card in cards) {
-				card.AddComponent<Button>();
-				card.transform.SetParent(top.cardMaxWindow.playerCardsPanel.transform, false);
-			}
-			top.cardMaxWindow.cardButtons = cards.Take(5).ToArray();
-			(top.cardMaxWindow.cardSellButton = cards[5]).SetActive(false);
+			// the carousel's card pack window: its card slots (an array that its manifest lines cannot set), the power-up icon
+			// that it copies beside itself, the power-up and lock panels, all hidden until a pack is opened
+			CardPackPanel pack = Resources.Load<GameObject>("Prefabs/Store/CardPack_Panel_new").GetComponent<CardPackPanel>();
+			pack.storeCards = pack.GetComponentsInChildren<Store_Card>(true);
+			foreach (GameObject hidden in pack.storeCards.Select(c => c.gameObject).Append(pack.powerUpObj).Append(pack.match3PowerUpPanel).Append(pack.lockPanel))
+				hidden.SetActive(false);
 		}
 		if (scene == "Store") {
 			// a tab each: its button, a scroll view whose content fits the packs, a sale badge; a window a reward screen
@@ -67,6 +64,7 @@ public static class Scenes
 				view.content.gameObject.AddComponent<ContentSizeFitter>();
 				store.scrollRectPanels.Add(view.gameObject);
 				store.saleImagePanels.Add(Part<Transform>(go.transform, "Sale " + i).gameObject);
+				store.saleImagePanels[i].SetActive(false); // shown for a tab with a pack on sale
 			}
 			store.costSprites = new[] { new Sprite(), new Sprite(), null }; // gold, silver; real money shows no coin
 			store.rewardSprites = new Sprite[10];
@@ -76,9 +74,18 @@ public static class Scenes
 			store.match3PowerUpPanel = windows("Match3 PowerUps");
 			store.memoryParentPanel = windows("Memory Panel");
 			store.memoryPowerUpPanel = windows("Memory PowerUps");
+			// a power-up result: its icon and its name and count, copied from a hidden one
+			store.powerUpPanel = windows("PowerUp Result");
+			foreach (GameObject result in store.powerUpPanel) {
+				Part<Text>(result.transform, "Text", typeof(Image));
+				result.SetActive(false);
+			}
 			for (int i = 0; i < store.storeCards.Length; i++)
 				store.storeCards[i] = Part<Store_Card>(store.rewardsPanels[0].transform, "Card " + i);
 			store.cardPackObject = store.goldSilverObject = store.extrasPanelObject = Resources.Load<GameObject>("Prefabs/Store/Store_Object");
+			Store_Object pack = store.cardPackObject.GetComponent<Store_Object>();
+			pack.featuredPanel.SetActive(false); // shown for a featured pack
+			pack.buyButton.transform.Find("arrow").gameObject.SetActive(false); // the store tutorial's arrow, shown on the starter pack
 			// the purchase question, opened and closed through its cost image and its yes button
 			Transform question = Part<Transform>(go.transform, "YesNo Panel");
 			store.yesNoCostImage.transform.SetParent(question, false);
@@ -220,9 +227,23 @@ public static class Scenes
 			}
 			Part<Text>(collections.limitedNotiImage.transform, "Text");
 			Part<BackButton>(go.transform, "BackButton").tag = "UI";
-			// the collection panel prefab's card slots, an array that its manifest lines cannot set
+			// the collection panel prefab's card slots, an array that its manifest lines cannot set; a slot's card starts faded
+			// (a missing card) and opens the panel's sub-menu panel, which waits hidden; the sub-menu is a prefab of its own
 			CollectionDetail panel = Resources.Load<GameObject>("Prefabs/CardCollections/Collection Panel").GetComponent<CollectionDetail>();
 			panel.cards = panel.cardPanel.GetComponentsInChildren<Image>(true);
+			foreach (Image card in panel.cards) {
+				card.color = new Color(1f, 1f, 1f, 0.3f);
+				card.GetComponent<CardInfo>().subMenuPanel = panel.subMenuPanel;
+				card.transform.Find("new").gameObject.SetActive(false);
+				card.transform.Find("lock").gameObject.SetActive(false);
+			}
+			panel.subMenuPanel.SetActive(false);
+			panel.subMenu = Resources.Load<GameObject>("Prefabs/CardCollections/Card SubMenu");
+			panel.buttonImage = panel.claimButton.GetComponent<Image>(); // the claim button's own image, hidden once claimed
+			// the top bar; the canvas whose background holds the battle-for-cards window; the tutorial's arrow is a sprite
+			TopBar();
+			go.GetComponent<CardCollectionTutorial>().arrow.gameObject.AddComponent<SpriteRenderer>();
+			Part<Transform>(Part<Canvas>(go.transform, "Canvas").transform, "Background");
 		}
 		if (scene == "EvolveScreen" || scene == "EnhanceScreen") {
 			// the "Script" object; the card that the deck builder chose (a device keeps it), the sample player's Monroe at first
@@ -331,6 +352,14 @@ public static class Scenes
 	{
 		TopBar_Canvas top = HostLoop.BuildSceneRoot("TopBar_Canvas", typeof(Canvas), typeof(TopBar_Canvas)).GetComponent<TopBar_Canvas>();
 		top.purchaseMessage.costImages = new Sprite[3];
+		// the card limit window pages through the player's cards five at a time, and copies a card for each one picked to sell
+		GameObject[] cards = Enumerable.Range(0, 6).Select(i => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DeckBuilder/cardUI"))).ToArray();
+		foreach (GameObject card in cards) {
+			card.AddComponent<Button>();
+			card.transform.SetParent(top.cardMaxWindow.playerCardsPanel.transform, false);
+		}
+		top.cardMaxWindow.cardButtons = cards.Take(5).ToArray();
+		(top.cardMaxWindow.cardSellButton = cards[5]).SetActive(false);
 		return top;
 	}
 
