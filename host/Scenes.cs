@@ -300,6 +300,7 @@ public static class Scenes
 			chat.backButton = episodes.backBtn.gameObject;
 			(chat.arrowLeft = episodes.seasonArrowLeft.gameObject).AddComponent<BoxCollider>();
 			(chat.arrowRight = episodes.seasonArrowRight.gameObject).AddComponent<BoxCollider>();
+			TopBar(); // a refused season reset opens its store prompt
 		}
 		if (scene == "Quests") {
 			// the "Scripts" object and the top bar, found by name; the video popup's parts; the back button; a building spot a location
@@ -316,11 +317,14 @@ public static class Scenes
 			UnityEngine.Object.DestroyImmediate(building.popUp.gameObject);
 			UnityEngine.Object.DestroyImmediate(building.quests.gameObject);
 			quests.backBtn.AddComponent<BackButton>();
+			quests.titleArrowLeft.gameObject.AddComponent<BoxCollider>(); // the title arrows are tapped; the left one moves back
+			quests.titleArrowLeft.isLeft = true;
+			quests.titleArrowRight.gameObject.AddComponent<BoxCollider>();
 			quests.bldArr_pos = Enumerable.Range(0, 3).Select(i => Part<BuildingObj>(go.transform, "Building " + i)).ToArray();
 		}
 		if (scene == "HiddenObject") {
 			// the clock and heart that hold the time and turns; the fading meshes; the windows (the reward window's
-			// card parts are found by name); six spots for the items to find
+			// card parts are found by name; its three stars); six spots for the items to find
 			HiddenGame game = go.GetComponent<HiddenGame>();
 			game.timeMesh.transform.SetParent(Part<Transform>(go.transform, "clock"), false);
 			game.turnsMesh.transform.SetParent(Part<Transform>(go.transform, "heart"), false);
@@ -329,6 +333,7 @@ public static class Scenes
 			game.introBG.AddComponent<SpriteRenderer>();
 			game.introBG.AddComponent<FadeOut>();
 			game.rewardWindow = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Reward/rewardWindow"))).GetComponent<RewardsPF>();
+			game.rewardWindow.starObjects = Enumerable.Range(1, 3).Select(i => Part<SpriteRenderer>(game.rewardWindow.transform, "star" + i).gameObject).ToArray();
 			game.shownItemPosArr = Enumerable.Range(0, 6).Select(i => Part<Transform>(go.transform, "Item " + i).gameObject).ToArray();
 		}
 		if (scene == "Debug") {
