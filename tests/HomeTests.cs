@@ -310,4 +310,145 @@ public class HomeTests
 		Assert.True(PlayerRow().Get<int>("silver") > 4200);
 		Assert.False(window.gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void TheLoadingPanelShowsTheStepsInOrder()
+	{
+		World.Start();
+		LoadingText loading = World.Find<LoadingText>();
+		List<string> shown = new List<string>();
+		float slider = 0;
+		World.Frames(1);
+		HostLoop.RunUntil(() => {
+			if (!loading.processText.gameObject.activeInHierarchy)
+				return true;
+			if (shown.LastOrDefault() != loading.processText.text)
+				shown.Add(loading.processText.text);
+			slider = loading.slider.value;
+			return false;
+		}, 60 * 120);
+		// the steps in order, as far as the server got while the panel showed
+		string[] steps = { "Loading Config Data...", "Loading Constants...", "Loading MetaData...", "Loading Player Data...", "Loading Daily News...",
+			"Loading Facebook...", "Loading Store...", "Loading Featured Cards...", "Loading Daily Quest...", "Done Loading" };
+		Assert.Equal(steps.Take(shown.Count), shown);
+		Assert.True(shown.Count > 0 && slider > 0);
+		Assert.StartsWith("LOADING.", loading.loadingText.text);
+		World.Load();
+	}
+
+	static ProfilePanel OpenProfile()
+	{
+		Home();
+		Top.addXPButton.onClick.Invoke();	// the name on the top bar
+		World.Frames(2);
+		ProfilePanel profile = World.Find<ProfilePanel>();
+		profile.transform.Find("Edit Name Button").GetComponent<Button>().onClick.Invoke();
+		return profile;
+	}
+
+	[Fact]
+	public void TappingTheNameOpensTheProfileWhereTheNameIsChanged()
+	{
+		ProfilePanel profile = OpenProfile();
+		Assert.Equal(("HexHunter", "2"), (profile.username.text, profile.lockTotal.text));
+		Assert.Equal(new[] { "1", "0", "0", "2", "1", "0", "1" }, profile.match3Totals.Select(t => t.text));
+		profile.nameInputField.text = "Grimm Reaper";
+		profile.nameYesButton.onClick.Invoke();
+		World.Frames(5);
+		Assert.Equal("Grimm Reaper", PlayerRow().Get<string>("username"));
+		Assert.Single(StandInServer.Calls, c => c.Name == "validateUsername");
+		Assert.Equal("Grimm Reaper", Top.playerNameText.text);
+		Assert.False(profile.nameObject.activeInHierarchy);
+	}
+
+	[Theory]
+	[InlineData("Hex!Slayer")]
+	[InlineData("   ")]
+	public void AnEmptyOrForbiddenNameIsRefusedWithoutACall(string name)
+	{
+		ProfilePanel profile = OpenProfile();
+		profile.nameInputField.text = "";
+		Assert.False(profile.nameYesButton.interactable);
+		profile.nameInputField.text = name;
+		profile.nameYesButton.onClick.Invoke();
+		World.Frames(5);
+		Assert.True(profile.nameTakenObject.activeInHierarchy);
+		Assert.DoesNotContain(StandInServer.Calls, c => c.Name == "validateUsername");
+		Assert.Equal("HexHunter", PlayerRow().Get<string>("username"));
+	}
+
+	static SettingsWindow OpenSettings(HomeScreenManager home)
+	{
+		home.mainPanel.Find("Settings Button").GetComponent<Button>().onClick.Invoke();
+		World.Frames(2);
+		return World.Find<SettingsWindow>();
+	}
+
+	[Fact]
+	public void TheSettingsButtonOpensSettingsWhoseVolumeHoldsOnClose()
+	{
+		SettingsWindow settings = OpenSettings(Home());
+		settings.soundSlider.value = 0.3f;
+		settings.OnSlider_AdjustSound();	// the slider's drag
+		settings.transform.Find("Close Button").GetComponent<Button>().onClick.Invoke();
+		Assert.False(settings.gameObject.activeInHierarchy);
+		Assert.Equal(0.3f, GameObject.Find("soundObj").GetComponent<AudioSource>().volume);
+	}
+
+	[Fact]
+	public void ResettingTheTutorialsStartsTheFirstOneOnTheHomeScreen()
+	{
+		HomeScreenManager home = Home();
+		OpenSettings(home).transform.Find("Reset Tutorial Button").GetComponent<Button>().onClick.Invoke();
+		World.Frames(5);
+		Assert.Equal(Player.t_mainMenu, Player.getTutorialState());
+		Assert.True(home.genericMsgScr.gameObject.activeInHierarchy);
+		Assert.Contains("welcome to", home.genericMsgScr.mgsTextMesh.text);
+	}
+
+	[Fact]
+	public void TheDailyRewardButtonGivesOneDayAndTheTopBarShowsItAfterNext()
+	{
+		Home().dailyRewardButton.onClick.Invoke();
+		World.Frames(600);
+		ParseObject row = PlayerRow();
+		Assert.Equal((3, 250 + 30, 4200 + 300), (row.Get<int>("consDailyReceived"), row.Get<int>("gold"), row.Get<int>("silver")));
+		RewardsNextButton next = World.Find<RewardsNextButton>();
+		next.SendMessage("OnMouseUp");
+		World.Find<ConfirmationManager>().closeButton.onClick.Invoke();	// "Enjoying Grimm? Please rate us!"
+		next.SendMessage("OnMouseUp");
+		World.Frames(30);
+		Assert.Equal(("280", "4500"), (Top.goldText.text, Top.silverText.text));
+	}
+
+	[Fact]
+	public void TwoLevelsAtOnceGiveEachLevelsRewardsAndTheBarShowsTheLevel()
+	{
+		HomeScreenManager home = Home();
+		home.CreateRewardWindow(0, 0, (int)System.Math.Ceiling(Player.getXpFromLevel(7)) - Player.xp, true, null);
+		World.Frames(600);
+		ParseObject row = PlayerRow();
+		Assert.Equal((8, 250 + 15, 4200 + 600), (row.Get<int>("level"), row.Get<int>("gold"), row.Get<int>("silver")));	// level 7's; level 8 has none
+		Assert.Equal("lvl 8", Top.levelText.text);
+	}
+
+	[Fact]
+	public void AFailedMetadataAnswerIsAskedAgain()
+	{
+		World.Start(data: World.SampleWith(r => r["functions"].AsObject().Remove("getAllMetadata")));
+		Assert.True(HostLoop.RunUntil(() => StandInServer.Calls.Any(c => c.Name == "getAllMetadata"), 600));
+		World.Frames(5);
+		StandInServer.Load();	// the server is back
+		World.Load();
+		Assert.True(World.Server.allStartupDataLoaded);
+		Assert.Equal(2, StandInServer.Calls.Count(c => c.Name == "getAllMetadata"));
+	}
+
+	[Fact]
+	public void TheFeaturedStoreCardOpensTheStore()
+	{
+		Home().featuredCardMainPanel.GetComponentsInChildren<FeaturedCard>().First(c => c.featuredType == Values.f_store).GetComponent<Button>().onClick.Invoke();
+		World.Frames(5);
+		Assert.Equal("Store", HostLoop.LoadedLevels.Last());
+	}
 }
