@@ -62,9 +62,10 @@ namespace UnityEngine.UI
 		}
 	}
 
+	// Nothing is laid out here, so a scrollbar's content fits its view: the handle fills the bar (size 1), as Unity shows it.
 	public class Scrollbar : Selectable
 	{
-		public float size, value;
+		public float size = 1, value;
 	}
 
 	public class InputField : Selectable
