@@ -37,4 +37,18 @@ public class SceneTests
 		Assert.Equal(reloaded, first == null);
 		Assert.NotEmpty(home.newsFeedScrollPanel.GetComponentsInChildren<NewsFeedManager>());
 	}
+
+	[Fact]
+	public void TheTitleMusicGivesWayToTheLoopingMainMusicWhenItEnds()
+	{
+		Values.playMainTitleOnce = false; // a new process: the home screen starts with the title music
+		World.Start();
+		World.Frames(10);
+		Assert.Equal(Values.musicNames.mainTitle, GameMusic.currentClip);
+		World.Frames(60 * 10);
+		Assert.Equal(Values.musicNames.newMusic, GameMusic.currentClip);
+		AudioSource music = GameObject.Find("musicObj").GetComponent<AudioSource>();
+		Assert.True(music.isPlaying && music.loop);
+		Assert.Equal("newMusic", music.clip.name);
+	}
 }

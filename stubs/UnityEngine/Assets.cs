@@ -27,7 +27,11 @@ namespace UnityEngine
 		}
 	}
 
-	public class AudioClip : Object { }
+	// A blank clip: a second of silence.
+	public class AudioClip : Object
+	{
+		public float length { get; } = 1;
+	}
 
 	public class Material : Object
 	{
