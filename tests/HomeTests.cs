@@ -133,7 +133,7 @@ public class HomeTests
 		Home().OpenChatWindow();
 		World.Frames(30);
 		ChatManager chat = World.Find<ChatManager>();
-		Assert.Equal(new[] { "Eisbiber: Not me, I just lost my Frost Hex.", "Hexenbiest: Anyone up for a tournament fight?" }, Lines(chat));
+		Assert.Equal(new[] { "Hexenbiest: Anyone up for a tournament fight?", "Eisbiber: Not me, I just lost my Frost Hex." }, Lines(chat));	// the oldest first
 		foreach (string message in new[] { "  ", "Anyone seen the Hexenbiest?" }) {	// a blank one is not sent
 			chat.chatInputField.text = message;
 			chat.SendChatMessage();

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using Parse;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // What the engine and the server do for every scene: scrollbars at rest, 2D collisions, sounds that end, cloud answers by their subject.
@@ -50,5 +52,61 @@ public class SceneTests
 		AudioSource music = GameObject.Find("musicObj").GetComponent<AudioSource>();
 		Assert.True(music.isPlaying && music.loop);
 		Assert.Equal("newMusic", music.clip.name);
+	}
+
+	// The cloud answers by their subject: each opponent's own deck, stronger opponents, each chat channel's history, each player's data.
+	[Fact]
+	public void ABattleAgainstAnOpponentStoresThatOpponentsDeck()
+	{
+		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
+		pvp.defaultPlayerPanel.GetComponentsInChildren<PVP_cardUI>().Single(c => c.levelText.text.StartsWith("Eisbiber")).GetComponent<Button>().onClick.Invoke();
+		World.Find<Rematch_panel>().OnButtonYes();
+		World.Frames(60);
+		ParseObject battle = StandInServer.Rows("PVPHistory").Single();
+		Assert.Equal("pEisbiber", battle.Get<ParseObject>("enemyId").ObjectId);
+		Assert.Equal(new[] { "pc_eis_rosalee", "pc_eis_frosthex" }, battle.Get<IList<string>>("enemyDeckIds"));
+		Assert.Equal(new[] { "c_rosalee", "a_freeze" }, battle.Get<IList<string>>("enemyDeckMetaIds"));
+	}
+
+	[Fact]
+	public void ShowStrongerListsTheStrongerOpponents()
+	{
+		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
+		pvp.OnShowOpponentButtonPressed();
+		World.Frames(30);
+		Assert.Equal(new[] { "Hexenbiest\nLevel 9" }, pvp.strongerPlayerPanel.GetComponentsInChildren<PVP_cardUI>().Select(c => c.levelText.text));
+		Assert.Equal(2, pvp.defaultPlayerPanel.GetComponentsInChildren<PVP_cardUI>(true).Length);
+	}
+
+	static string[] Lines(GameObject panel) =>
+		panel.transform.Cast<Transform>().Select(l => l.Find("Username").GetComponent<Text>().text + ": " + l.Find("Message").GetComponent<Text>().text).ToArray();
+
+	// The season's chat button opens its channel (ChatButton: Init(1) in the first season); its history is that channel's, oldest first.
+	[Fact]
+	public void ASeasonChannelShowsItsOwnHistory()
+	{
+		Open<HomeScreenManager>("HomeScreen").OpenChatWindow();
+		World.Frames(30);
+		ChatManager chat = World.Find<ChatManager>();
+		chat.Init(1);
+		World.Frames(30);
+		Assert.Equal(new[] { "Fuchsbau: Where is the key to the spice shop?", "Hexenbiest: Behind the counter, of course." }, Lines(chat.season1ChatPanel));
+		Assert.Equal(2, Lines(chat.globalChatPanel).Length);
+	}
+
+	[Fact]
+	public void TheDebugSceneLoadsTheChosenPlayersCards()
+	{
+		DebugPlayerLoader debug = Open<DebugPlayerLoader>("Debug");
+		System.Func<DebugPlayerButton> eisbiber = () => debug.playerPanel.GetComponentsInChildren<DebugPlayerButton>().SingleOrDefault(b => b.PlayerData.id == "pEisbiber");
+		for (int i = 0; i < 5 && !eisbiber(); i++) { // the list can come up empty until Refresh (issue 17)
+			debug.OnButtonPressRefresh();
+			World.Frames(30);
+		}
+		eisbiber().OnButtonPressLoadCards();
+		debug.OnButtonPressLoadPlayer();
+		World.Frames(60);
+		Assert.Equal("Eisbiber", World.Server.my_player.username);
+		Assert.Equal(new[] { "Rosalee Calvert\npc_eis_rosalee" }, debug.playersCardsPanel.GetComponentsInChildren<DebugPlayerButton>().Select(b => b.GetComponentInChildren<Text>().text));
 	}
 }

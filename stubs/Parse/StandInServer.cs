@@ -1,4 +1,7 @@
 // Not a Parse API: the stand-in's in-memory server (rows per class, cloud answers) loaded from the data file, and its entry for tests.
+// The data file: {"classes": {"player": [{row}, ...], ...}, "functions": {"name": answer, ...}}, pointers, dates and files as
+// Parse's REST JSON writes them. A cloud call answers what is stored under "name(parameter=value)" for one of its parameters
+// (e.g. "getPVPOpponentData(playerId=pEisbiber)", "loadPVPUsers(getStronger=true)"), else what is stored under its plain name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,6 +49,14 @@ namespace Parse {
 		// The stored rows of a class, as copies.
 		public static List<ParseObject> Rows(string className) {
 			lock (Gate) return Table(className).Select(ParseObject.Of).ToList();
+		}
+
+		// The stored answer for a call: by the value of one of its parameters, else the plain one.
+		internal static bool Answer(string name, IDictionary<string, object> parameters, out object answer) {
+			foreach (KeyValuePair<string, object> p in parameters ?? new Dictionary<string, object>())
+				if (Functions.TryGetValue(name + "(" + p.Key + "=" + (p.Value is bool b ? (b ? "true" : "false") : Convert.ToString(p.Value, CultureInfo.InvariantCulture)) + ")", out answer))
+					return true;
+			return Functions.TryGetValue(name, out answer);
 		}
 
 		internal static Dictionary<string, object> Functions {
