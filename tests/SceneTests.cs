@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Parse;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -108,5 +109,27 @@ public class SceneTests
 		World.Frames(60);
 		Assert.Equal("Eisbiber", World.Server.my_player.username);
 		Assert.Equal(new[] { "Rosalee Calvert\npc_eis_rosalee" }, debug.playersCardsPanel.GetComponentsInChildren<DebugPlayerButton>().Select(b => b.GetComponentInChildren<Text>().text));
+	}
+
+	// The two cards of the evolve animation meet, the merged card shows and the animation ends: the layover closes on the evolving card.
+	[Fact]
+	public void AfterAnEvolutionTheAnimationEndsOnTheEvolvingCard()
+	{
+		World.Start("EvolveScreen");
+		PlayerPrefs.SetString("CardDataID", "pc_monroe");
+		World.Load("EvolveScreen");
+		EvolutionManager evolution = World.Find<EvolutionManager>();
+		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		evolution.ShowEvolveConfirmation();
+		World.Find<ConfirmationManager>().actionButton.onClick.Invoke();
+		World.Frames(60 * 2);
+		Assert.True(evolution.layoverScreen.gameObject.activeInHierarchy);
+		EvolveAnimationController animation = World.Find<EvolveAnimationController>();
+		Assert.True(animation.newCard.activeInHierarchy);
+		World.Frames(60 * 5);
+		Assert.Null(World.Find<EvolveAnimationController>());
+		Assert.False(evolution.layoverScreen.gameObject.activeInHierarchy);
+		Assert.True(evolution.evolvingCardInfo.gameObject.activeInHierarchy);
+		Assert.Equal(2, evolution.evolvingCardInfo.cardData.stage);
 	}
 }

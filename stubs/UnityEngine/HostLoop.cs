@@ -62,10 +62,13 @@ namespace UnityEngine
 					if (m.Call("Start") is IEnumerator routine)
 						m.StartCoroutine(routine);
 				}
-			foreach (var message in new[] { "FixedUpdate", "Update" })
+			foreach (var message in new[] { "FixedUpdate", "Update" }) {
+				if (message == "Update")
+					Rigidbody2D.Step(); // the 2D physics step, between FixedUpdate and Update as in Unity
 				foreach (var m in live)
 					if (Runs(m) && m.started)
 						m.Call(message);
+			}
 			Resume(false);
 			foreach (var m in live)
 				if (Runs(m) && m.started)

@@ -1,4 +1,9 @@
-// Stand-in for Unity's physics (Physics, colliders, Rigidbody2D, Collision2D): there is no physics world, so rays hit nothing.
+// Stand-in for Unity's physics (Physics, colliders, Rigidbody2D, Collision2D): no 3D world, so rays hit nothing; the smallest 2D
+// one: forces give a body velocity, bodies move each fixed step (a HostLoop frame; no gravity or drag), and two 2D boxes that come
+// to meet (one of them on a body) get OnCollisionEnter2D.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
 	public static class Physics
@@ -21,7 +26,18 @@ namespace UnityEngine
 
 	public class Collider2D : Behaviour { }
 
-	public class BoxCollider2D : Collider2D { }
+	// A box of size (times the object's scale) around the object's position.
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size = new Vector2(1, 1);
+
+		internal bool Meets(BoxCollider2D other)
+		{
+			Vector3 a = transform.position, b = other.transform.position;
+			return System.Math.Abs(a.x - b.x) * 2 <= size.x * transform.localScale.x + other.size.x * other.transform.localScale.x
+				&& System.Math.Abs(a.y - b.y) * 2 <= size.y * transform.localScale.y + other.size.y * other.transform.localScale.y;
+		}
+	}
 
 	public class Collision2D
 	{
@@ -30,7 +46,42 @@ namespace UnityEngine
 
 	public class Rigidbody2D : Component
 	{
-		// No physics world: the force moves nothing.
-		public void AddForce(Vector2 force) { }
+		public Vector2 velocity;
+		public float mass = 1;
+		static HashSet<(BoxCollider2D, BoxCollider2D)> touching = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+
+		// A force applied over one fixed step.
+		public void AddForce(Vector2 force)
+		{
+			velocity.x += force.x / mass * Time.deltaTime;
+			velocity.y += force.y / mass * Time.deltaTime;
+		}
+
+		// The fixed step, after FixedUpdate: the bodies move, then each pair of boxes that has come to meet gets OnCollisionEnter2D.
+		internal static void Step()
+		{
+			var live = HostLoop.Components(false).ToArray();
+			foreach (var body in live.OfType<Rigidbody2D>())
+				body.transform.position += new Vector3(body.velocity.x, body.velocity.y, 0) * Time.deltaTime;
+			var boxes = live.OfType<BoxCollider2D>().Where(b => b.enabled).ToArray();
+			var now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+			for (int i = 0; i < boxes.Length; i++)
+				for (int j = i + 1; j < boxes.Length; j++)
+					if (boxes[i].gameObject != boxes[j].gameObject && (boxes[i].GetComponent<Rigidbody2D>() || boxes[j].GetComponent<Rigidbody2D>()) && boxes[i].Meets(boxes[j]))
+						now.Add((boxes[i], boxes[j]));
+			var met = now.Where(pair => !touching.Contains(pair)).ToArray();
+			touching = now;
+			foreach (var (a, b) in met) {
+				Enter(a, b);
+				Enter(b, a);
+			}
+		}
+
+		static void Enter(Collider2D self, Collider2D other)
+		{
+			foreach (var m in self.gameObject.comps.OfType<MonoBehaviour>().ToArray())
+				if (m && m.enabled)
+					m.Call("OnCollisionEnter2D", new Collision2D { collider = other });
+		}
 	}
 }
