@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Parse;
@@ -84,7 +85,10 @@ public class QuestTests
 	}
 
 	// Every quest of the season won with all three rewards.
-	static string SeasonDone() => World.SampleWith(d => {
+	static string SeasonDone() => World.SampleWith(SeasonDoneEdit);
+
+	static void SeasonDoneEdit(JsonNode d)
+	{
 		JsonArray rows = d["classes"]["playerQuests"].AsArray();
 		JsonNode load = d["functions"]["loadUserData"];
 		foreach (string quest in new[] { "qm_s1e2q1", "qm_s1e2q2" }) {
@@ -97,7 +101,7 @@ public class QuestTests
 		foreach (JsonNode row in rows)
 			row["rewardsArray"] = rows[0]["rewardsArray"].DeepClone();
 		load["questsCount"] = 5;
-	});
+	}
 
 	static GenerateEpisodes PressSeasonReset(string data = null)
 	{
@@ -133,6 +137,50 @@ public class QuestTests
 		Assert.DoesNotContain(StandInServer.Calls, c => c.Name == "resetSeason");
 	}
 
+	[Fact]
+	public void WithoutAnEventSeasonTheFirstSeasonHasNoLeftArrow()
+	{
+		World.Start("EpisodeSelection");
+		World.Load("EpisodeSelection");
+		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
+		Assert.Equal("Season 1", episodes.seasonText.text);
+		Assert.False(episodes.seasonArrowLeft.gameObject.activeSelf);
+		Assert.False(episodes.seasonArrowRight.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheSeasonsTrophiesCountTheRewardsReceived()
+	{
+		World.Start("EpisodeSelection");
+		World.Load("EpisodeSelection");
+		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
+		Assert.Equal(new[] { "Episode 0", "Episode 1", "Season Reward", "Season Reward", "EpisodeButton(Clone)" }, episodes.episodes.Select(b => b.name));
+		Assert.Equal(new[] { "0/3 Mid Season Rewards", "0/3 Season Rewards" }, episodes.episodes.Skip(2).Take(2).Select(b => b.transform.Find("Info").GetComponent<Text>().text));
+		Assert.Equal("100", episodes.episodes[4].GetComponentInChildren<Text>().text); // the season reset's cost
+		episodes.episodes[3].GetComponent<Button>().onClick.Invoke();
+		Assert.EndsWith("You have received 0/3 Season Rewards", episodes.tutorialMsgScr.mgsTextMesh.text.Replace("\n", " ")); // wrapped
+	}
+
+	[Fact]
+	public void ARefusedSeasonResetOffersTheGoldStore()
+	{
+		GenerateEpisodes episodes = PressSeasonReset(World.SampleWith(d => {
+			SeasonDoneEdit(d);
+			d["functions"]["resetSeason"] = JsonNode.Parse("{\"result\":\"Not enough gold\"}");
+		}));
+		episodes.twoBtnDialog.returnOnClose(); // yes
+		World.Frames(10);
+		StoreMessage prompt = World.Find<TopBar_Canvas>().storeMessage;
+		Assert.True(prompt.gameObject.activeInHierarchy);
+		Assert.Equal(("You need more", "STORE"), (prompt.text.text, prompt.buttonText.text));
+		prompt.OnButtonPressStore();
+		World.Load("Store");
+		Assert.Equal("Store", HostLoop.LoadedLevels.Last());
+		Store_Canvas store = World.Find<Store_Canvas>();
+		Assert.False(store.tabButtons[1].interactable); // the gold tab is open
+		Assert.Equal(250, World.Server.my_player.gold);
+	}
+
 	// A tap that hits a collider so tagged (the popup's play button, its arrows).
 	static RaycastHit Tap(string tag)
 	{
@@ -142,13 +190,13 @@ public class QuestTests
 	}
 
 	// On the quest map (for a player with the energy given), the location's building opens its popup; it turns to the quest's page and plays it.
-	static void PlayQuest(string location, int page, int? energy = null)
+	static void PlayQuest(string location, int page, int? energy = null, string data = null)
 	{
-		World.Start("Quests");
+		World.Start("Quests", data);
 		PlayerPrefs.SetInt("showHiddenObjectTutorial", 0);
 		World.Load("Quests");
 		World.Server.my_player.energy_current = energy ?? World.Server.my_player.energy_current;
-		PopupObj popup = ((BuildingObj[])Object.FindObjectsOfType(typeof(BuildingObj))).Single(b => b.locationData?.name == location).popUp;
+		PopupObj popup = Building(location).popUp;
 		popup.show();
 		World.Frames(30);
 		for (int i = 0; i < page; i++)
@@ -177,10 +225,97 @@ public class QuestTests
 		Assert.Equal(1, World.Server.my_player.energy_current);
 	}
 
-	// The hidden-object quest of the spice shop, played from the quest map until its items are to be found.
-	static HiddenGame ToHiddenObject()
+	// Seasons 2 and 3 of one episode each (a copy of season 1's last quest) after the sample's season 1.
+	static string ThreeSeasons() => World.SampleWith(d => {
+		JsonArray quests = d["classes"]["QuestMap"].AsArray();
+		foreach (int season in new[] { 2, 3 }) {
+			JsonNode row = quests[4].DeepClone();
+			row["objectId"] = "qm_s" + season + "e1q1";
+			row["season"] = season;
+			row["season_label"] = "Season " + season;
+			row["Episode"] = 1;
+			quests.Add(row);
+			d["functions"]["getAllMetadata"]["quests"].AsArray().Add(JsonNode.Parse("{\"__type\":\"Pointer\",\"className\":\"QuestMap\",\"objectId\":\"qm_s" + season + "e1q1\"}"));
+		}
+	});
+
+	// A tap on the quest map (its title arrows, its buildings) once the map is idle, as Quests.Update hands it on.
+	static void TapMap(Quests quests, Component target)
 	{
-		PlayQuest("Exotic Spice Shop", 1);
+		Assert.True(HostLoop.RunUntil(() => quests.state == Quests.s_map, 600));
+		Assert.True(target.gameObject.activeInHierarchy);
+		quests.SendMessage("checkMapCollision", new RaycastHit { collider = target.GetComponent<Collider>() });
+		World.Frames(2);
+	}
+
+	[Fact]
+	public void TheSeasonArrowsReachEverySeasonAndNoFurther()
+	{
+		World.Start("Quests", ThreeSeasons());
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		Assert.True(HostLoop.RunUntil(() => quests.state == Quests.s_map, 600));
+		Assert.False(quests.titleArrowLeft.gameObject.activeSelf); // season 1's first episode: nothing before it
+		for (int i = 0; i < 3; i++)
+			TapMap(quests, quests.titleArrowRight);
+		Assert.Equal(("Season 3", "Episode 1"), (quests.seasonText.text, quests.titleText.text));
+		Assert.True(HostLoop.RunUntil(() => quests.state == Quests.s_map, 600));
+		Assert.False(quests.titleArrowRight.gameObject.activeSelf);
+		quests.backBtn.GetComponent<BackButton>().OnBackButtonPressed();
+		World.Load("EpisodeSelection");
+		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
+		Assert.Equal("Season 3", episodes.seasonText.text);
+		Assert.True(episodes.seasonArrowLeft.gameObject.activeSelf);
+		Assert.False(episodes.seasonArrowRight.gameObject.activeSelf);
+	}
+
+	// The building of that location on the quest map.
+	static BuildingObj Building(string location) => ((BuildingObj[])Object.FindObjectsOfType(typeof(BuildingObj))).Single(b => b.locationData?.name == location);
+
+	[Fact]
+	public void ThePopupsArrowTurnsToTheLocationsNextQuest()
+	{
+		World.Start("Quests");
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		TapMap(quests, Building("Exotic Spice Shop"));
+		PopupObj popup = quests.activePopup;
+		Assert.Equal(("Match 3", "Rewards: 3/3"), (popup.heading.text, popup.rewards.text));
+		popup.checkPopupCollision(Tap("arrowRight"));
+		World.Frames(2);
+		Assert.True(popup.gameObject.activeInHierarchy);
+		Assert.Equal(("Hidden Object", "Rewards: 1/3"), (popup.heading.text, popup.rewards.text));
+	}
+
+	[Fact]
+	public void TheLeftTitleArrowGoesBackAndALockedSeasonNamesItsLevel()
+	{
+		World.Start("Quests", ThreeSeasons());
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		for (int i = 0; i < 3; i++)
+			TapMap(quests, quests.titleArrowRight);
+		TapMap(quests, quests.titleArrowLeft);
+		Assert.Equal(("Season 2", "Episode 1"), (quests.seasonText.text, quests.titleText.text));
+		TapMap(quests, Building("Black Forest"));
+		Assert.True(quests.genericMsgScr.gameObject.activeInHierarchy);
+		Assert.StartsWith("Reach level 8 to unlock this season.", quests.genericMsgScr.mgsTextMesh.text.Replace("\n", " "));
+	}
+
+	[Fact]
+	public void TheUnlockAnimationFadesInTheNewQuestBadge()
+	{
+		World.Start("Quests");
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		Assert.True(HostLoop.RunUntil(() => quests.state == Quests.s_map, 600)); // the precinct, the first unfinished location, unlocks
+		Assert.Equal(1f, GameObject.Find("newQuest(Clone)").renderer.material.color.a);
+	}
+
+	// The hidden-object quest of the spice shop, played from the quest map until its items are to be found.
+	static HiddenGame ToHiddenObject(string data = null)
+	{
+		PlayQuest("Exotic Spice Shop", 1, data: data);
 		World.Load("HiddenObject");
 		HiddenGame game = World.Find<HiddenGame>();
 		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
@@ -196,6 +331,8 @@ public class QuestTests
 		game.Cheat(); // every item found: no ray hits anything here, so no tap can find them one by one
 		World.Frames(600);
 		Assert.Equal("VICTORY", game.rewardWindow.resultText.text);
+		Assert.Equal(3, game.rewardWindow.starObjects.Count(star => star.activeInHierarchy)); // won in no time
+		Assert.Equal(3, Row("playerQuests", "pq_2").Get<int>("numStars"));
 		Assert.Equal(gold + 1, player.gold);
 		Assert.Equal(silver + 100, Row("player", "pHexHunter").Get<int>("silver"));
 		Assert.Equal(cards + 1, player.GetCardTotal());
@@ -203,6 +340,71 @@ public class QuestTests
 		game.rewardWindow.CloseRewardsWindow();
 		World.Frames(2);
 		Assert.Equal("Quests", HostLoop.LoadedLevels.Last());
+	}
+
+	[Theory]
+	[InlineData(2)]
+	[InlineData(3)]
+	[InlineData(4)]
+	[InlineData(5)]
+	public void EveryBackgroundCanBePlayed(int background)
+	{
+		HiddenGame game = ToHiddenObject(World.SampleWith(d => d["classes"]["QuestMap"][1]["hiddenObjItems"][0] = background));
+		Assert.Equal("0/6", game.itemsMesh.text);
+		Assert.Equal(6, Object.FindObjectsOfType(typeof(HOScript)).Length); // the intro reached "Go!" with six items to find
+	}
+
+	// The season done but the spice shop's first quest, here a hidden-object game, whose third reward is the season's last; two season rounds claimed.
+	[Theory]
+	[InlineData(2, true)]
+	[InlineData(1, false)] // the win brings its second reward: the third round is not reached
+	public void TheSeasonsLastRewardBringsTheSeasonRewardCard(int rewards, bool roundReached)
+	{
+		PlayQuest("Exotic Spice Shop", 0, data: World.SampleWith(d => {
+			SeasonDoneEdit(d);
+			d["classes"]["QuestMap"][0]["minigame"] = 2;
+			d["classes"]["QuestMap"][0]["hiddenObjItems"] = new JsonArray(1);
+			JsonArray won = d["classes"]["playerQuests"][0]["rewardsArray"].AsArray();
+			while (won.Count > rewards)
+				won.RemoveAt(won.Count - 1);
+			d["classes"]["player"][0]["seasonRewardClaimed"] = new JsonArray(2);
+		}));
+		World.Load("HiddenObject");
+		HiddenGame game = World.Find<HiddenGame>();
+		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
+		game.Cheat();
+		bool shown = HostLoop.RunUntil(() => (World.Find<LevelUpCard>()?.titleText.text ?? "") != "", 600); // revealed
+		Assert.Equal(roundReached, shown);
+		if (shown)
+			Assert.Equal("Season 1\n 3/3 Rewards Completed", World.Find<LevelUpCard>().titleText.text);
+		Assert.Equal(roundReached ? new[] { 3, 0 } : new[] { 2 }, Row("player", "pHexHunter").Get<IList<int>>("seasonRewardClaimed"));
+	}
+
+	[Fact]
+	public void AnEventSeasonsQuestHasNoSeasonRewards()
+	{
+		World.Start("Quests", World.SampleWith(d => {
+			for (int i = 0; i < 3; i++) // the first episode becomes an event season's
+				d["classes"]["QuestMap"][i]["season"] = 0;
+		}));
+		PlayerPrefs.SetInt("showHiddenObjectTutorial", 0);
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		TapMap(quests, quests.titleArrowLeft);
+		Assert.Equal(0, World.Server.my_player.seasonIdx);
+		PopupObj popup = Building("Exotic Spice Shop").popUp;
+		popup.show();
+		World.Frames(30);
+		popup.checkPopupCollision(Tap("arrowRight"));
+		popup.checkPopupCollision(Tap("playBtn"));
+		World.Load("HiddenObject");
+		HiddenGame game = World.Find<HiddenGame>();
+		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
+		game.Cheat();
+		World.Frames(600);
+		Assert.True(game.rewardWindow.nextButton.activeInHierarchy); // the window waits for next
+		Assert.Null(World.Find<LevelUpCard>());
+		Assert.Equal(2, Row("playerQuests", "pq_2").Get<int>("numWins"));
 	}
 
 	[Fact]
