@@ -186,6 +186,15 @@ public class CardTests
 		Assert.Equal(2, monroe.Get<int>("stage"));
 		Assert.True(monroe.Get<bool>("isEvolving"));
 		Assert.Null(Row("playerCards", "pc_monroe2"));
+		Ended(evolution);
+	}
+
+	// The evolve animation has ended: the layover closed, the evolved card shown.
+	static void Ended(EvolutionManager evolution)
+	{
+		Assert.True(HostLoop.RunUntil(() => !evolution.layoverScreen.gameObject.activeSelf, 60 * 30));
+		Assert.True(evolution.evolvingCardInfo.gameObject.activeInHierarchy);
+		Assert.Null(World.Find<EvolveAnimationController>());
 	}
 
 	[Fact]
@@ -338,7 +347,7 @@ public class CardTests
 		Confirm();
 		Assert.Equal(2, Row("playerCards", id).Get<int>("stage"));
 		Assert.Null(Row("playerCards", id + "2"));
-		Assert.True(evolution.evolvingCardInfo.transform.parent.gameObject.activeInHierarchy);
+		Ended(evolution);
 	}
 
 	[Fact]
@@ -484,6 +493,14 @@ public class CardTests
 		World.Frames(10);
 		Assert.Equal(2, Row("playerCards", "pc_monroe").Get<int>("stage"));
 		Assert.Equal(4200, Row("player", "pHexHunter").Get<int>("silver"));
+		Ended(evolution);
+		Assert.StartsWith("Great Job! You have just started your first card evolution.", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.StartsWith("We have awarded you 50 gold", Said(tutorial.genericMessage));
+		evolution.ShowEvolveNowConfirmation();
+		Confirm();
+		Assert.Equal("Congratulations! You have completed the card evolution tutorial", Said(tutorial.genericMessage));
+		Assert.False(Row("playerCards", "pc_monroe").Get<bool>("isEvolving"));
 	}
 
 	[Fact]
