@@ -225,6 +225,39 @@ public static class Scenes
 			tabs.characterPanels = panels[0];
 			tabs.abilitiesPanels = panels[1];
 			tabs.artifactsPanels = panels[2];
+			go.GetComponent<DeckSorting>().attackIcon.SetActive(false); // the sort button shows one icon, the heart till it sorts by attack
+			// the card evolution button, found by name, lights when an evolution is done; a tap stops it and opens the evolution view
+			CheckCardEvolution evolveButton = Part<CheckCardEvolution>(go.transform, "Card Evolution Button", typeof(Image), typeof(Button));
+			evolve.evolveButtonRect = (RectTransform)evolveButton.transform;
+			evolveButton.GetComponent<Button>().onClick.AddListener(evolveButton.StopPopping);
+			evolveButton.GetComponent<Button>().onClick.AddListener(evolve.GoToCardEvolution);
+			evolve.buttonName.transform.SetParent(evolveButton.transform, false);
+			evolve.buttonName.text = "EVOLVE";
+			// the evolution and enhancement views switch the scroll views' masks on and show panels of their own in them, hidden till then
+			EnhanceStatusDisplay enhance = go.GetComponent<EnhanceStatusDisplay>();
+			foreach (ScrollRect view in new[] { tabs.topScrollPanel, tabs.botScrollPanel })
+				view.gameObject.AddComponent<Mask>();
+			evolve.evolveDeckPanel.name = "Evolving Deck Panel";
+			foreach (GameObject panel in new[] { evolve.evolveDeckPanel, evolve.evolveCardPanel, enhance.enhancingDeckPanel }) {
+				panel.transform.SetParent((panel == evolve.evolveCardPanel ? evolve.cardPanel : evolve.deckPanel).transform, false);
+				panel.SetActive(false);
+			}
+			// an evolving card is a copy of a card kept on an inactive shelf, its countdown on the card's "evolving" label
+			Transform shelf = Part<Transform>(go.transform, "Shelf");
+			shelf.gameObject.SetActive(false);
+			(evolve.evolveInfoPanel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DeckBuilder/cardUI"))).transform.SetParent(shelf, false);
+			EvolvableCardInfo evolving = evolve.evolveInfoPanel.AddComponent<EvolvableCardInfo>();
+			evolving.hourText = evolve.evolveInfoPanel.transform.Find("Evolving Text Panel/Text").GetComponent<Text>();
+			evolving.evolvedTextPanel = evolve.evolveInfoPanel.transform.Find("Evolved Text Panel").gameObject;
+			// the enhancement view gathers the deck's characters and abilities into the inventory's panels
+			enhance.deckPanel = evolve.deckPanel;
+			enhance.characterDeckPanel = deck.characterDeckPanel.gameObject;
+			enhance.abilitiesDeckPanel = deck.abilitiesDeckPanel.gameObject;
+			enhance.characterCardPanel = deck.characterPanel.gameObject;
+			enhance.abilitiesCardPanel = deck.abilitiesPanel.gameObject;
+			enhance.topPanelScrollRect = tabs.topScrollPanel;
+			enhance.botPanelScrollRect = tabs.botScrollPanel;
+			(enhance.buttonName = Part<Text>(enhance.enhanceStatusButton.transform, "Text")).text = "enhance";
 			TopBar();
 			Part<BackButton>(go.transform, "BackButton").tag = "UI";
 		}
@@ -268,20 +301,20 @@ public static class Scenes
 		if (scene == "EvolveScreen") {
 			// the shown cards fade; the evolvable cards are copies of a card kept on an inactive shelf
 			EvolutionManager evolution = go.GetComponent<EvolutionManager>();
-			evolution.topBar = TopBar();
+			evolution.topBar = go.GetComponent<EvolutionTutorial>().topBar = TopBar();
 			Transform shelf = Part<Transform>(go.transform, "Shelf");
 			shelf.gameObject.SetActive(false);
 			EvolveCardInfo template = Part<EvolveCardInfo>(shelf, "eCard");
 			evolution.eCard = template.gameObject;
 			foreach (EvolveCardInfo card in new[] { evolution.evolveCardInfo, evolution.evolvingCardInfo, template })
-				Faded(card.gameObject, card.selectedText);
+				Faded(card.gameObject, card.selectedText, card.attackText, card.defenseText);
 			evolution.evolvingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, evolution.timePanel, evolution.hour, evolution.timerText, evolution.SelectACardText);
 			go.GetComponent<EvolutionTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
 		}
 		if (scene == "EnhanceScreen") {
 			EnhancementManager enhancement = go.GetComponent<EnhancementManager>();
-			enhancement.topBar = TopBar();
+			enhancement.topBar = go.GetComponent<EnhancementTutorial>().topBar = TopBar();
 			// an enhanceable card waits unticked
 			Resources.Load<GameObject>("Prefabs/EnhanceScreen/Enhanceable Card").GetComponent<EnhanceCardInfo>().checkMark.SetActive(false);
 			// the other sacrificed cards stack behind the chosen one: two slots, each an empty frame, then a card
@@ -399,11 +432,17 @@ public static class Scenes
 		return tab;
 	}
 
-	// A card of the evolve and enhance screens: an image that fades in a layout, a label ("IN DECK") that it shows.
-	static void Faded(GameObject card, GameObject label)
+	// A card of the evolve and enhance screens: an image that fades in a layout, a label ("IN DECK") that it shows,
+	// its attack and health texts each on a badge of its own, which the code hides for potions and weapons.
+	static void Faded(GameObject card, GameObject label, params Text[] badges)
 	{
 		card.AddComponent<Image>().gameObject.AddComponent<CanvasGroup>().gameObject.AddComponent<LayoutElement>();
 		label.AddComponent<Text>();
+		foreach (Text text in badges) {
+			Image badge = Part<Image>(card.transform, text.name + " Badge");
+			badge.transform.SetSiblingIndex(text.transform.GetSiblingIndex());
+			text.transform.SetParent(badge.transform, false);
+		}
 	}
 
 	// The evolve and enhance timers: the code hides a timer's panel, the countdown's or the speed-up's own; a card's

@@ -67,6 +67,7 @@ public class CardTests
 		Assert.Equal(deck.characterDeckPanel, hank.transform.parent);
 		Assert.True(Player.myDeck.Cards.ContainsKey("pc_hank"));
 		Assert.True(Row("playerCards", "pc_hank").Get<bool>("inDeck"));
+		Assert.Equal(10, Row("playerCards", "pc_hank").Get<int>("rarity"));
 		Assert.Equal(Player.myDeck.Cards.Values.Sum(c => c.attack + c.defense), Row("player", "pHexHunter").Get<int>("DeckPower"));
 		Drag(hank, deck.characterPanel);
 		Assert.True(Player.myCards.Cards.ContainsKey("pc_hank"));
@@ -185,6 +186,15 @@ public class CardTests
 		Assert.Equal(2, monroe.Get<int>("stage"));
 		Assert.True(monroe.Get<bool>("isEvolving"));
 		Assert.Null(Row("playerCards", "pc_monroe2"));
+		Ended(evolution);
+	}
+
+	// The evolve animation has ended: the layover closed, the evolved card shown.
+	static void Ended(EvolutionManager evolution)
+	{
+		Assert.True(HostLoop.RunUntil(() => !evolution.layoverScreen.gameObject.activeSelf, 60 * 30));
+		Assert.True(evolution.evolvingCardInfo.gameObject.activeInHierarchy);
+		Assert.Null(World.Find<EvolveAnimationController>());
 	}
 
 	[Fact]
@@ -284,5 +294,233 @@ public class CardTests
 		cards[1].OnCardTap();
 		Assert.Equal(new[] { cards[0].cardData }, enhancement.chosenCards);
 		Assert.Equal("This card is already at the maximum level for its stage.", World.Find<ConfirmationManager>().mainMessage.text);
+	}
+
+	static GetCard Detail => GameObject.Find("CardDetailCanvas").GetComponent<GetCard>();
+
+	[Fact]
+	public void LockingACardProtectsIt()
+	{
+		DeckBuilder deck = Deck();
+		World.Find<TabSelecting>().AbilitesTab();
+		Tap(Card(deck.abilitiesPanel, "pc_frosthex"));
+		Detail.lockButton.onClick.Invoke();
+		World.Frames(10);
+		Assert.Equal("This card is now protected", World.Find<ConfirmationManager>().mainMessage.text);
+		Assert.Equal("locked", Detail.lockButton.GetComponentInChildren<Text>().text);
+		Assert.Equal(1, Row("player", "pHexHunter").Get<int>("locks"));
+		Assert.True(Row("playerCards", "pc_frosthex").Get<System.DateTime>("lockedUntil") > ServerData.Instance.GetCurrentServerTime());
+	}
+
+	[Fact]
+	public void ALockedCardShowsItsLock()
+	{
+		DeckBuilder deck = Deck(Sample("playerCards", "pc_frosthex", c => c["lockedUntil"]["iso"] = "2027-01-10T10:00:00.000Z"));
+		World.Find<TabSelecting>().AbilitesTab();
+		Tap(Card(deck.abilitiesPanel, "pc_frosthex"));
+		Assert.Equal("Locked", Detail.lockButton.GetComponentInChildren<Text>().text);
+		Assert.False(Detail.lockButton.interactable);
+		Assert.Equal("Type: Potion", Detail.cardType.text);
+	}
+
+	// The sample world with a second card like each of those, out of the deck, and the player's inventory slots.
+	static string Twins(int slots, params string[] ids) => World.SampleWith(w => {
+		JsonArray cards = w["classes"]["playerCards"].AsArray();
+		foreach (string id in ids) {
+			JsonNode twin = cards.First(r => (string)r["objectId"] == id).DeepClone();
+			twin["objectId"] = id + "2";
+			twin["inDeck"] = false;
+			cards.Add(twin);
+			w["functions"]["loadUserData"]["card_instances"].AsArray().Add(JsonNode.Parse("{\"__type\":\"Pointer\",\"className\":\"playerCards\",\"objectId\":\"" + id + "2\"}"));
+		}
+		w["classes"]["player"][0]["inventorySlot"] = slots;
+	});
+
+	[Theory]
+	[InlineData("pc_frosthex")] // a potion
+	[InlineData("pc_crossbow")] // a weapon
+	public void EvolvingAPotionOrAWeaponMergesItsTwin(string id)
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", id, Twins(55, id));
+		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		evolution.ShowEvolveConfirmation();
+		Confirm();
+		Assert.Equal(2, Row("playerCards", id).Get<int>("stage"));
+		Assert.Null(Row("playerCards", id + "2"));
+		Ended(evolution);
+	}
+
+	[Fact]
+	public void AnAbilityPastTheSymbolsShowsTheLastSymbol()
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_frosthex", Sample("cards", "a_freeze", c => c["abilityType"] = 15));
+		Assert.EndsWith("(Unknown)", evolution.cardNameText.text);
+		Assert.Equal("abRemoveCard", evolution.evolvingCardInfo.symbolImage.sprite.name);
+	}
+
+	[Fact]
+	public void TheEvolutionButtonLightsWhenAnEvolutionIsDone()
+	{
+		Deck(Sample("playerCards", "pc_kanabo", c => c["evolveDate"]["iso"] = "2026-12-01T09:00:00.000Z"));
+		Button button = GameObject.Find("Card Evolution Button").GetComponent<Button>();
+		World.Frames(30);
+		Assert.True(button.GetComponent<Image>().color.g < 1f);
+		button.onClick.Invoke();
+		World.Frames(30);
+		Assert.False(DeckBuilder.isDoneEvolving);
+		Assert.Equal("MY DECK", World.Find<CardEvolutionDisplay>().buttonName.text);
+	}
+
+	static HomeScreenManager Home(string data = null)
+	{
+		World.Start(data: data);
+		World.Load();
+		return World.Find<HomeScreenManager>();
+	}
+
+	[Fact]
+	public void TheEvolvingCardsNewsOpensTheEvolutionView()
+	{
+		HomeScreenManager home = Home();
+		home.newsFeedScrollPanel.GetComponentsInChildren<NewsFeedManager>().First(n => n.newsFeedText.text.Contains("Kanabo")).OnPointerUp(null);
+		World.Load("DeckBuilder");
+		CardEvolutionDisplay evolve = World.Find<CardEvolutionDisplay>();
+		Assert.Equal("MY EVOLVING CARDS", evolve.upperText.text);
+		Assert.Equal("MY DECK", evolve.buttonName.text);
+		Assert.True(evolve.evolveDeckPanel.activeInHierarchy);
+		Assert.Equal(new[] { "pc_kanabo" }, evolve.evolveDeckPanel.GetComponentsInChildren<EvolvableCardInfo>().Select(c => c.cardData.cardDataObjectId));
+		Assert.Equal(new[] { "pc_monroe", "pc_monroe2" }, evolve.evolveCardPanel.GetComponentsInChildren<EvolvableCardInfo>().Select(c => c.cardData.cardDataObjectId).OrderBy(id => id));
+	}
+
+	[Fact]
+	public void TheEnhancementViewShowsTheEnhancingAndEnhanceableCards()
+	{
+		World.Start(data: Sample("playerCards", "pc_rosalee", c => c["enhanceDate"] = JsonNode.Parse("{\"__type\":\"Date\",\"iso\":\"2026-12-10T11:30:00.000Z\"}")));
+		World.Load();
+		HomeScreenManager.LoadEnhance();
+		World.Load("DeckBuilder");
+		EnhanceStatusDisplay enhance = World.Find<EnhanceStatusDisplay>();
+		Assert.Equal("Enhancing Cards", enhance.myDeckText.text);
+		Assert.Equal("My Deck", enhance.buttonName.text);
+		Assert.True(enhance.enhancingDeckPanel.activeInHierarchy);
+		EnhanceableCardInfo rosalee = enhance.enhancingDeckPanel.GetComponentsInChildren<EnhanceableCardInfo>().Single();
+		Assert.Equal("pc_rosalee", rosalee.cardData.cardDataObjectId);
+		Assert.True(rosalee.enhanceTextPanel.activeInHierarchy); // enhancing takes no time: its countdown is done
+		Assert.Contains("pc_monroe", enhance.characterCardPanel.GetComponentsInChildren<EnhanceableCardInfo>().Select(c => c.cardData.cardDataObjectId));
+	}
+
+	static string[] Shown(cardMaxWarning_Generic window) =>
+		window.cardButtons.Where(b => b.activeSelf).Select(b => b.transform.Find("attack").GetComponentInChildren<Text>().text).ToArray();
+
+	[Fact]
+	public void OverTheCardCapAPageShowsTheCardsThatAreThere()
+	{
+		Home(Twins(9)); // four cards in the inventory, one too many in all
+		cardMaxWarning_Generic window = World.Find<TopBar_Canvas>().cardMaxWindow;
+		Assert.True(window.gameObject.activeSelf);
+		Assert.Equal(new[] { "", "14", "22", "36" }, Shown(window).OrderBy(t => t));
+	}
+
+	[Fact]
+	public void PagingOverTheCardCapShowsTheNextCardsOnly()
+	{
+		Home(Twins(13, "pc_hank", "pc_frosthex", "pc_kanabo", "pc_monroe2")); // eight cards in the inventory
+		cardMaxWarning_Generic window = World.Find<TopBar_Canvas>().cardMaxWindow;
+		string[] first = Shown(window);
+		window.MoveSetForward();
+		string[] second = Shown(window);
+		Assert.Equal(3, second.Length);
+		Assert.Equal(new[] { "", "", "14", "14", "22", "22", "36", "36" }, first.Concat(second).OrderBy(t => t));
+	}
+
+	[Fact]
+	public void TheSortButtonSortsByAttackThenByHealth()
+	{
+		DeckBuilder deck = Deck(Sample("playerCards", "pc_hank", c => c["defense"] = 50));
+		DeckSorting sorting = World.Find<DeckSorting>();
+		System.Func<string[]> order = () => deck.characterPanel.Cast<Transform>().Select(t => t.GetComponent<CardMover>().cardData.cardDataObjectId).ToArray();
+		sorting.FilterByButton();
+		Assert.Equal(new[] { "pc_monroe2", "pc_hank" }, order());
+		Assert.True(sorting.attackIcon.activeSelf);
+		sorting.FilterByButton();
+		Assert.Equal(new[] { "pc_hank", "pc_monroe2" }, order());
+		Assert.True(sorting.heartIcon.activeSelf);
+	}
+
+	// What a tutorial window says, its wrapped lines joined.
+	static string Said(GenericMsgScr window) => window.mgsTextMesh.text.Replace("\n", " ");
+
+	// A tutorial window's OK, tapped once the window has opened.
+	static void Ok(GenericMsgScr window)
+	{
+		World.Frames(60);
+		Assert.True(window.closeMsgBtn.gameObject.activeInHierarchy);
+		window.closeMsgBtn.SendMessage("OnMouseDown");
+		World.Frames(60);
+	}
+
+	[Fact]
+	public void TheMyCardsTutorialStepsThroughADragIntoTheDeck()
+	{
+		DeckBuilder deck = Deck(Sample("player", "pHexHunter", p => p["mainTutProgress"] = 4));
+		MyCardTutorial tutorial = World.Find<MyCardTutorial>();
+		Assert.Equal("The top panel shows cards in your deck which are used in battle.", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.Equal("The bottom panel shows cards in your inventory which are not used in battle", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.Equal("Let's drag a card from your inventory to your deck for battle", Said(tutorial.genericMessage_drag));
+		Drag(deck.characterPanel.GetChild(deck.characterPanel.childCount - 1).GetComponent<CardMover>(), deck.characterDeckPanel);
+		Assert.StartsWith("You have learned the basics of My Deck", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.False(DeckBuilder.isTutorialModeOn);
+		Assert.Equal(0, Row("player", "pHexHunter").Get<int>("mainTutProgress"));
+	}
+
+	[Fact]
+	public void TheEvolutionTutorialStepsThroughAnEvolution()
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe", Sample("player", "pHexHunter", p => p["evolveTutDone"] = false));
+		EvolutionTutorial tutorial = World.Find<EvolutionTutorial>();
+		Assert.StartsWith("Welcome to card evolution!", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.Equal("Now select this card to start the evolution.", Said(tutorial.genericMessage));
+		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		World.Frames(60);
+		Assert.Equal("Tap the EVOLVE button.", Said(tutorial.genericMessage));
+		Assert.True(Row("player", "pHexHunter").Get<bool>("evolveTutDone"));
+		Assert.Equal((4200 + Values.evolveCost).ToString(), evolution.topBar.silverText.text);
+		evolution.ShowEvolveConfirmation();
+		World.Frames(10);
+		Assert.Equal(2, Row("playerCards", "pc_monroe").Get<int>("stage"));
+		Assert.Equal(4200, Row("player", "pHexHunter").Get<int>("silver"));
+		Ended(evolution);
+		Assert.StartsWith("Great Job! You have just started your first card evolution.", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.StartsWith("We have awarded you 50 gold", Said(tutorial.genericMessage));
+		evolution.ShowEvolveNowConfirmation();
+		Confirm();
+		Assert.Equal("Congratulations! You have completed the card evolution tutorial", Said(tutorial.genericMessage));
+		Assert.False(Row("playerCards", "pc_monroe").Get<bool>("isEvolving"));
+	}
+
+	[Fact]
+	public void TheEnhancementTutorialStepsThroughAnEnhancement()
+	{
+		EnhancementManager enhancement = Opened<EnhancementManager>("EnhanceScreen", "pc_monroe", Sample("player", "pHexHunter", p => p["enhanceTutDone"] = false));
+		EnhancementTutorial tutorial = World.Find<EnhancementTutorial>();
+		Assert.StartsWith("Welcome to card enhancement!", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.StartsWith("The Bottom panel displays all the cards that can be sacrificed.", Said(tutorial.genericMessage));
+		Ok(tutorial.genericMessage);
+		Assert.Equal("Tap on any of these cards at the bottom to start the enhancement.", Said(tutorial.genericMessage));
+		enhancement.enhanceCardPanel.GetComponentsInChildren<EnhanceCardInfo>().First(c => c.cardData.cardDataObjectId == "pc_hank").OnCardTap();
+		World.Frames(60);
+		Assert.Equal("Tap the ENHANCE button to begin the sacrifice.", Said(tutorial.genericMessage));
+		Assert.True(Row("player", "pHexHunter").Get<bool>("enhanceTutDone"));
+		enhancement.ShowEnhanceConfirmation();
+		World.Frames(60 * 20); // the burning animation
+		Assert.StartsWith("Congratulations! You have completed the card enhancement tutorial!", Said(tutorial.genericMessage));
+		Assert.Equal(6, Row("playerCards", "pc_monroe").Get<int>("level"));
+		Assert.Null(Row("playerCards", "pc_hank"));
 	}
 }
