@@ -100,23 +100,27 @@ namespace Parse {
 
 		// Runs a call's work off the frame, under the store's lock, from the next frame's start (the game hangs its ContinueWith
 		// callbacks on the task first), counted as work in flight until its result is set and those callbacks have run.
+		// One call and its callbacks at a time, as the one connection answers them, so no two callbacks run at once.
+		static readonly object Turn = new object();
 		internal static Task<T> Run<T>(Func<T> work) {
 			TaskCompletionSource<T> done = new TaskCompletionSource<T>();
 			HostLoop.BeginWork(() => Task.Run(() => {
 				try {
-					T result = default(T);
-					Exception error = null;
-					try {
-						lock (Gate) result = work();
-					} catch (Exception e) {
-						error = e;
+					lock (Turn) {
+						T result = default(T);
+						Exception error = null;
+						try {
+							lock (Gate) result = work();
+						} catch (Exception e) {
+							error = e;
+						}
+						Task[] callbacks = Callbacks(done.Task);
+						if (error == null)
+							done.SetResult(result);
+						else
+							done.SetException(error);
+						Task.WaitAll(callbacks, 10000);
 					}
-					Task[] callbacks = Callbacks(done.Task);
-					if (error == null)
-						done.SetResult(result);
-					else
-						done.SetException(error);
-					Task.WaitAll(callbacks, 10000);
 				} catch (AggregateException) {
 				} finally {
 					HostLoop.EndWork();
