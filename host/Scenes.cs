@@ -325,12 +325,15 @@ public static class Scenes
 				enhancement.stackOfCards.Add(Part<EnhanceCardInfo>(slot, "Card"));
 			}
 			foreach (EnhanceCardInfo card in enhancement.stackOfCards.Append(enhancement.enhanceCardInfo).Append(enhancement.enhancingCardInfo))
-				Faded(card.gameObject, card.selectedText);
+				Faded(card.gameObject, card.selectedText, card.attackText, card.defenseText);
 			// the burning of the sacrificed cards, with the two cards that stack under the one burnt first
 			EnhanceAnimationController burning = Part<EnhanceAnimationController>(go.transform, "Enhance Animation");
 			burning.gameObject.SetActive(false);
 			for (int i = 0; i < 2; i++)
 				burning.stackOfCards.Add(Part<SpriteRenderer>(burning.transform, "Stacked " + i).gameObject);
+			// the cards' attack and health sit on badges of their own, which a potion's or a weapon's burning hides
+			foreach (TextMesh text in new[] { burning.feederAttackText, burning.feederDefenseText, burning.mainAttackText, burning.mainDefenseText })
+				text.transform.SetParent(Part<Transform>(burning.transform, text.name + " Badge"), false);
 			enhancement.enhanceAnimation = burning.gameObject;
 			enhancement.enhancingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, enhancement.timePanel, enhancement.hour, enhancement.timerText, enhancement.SelectACardText);

@@ -219,6 +219,20 @@ public class CardTests
 	}
 
 	[Fact]
+	public void APotionIsEnhancedAndItsBurningEnds()
+	{
+		EnhancementManager enhancement = Opened<EnhancementManager>("EnhanceScreen", "pc_frosthex");
+		Assert.True(enhancement.enhancingCardInfo.gameObject.activeInHierarchy);
+		enhancement.enhanceCardPanel.GetComponentInChildren<EnhanceCardInfo>().OnCardTap(); // the Healing Tincture
+		enhancement.ShowEnhanceConfirmation();
+		Confirm();
+		World.Frames(60 * 20);
+		Assert.Equal(2, Row("playerCards", "pc_frosthex").Get<int>("level"));
+		Assert.Null(Row("playerCards", "pc_tincture"));
+		Assert.False(enhancement.layoverScreen.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void AnEmptyWeaponStaysOutOfTheDeck()
 	{
 		DeckBuilder deck = Deck(Sample("playerCards", "pc_kanabo", c => { c["numConsumable"] = 0; c["isEvolving"] = false; }));
