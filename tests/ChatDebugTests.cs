@@ -46,6 +46,10 @@ public class ChatDebugTests
 		Assert.False(chat.globalChatPanel.activeInHierarchy);
 		Assert.Contains(Values.season1Channel, World.Server.my_player.chatSubscribedChannels);
 		Assert.False(World.Find<GenerateEpisodes>().backBtn.enabled);
+		HostLoop.PressKey(KeyCode.Escape); // closing the chat gives the scene its back button again
+		World.Frames(3);
+		Assert.Null(World.Find<ChatManager>());
+		Assert.True(World.Find<GenerateEpisodes>().backBtn.enabled);
 	}
 
 	[Fact]

@@ -108,6 +108,15 @@ public class ChatManager : MonoBehaviour {
 		ChatButton chatButton = FindObjectOfType(typeof(ChatButton)) as ChatButton;
 		if (chatButton) {
 			chatButton.GetComponent<Button>().interactable = true;
+			// the episode selection's back button and season arrows, which opening the chat turned off
+			if (Application.loadedLevelName == Values.scenes[Values.scn_epiSelection]) {
+				if (chatButton.backButton)
+					chatButton.backButton.GetComponent<BoxCollider2D>().enabled = true;
+				if (chatButton.arrowLeft)
+					chatButton.arrowLeft.GetComponent<BoxCollider>().enabled = true;
+				if (chatButton.arrowRight)
+					chatButton.arrowRight.GetComponent<BoxCollider>().enabled = true;
+			}
 		}
 		Destroy(gameObject);
 		Util.ResetPhysicalBackButton();
