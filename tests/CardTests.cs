@@ -117,14 +117,14 @@ public class CardTests
 		Assert.Null(World.Find<DeckBuilder>());
 	}
 
-	static CardCollectionsManager Collections(string data = null)
+	internal static CardCollectionsManager Collections(string data = null)
 	{
 		World.Start("CardCollections", data);
 		World.Load("CardCollections");
 		return World.Find<CardCollectionsManager>();
 	}
 
-	static CollectionDetail Shown(GameObject panel, string id) =>
+	internal static CollectionDetail Shown(GameObject panel, string id) =>
 		panel.GetComponentsInChildren<CollectionDetail>().First(c => c.collectionID == id);
 
 	[Fact]

@@ -4,6 +4,7 @@ using Parse;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static CardTests;
 
 // The card collections (viewing, claiming, stealing a missing card) and the store, on the sample player as the host starts them.
 public class StoreTests
@@ -22,16 +23,6 @@ public class StoreTests
 		w["functions"]["getPlayerToSteal"]["chosenCard"]["objectId"] = "pc_hex_fire";
 		w["functions"]["getPlayerToSteal"]["found"] = found;
 	});
-
-	static CardCollectionsManager Collections(string data = null)
-	{
-		World.Start("CardCollections", data);
-		World.Load("CardCollections");
-		return World.Find<CardCollectionsManager>();
-	}
-
-	static CollectionDetail Shown(GameObject panel, string id) =>
-		panel.GetComponentsInChildren<CollectionDetail>().First(c => c.collectionID == id);
 
 	// The missing card's sub-menu, then BATTLE FOR CARD: the window that finds a victim.
 	static BattleForCardsPanel BattleForCard(string data)
