@@ -32,8 +32,8 @@ public class ArenaTests
 		p["LastEnergyUsedAt"]["iso"] = "2026-12-10T12:00:00.000Z";
 	});
 
-	// The pack's tab, its buy button, then YES.
-	static Store_Canvas Buy(string packId, string data = null)
+	// The store, the pack's tab, its buy button, then YES.
+	internal static Store_Canvas Buy(string packId, string data = null)
 	{
 		Store_Canvas store = Open<Store_Canvas>("Store", data);
 		int tab = (int)World.Server.store.storeData.First(s => s.packId == packId).type;

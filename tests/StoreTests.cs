@@ -4,6 +4,7 @@ using Parse;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static ArenaTests;
 using static CardTests;
 
 // The card collections (viewing, claiming, stealing a missing card) and the store, on the sample player as the host starts them.
@@ -122,20 +123,6 @@ public class StoreTests
 		Assert.Equal(5, Names(collections.claimedPanel).Length);
 		collections.claimedPanel.transform.Find("Load More Panel").GetComponentInChildren<Button>().onClick.Invoke();
 		Assert.Equal(new[] { "Collection 0", "Collection 1", "Collection 2", "Collection 3", "Collection 4", "Collection 5", "Collection 6" }, Names(collections.claimedPanel));
-	}
-
-	// The store, the pack's tab, its buy button, then YES.
-	static Store_Canvas Buy(string packId, string data = null)
-	{
-		World.Start("Store", data);
-		World.Load("Store");
-		Store_Canvas store = World.Find<Store_Canvas>();
-		int tab = (int)World.Server.store.storeData.First(s => s.packId == packId).type;
-		store.OnButtonPressTab(store.tabButtons[tab]);
-		store.scrollRectPanels[tab].GetComponentsInChildren<Store_Object>().First(s => s.storeData.packId == packId).OnButtonPress();
-		store.MakePurchase();
-		World.Frames(200);
-		return store;
 	}
 
 	[Fact]
