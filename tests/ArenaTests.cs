@@ -38,7 +38,7 @@ public class ArenaTests
 		Store_Canvas store = Open<Store_Canvas>("Store", data);
 		int tab = (int)World.Server.store.storeData.First(s => s.packId == packId).type;
 		store.OnButtonPressTab(store.tabButtons[tab]);
-		store.scrollRectPanels[tab].GetComponentsInChildren<Store_Object>().First(s => s.storeData.packId == packId).OnButtonPress();
+		store.scrollRectPanels[tab].GetComponentsInChildren<Store_Object>().First(s => s.storeData.packId == packId).buyButton.onClick.Invoke();
 		store.MakePurchase();
 		World.Frames(200);
 		return store;

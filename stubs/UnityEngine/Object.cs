@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -73,6 +74,10 @@ namespace UnityEngine
 						if (list[i] is Object e && map.TryGetValue(e, out var n))
 							list[i] = n;
 					v = list;
+				}
+				else if (v is UnityEventBase e) {
+					((UnityEventBase)f.GetValue(b)).persistent.AddRange(e.persistent.Select(p => (p.target && map.TryGetValue(p.target, out var t) ? t : p.target, p.method, p.arg)));
+					continue;
 				}
 				else if (v is not string && !f.FieldType.IsValueType && f.GetValue(b) != null)
 					continue;

@@ -10,7 +10,7 @@ namespace UnityEngine
 {
 	public static class Resources
 	{
-		static Dictionary<string, List<(string child, string[] types)>> manifest;
+		static Dictionary<string, List<(string child, string[] types, string call)>> manifest;
 		static readonly Dictionary<(Type, string), Object> loaded = new Dictionary<(Type, string), Object>();
 		static readonly ConcurrentDictionary<string, Type> types = new ConcurrentDictionary<string, Type>();
 		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object> placeholders = new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object>();
@@ -45,23 +45,26 @@ namespace UnityEngine
 				loaded.Clear();
 		}
 
-		// "path: Type, Type" puts components on the prefab's root, "path > child/name: Type" on a named child; # starts a comment.
-		static Dictionary<string, List<(string child, string[] types)>> Manifest()
+		// "path: Type, Type" puts components on the prefab's root, "path > child/name: Type" on a named child; # starts a comment;
+		// "-> Type.Method" or "-> Type.Method(argument)" at the end joins the control's event to a method of a component on the prefab.
+		static Dictionary<string, List<(string child, string[] types, string call)>> Manifest()
 		{
 			if (manifest != null)
 				return manifest;
-			var m = new Dictionary<string, List<(string, string[])>>(StringComparer.OrdinalIgnoreCase);
+			var m = new Dictionary<string, List<(string, string[], string)>>(StringComparer.OrdinalIgnoreCase);
 			var file = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", "prefabs.txt");
 			foreach (var raw in File.Exists(file) ? File.ReadAllLines(file) : new string[0]) {
 				var line = raw.Split('#')[0].Trim();
 				if (line == "")
 					continue;
-				var parts = line.Split(':', 2);
+				var call = line.Split("->", 2);
+				var parts = call[0].Split(':', 2);
 				var head = parts[0].Split('>', 2);
 				var path = head[0].Trim();
 				if (!m.TryGetValue(path, out var list))
-					m[path] = list = new List<(string, string[])>();
-				list.Add((head.Length > 1 ? head[1].Trim() : "", parts.Length > 1 ? parts[1].Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries) : new string[0]));
+					m[path] = list = new List<(string, string[], string)>();
+				list.Add((head.Length > 1 ? head[1].Trim() : "", parts.Length > 1 ? parts[1].Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries) : new string[0],
+					call.Length > 1 ? call[1].Trim() : null));
 			}
 			return manifest = m;
 		}
@@ -70,17 +73,41 @@ namespace UnityEngine
 		static GameObject Prefab(string path)
 		{
 			var root = new GameObject(path.Substring(path.LastIndexOf('/') + 1)) { asset = true };
-			foreach (var (child, names) in manifest[path]) {
+			var calls = new List<(Transform, string)>();
+			foreach (var (child, names, call) in manifest[path]) {
 				var t = root.transform;
 				if (child != "")
 					foreach (var part in child.Split('/'))
 						t = t.Find(part) ?? NewChild(t, part).transform;
 				foreach (var name in names)
 					t.gameObject.AddComponent(name);
+				if (call != null)
+					calls.Add((t, call));
 			}
 			loaded[(typeof(GameObject), path.ToLowerInvariant())] = root; // a placeholder within copies it as it is so far
 			Fill(root);
+			foreach (var (t, call) in calls)
+				Join(t, call);
 			return root;
+		}
+
+		// "Type.Method(argument)": the control's event (a Button's onClick, else a Toggle's or Slider's onValueChanged) calls that
+		// method on the nearest component of that type: on the control's object or above it, else anywhere in the prefab.
+		static void Join(Transform t, string call)
+		{
+			var g = t.gameObject;
+			var open = call.IndexOf('(');
+			var target = (open < 0 ? call : call.Substring(0, open)).Split('.');
+			var arg = open < 0 ? null : call.Substring(open + 1, call.LastIndexOf(')') - open - 1).Trim();
+			var type = FindType(target[0]);
+			Component c = null;
+			for (var p = t; p && !c; p = p.parent)
+				c = p.GetComponent(type);
+			while (t.parent)
+				t = t.parent;
+			c = c ?? t.gameObject.GetComponentsInChildren<Component>(true).FirstOrDefault(type.IsInstanceOfType);
+			var control = g.comps.Select(x => x.GetType().GetProperty(x is UI.Button ? "onClick" : "onValueChanged")?.GetValue(x)).OfType<Events.UnityEventBase>().First();
+			control.persistent.Add((c, target[1], arg));
 		}
 
 		// Type names resolve in the global namespace first, then in UnityEngine, UnityEngine.UI, UnityEngine.EventSystems and Parse.

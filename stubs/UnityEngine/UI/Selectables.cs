@@ -39,7 +39,22 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable
 	{
-		public bool isOn = true;
+		public class ToggleEvent : UnityEvent<bool> { }
+
+		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+		bool m_IsOn = true;
+
+		// Setting a new value sends onValueChanged, as a tap does.
+		public bool isOn
+		{
+			get => m_IsOn;
+			set
+			{
+				if (m_IsOn == value) return;
+				m_IsOn = value;
+				onValueChanged.Invoke(value);
+			}
+		}
 	}
 
 	public class Slider : Selectable
@@ -48,11 +63,21 @@ namespace UnityEngine.UI
 		public float maxValue = 1;
 		float m_Value;
 
-		// Kept within 0..maxValue.
+		public class SliderEvent : UnityEvent<float> { }
+
+		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
+		// Kept within 0..maxValue; a new value sends onValueChanged, as a drag does.
 		public float value
 		{
 			get => m_Value;
-			set => m_Value = System.Math.Clamp(value, 0, maxValue);
+			set
+			{
+				float v = System.Math.Clamp(value, 0, maxValue);
+				if (m_Value == v) return;
+				m_Value = v;
+				onValueChanged.Invoke(v);
+			}
 		}
 
 		// A slider's fill shows an Image.
