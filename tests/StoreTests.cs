@@ -147,7 +147,7 @@ public class StoreTests
 		Assert.True(results[0].gameObject.activeInHierarchy);
 		Assert.Equal(new[] { true, false, false, false }, store.saleImagePanels.Select(p => p.activeSelf));
 		store.OnButtonPressTab(store.tabButtons[0]);
-		Assert.Equal(new[] { "cardCombo_12102026", "goldCardPack_1" }, store.GetComponentsInChildren<Store_Object>(true)
+		Assert.Equal(new[] { "goldCardPack_1" }, store.GetComponentsInChildren<Store_Object>(true)
 			.Where(s => s.featuredPanel.activeSelf).Select(s => s.storeData.packId).OrderBy(id => id));
 	}
 

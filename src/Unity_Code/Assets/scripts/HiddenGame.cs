@@ -299,7 +299,7 @@ public class HiddenGame : MonoBehaviour
                         useRandom = false;
                         for (int i = 1; i < Math.Min(subLocationMeta.hiddenObjItems.Count,7); i++)
                         {
-                            if (subLocationMeta.hiddenObjItems[i] < HOMetaList[selMetaIndex].numItems)
+                            if (subLocationMeta.hiddenObjItems[i] <= HOMetaList[selMetaIndex].numItems)
                             {
                                 findItemList.Add(subLocationMeta.hiddenObjItems[i]);
                             }
