@@ -391,6 +391,60 @@ public static class Scenes
 			DebugPlayerLoader debug = go.GetComponent<DebugPlayerLoader>();
 			debug.playerIDButton = Resources.Load<GameObject>("Prefabs/Debug/PlayerIDButton").GetComponent<Button>();
 			Part<Text>(debug.cardTypeSortButton.transform, "Text");
+			// the tools' buttons: load the chosen player, add or remove the chosen card, make it the avatar, refresh, rename,
+			// make a new player, page through the card types; the back button to the main menu
+			debug.loadPlayerButton.onClick.AddListener(debug.OnButtonPressLoadPlayer);
+			debug.addButton.onClick.AddListener(debug.OnButtonPressAddCard);
+			debug.removeButton.onClick.AddListener(debug.OnButtonPressRemoveCard);
+			debug.makeAvatarButton.onClick.AddListener(debug.OnButtonMakeAvatar);
+			debug.refreshButton.onClick.AddListener(debug.OnButtonPressRefresh);
+			debug.changeNameButton.onClick.AddListener(debug.OnButtonPressChangeName);
+			debug.createPlayerButton.onClick.AddListener(debug.OnButtonPressCreatePlayer);
+			debug.cardTypeSortButton.onClick.AddListener(debug.OnButtonPressCardType);
+			Part<Button>(go.transform, "Back Button").onClick.AddListener(debug.OnButtonPressBack);
+		}
+		if (scene == "TestScreen") {
+			// a button for each of the test functions, named after it; the player name and id fields, each with its submit button
+			Test test = go.GetComponent<Test>();
+			UnityEngine.Events.UnityAction[] calls = { test.QuiteScene, test.invisible, test.loadCardsFromServer, test.loadStatus, test.createTestObject,
+				test.loadQuestMetadata, test.loadPlayerObject, test.AddCardToPlayer, test.loadImages, test.showNextCard, test.showPrevCard,
+				test.showNextPlayerCard, test.deleteCard, test.assignPlayerCurrentAvatarCard, test.showPlayerAvatarCard, test.loadPlayerCards,
+				test.loadPlayerAndCards_Cloud, test.savePlayer };
+			foreach (UnityEngine.Events.UnityAction call in calls)
+				Part<Button>(go.transform, call.Method.Name).onClick.AddListener(call);
+			foreach (string name in new[] { "inputPlayer", "inputPlayerID" }) {
+				InputField field = Part<InputField>(go.transform, name);
+				Part<Button>(field.transform, "SubmitName").onClick.AddListener(() => test.SubmitName(field));
+			}
+		}
+		if (scene == "MainMenu") {
+			// the menu's buttons, which it enables once the server is up: a scene each, quit, and the options button that
+			// unfolds the sub-panel (folded at first) with its tutorial reset
+			MainMenu menu = go.GetComponent<MainMenu>();
+			foreach (int level in new[] { Values.scn_homeScreen, Values.scn_epiSelection, Values.scn_debug, Values.scn_testScreen })
+				Part<Button>(menu.mainPanel, Values.scenes[level] + " Button").onClick.AddListener(() => menu.ChangeToScene(level));
+			Part<Button>(menu.mainPanel, "Quit Button").onClick.AddListener(menu.Quit);
+			Part<Button>(menu.mainPanel, "Options Button").onClick.AddListener(menu.OpenSubPanel);
+			Part<Button>(menu.subPanel, "Restart Tutorial Button").onClick.AddListener(menu.RestartTutorial);
+			menu.subPanel.gameObject.SetActive(false);
+		}
+		if (scene == "ChooseAvatar") {
+			// the login panel's Facebook and guest buttons; the reveal button, under its label; the avatar choice (the avatar,
+			// previous, next, select) and the name panel (the field, the "taken" note, hidden till a name is refused, and OK)
+			ChooseAvatar avatar = go.GetComponent<ChooseAvatar>();
+			Part<Button>(avatar.loginPanel.transform, "Facebook Button").onClick.AddListener(avatar.LoginWithFacebook);
+			Part<Button>(avatar.loginPanel.transform, "Guest Button").onClick.AddListener(avatar.PlayAsGuest);
+			Button reveal = Part<Button>(go.transform, "Reveal Button");
+			avatar.revealText.transform.SetParent(reveal.transform, false);
+			reveal.onClick.AddListener(avatar.RevealButton);
+			avatar.avatarImage.transform.SetParent(avatar.avatarSelectObject.transform, false);
+			Part<Button>(avatar.avatarSelectObject.transform, "Previous Button").onClick.AddListener(() => avatar.NextAvatar(-1));
+			Part<Button>(avatar.avatarSelectObject.transform, "Next Button").onClick.AddListener(() => avatar.NextAvatar(1));
+			Part<Button>(avatar.avatarSelectObject.transform, "Select Button").onClick.AddListener(avatar.SelectAvatar);
+			foreach (Component part in new Component[] { avatar.nameInputField, avatar.nameTakenObject.transform })
+				part.transform.SetParent(avatar.namePanel.transform, false);
+			avatar.nameTakenObject.SetActive(false);
+			Part<Button>(avatar.namePanel.transform, "OK Button").onClick.AddListener(avatar.SubmitName);
 		}
 	}
 
