@@ -46,7 +46,7 @@ public class ChatDebugTests
 		Assert.False(chat.globalChatPanel.activeInHierarchy);
 		Assert.Contains(Values.season1Channel, World.Server.my_player.chatSubscribedChannels);
 		Assert.False(World.Find<GenerateEpisodes>().backBtn.enabled);
-		HostLoop.PressKey(KeyCode.Escape); // closing the chat gives the scene its back button again
+		chat.transform.Find("closeButton").GetComponent<Button>().onClick.Invoke(); // closing the chat gives the scene its back button again
 		World.Frames(3);
 		Assert.Null(World.Find<ChatManager>());
 		Assert.True(World.Find<GenerateEpisodes>().backBtn.enabled);
@@ -106,9 +106,9 @@ public class ChatDebugTests
 	public void TheDebugSceneRemovesTheSelectedPlayersCard(string player, bool removed)
 	{
 		DebugPlayerLoader debug = Debug();
-		debug.playerPanel.GetComponentsInChildren<DebugPlayerButton>().Single(b => b.PlayerData.name == player).OnButtonPressLoadCards();
-		debug.playersCardsPanel.GetComponentsInChildren<DebugPlayerButton>().Single(b => b.PlayerData.id == "pc_monroe").OnButtonPressLoadCards();
-		debug.OnButtonPressRemoveCard();
+		debug.playerPanel.GetComponentsInChildren<DebugPlayerButton>().Single(b => b.PlayerData.name == player).GetComponent<Button>().onClick.Invoke();
+		debug.playersCardsPanel.GetComponentsInChildren<DebugPlayerButton>().Single(b => b.PlayerData.id == "pc_monroe").GetComponent<Button>().onClick.Invoke();
+		debug.removeButton.onClick.Invoke();
 		World.Frames(10);
 		Assert.Equal(removed, World.Row("playerCards", "pc_monroe") == null);
 	}
@@ -133,14 +133,14 @@ public class ChatDebugTests
 		Test test = World.Find<Test>();
 		PlayerData player = World.Server.my_player;
 		string[] cards = player.myCards.Cards.Keys.ToArray();
-		test.showNextPlayerCard();
+		QuestTests.Click("showNextPlayerCard");
 		World.Frames(30);
 		Assert.NotNull(test.sr.sprite);
 		Assert.Same(player.myCards.Cards[cards[1]].cardMeta.sprites[0], test.sr.sprite);
-		test.assignPlayerCurrentAvatarCard();
+		QuestTests.Click("assignPlayerCurrentAvatarCard");
 		World.Frames(10);
 		Assert.Equal(cards[1], World.Row("player", "pHexHunter").Get<Parse.ParseObject>("avatarCardId").ObjectId);
-		test.deleteCard();
+		QuestTests.Click("deleteCard");
 		World.Frames(10);
 		Assert.Null(World.Row("playerCards", cards[1]));
 	}

@@ -130,13 +130,13 @@ public class HomeTests
 	[Fact]
 	public void AChatMessageReachesTheChannelAndShowsAsALine()
 	{
-		Home().OpenChatWindow();
-		World.Frames(30);
+		Home().chatButton.GetComponent<Button>().onClick.Invoke();
+		World.Frames(60);
 		ChatManager chat = World.Find<ChatManager>();
 		Assert.Equal(new[] { "Hexenbiest: Anyone up for a tournament fight?", "Eisbiber: Not me, I just lost my Frost Hex." }, Lines(chat));	// the oldest first
 		foreach (string message in new[] { "  ", "Anyone seen the Hexenbiest?" }) {	// a blank one is not sent
 			chat.chatInputField.text = message;
-			chat.SendChatMessage();
+			chat.transform.Find("sendButton").GetComponent<Button>().onClick.Invoke();
 			World.Frames(10);
 		}
 		Assert.Equal(3, Lines(chat).Length);

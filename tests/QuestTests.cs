@@ -21,6 +21,8 @@ public class QuestTests
 		d["functions"]["validateUsername"]["isUnique"] = !nameTaken;
 	});
 
+	public static void Click(string button) => GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+
 	// The new player plays as a guest, reveals the starter cards, takes the second character as avatar and comes to the name.
 	static ChooseAvatar ToNamePanel(bool nameTaken = false)
 	{
@@ -28,13 +30,13 @@ public class QuestTests
 		Assert.True(HostLoop.RunUntil(() => World.Find<ChooseAvatar>() != null, 3000));
 		ChooseAvatar avatar = World.Find<ChooseAvatar>();
 		World.Frames(2);
-		avatar.PlayAsGuest();
+		Click("Guest Button");
 		Assert.True(HostLoop.RunUntil(() => avatar.revealText.text == "REVEAL", 3000));
-		avatar.RevealButton();
+		Click("Reveal Button");
 		Assert.Equal("CHOOSE AVATAR", avatar.revealText.text);
-		avatar.RevealButton();
-		avatar.NextAvatar(1);
-		avatar.SelectAvatar();
+		Click("Reveal Button");
+		Click("Next Button");
+		Click("Select Button");
 		return avatar;
 	}
 
@@ -45,7 +47,7 @@ public class QuestTests
 	{
 		ChooseAvatar avatar = ToNamePanel();
 		avatar.nameInputField.text = " New Hunter ";
-		avatar.SubmitName();
+		Click("OK Button");
 		Assert.True(HostLoop.RunUntil(() => World.Find<HomeScreenManager>() != null, 3000));
 		Assert.Equal(new[] { "ChooseAvatar", "HomeScreen" }, HostLoop.LoadedLevels);
 		ParseObject player = Row("player", "pNew");
@@ -60,12 +62,12 @@ public class QuestTests
 	{
 		ChooseAvatar avatar = ToNamePanel(nameTaken: true);
 		avatar.nameInputField.text = "Hex!";
-		avatar.SubmitName();
+		Click("OK Button");
 		World.Frames(2);
 		Assert.True(avatar.nameTakenObject.activeSelf);
 		Assert.DoesNotContain(StandInServer.Calls, c => c.Name == "validateUsername");
 		avatar.nameInputField.text = "HexHunter";
-		avatar.SubmitName();
+		Click("OK Button");
 		World.Frames(10);
 		Assert.True(avatar.nameTakenObject.activeSelf && avatar.nameInputField.interactable);
 		Assert.Contains(StandInServer.Calls, c => c.Name == "validateUsername" && (string)c.Parameters["username"] == "HexHunter");
@@ -447,11 +449,11 @@ public class QuestTests
 			World.Find<GenericMsgScr>().returnOnClose2(); // "leave?" yes
 		}
 		if (scene == "Debug")
-			World.Find<DebugPlayerLoader>().OnButtonPressBack();
+			Click("Back Button");
 		if (scene == "TestScreen")
-			World.Find<Test>().QuiteScene();
+			Click("QuiteScene");
 		if (scene == "MainMenu")
-			World.Find<MainMenu>().ChangeToScene(Values.scn_epiSelection);
+			Click("EpisodeSelection Button");
 		World.Frames(2);
 		Assert.Equal(to, HostLoop.LoadedLevels.Single());
 	}

@@ -86,8 +86,8 @@ public class SceneTests
 	[Fact]
 	public void ASeasonChannelShowsItsOwnHistory()
 	{
-		Open<HomeScreenManager>("HomeScreen").OpenChatWindow();
-		World.Frames(30);
+		Open<HomeScreenManager>("HomeScreen").chatButton.GetComponent<Button>().onClick.Invoke();
+		World.Frames(60);
 		ChatManager chat = World.Find<ChatManager>();
 		chat.Init(1);
 		World.Frames(30);
@@ -101,11 +101,11 @@ public class SceneTests
 		DebugPlayerLoader debug = Open<DebugPlayerLoader>("Debug");
 		System.Func<DebugPlayerButton> eisbiber = () => debug.playerPanel.GetComponentsInChildren<DebugPlayerButton>().SingleOrDefault(b => b.PlayerData.id == "pEisbiber");
 		for (int i = 0; i < 5 && !eisbiber(); i++) { // the list can come up empty until Refresh (issue 17)
-			debug.OnButtonPressRefresh();
+			debug.refreshButton.onClick.Invoke();
 			World.Frames(30);
 		}
-		eisbiber().OnButtonPressLoadCards();
-		debug.OnButtonPressLoadPlayer();
+		eisbiber().GetComponent<Button>().onClick.Invoke();
+		debug.loadPlayerButton.onClick.Invoke();
 		World.Frames(60);
 		Assert.Equal("Eisbiber", World.Server.my_player.username);
 		Assert.Equal(new[] { "Rosalee Calvert\npc_eis_rosalee" }, debug.playersCardsPanel.GetComponentsInChildren<DebugPlayerButton>().Select(b => b.GetComponentInChildren<Text>().text));
