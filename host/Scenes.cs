@@ -445,6 +445,7 @@ public static class Scenes
 				part.transform.SetParent(avatar.namePanel.transform, false);
 			avatar.nameTakenObject.SetActive(false);
 			Part<Button>(avatar.namePanel.transform, "OK Button").onClick.AddListener(avatar.SubmitName);
+			HostLoop.Join(avatar.cardTemplate.cardButton.onClick, avatar.cardTemplate, "OnButtonPressed"); // each starter card turns on a tap
 		}
 	}
 

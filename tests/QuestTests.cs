@@ -32,6 +32,9 @@ public class QuestTests
 		World.Frames(2);
 		Click("Guest Button");
 		Assert.True(HostLoop.RunUntil(() => avatar.revealText.text == "REVEAL", 3000));
+		Store_Card first = avatar.cardTemplate.transform.parent.GetComponentsInChildren<Store_Card>().First();
+		first.cardButton.onClick.Invoke();
+		Assert.True(first.isFlipped);
 		Click("Reveal Button");
 		Assert.Equal("CHOOSE AVATAR", avatar.revealText.text);
 		Click("Reveal Button");

@@ -40,6 +40,9 @@ namespace UnityEngine
 				pressed.Add(key);
 		}
 
+		// A scene file's persistent call: the control's event calls that method of target, and a copy of the control keeps it.
+		public static void Join(Events.UnityEventBase control, Object target, string method) => control.persistent.Add((target, method, null));
+
 		internal static void Register(GameObject g) { lock (sync) objects.Add(g); }
 		internal static void Unregister(GameObject g) { lock (sync) objects.Remove(g); }
 		internal static GameObject[] Objects() { lock (sync) return objects.ToArray(); }
