@@ -93,7 +93,9 @@ public static class Scenes
 			store.topBar = TopBar().gameObject;
 			store.backBttn.AddComponent<BackButton>().tag = "UI"; // the device's back key finds it
 			for (int i = 0; i < 4; i++) {
-				store.tabButtons.Add(TabButton(go.transform, "Tab " + i));
+				Button tab = TabButton(go.transform, "Tab " + i);
+				tab.onClick.AddListener(() => store.OnButtonPressTab(tab));
+				store.tabButtons.Add(tab);
 				ScrollRect view = Part<ScrollRect>(go.transform, "Scroll View " + i);
 				view.content.gameObject.AddComponent<ContentSizeFitter>();
 				store.scrollRectPanels.Add(view.gameObject);
@@ -114,16 +116,34 @@ public static class Scenes
 				Part<Text>(result.transform, "Text", typeof(Image));
 				result.SetActive(false);
 			}
-			for (int i = 0; i < store.storeCards.Length; i++)
-				store.storeCards[i] = Part<Store_Card>(store.rewardsPanels[0].transform, "Card " + i);
+			// a pack's cards, each a button that flips it, then opens its detail; the reveal/claim button with its label and MY DECK
+			// on the pack's window, a claim button on the power-ups' window
+			for (int i = 0; i < store.storeCards.Length; i++) {
+				Store_Card card = store.storeCards[i] = Part<Store_Card>(store.rewardsPanels[0].transform, "Card " + i, typeof(OpenCardDetail));
+				card.cardButton.onClick.AddListener(card.OnButtonPressed);
+			}
+			Button claim = Part<Button>(store.rewardsPanels[0].transform, "Claim Button");
+			store.claimButtonText.transform.SetParent(claim.transform, false);
+			claim.onClick.AddListener(store.OnButtonPressClaim);
+			Part<Button>(store.rewardsPanels[1].transform, "Claim Button").onClick.AddListener(store.OnButtonPressClaim);
+			store.myCardButton.transform.SetParent(store.rewardsPanels[0].transform, false);
+			store.myCardButton.onClick.AddListener(store.OnButtonPressMyCards);
+			// the bought locks' panel and the card limit message (its button opens My Cards) wait hidden
+			store.lockPanelText.transform.SetParent(store.lockPanel.transform, false);
+			store.lockPanel.SetActive(false);
+			Part<Button>(store.confPanel.transform, "OK Button").onClick.AddListener(store.OnButton_LoadMyCards);
+			store.confPanel.SetActive(false);
 			store.cardPackObject = store.goldSilverObject = store.extrasPanelObject = Resources.Load<GameObject>("Prefabs/Store/Store_Object");
 			Store_Object pack = store.cardPackObject.GetComponent<Store_Object>();
 			pack.featuredPanel.SetActive(false); // shown for a featured pack
 			pack.buyButton.transform.Find("arrow").gameObject.SetActive(false); // the store tutorial's arrow, shown on the starter pack
-			// the purchase question, opened and closed through its cost image and its yes button
+			// the purchase question, opened and closed through its cost image and its yes button; YES buys, NO closes it
 			Transform question = Part<Transform>(go.transform, "YesNo Panel");
 			store.yesNoCostImage.transform.SetParent(question, false);
 			store.yesNoButton.transform.SetParent(question, false);
+			store.yesNoNoButton.transform.SetParent(question, false);
+			store.yesNoButton.onClick.AddListener(store.MakePurchase);
+			store.yesNoNoButton.onClick.AddListener(store.CloseYesNoPanel);
 			question.gameObject.SetActive(false);
 		}
 		if (scene == "PVPMenu") {
@@ -138,20 +158,36 @@ public static class Scenes
 			// the rematch panel's loading screen fades its image and text
 			pvp.rematchPanel.loadScreen.gameObject.AddComponent<Image>();
 			Part<Text>(pvp.rematchPanel.loadScreen.transform, "Text");
+			UnityEngine.Events.UnityAction[] tabs = { pvp.Battle_PVP_OnPress, pvp.Battle_Recent_OnPress, pvp.Battle_Event_OnPress, pvp.Battle_Friends_OnPress };
 			for (int i = 0; i < 4; i++) {
 				pvp.UIButtons.Add(TabButton(go.transform, "Tab " + i));
+				pvp.UIButtons[i].onClick.AddListener(tabs[i]);
 				ScrollRect view = Part<ScrollRect>(go.transform, "Scroll View " + i);
 				pvp.scrollPanelList.Add(view.gameObject);
 				(i == 0 ? pvp.defaultPlayerPanel : view.content.gameObject).AddComponent<GridLayoutGroup>().transform.SetParent(view.transform, false);
 			}
-			// the stronger opponents wait hidden in the first tab
+			// the stronger opponents wait hidden in the first tab; the button holding the toggle's label switches to them and back
 			pvp.strongerPlayerPanel.AddComponent<GridLayoutGroup>().transform.SetParent(pvp.scrollPanelList[0].transform, false);
 			pvp.strongerPlayerPanel.SetActive(false);
+			Button stronger = Part<Button>(go.transform, "Show Stronger Button");
+			pvp.showOpponentText.transform.SetParent(stronger.transform, false);
+			stronger.onClick.AddListener(pvp.OnShowOpponentButtonPressed);
 			// the search: a field's text and its button; the alert that no one was found, with its text, hidden
 			Text searchField = Part<Text>(go.transform, "Search Field");
 			pvp.searchButton.AddComponent<Button>().onClick.AddListener(() => pvp.OnButtonSearch(searchField));
 			Part<Text>(pvp.alertMessage.transform, "Text");
+			Part<Button>(pvp.alertMessage.transform, "OK Button").onClick.AddListener(pvp.CloseAlertMessage);
 			pvp.alertMessage.SetActive(false);
+			// the Facebook invite; the friend-added panels (the menu's, with its text, and the match panel's) and the tutorial's
+			// panel and three arrows wait hidden
+			Part<Button>(go.transform, "Facebook Invite Button").onClick.AddListener(pvp.OnFacebookInviteButtonTapped);
+			pvp.friendAddText.transform.SetParent(pvp.friendAddPanel.transform, false);
+			pvp.friendAddPanel.SetActive(false);
+			pvp.rematchPanel.friendAddPanel.SetActive(false);
+			pvp.tutorialPanel.SetActive(false);
+			pvp.tutorialArrow = Enumerable.Range(0, 3).Select(i => Part<Transform>(go.transform, "Tutorial Arrow " + i).gameObject).ToArray();
+			foreach (GameObject arrow in pvp.tutorialArrow)
+				arrow.SetActive(false);
 			// an opponent's card shows its bonus badge only when it has a bonus
 			Resources.Load<GameObject>("Prefabs/PVPMain/NewPlayer_Object").GetComponent<PVP_cardUI>().bonusPanel.SetActive(false);
 		}
@@ -164,18 +200,24 @@ public static class Scenes
 			TopBar();
 			Part<BackButton>(go.transform, "BackButton").tag = "UI";
 			tour.showButton.AddComponent<Text>().text = "SHOW STRONGER";
+			tour.showButton.AddComponent<Button>().onClick.AddListener(tour.OnShowOpponentButtonPressed);
 			tour.cardUI = Resources.Load<GameObject>("Prefabs/PVPMain/NewPlayer_Object");
 			tour.PVPRecentObject = Resources.Load<GameObject>("Prefabs/PVPMain/Recent_Object");
 			// a rank row marks the player's own with its image; the rematch panel's loading screen fades an image and a text
 			tour.rankItem.gameObject.AddComponent<Image>();
 			tour.rematchPanel.loadScreen.gameObject.AddComponent<Image>();
 			Part<Text>(tour.rematchPanel.loadScreen.transform, "Text");
-			// the rank and countdown texts sit on bars that the code shows and hides; the rank bar is a button
-			tour.yourRankText.transform.SetParent(Part<Button>(go.transform, "Rank Bar").transform, false);
+			// the rank and countdown texts sit on bars that the code shows and hides; the rank bar is a button, between the top 100
+			// and the ranks around the player
+			Button rankBar = Part<Button>(go.transform, "Rank Bar");
+			tour.yourRankText.transform.SetParent(rankBar.transform, false);
+			rankBar.onClick.AddListener(tour.OpenLeaderboardAroundPlayer);
 			tour.tourTitleSubHeadingInfo.transform.SetParent(Part<Transform>(go.transform, "SubHeading Bar"), false);
 			GameObject[] lists = { tour.tourOpponentPanel, null, tour.rankPanel, tour.prizeMainPanel };
+			UnityEngine.Events.UnityAction[] tabs = { tour.OnPress_Tournament, tour.OnPress_Recent, tour.OnPress_Rank, tour.OnPress_Prizes };
 			for (int i = 0; i < 4; i++) {
 				tour.UIButtons.Add(TabButton(go.transform, "Tab " + i));
+				tour.UIButtons[i].onClick.AddListener(tabs[i]);
 				ScrollRect view = Part<ScrollRect>(go.transform, "Scroll View " + i);
 				tour.scrollPanelList.Add(view.gameObject);
 				(lists[i] ?? view.content.gameObject).AddComponent<VerticalLayoutGroup>().transform.SetParent(view.transform, false);
@@ -190,6 +232,13 @@ public static class Scenes
 				part.transform.SetParent(tour.tourRegisterPanel.transform, false);
 				part.SetActive(false);
 			}
+			tour.registationBtn.AddComponent<Button>().onClick.AddListener(tour.OnButton_RegisterForEvent);
+			tour.claimRewardButton.onClick.AddListener(tour.ClaimTournamentReward);
+			// the help button; the friend-added panels (the menu's, with its text, and the match panel's) wait hidden
+			Part<Button>(go.transform, "Help Button").onClick.AddListener(tour.OnPress_HelpButton);
+			tour.friendAddText.transform.SetParent(tour.friendAddPanel.transform, false);
+			tour.friendAddPanel.SetActive(false);
+			tour.rematchPanel.friendAddPanel.SetActive(false);
 			tour.cardUI.GetComponent<PVP_cardUI>().bonusPanel.SetActive(false);
 		}
 		if (scene == "LeaderBoards") {

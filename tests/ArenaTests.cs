@@ -37,9 +37,9 @@ public class ArenaTests
 	{
 		Store_Canvas store = Open<Store_Canvas>("Store", data);
 		int tab = (int)World.Server.store.storeData.First(s => s.packId == packId).type;
-		store.OnButtonPressTab(store.tabButtons[tab]);
+		store.tabButtons[tab].onClick.Invoke();
 		store.scrollRectPanels[tab].GetComponentsInChildren<Store_Object>().First(s => s.storeData.packId == packId).buyButton.onClick.Invoke();
-		store.MakePurchase();
+		store.yesNoButton.onClick.Invoke();
 		World.Frames(200);
 		return store;
 	}
@@ -96,6 +96,18 @@ public class ArenaTests
 	}
 
 	[Fact]
+	public void NoClosesThePurchaseQuestionWithoutBuying()
+	{
+		Store_Canvas store = Open<Store_Canvas>("Store");
+		store.scrollRectPanels[0].GetComponentsInChildren<Store_Object>().First(s => s.storeData.packId == "goldCardPack_1").buyButton.onClick.Invoke();
+		store.yesNoNoButton.onClick.Invoke();
+		World.Frames(200);
+		Assert.False(store.yesNoButton.transform.parent.gameObject.activeSelf);
+		Assert.Equal(250, Player.gold);
+		Assert.False(Called("getCardPacks"));
+	}
+
+	[Fact]
 	public void TheCurrentTournamentListsItsOpponents()
 	{
 		TournamentScene tour = Open<TournamentScene>("TourMenu");
@@ -118,7 +130,7 @@ public class ArenaTests
 		TournamentScene tour = Open<TournamentScene>("TourMenu", data);
 		Assert.Equal("Winter Hunt", tour.tournamentTitleText.text);
 		Assert.True(tour.registationBtn.activeInHierarchy);
-		tour.OnButton_RegisterForEvent();
+		tour.registationBtn.GetComponent<Button>().onClick.Invoke();
 		World.Frames(60);
 		Assert.Equal(accepted, World.Server.tourServerData.isRegisteredForTournament);
 		Assert.Equal(accepted ? "Registered" : "The tournament is full.", World.Find<ConfirmationManager>().mainMessage.text);
@@ -150,7 +162,7 @@ public class ArenaTests
 	public void TheRankTabShowsTheLeaderboardAroundThePlayer()
 	{
 		TournamentScene tour = Open<TournamentScene>("TourMenu");
-		tour.OnPress_Rank();
+		tour.UIButtons[2].onClick.Invoke();
 		World.Frames(60);
 		Assert.Equal("YOUR RANK: 2", tour.yourRankText.text);
 		Assert.Equal(new[] { "HexHunter", "Hexenbiest", "Eisbiber" }, tour.playerRankPanel.GetComponentsInChildren<RankItem>().Select(r => r.userNameText.text));
@@ -161,7 +173,7 @@ public class ArenaTests
 	public void ThePrizesTabListsTheTournamentsAwards()
 	{
 		TournamentScene tour = Open<TournamentScene>("TourMenu");
-		tour.OnPress_Prizes();
+		tour.UIButtons[3].onClick.Invoke();
 		Assert.Equal(new[] { "500", "100", "10" }, tour.prizeMainPanel.GetComponentsInChildren<PrizePanel>().Select(p => p.goldText.text));
 	}
 
@@ -170,7 +182,7 @@ public class ArenaTests
 	{
 		TournamentScene tour = Open<TournamentScene>("TourMenu", World.SampleWith(root => root["classes"]["tournaments"][0]["endDate"]["iso"] = "2026-12-09T00:00:00.000Z"));
 		Assert.True(tour.claimRewardButton.gameObject.activeInHierarchy);
-		tour.ClaimTournamentReward();
+		tour.claimRewardButton.onClick.Invoke();
 		World.Load();
 		World.Frames(60);
 		World.Find<ConfirmationManager>().okButton.onClick.Invoke();
@@ -195,7 +207,7 @@ public class ArenaTests
 	public void TheRecentTabShowsThePlayersBattles()
 	{
 		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
-		pvp.Battle_Recent_OnPress();
+		pvp.UIButtons[1].onClick.Invoke();
 		World.Frames(60);
 		Assert.Equal(new[] { "You attacked <color=#C12B05ff>Eisbiber</color> You Won", "You were attacked by <color=#C12B05ff>Blutbad</color> You Lost" },
 			pvp.scrollPanelList[1].GetComponentsInChildren<Recent_cardUI>().Select(r => r.playerNameText.text + " " + r.victoryText.text));
@@ -207,7 +219,7 @@ public class ArenaTests
 		World.Start(scene, data);
 		World.Load(scene);
 		World.Find<PVP_cardUI>().GetComponent<Button>().onClick.Invoke();
-		World.Find<Rematch_panel>().OnButtonYes();
+		World.Find<Rematch_panel>().yesButton.onClick.Invoke();
 		World.Frames(60);
 	}
 
@@ -243,7 +255,7 @@ public class ArenaTests
 		System.IO.StringWriter errors = new System.IO.StringWriter();
 		System.Console.SetError(errors);
 		try {
-			rematch.OnButtonYes();
+			rematch.yesButton.onClick.Invoke();
 			World.Frames(60);
 		} finally {
 			System.Console.SetError(log);

@@ -61,7 +61,7 @@ public class SceneTests
 	{
 		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
 		pvp.defaultPlayerPanel.GetComponentsInChildren<PVP_cardUI>().Single(c => c.levelText.text.StartsWith("Eisbiber")).GetComponent<Button>().onClick.Invoke();
-		World.Find<Rematch_panel>().OnButtonYes();
+		World.Find<Rematch_panel>().yesButton.onClick.Invoke();
 		World.Frames(60);
 		ParseObject battle = StandInServer.Rows("PVPHistory").Single();
 		Assert.Equal("pEisbiber", battle.Get<ParseObject>("enemyId").ObjectId);
@@ -73,7 +73,7 @@ public class SceneTests
 	public void ShowStrongerListsTheStrongerOpponents()
 	{
 		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
-		pvp.OnShowOpponentButtonPressed();
+		pvp.showOpponentText.GetComponentInParent<Button>().onClick.Invoke();
 		World.Frames(30);
 		Assert.Equal(new[] { "Hexenbiest\nLevel 9" }, pvp.strongerPlayerPanel.GetComponentsInChildren<PVP_cardUI>().Select(c => c.levelText.text));
 		Assert.Equal(2, pvp.defaultPlayerPanel.GetComponentsInChildren<PVP_cardUI>(true).Length);

@@ -129,8 +129,9 @@ public class StoreTests
 	public void OverTheCardCapClaimingAPackOpensTheCardLimitWindow()
 	{
 		Store_Canvas store = Buy("goldCardPack_1", World.SampleWith(w => w["classes"]["player"][0]["inventorySlot"] = 12));
-		store.OnButtonPressClaim(); // REVEAL
-		store.OnButtonPressClaim(); // CLAIM
+		Button claim = store.claimButtonText.GetComponentInParent<Button>();
+		claim.onClick.Invoke(); // REVEAL
+		claim.onClick.Invoke(); // CLAIM
 		cardMaxWarning_Generic window = World.Find<TopBar_Canvas>().cardMaxWindow;
 		Assert.True(window.gameObject.activeInHierarchy);
 		Assert.StartsWith("You have exceeded the maximum number of cards you can own.\n Select 3 card(s) to sell.", window.titleText.text);
@@ -146,7 +147,7 @@ public class StoreTests
 		Assert.Equal(4, results.Sum(t => int.Parse(t.text.Split('\n')[1])));
 		Assert.True(results[0].gameObject.activeInHierarchy);
 		Assert.Equal(new[] { true, false, false, false }, store.saleImagePanels.Select(p => p.activeSelf));
-		store.OnButtonPressTab(store.tabButtons[0]);
+		store.tabButtons[0].onClick.Invoke();
 		Assert.Equal(new[] { "cardCombo_12102026", "goldCardPack_1" }, store.GetComponentsInChildren<Store_Object>(true)
 			.Where(s => s.featuredPanel.activeSelf).Select(s => s.storeData.packId).OrderBy(id => id));
 	}
@@ -218,8 +219,8 @@ public class StoreTests
 		Assert.Equal("cardComboStarter_07202015", packs[0].storeData.packId);
 		Assert.True(packs[0].buyButton.transform.Find("arrow").gameObject.activeInHierarchy);
 		Assert.All(packs.Skip(1), p => Assert.Equal(0.3f, p.GetComponent<CanvasGroup>().alpha));
-		packs[0].OnButtonPress();
-		store.MakePurchase();
+		packs[0].buyButton.onClick.Invoke();
+		store.yesNoButton.onClick.Invoke();
 		World.Frames(200);
 		Assert.Equal((0, 15), (Player.gold, Player.GetCardTotal()));
 		Assert.Equal(Player.t_myCards, Row("player", "pHexHunter").Get<int>("mainTutProgress"));

@@ -18,7 +18,7 @@ public class WindowTests
 		PVPMain_Canvas pvp = World.Find<PVPMain_Canvas>();
 		Assert.StartsWith("WE COULD NOT FIND ANY OPPONENTS", pvp.messageText.text);
 		Assert.True(pvp.messageText.gameObject.activeInHierarchy);
-		pvp.Battle_Friends_OnPress();
+		pvp.UIButtons[3].onClick.Invoke();
 		HostLoop.RunUntil(() => pvp.messageText.text == "NO FRIENDS HAVE BEEN ADDED", 600);
 		Assert.Equal("NO FRIENDS HAVE BEEN ADDED", pvp.messageText.text);
 		Assert.True(pvp.messageText.gameObject.activeInHierarchy);
