@@ -86,6 +86,47 @@ public static class Scenes
 			Button open = Part<Button>(home.mainPanel, "Settings Button");
 			open.onClick.AddListener(home.OpenSetting);
 			open.onClick.AddListener(() => settings.gameObject.SetActive(true));
+			// the settings' links; the volume sliders and the toggles (the billing toggle flips the server's flag, so the
+			// window's start, which sets the toggle to that flag, is no tap)
+			settings.facebookButton.onClick.AddListener(settings.OnButton_Facebook);
+			Part<Button>(settings.transform, "Support Button").onClick.AddListener(settings.OnButton_Support);
+			Part<Button>(settings.transform, "Help Button").onClick.AddListener(settings.OnButton_Help);
+			Part<Button>(settings.transform, "Showtime Button").onClick.AddListener(settings.OnButton_Showtime);
+			settings.soundSlider.onValueChanged.AddListener(v => settings.OnSlider_AdjustSound());
+			settings.musicSlider.onValueChanged.AddListener(v => settings.OnSlider_AdjustMusic());
+			settings.uniBillToggle.onValueChanged.AddListener(on => { if (on != ServerData.Instance.isUniBillOn) settings.OnToggle_uniBill(); });
+			settings.notificationToggle.onValueChanged.AddListener(on => settings.OnToggle_Notification());
+			// the profile's close button
+			Part<Button>(profile.transform, "Close Button").onClick.AddListener(() => profile.gameObject.SetActive(false));
+			// the four big buttons (the tutorials grey out all but one by its index): Battle, Quests, My Cards, Collect
+			home.buttonPanels.transform.SetParent(home.mainPanel, false);
+			int[] sceneOf = { Values.scn_pvpMenu, Values.scn_epiSelection, Values.scn_deckBuilder, Values.scn_cardCollection };
+			Button[] big = { Part<Button>(home.buttonPanels.transform, "Battle"), Part<Button>(home.buttonPanels.transform, "Quests"), Part<Button>(home.buttonPanels.transform, "My Cards"), home.collectButton };
+			for (int i = 0; i < 4; i++) {
+				int n = sceneOf[i];
+				big[i].transform.SetParent(home.buttonPanels.transform, false);
+				big[i].onClick.AddListener(() => home.ChangeToScene(n));
+			}
+			// the store button (its tutorial arrow), the tournament button (its bubble while one is on), the daily quest button (its count)
+			Button store = Part<Button>(home.mainPanel, "Store Button");
+			home.storeButtonArrow.transform.SetParent(store.transform, false);
+			store.onClick.AddListener(() => home.ChangeToScene(Values.scn_storeScreen));
+			Button tournament = Part<Button>(home.mainPanel, "Tournament Button");
+			home.tournamentBubble.transform.SetParent(tournament.transform, false);
+			tournament.onClick.AddListener(() => home.ChangeToScene(Values.scn_tournament));
+			Button quests = Part<Button>(home.mainPanel, "Daily Quest Button");
+			home.dailyQuestNoti.transform.SetParent(quests.transform, false);
+			quests.onClick.AddListener(home.OpenDailyQuest);
+			home.facebookLikeButton.onClick.AddListener(home.OpenLikeOnFacebook);
+			Part<Button>(home.mainPanel, "Leaderboard Button").onClick.AddListener(home.LeaderboardButton);
+			Part<Button>(home.mainPanel, "Achievements Button").onClick.AddListener(home.AchievementButton);
+			// the build number, tapped 20 times, opens the loading times window, which its button closes
+			home.buildNumberText.gameObject.AddComponent<Button>().onClick.AddListener(home.OpenLoadingTimeWindow);
+			Part<Button>(home.loadingTimeWindow.transform, "Close Button").onClick.AddListener(home.loadingTimeWindow.CloseWindow);
+			// what is only ever shown waits hidden: the tutorials' groups, masks and arrows, the bubbles
+			foreach (GameObject hidden in new[] { home.tutorialGroupMain.gameObject, home.tutorialGroupPvP.gameObject, home.tutorialGroupTop, home.topBarTutorialMask2,
+				home.tutorialArrow, home.tutorialArrow2, home.tutorialArrow3, home.storeButtonArrow, home.tournamentBubble, home.questBubble, home.profileArrow })
+				hidden.SetActive(false);
 		}
 		if (scene == "Store") {
 			// a tab each: its button, a scroll view whose content fits the packs, a sale badge; a window a reward screen
@@ -415,6 +456,42 @@ public static class Scenes
 		}
 		top.cardMaxWindow.cardButtons = cards.Take(5).ToArray();
 		(top.cardMaxWindow.cardSellButton = cards[5]).SetActive(false);
+		// its arrows page back and forth, its sell button sells the cards picked
+		top.cardMaxWindow.leftButton.onClick.AddListener(top.cardMaxWindow.MoveSetBackward);
+		top.cardMaxWindow.rightButton.onClick.AddListener(top.cardMaxWindow.MoveSetForward);
+		top.cardMaxWindow.sellButton.onClick.AddListener(top.cardMaxWindow.OnButton_Sell);
+		// gold and silver open their store tab; the blood points' and energy's "+" (the plus signs on them) ask to refill
+		top.addGoldButton.onClick.AddListener(top.OnButtonPressAddGold);
+		top.addSilverButton.onClick.AddListener(top.OnButtonPressAddSilver);
+		Button bp = Part<Button>(top.transform, "Add BP Button");
+		top.bpPlus.transform.SetParent(bp.transform, false);
+		bp.onClick.AddListener(() => top.OnButtonPressAddBP(false));
+		Button energy = Part<Button>(top.transform, "Add Energy Button");
+		top.energyPlus.transform.SetParent(energy.transform, false);
+		energy.onClick.AddListener(() => top.OnButtonPressAdEng(false));
+		Part<Button>(top.transform, "Store Button").onClick.AddListener(top.OnButtonPressStore);
+		Part<Button>(top.transform, "Home Button").onClick.AddListener(top.OnButtonPressHome);
+		// the message panel, hidden, with its text and its OK button, which hides it
+		top.MessagePanel_Text.transform.SetParent(top.Message_Panel.transform, false);
+		top.messagePanelButton.transform.SetParent(top.Message_Panel.transform, false);
+		top.messagePanelButton.onClick.AddListener(() => top.Message_Panel.SetActive(false));
+		top.Message_Panel.SetActive(false);
+		// the "you need more" prompt: its store button (with its label) and its close button
+		Button toStore = Part<Button>(top.storeMessage.transform, "Store Button");
+		top.storeMessage.buttonText.transform.SetParent(toStore.transform, false);
+		toStore.onClick.AddListener(top.storeMessage.OnButtonPressStore);
+		Part<Button>(top.storeMessage.transform, "Close Button").onClick.AddListener(top.storeMessage.OnButtonPressClose);
+		// the refill question: its buy button (with the price) and its close button
+		Button buy = Part<Button>(top.purchaseMessage.transform, "Buy Button");
+		top.purchaseMessage.buyButtonText.transform.SetParent(buy.transform, false);
+		buy.onClick.AddListener(top.purchaseMessage.OnButtonYes);
+		Part<Button>(top.purchaseMessage.transform, "Close Button").onClick.AddListener(top.purchaseMessage.OnButtonNo);
+		// the energy window: tweet or invite for gold, refill, close
+		SpecialStoreMessage special = top.specialStoreMessage;
+		special.tweetButton.onClick.AddListener(special.TweetButton);
+		special.refillButton.onClick.AddListener(special.RefillButton);
+		special.fbButton.onClick.AddListener(special.FBInviteFriend);
+		special.closeButton.onClick.AddListener(special.CloseWindow);
 		return top;
 	}
 

@@ -441,7 +441,7 @@ public class CardTests
 		Home(Twins(13, "pc_hank", "pc_frosthex", "pc_kanabo", "pc_monroe2")); // eight cards in the inventory
 		cardMaxWarning_Generic window = World.Find<TopBar_Canvas>().cardMaxWindow;
 		string[] first = Shown(window);
-		window.MoveSetForward();
+		window.rightButton.onClick.Invoke();
 		string[] second = Shown(window);
 		Assert.Equal(3, second.Length);
 		Assert.Equal(new[] { "", "", "14", "14", "22", "22", "36", "36" }, first.Concat(second).OrderBy(t => t));

@@ -156,7 +156,7 @@ public class ChatDebugTests
 		World.Server.my_player.energy_current = 5;
 		top.ChangeEnergy();
 		World.Frames(200);
-		top.OnButtonPressAdEng();
+		top.energyPlus.GetComponentInParent<Button>().onClick.Invoke();
 		World.Frames(2);
 		Assert.StartsWith("<color=red></color>22:5", top.specialStoreMessage.timerText.text);
 		Assert.False(top.specialStoreMessage.tweetButton.interactable);

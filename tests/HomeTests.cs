@@ -183,39 +183,59 @@ public class HomeTests
 		Assert.Equal((storePriceTypes.realMoney, storePackType.featured, "st_goldcp", 1), (starter.priceType, starter.storeType, starter.extraCardPackId, starter.locksInCardPack));
 	}
 
-	[Fact]
-	public void MyCardsLoadsTheDeckBuilder()
+	[Theory]
+	[InlineData("Battle", "PVPMenu")]
+	[InlineData("Quests", "EpisodeSelection")]
+	[InlineData("My Cards", "DeckBuilder")]
+	[InlineData("collectButton", "CardCollections")]
+	[InlineData("Tournament Button", "TourMenu")]
+	public void TheHomeButtonsLoadTheirScenes(string button, string scene)
 	{
-		Home().ChangeToScene(Values.scn_deckBuilder);
+		Home();
+		GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
 		World.Frames(5);
-		Assert.Equal("DeckBuilder", HostLoop.LoadedLevels.Last());
-		Assert.NotNull(World.Find<DeckBuilder>());
+		Assert.Equal(scene, HostLoop.LoadedLevels.Last());
+		Assert.NotNull(Object.FindObjectOfType(Scenes.Roots[scene]));
 	}
 
-	// the top bar's energy window (SpecialStoreMessage), once the bar has stopped moving
+	[Theory]
+	[InlineData("addGoldButton", 1)]
+	[InlineData("addSilverButton", 2)]
+	public void TheTopBarsGoldAndSilverOpenTheirStoreTab(string button, int tab)
+	{
+		Home();
+		GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+		World.Load("Store");
+		Assert.False(World.Find<Store_Canvas>().tabButtons[tab].interactable);	// the open tab
+	}
+
+	// the top bar's energy window (SpecialStoreMessage), opened by the energy's "+" once the bar has stopped moving
 	static SpecialStoreMessage OpenEnergyWindow()
 	{
 		Player.energy_current = 5;
 		Top.ChangeEnergy();
 		World.Frames(200);
-		Top.OnButtonPressAdEng();
+		Top.energyPlus.GetComponentInParent<Button>().onClick.Invoke();
 		World.Frames(2);
 		return Top.specialStoreMessage;
 	}
 
-	static void RefillBloodPoints(HomeScreenManager home)
+	// the blood points' "+", once the bar has stopped moving
+	static void TapBloodPointsPlus()
 	{
 		Player.bloodPoints_current = 2;
 		Top.ChangeBP();
-		home.LoadBloodPointRefill();
-		Top.purchaseMessage.OnButtonYes();
+		World.Frames(200);
+		Top.bpPlus.GetComponentInParent<Button>().onClick.Invoke();
 	}
 
 	[Fact]
 	public void TheTopBarRefillsSpendGold()
 	{
-		RefillBloodPoints(Home());
-		OpenEnergyWindow().RefillButton();
+		Home();
+		TapBloodPointsPlus();
+		Top.purchaseMessage.buyButtonText.GetComponentInParent<Button>().onClick.Invoke();	// "spend 5 gold to refill?"
+		OpenEnergyWindow().refillButton.onClick.Invoke();
 		World.Frames(10);
 		ParseObject row = PlayerRow();
 		Assert.Equal((10, 20), (row.Get<int>("bloodPointsCurrent"), row.Get<int>("energyCurrent")));
@@ -225,7 +245,8 @@ public class HomeTests
 	[Fact]
 	public void ARefillWithoutEnoughGoldAsksToBuyGold()
 	{
-		RefillBloodPoints(Home(Sample("player", "pHexHunter", "gold", 5)));
+		Home(Sample("player", "pHexHunter", "gold", 5));
+		TapBloodPointsPlus();
 		World.Frames(10);
 		Assert.True(Top.storeMessage.gameObject.activeSelf);
 		Assert.Equal((2, 5), (Player.bloodPoints_current, Player.gold));
@@ -236,7 +257,7 @@ public class HomeTests
 	{
 		Home();
 		SpecialStoreMessage window = OpenEnergyWindow();
-		window.TweetButton();
+		window.tweetButton.onClick.Invoke();
 		World.Frames(30);
 		Assert.Equal(Values.goldTweetMessage + " " + Values.twitterDownloadLink, TwitterSNS.Instance().posts.Last());
 		Assert.Equal("Tweet failed. Please try again", Top.MessagePanel_Text.text);
@@ -248,7 +269,7 @@ public class HomeTests
 	public void FacebookSignInIsCancelled()
 	{
 		Home();
-		OpenEnergyWindow().FBInviteFriend();
+		OpenEnergyWindow().fbButton.onClick.Invoke();
 		World.Frames(2);
 		World.Find<ConfirmationManager>().okButton.onClick.Invoke();	// "connect this account with facebook?"
 		World.Frames(5);
@@ -304,7 +325,7 @@ public class HomeTests
 		Assert.True(window.gameObject.activeSelf);
 		window.cardButtons[0].GetComponent<Button>().onClick.Invoke();
 		Assert.True(window.sellButton.interactable);
-		window.OnButton_Sell();
+		window.sellButton.onClick.Invoke();
 		World.Frames(5);
 		Assert.Equal(11, Player.GetCardTotal());
 		Assert.True(PlayerRow().Get<int>("silver") > 4200);
@@ -388,11 +409,22 @@ public class HomeTests
 	public void TheSettingsButtonOpensSettingsWhoseVolumeHoldsOnClose()
 	{
 		SettingsWindow settings = OpenSettings(Home());
-		settings.soundSlider.value = 0.3f;
-		settings.OnSlider_AdjustSound();	// the slider's drag
+		settings.soundSlider.value = 0.3f;	// the slider's drag
 		settings.transform.Find("Close Button").GetComponent<Button>().onClick.Invoke();
 		Assert.False(settings.gameObject.activeInHierarchy);
 		Assert.Equal(0.3f, GameObject.Find("soundObj").GetComponent<AudioSource>().volume);
+	}
+
+	[Fact]
+	public void TheSettingsTogglesTurnOffNotificationsAndBilling()
+	{
+		SettingsWindow settings = OpenSettings(Home());
+		Assert.True(World.Server.isUniBillOn);	// opening the window leaves it as it was
+		settings.notificationToggle.isOn = false;
+		settings.uniBillToggle.isOn = false;
+		World.Frames(5);
+		Assert.True(PlayerRow().Get<bool>("isNotificationOff"));
+		Assert.False(World.Server.isUniBillOn);
 	}
 
 	[Fact]

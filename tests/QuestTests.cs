@@ -173,7 +173,7 @@ public class QuestTests
 		StoreMessage prompt = World.Find<TopBar_Canvas>().storeMessage;
 		Assert.True(prompt.gameObject.activeInHierarchy);
 		Assert.Equal(("You need more", "STORE"), (prompt.text.text, prompt.buttonText.text));
-		prompt.OnButtonPressStore();
+		prompt.buttonText.GetComponentInParent<Button>().onClick.Invoke();
 		World.Load("Store");
 		Assert.Equal("Store", HostLoop.LoadedLevels.Last());
 		Store_Canvas store = World.Find<Store_Canvas>();

@@ -207,7 +207,7 @@ public class StoreTests
 		World.Load();
 		HomeScreenManager home = World.Find<HomeScreenManager>();
 		Assert.StartsWith("500 gold has been given to you", home.genericMsgScr.mgsTextMesh.text);
-		home.ChangeToScene(Values.scn_storeScreen);
+		home.storeButtonArrow.GetComponentInParent<Button>().onClick.Invoke();	// the store button, pointed at
 		World.Load("Store");
 		World.Frames(30);
 		Store_Canvas store = World.Find<Store_Canvas>();
