@@ -98,7 +98,7 @@ public class DeckBuilder : MonoBehaviour
 		isDoneEnhancing |= enhanced;
 		obj.transform.Find("Evolved Text Panel").gameObject.SetActive(evolved || enhanced);
 		Transform busy = obj.transform.Find("Evolving Text Panel");
-		busy.GetComponentInChildren<Text>().text = card.isEvolving ? "EVOLVING" : "ENHANCING";
+		busy.Find("Text").GetComponent<Text>().text = card.isEvolving ? "EVOLVING" : "ENHANCING";
 		busy.gameObject.SetActive((card.isEvolving || card.isEnhancing) && !evolved && !enhanced);
 
 		if (meta.isConsumable && tab > 0 && card.numConsumable <= 0)
@@ -116,7 +116,7 @@ public class DeckBuilder : MonoBehaviour
 	// abilities show no stats, nor does a card whose stat is 0
 	void SetStat(Transform badge, int value, int tab)
 	{
-		badge.GetComponentInChildren<Text>().text = value.ToString();
+		badge.Find("Text").GetComponent<Text>().text = value.ToString();
 		badge.gameObject.SetActive(tab != 1 && value != 0);
 	}
 
