@@ -32,6 +32,12 @@ public static class Scenes
 	// What the scene file holds that the code reaches through another object, set before the scene wakes.
 	public static void Wire(string scene, GameObject go)
 	{
+		// the card detail, which many scenes open: its refill window and its full image wait hidden; evolving now costs
+		// the speed-up's gold (the price that the evolution tutorial gives for it)
+		GetCard detail = Resources.Load<GameObject>("Prefabs/DeckBuilder/Card Details Canvas").GetComponent<GetCard>();
+		foreach (GameObject hidden in new[] { detail.refillPopUp, detail.fullCharImage.gameObject, detail.fullCharBG })
+			hidden.SetActive(false);
+		detail.goldCostText.text = Values.speedUpCost.ToString();
 		if (scene == "HomeScreen") {
 			HomeScreenManager home = go.GetComponent<HomeScreenManager>();
 			home.mainPanel.gameObject.AddComponent<Canvas>();
@@ -225,7 +231,25 @@ public static class Scenes
 			tabs.characterPanels = panels[0];
 			tabs.abilitiesPanels = panels[1];
 			tabs.artifactsPanels = panels[2];
-			go.GetComponent<DeckSorting>().attackIcon.SetActive(false); // the sort button shows one icon, the heart till it sorts by attack
+			// only the character tab shows at first; a tab button each
+			foreach (GameObject panel in panels[1].Concat(panels[2]))
+				panel.SetActive(false);
+			deck.characterTabButton.onClick.AddListener(tabs.CharacterTab);
+			deck.abilitiesTabButton.onClick.AddListener(tabs.AbilitesTab);
+			deck.artifactsTabButton.onClick.AddListener(tabs.ArtifactsTab);
+			// the sell mode button; the sell panel, hidden till then, with its count and its sell button
+			Part<Button>(go.transform, "Sell Mode Button").onClick.AddListener(deck.SellMode);
+			deck.selectedCountText.transform.SetParent(deck.sellPanel.transform, false);
+			deck.sellButton.transform.SetParent(deck.sellPanel.transform, false);
+			deck.sellButton.onClick.AddListener(deck.SellSelectedCards);
+			deck.sellPanel.SetActive(false);
+			// the sort button shows one icon, the heart till it sorts by attack
+			DeckSorting sorting = go.GetComponent<DeckSorting>();
+			Button sort = Part<Button>(go.transform, "Sort Button");
+			sorting.heartIcon.transform.SetParent(sort.transform, false);
+			sorting.attackIcon.transform.SetParent(sort.transform, false);
+			sorting.attackIcon.SetActive(false);
+			sort.onClick.AddListener(sorting.FilterByButton);
 			// the card evolution button, found by name, lights when an evolution is done; a tap stops it and opens the evolution view
 			CheckCardEvolution evolveButton = Part<CheckCardEvolution>(go.transform, "Card Evolution Button", typeof(Image), typeof(Button));
 			evolve.evolveButtonRect = (RectTransform)evolveButton.transform;
@@ -233,6 +257,10 @@ public static class Scenes
 			evolveButton.GetComponent<Button>().onClick.AddListener(evolve.GoToCardEvolution);
 			evolve.buttonName.transform.SetParent(evolveButton.transform, false);
 			evolve.buttonName.text = "EVOLVE";
+			// the notification window, hidden till a card move is refused, with its text and its OK
+			evolve.notiText.transform.SetParent(evolve.notiPanel, false);
+			Part<Button>(evolve.notiPanel, "OK Button").onClick.AddListener(evolve.CloseNotification);
+			evolve.notiPanel.gameObject.SetActive(false);
 			// the evolution and enhancement views switch the scroll views' masks on and show panels of their own in them, hidden till then
 			EnhanceStatusDisplay enhance = go.GetComponent<EnhanceStatusDisplay>();
 			foreach (ScrollRect view in new[] { tabs.topScrollPanel, tabs.botScrollPanel })
@@ -258,6 +286,16 @@ public static class Scenes
 			enhance.topPanelScrollRect = tabs.topScrollPanel;
 			enhance.botPanelScrollRect = tabs.botScrollPanel;
 			(enhance.buttonName = Part<Text>(enhance.enhanceStatusButton.transform, "Text")).text = "enhance";
+			enhance.enhanceStatusButton.onClick.AddListener(enhance.GoToEnhanceStatus);
+			// the enhancement view's type and sort buttons, on a panel that it shows
+			Transform sorts = Part<Transform>(go.transform, "Enhance Sort Panel");
+			foreach (Button button in new[] { enhance.typeButton, enhance.filterButton })
+				button.transform.SetParent(sorts, false);
+			Part<Text>(enhance.typeButton.transform, "Text").text = "Characters";
+			Part<Text>(enhance.filterButton.transform, "Text").text = "Attack";
+			enhance.typeButton.onClick.AddListener(enhance.TypeButton);
+			enhance.filterButton.onClick.AddListener(enhance.FilterButton);
+			sorts.gameObject.SetActive(false);
 			TopBar();
 			Part<BackButton>(go.transform, "BackButton").tag = "UI";
 		}
@@ -272,6 +310,10 @@ public static class Scenes
 				Part<Button>(lists[i].transform, "Load More Panel");
 				Part<Text>(tabs[i].transform, "Text");
 			}
+			collections.availableButton.onClick.AddListener(collections.GoToAvailable);
+			collections.lockedButton.onClick.AddListener(collections.GoToLocked);
+			collections.claimedButton.onClick.AddListener(collections.GoToClaim);
+			collections.limitedButton.onClick.AddListener(collections.GoToLimited);
 			Part<Text>(collections.limitedNotiImage.transform, "Text");
 			Part<BackButton>(go.transform, "BackButton").tag = "UI";
 			// the collection panel prefab's card slots, an array that its manifest lines cannot set; a slot's card starts faded
@@ -310,6 +352,12 @@ public static class Scenes
 				Faded(card.gameObject, card.selectedText, card.attackText, card.defenseText);
 			evolution.evolvingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, evolution.timePanel, evolution.hour, evolution.timerText, evolution.SelectACardText);
+			// EVOLVE, speed up; the spin button and the "not enough" window, only ever shown
+			evolution.evolveButton.onClick.AddListener(evolution.ShowEvolveConfirmation);
+			evolution.speedUpButton.onClick.AddListener(evolution.ShowEvolveNowConfirmation);
+			evolution.spinButton.onClick.AddListener(evolution.SpinButton);
+			evolution.spinButton.gameObject.SetActive(false);
+			evolution.notEnoughPanel.gameObject.SetActive(false);
 			go.GetComponent<EvolutionTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
 		}
 		if (scene == "EnhanceScreen") {
@@ -337,6 +385,12 @@ public static class Scenes
 			enhancement.enhanceAnimation = burning.gameObject;
 			enhancement.enhancingCardInfo.gameObject.SetActive(true);
 			Timed(go.transform, enhancement.timePanel, enhancement.hour, enhancement.timerText, enhancement.SelectACardText);
+			// ENHANCE, speed up; the store button (no card to sacrifice) and the "not enough" window, only ever shown
+			enhancement.enhanceButton.onClick.AddListener(enhancement.ShowEnhanceConfirmation);
+			enhancement.speedUpButton.onClick.AddListener(enhancement.ShowSpeedUpConfirmation);
+			enhancement.spinButton.onClick.AddListener(enhancement.StoreButton);
+			enhancement.spinButton.gameObject.SetActive(false);
+			enhancement.notEnoughPanel.gameObject.SetActive(false);
 			go.GetComponent<EnhancementTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
 		}
 		if (scene == "EpisodeSelection") {

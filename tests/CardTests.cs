@@ -34,6 +34,16 @@ public class CardTests
 		World.Frames(10);
 	}
 
+	// A tap on a tab: its cards wake the next frame.
+	static void Tab(Button tab)
+	{
+		tab.onClick.Invoke();
+		World.Frames(1);
+	}
+
+	// The deck builder's sell mode button.
+	static void SellMode() => GameObject.Find("Sell Mode Button").GetComponent<Button>().onClick.Invoke();
+
 	// A finger drags the card up or down and lets it go over a panel.
 	static void Drag(CardMover card, Transform onto)
 	{
@@ -79,11 +89,11 @@ public class CardTests
 	{
 		DeckBuilder deck = Deck();
 		int silver = Player.silver;
-		deck.SellMode();
+		SellMode();
 		Tap(Card(deck.characterPanel, "pc_hank"));
 		Tap(Card(deck.characterPanel, "pc_monroe2"));
 		Assert.True(deck.sellButton.interactable);
-		deck.SellSelectedCards();
+		deck.sellButton.onClick.Invoke();
 		World.Frames(10);
 		Assert.Equal(silver + Util.GetSilverValue(10) + Util.GetSilverValue(30), Player.silver);
 		Assert.Equal(Player.silver, Row("player", "pHexHunter").Get<int>("silver"));
@@ -95,12 +105,12 @@ public class CardTests
 	public void RefillingAWeaponWithSilverRestoresItsDurability()
 	{
 		DeckBuilder deck = Deck();
-		World.Find<TabSelecting>().ArtifactsTab();
+		Tab(deck.artifactsTabButton);
 		Tap(Card(deck.artifactsDeckPanel, "pc_crossbow"));
 		GetCard detail = GameObject.Find("CardDetailCanvas").GetComponent<GetCard>();
 		int silver = Player.silver;
-		detail.RefillButton();
-		detail.refillPopUp.GetComponent<RefillPopUp>().SilverRefill();
+		detail.refillButton.onClick.Invoke();
+		detail.silverRefillButton.onClick.Invoke();
 		World.Frames(10);
 		Assert.Equal(silver - Values.commonSilverRefillCost, Player.silver);
 		Assert.Equal(3 + Values.weaponRefillAmount, Row("playerCards", "pc_crossbow").Get<int>("numConsumable"));
@@ -131,9 +141,9 @@ public class CardTests
 	public void TheCollectionsShowWhatThePlayerHolds()
 	{
 		CardCollectionsManager collections = Collections();
-		collections.GoToClaim();
+		collections.claimedButton.onClick.Invoke();
 		Assert.Equal("3/3 COLLECTED", Shown(collections.claimedPanel, "col_arsenal").collectedText.text);
-		collections.GoToLimited();
+		collections.limitedButton.onClick.Invoke();
 		CollectionDetail wesen = Shown(collections.limitedPanel, "col_wesen");
 		Assert.Equal("Wesen of Portland", wesen.collectionName.text);
 		Assert.False(wesen.claimButton.interactable); // no Blutbad yet
@@ -146,7 +156,7 @@ public class CardTests
 		CollectionDetail arsenal = Shown(collections.availablePanel, "col_arsenal");
 		Assert.True(arsenal.claimButton.interactable);
 		int gold = Player.gold, silver = Player.silver;
-		arsenal.claimButton.GetComponent<ClaimCollectionReward>().ClaimButton();
+		arsenal.claimButton.onClick.Invoke();
 		World.Frames(30);
 		Assert.Equal(collections.claimedPanel.transform, arsenal.transform.parent);
 		// 500 silver, 10 gold and 30 xp, which take the player to level 7 and its bonus
@@ -179,7 +189,7 @@ public class CardTests
 		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe");
 		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
 		int silver = Player.silver;
-		evolution.ShowEvolveConfirmation();
+		evolution.evolveButton.onClick.Invoke();
 		Confirm();
 		Assert.Equal(silver - Values.evolveCost, Row("player", "pHexHunter").Get<int>("silver"));
 		ParseObject monroe = Row("playerCards", "pc_monroe");
@@ -205,7 +215,7 @@ public class CardTests
 			if (card.cardData.cardDataObjectId == "pc_hank" || card.cardData.cardDataObjectId == "pc_reaper")
 				card.OnCardTap();
 		int silver = Player.silver;
-		enhancement.ShowEnhanceConfirmation();
+		enhancement.enhanceButton.onClick.Invoke();
 		Confirm();
 		World.Frames(60 * 20); // the burning animation
 		// a level each, costing more from level 5 to 6 to 7; a tenth of Hank's 22 and Reaper's 28 attack
@@ -224,7 +234,7 @@ public class CardTests
 		EnhancementManager enhancement = Opened<EnhancementManager>("EnhanceScreen", "pc_frosthex");
 		Assert.True(enhancement.enhancingCardInfo.gameObject.activeInHierarchy);
 		enhancement.enhanceCardPanel.GetComponentInChildren<EnhanceCardInfo>().OnCardTap(); // the Healing Tincture
-		enhancement.ShowEnhanceConfirmation();
+		enhancement.enhanceButton.onClick.Invoke();
 		Confirm();
 		World.Frames(60 * 20);
 		Assert.Equal(2, Row("playerCards", "pc_frosthex").Get<int>("level"));
@@ -236,7 +246,7 @@ public class CardTests
 	public void AnEmptyWeaponStaysOutOfTheDeck()
 	{
 		DeckBuilder deck = Deck(Sample("playerCards", "pc_kanabo", c => { c["numConsumable"] = 0; c["isEvolving"] = false; }));
-		World.Find<TabSelecting>().ArtifactsTab();
+		Tab(deck.artifactsTabButton);
 		CardMover kanabo = Card(deck.artifactsPanel, "pc_kanabo");
 		Drag(kanabo, deck.artifactsDeckPanel);
 		Assert.Equal(deck.artifactsPanel, kanabo.transform.parent);
@@ -248,7 +258,7 @@ public class CardTests
 	public void TheAvatarCardCannotBeSold()
 	{
 		DeckBuilder deck = Deck();
-		deck.SellMode();
+		SellMode();
 		Tap(Card(deck.characterDeckPanel, "pc_nick"));
 		Assert.Empty(deck.listOfSelectedCards);
 		Assert.False(deck.sellButton.interactable);
@@ -259,15 +269,14 @@ public class CardTests
 	public void WithoutSilverARefillOpensTheStoreAndGoldMakesItPermanent()
 	{
 		DeckBuilder deck = Deck(Sample("player", "pHexHunter", p => p["silver"] = 0));
-		World.Find<TabSelecting>().ArtifactsTab();
+		Tab(deck.artifactsTabButton);
 		Tap(Card(deck.artifactsDeckPanel, "pc_crossbow"));
 		GetCard detail = GameObject.Find("CardDetailCanvas").GetComponent<GetCard>();
-		detail.RefillButton();
-		RefillPopUp refill = detail.refillPopUp.GetComponent<RefillPopUp>();
-		refill.SilverRefill();
+		detail.refillButton.onClick.Invoke();
+		detail.silverRefillButton.onClick.Invoke();
 		Assert.True(World.Find<TopBar_Canvas>().storeMessage.gameObject.activeSelf);
 		Assert.Equal(3, Player.myDeck.Cards["pc_crossbow"].numConsumable);
-		refill.PermanentRefill();
+		detail.permanentRefillButton.onClick.Invoke();
 		World.Frames(10);
 		Assert.Equal(250 - Values.commonGoldRefillCost, Player.gold);
 		Assert.Equal(1000, Row("playerCards", "pc_crossbow").Get<int>("numConsumable"));
@@ -289,10 +298,10 @@ public class CardTests
 		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
 		string online = Values.internetCheckURL;
 		Values.internetCheckURL = "http://127.0.0.1:1/";
-		evolution.ShowEvolveConfirmation();
+		evolution.evolveButton.onClick.Invoke();
 		Assert.False(World.Server.internetConnected);
 		Values.internetCheckURL = online;
-		evolution.ShowEvolveConfirmation();
+		evolution.evolveButton.onClick.Invoke();
 		Assert.True(evolution.topBar.storeMessage.gameObject.activeSelf);
 		Assert.Null(World.Find<ConfirmationManager>());
 		Assert.Equal(1, Player.myDeck.Cards["pc_monroe"].stage);
@@ -316,7 +325,7 @@ public class CardTests
 	public void LockingACardProtectsIt()
 	{
 		DeckBuilder deck = Deck();
-		World.Find<TabSelecting>().AbilitesTab();
+		Tab(deck.abilitiesTabButton);
 		Tap(Card(deck.abilitiesPanel, "pc_frosthex"));
 		Detail.lockButton.onClick.Invoke();
 		World.Frames(10);
@@ -330,7 +339,7 @@ public class CardTests
 	public void ALockedCardShowsItsLock()
 	{
 		DeckBuilder deck = Deck(Sample("playerCards", "pc_frosthex", c => c["lockedUntil"]["iso"] = "2027-01-10T10:00:00.000Z"));
-		World.Find<TabSelecting>().AbilitesTab();
+		Tab(deck.abilitiesTabButton);
 		Tap(Card(deck.abilitiesPanel, "pc_frosthex"));
 		Assert.Equal("Locked", Detail.lockButton.GetComponentInChildren<Text>().text);
 		Assert.False(Detail.lockButton.interactable);
@@ -357,7 +366,7 @@ public class CardTests
 	{
 		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", id, Twins(55, id));
 		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
-		evolution.ShowEvolveConfirmation();
+		evolution.evolveButton.onClick.Invoke();
 		Confirm();
 		Assert.Equal(2, Row("playerCards", id).Get<int>("stage"));
 		Assert.Null(Row("playerCards", id + "2"));
@@ -452,11 +461,12 @@ public class CardTests
 	{
 		DeckBuilder deck = Deck(Sample("playerCards", "pc_hank", c => c["defense"] = 50));
 		DeckSorting sorting = World.Find<DeckSorting>();
+		Button sort = GameObject.Find("Sort Button").GetComponent<Button>();
 		System.Func<string[]> order = () => deck.characterPanel.Cast<Transform>().Select(t => t.GetComponent<CardMover>().cardData.cardDataObjectId).ToArray();
-		sorting.FilterByButton();
+		sort.onClick.Invoke();
 		Assert.Equal(new[] { "pc_monroe2", "pc_hank" }, order());
 		Assert.True(sorting.attackIcon.activeSelf);
-		sorting.FilterByButton();
+		sort.onClick.Invoke();
 		Assert.Equal(new[] { "pc_hank", "pc_monroe2" }, order());
 		Assert.True(sorting.heartIcon.activeSelf);
 	}
@@ -503,7 +513,7 @@ public class CardTests
 		Assert.Equal("Tap the EVOLVE button.", Said(tutorial.genericMessage));
 		Assert.True(Row("player", "pHexHunter").Get<bool>("evolveTutDone"));
 		Assert.Equal((4200 + Values.evolveCost).ToString(), evolution.topBar.silverText.text);
-		evolution.ShowEvolveConfirmation();
+		evolution.evolveButton.onClick.Invoke();
 		World.Frames(10);
 		Assert.Equal(2, Row("playerCards", "pc_monroe").Get<int>("stage"));
 		Assert.Equal(4200, Row("player", "pHexHunter").Get<int>("silver"));
@@ -511,7 +521,7 @@ public class CardTests
 		Assert.StartsWith("Great Job! You have just started your first card evolution.", Said(tutorial.genericMessage));
 		Ok(tutorial.genericMessage);
 		Assert.StartsWith("We have awarded you 50 gold", Said(tutorial.genericMessage));
-		evolution.ShowEvolveNowConfirmation();
+		evolution.speedUpButton.onClick.Invoke();
 		Confirm();
 		Assert.Equal("Congratulations! You have completed the card evolution tutorial", Said(tutorial.genericMessage));
 		Assert.False(Row("playerCards", "pc_monroe").Get<bool>("isEvolving"));
@@ -531,7 +541,7 @@ public class CardTests
 		World.Frames(60);
 		Assert.Equal("Tap the ENHANCE button to begin the sacrifice.", Said(tutorial.genericMessage));
 		Assert.True(Row("player", "pHexHunter").Get<bool>("enhanceTutDone"));
-		enhancement.ShowEnhanceConfirmation();
+		enhancement.enhanceButton.onClick.Invoke();
 		World.Frames(60 * 20); // the burning animation
 		Assert.StartsWith("Congratulations! You have completed the card enhancement tutorial!", Said(tutorial.genericMessage));
 		Assert.Equal(6, Row("playerCards", "pc_monroe").Get<int>("level"));

@@ -263,7 +263,7 @@ public class HomeTests
 		World.Frames(60);
 		GetCard card = World.Find<GetCard>();
 		card.goldCostText.text = gold;
-		card.ShowConfirmation();
+		card.evolveNowButton.onClick.Invoke();
 		return card;
 	}
 
@@ -287,7 +287,7 @@ public class HomeTests
 		World.Frames(5);
 		Assert.Null(World.Find<YesNoButton>());
 		card.goldCostText.text = "300";
-		card.ShowConfirmation();
+		card.evolveNowButton.onClick.Invoke();
 		Assert.Null(World.Find<YesNoButton>());
 		Assert.True(Player.myCards.Cards["pc_kanabo"].isEvolving);
 		Assert.Equal(250, Player.gold);

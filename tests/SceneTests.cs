@@ -120,7 +120,7 @@ public class SceneTests
 		World.Load("EvolveScreen");
 		EvolutionManager evolution = World.Find<EvolutionManager>();
 		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
-		evolution.ShowEvolveConfirmation();
+		evolution.evolveButton.onClick.Invoke();
 		World.Find<ConfirmationManager>().actionButton.onClick.Invoke();
 		World.Frames(60 * 2);
 		Assert.True(evolution.layoverScreen.gameObject.activeInHierarchy);

@@ -29,12 +29,12 @@ public class StoreTests
 	static BattleForCardsPanel BattleForCard(string data)
 	{
 		CollectionDetail arsenal = Shown(Collections(data).availablePanel, "col_arsenal");
-		arsenal.cards[2].GetComponent<CardInfo>().OpenCard();
+		arsenal.cards[2].GetComponent<Button>().onClick.Invoke();
 		World.Frames(30);
 		CardCollectionSubMenu sub = World.Find<CardCollectionSubMenu>();
 		Assert.True(sub.gameObject.activeInHierarchy);
 		Assert.Null(GameObject.Find("CardDetailCanvas"));
-		sub.OpenBattleForCards();
+		sub.battleForCardButton.onClick.Invoke();
 		World.Frames(60);
 		return World.Find<BattleForCardsPanel>();
 	}
@@ -98,9 +98,9 @@ public class StoreTests
 	{
 		CardCollectionsManager collections = Collections(MoreCollections(0, 0));
 		CollectionDetail arsenal = Shown(collections.availablePanel, "col_arsenal");
-		arsenal.claimButton.GetComponent<ClaimCollectionReward>().ClaimButton();
+		arsenal.claimButton.onClick.Invoke();
 		World.Frames(30);
-		collections.GoToClaim();
+		collections.claimedButton.onClick.Invoke();
 		Assert.Same(arsenal, Shown(collections.claimedPanel, "col_arsenal"));
 		Assert.False(arsenal.claimButton.gameObject.activeInHierarchy);
 	}
@@ -109,9 +109,9 @@ public class StoreTests
 	public void AClaimBeforeTheClaimedTabOpensShowsEachClaimedCollectionOnce()
 	{
 		CardCollectionsManager collections = Collections(MoreCollections(1, 1));
-		Shown(collections.availablePanel, "col_arsenal").claimButton.GetComponent<ClaimCollectionReward>().ClaimButton();
+		Shown(collections.availablePanel, "col_arsenal").claimButton.onClick.Invoke();
 		World.Frames(30);
-		collections.GoToClaim();
+		collections.claimedButton.onClick.Invoke();
 		Assert.Equal(new[] { "Collection 0", "Grimm's Arsenal" }, Names(collections.claimedPanel).OrderBy(n => n));
 	}
 
@@ -119,7 +119,7 @@ public class StoreTests
 	public void LoadMoreAddsTwoCollections()
 	{
 		CardCollectionsManager collections = Collections(MoreCollections(8, 8));
-		collections.GoToClaim();
+		collections.claimedButton.onClick.Invoke();
 		Assert.Equal(5, Names(collections.claimedPanel).Length);
 		collections.claimedPanel.transform.Find("Load More Panel").GetComponentInChildren<Button>().onClick.Invoke();
 		Assert.Equal(new[] { "Collection 0", "Collection 1", "Collection 2", "Collection 3", "Collection 4", "Collection 5", "Collection 6" }, Names(collections.claimedPanel));
@@ -246,7 +246,7 @@ public class StoreTests
 	// The card the tutorial points at, tapped.
 	static void Tap(GameObject card)
 	{
-		card.GetComponentInChildren<CardInfo>().OpenCard();
+		card.GetComponentInChildren<Button>().onClick.Invoke();
 		World.Frames(90);
 	}
 
@@ -261,7 +261,7 @@ public class StoreTests
 		Assert.Equal("Let's try collecting this card with some wheel spinning. Tap on this card.", Says(tut));
 		Tap(tut.grayedOutCard);
 		Assert.Equal("Tap SPIN TO COLLECT to go to the wheel spinner", Says(tut));
-		World.Find<CardCollectionSubMenu>().SpinButton();
+		World.Find<CardCollectionSubMenu>().transform.Find("buttons/spinButton").GetComponent<Button>().onClick.Invoke();
 		World.Frames(30);
 		Assert.Equal(("WheelOfFortune", "a_fire"), (HostLoop.LoadedLevels.Last(), Player.wheelCardSelectedId));
 	}
@@ -275,7 +275,7 @@ public class StoreTests
 		Assert.Equal("Tap this card to bring up its submenu.", Says(tut));
 		Tap(tut.grayedOutCard);
 		Assert.Equal("Tap BATTLE FOR CARD to find a player to steal", Says(tut));
-		World.Find<CardCollectionSubMenu>().OpenBattleForCards();
+		World.Find<CardCollectionSubMenu>().battleForCardButton.onClick.Invoke();
 		World.Frames(60);
 		BattleForCardsPanel steal = World.Find<BattleForCardsPanel>();
 		Assert.Equal("Hexenbiest", steal.enemyName.text);
