@@ -235,6 +235,11 @@ public static class Scenes
 			pvp.tutorialArrow = Enumerable.Range(0, 3).Select(i => Part<Transform>(go.transform, "Tutorial Arrow " + i).gameObject).ToArray();
 			foreach (GameObject arrow in pvp.tutorialArrow)
 				arrow.SetActive(false);
+			// the tutorial's two message windows in its panel: the first shows with the panel, the second waits for the code
+			pvp.tutorial = Enumerable.Range(0, 2).Select(i => ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Utilities/GenericMessage"))).GetComponent<GenericMsgScr>()).ToArray();
+			foreach (GenericMsgScr message in pvp.tutorial)
+				message.transform.SetParent(pvp.tutorialPanel.transform, false);
+			pvp.tutorial[1].gameObject.SetActive(false);
 			// an opponent's card shows its bonus badge only when it has a bonus
 			Resources.Load<GameObject>("Prefabs/PVPMain/NewPlayer_Object").GetComponent<PVP_cardUI>().bonusPanel.SetActive(false);
 		}

@@ -242,6 +242,23 @@ public class ArenaTests
 	}
 
 	[Fact]
+	public void ThePvPTutorialLeadsFromTheAttackThroughTheRecentTabToTheRematch()
+	{
+		World.Start("HomeScreen", World.SampleWith(w => w["classes"]["player"][0]["mainTutProgress"] = 3));
+		World.Load();
+		Assert.StartsWith("You have been attacked.", World.Find<HomeScreenManager>().genericMsgScr.mgsTextMesh.text);
+		World.Find<HomeScreenManager>().buttonPanels.transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+		World.Load("PVPMenu");
+		World.Frames(200);
+		PVPMain_Canvas pvp = World.Find<PVPMain_Canvas>();
+		Assert.StartsWith("Select REMATCH", pvp.tutorial[1].mgsTextMesh.text);
+		pvp.GetComponentInChildren<Recent_cardUI>().GetComponentInChildren<Button>().onClick.Invoke();
+		World.Frames(100);
+		Assert.Equal(new[] { false, false, true }, pvp.tutorialArrow.Select(a => a.activeSelf));
+		Assert.True(pvp.rematchPanel.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
 	public void RevengeOnTheBotFromTheNewsFeedStartsABattleWithoutOfferingFriendship()
 	{
 		World.Start();

@@ -21,7 +21,7 @@ public class QuestTests
 		d["functions"]["validateUsername"]["isUnique"] = !nameTaken;
 	});
 
-	public static void Click(string button) => GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+	internal static void Click(string button) => GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
 
 	// The new player plays as a guest, reveals the starter cards, takes the second character as avatar and comes to the name.
 	static ChooseAvatar ToNamePanel(bool nameTaken = false)
