@@ -1,4 +1,4 @@
-// Not a Unity API: Unity's player loop, which only the host and the tests call: frames, scene roots, level loads, key presses.
+// Not a Unity API: Unity's player loop, which only the host and the tests call: frames, scene roots, level loads, key presses, taps.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +16,8 @@ namespace UnityEngine
 		static readonly List<Coroutine> routines = new List<Coroutine>();
 		static readonly List<(Object obj, double at)> doomed = new List<(Object, double)>();
 		static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
+		static readonly Queue<Vector2> taps = new Queue<Vector2>();
+		static GameObject mouseDown;
 		static readonly List<Action> starts = new List<Action>();
 		static int work;
 		internal static string pendingLevel;
@@ -40,6 +42,13 @@ namespace UnityEngine
 				pressed.Add(key);
 		}
 
+		// A finger's tap at that screen point: its touch begins at the next frame, the mouse there, and ends at the frame after.
+		public static void Tap(Vector2 screenPoint)
+		{
+			lock (sync)
+				taps.Enqueue(screenPoint);
+		}
+
 		internal static void Register(GameObject g) { lock (sync) objects.Add(g); }
 		internal static void Unregister(GameObject g) { lock (sync) objects.Remove(g); }
 		internal static GameObject[] Objects() { lock (sync) return objects.ToArray(); }
@@ -58,6 +67,15 @@ namespace UnityEngine
 			lock (sync) {
 				Input.keysDown.UnionWith(pressed);
 				pressed.Clear();
+				// a tap's touch begins, ends at the next frame, then lifts; the next tap begins after it
+				if (Input.touchCount > 0 && Input.touches[0].phase == TouchPhase.Began)
+					Input.touching = new[] { new Touch { phase = TouchPhase.Ended, position = Input.touches[0].position } };
+				else if (taps.Count > 0) {
+					Input.mouse = taps.Dequeue();
+					Input.touching = new[] { new Touch { phase = TouchPhase.Began, position = Input.mouse } };
+				}
+				else
+					Input.touching = new Touch[0];
 			}
 			Time.frameCount++;
 			Time.now += Time.deltaTime;
@@ -69,8 +87,10 @@ namespace UnityEngine
 						m.StartCoroutine(routine);
 				}
 			foreach (var message in new[] { "FixedUpdate", "Update" }) {
-				if (message == "Update")
+				if (message == "Update") {
 					Rigidbody2D.Step(); // the 2D physics step, between FixedUpdate and Update as in Unity
+					SendMouseEvents();
+				}
 				foreach (var m in live)
 					if (Runs(m) && m.started)
 						m.Call(message);
@@ -107,6 +127,23 @@ namespace UnityEngine
 				if ((Volatile.Read(ref work) == 0 && ThreadPool.PendingWorkItemCount == 0) || clock.ElapsedMilliseconds >= 10000)
 					return;
 				Thread.Sleep(1);
+			}
+		}
+
+		// Unity's mouse messages for a touch: OnMouseDown, as it begins, to the nearest box under the mouse; OnMouseUp, as it ends, to that object.
+		static void SendMouseEvents()
+		{
+			if (Input.touchCount == 0)
+				return;
+			if (Input.touches[0].phase == TouchPhase.Began) {
+				mouseDown = Physics.Along(Camera.main.ScreenPointToRay(Input.mousePosition), float.PositiveInfinity).Select(h => h.box.gameObject).FirstOrDefault();
+				if (mouseDown)
+					mouseDown.SendMessage("OnMouseDown");
+			}
+			else if (mouseDown) {
+				if (mouseDown.activeInHierarchy)
+					mouseDown.SendMessage("OnMouseUp");
+				mouseDown = null;
 			}
 		}
 
@@ -157,7 +194,7 @@ namespace UnityEngine
 			return g;
 		}
 
-		// Destroys every object (running only OnDisable and OnDestroy) and clears time, timers, the level and the keys.
+		// Destroys every object (running only OnDisable and OnDestroy) and clears time, timers, the level, the keys and the taps.
 		public static void Reset()
 		{
 			Settle(); // a new process has no work in flight from the last
@@ -169,11 +206,15 @@ namespace UnityEngine
 				routines.Clear();
 				doomed.Clear();
 				pressed.Clear();
+				taps.Clear();
 				LoadedLevels.Clear();
 				OpenedURLs.Clear();
 			}
 			Resources.Clear();
 			Input.keysDown.Clear();
+			Input.touching = new Touch[0];
+			Input.mouse = Vector3.zero;
+			mouseDown = null;
 			Time.now = 0;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;

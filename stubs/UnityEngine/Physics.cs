@@ -1,6 +1,7 @@
-// Stand-in for Unity's physics (Physics, colliders, Rigidbody2D, Collision2D): no 3D world, so rays hit nothing; the smallest 2D
-// one: forces give a body velocity, bodies move each fixed step (a HostLoop frame; no gravity or drag), and two 2D boxes that come
-// to meet (one of them on a body) get OnCollisionEnter2D.
+// Stand-in for Unity's physics (Physics, colliders, Rigidbody2D, Collision2D): rays hit the enabled boxes of the active objects
+// (a box of the collider's size times the object's scale and its parents', around its position; not turned), nearest first; the
+// smallest 2D one: forces give a body velocity, bodies move each fixed step (a HostLoop frame; no gravity or drag), and two 2D
+// boxes that come to meet (one of them on a body) get OnCollisionEnter2D.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,11 +11,52 @@ namespace UnityEngine
 	{
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			var hits = RaycastAll(ray, maxDistance);
+			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
+			return hits.Length > 0;
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => new RaycastHit[0];
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) =>
+			Along(ray, maxDistance).Select(h => h.box).OfType<Collider>().Select(c => new RaycastHit { collider = c }).ToArray();
+
+		// The enabled boxes, 3D and 2D, of the active objects that the ray meets within that distance, nearest first.
+		internal static IEnumerable<(Component box, float distance)> Along(Ray ray, float maxDistance)
+		{
+			var hits = new List<(Component box, float distance)>();
+			foreach (var c in HostLoop.Components(false)) {
+				Vector3 size;
+				if (c is BoxCollider box && box.enabled)
+					size = Vector3.one;
+				else if (c is BoxCollider2D box2D && box2D.enabled)
+					size = new Vector3(box2D.size.x, box2D.size.y, 0);
+				else
+					continue;
+				for (var t = c.transform; t != null; t = t.parent)
+					size = new Vector3(size.x * t.localScale.x, size.y * t.localScale.y, size.z * t.localScale.z);
+				if (Meet(ray, c.transform.position, size) is float d && d <= maxDistance)
+					hits.Add((c, d));
+			}
+			return hits.OrderBy(h => h.distance);
+		}
+
+		// How far along the ray it enters the box of that size around the centre; null if it misses it or starts inside it, as Unity's rays.
+		static float? Meet(Ray ray, Vector3 centre, Vector3 size)
+		{
+			float near = float.NegativeInfinity, far = float.PositiveInfinity;
+			foreach (var (o, d, c, s) in new[] { (ray.origin.x, ray.direction.x, centre.x, size.x), (ray.origin.y, ray.direction.y, centre.y, size.y),
+				(ray.origin.z, ray.direction.z, centre.z, size.z) }) {
+				float h = System.Math.Abs(s) / 2;
+				if (d == 0) {
+					if (System.Math.Abs(o - c) > h)
+						return null;
+					continue;
+				}
+				float a = (c - h - o) / d, b = (c + h - o) / d;
+				near = System.Math.Max(near, System.Math.Min(a, b));
+				far = System.Math.Min(far, System.Math.Max(a, b));
+			}
+			return near <= far && near >= 0 ? near : null;
+		}
 	}
 
 	public class Collider : Component

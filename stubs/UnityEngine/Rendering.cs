@@ -88,6 +88,12 @@ namespace UnityEngine
 			return new Vector3((w.x - p.x) / (2 * size * aspect) + 0.5f, (w.y - p.y) / (2 * size) + 0.5f, w.z - p.z);
 		}
 
+		public Vector3 WorldToScreenPoint(Vector3 w)
+		{
+			Vector3 v = WorldToViewportPoint(w);
+			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
+		}
+
 		public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
 
 		public Ray ScreenPointToRay(Vector3 s) => new Ray(ScreenToWorldPoint(new Vector3(s.x, s.y, 0)), new Vector3(0, 0, 1));
