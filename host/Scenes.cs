@@ -344,6 +344,12 @@ public static class Scenes
 			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
 			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
 			episodes.backBtn.gameObject.AddComponent<BackButton>();
+			// the tapped buttons, each at its own place: back, next mission (a box of its own), event quests; the season arrows above
+			episodes.backBtn.transform.localPosition = new Vector3(-6.5f, 4.2f, 0);
+			episodes.nextQuestBtn.gameObject.AddComponent<NextMission>().transform.localPosition = new Vector3(5.5f, -4.2f, 0);
+			episodes.eventQuests.gameObject.AddComponent<BoxCollider2D>().transform.localPosition = new Vector3(-5.5f, -4.2f, 0);
+			episodes.seasonArrowLeft.transform.localPosition = new Vector3(-3f, 4.2f, 0);
+			episodes.seasonArrowRight.transform.localPosition = new Vector3(3f, 4.2f, 0);
 			// the chat button sits on its own canvas; opening the chat stops the back button and the season arrows (colliders)
 			Transform canvas = Part<Canvas>(go.transform, "Canvas").transform;
 			ChatButton chat = Chat(canvas, canvas.gameObject);
@@ -371,6 +377,20 @@ public static class Scenes
 			quests.titleArrowLeft.isLeft = true;
 			quests.titleArrowRight.gameObject.AddComponent<BoxCollider>();
 			quests.bldArr_pos = Enumerable.Range(0, 3).Select(i => Part<BuildingObj>(go.transform, "Building " + i)).ToArray();
+			// the tapped parts, each at its own place: the title arrows, the building spots, back, next mission, watch episode
+			quests.titleArrowLeft.transform.localPosition = new Vector3(-2.5f, 4.2f, 0);
+			quests.titleArrowRight.transform.localPosition = new Vector3(2.5f, 4.2f, 0);
+			for (int i = 0; i < 3; i++)
+				quests.bldArr_pos[i].transform.localPosition = new Vector3(-4f + 4f * i, -1.5f, 0);
+			quests.backBtn.AddComponent<BoxCollider2D>().transform.localPosition = new Vector3(-6.5f, 4.2f, 0);
+			quests.nextQuestBtn.gameObject.AddComponent<BoxCollider2D>().transform.localPosition = new Vector3(5.5f, -4.2f, 0);
+			quests.watchEpisodeBtn.gameObject.AddComponent<BoxCollider>().transform.localPosition = new Vector3(-5.5f, -4.2f, 0);
+			// the popup's play button and page arrows, told apart by their tags
+			Transform popup = Resources.Load<GameObject>("Prefabs/Quests/popupBG").transform;
+			foreach (var (part, x, y) in new[] { ("playButtonWobble", 0f, -1.5f), ("arrowLeft", -2.5f, 0f), ("arrowRight", 2.5f, 0f) }) {
+				popup.Find(part).tag = part == "playButtonWobble" ? "playBtn" : part;
+				popup.Find(part).localPosition = new Vector3(x, y, 0);
+			}
 		}
 		if (scene == "HiddenObject") {
 			// the clock and heart that hold the time and turns; the fading meshes; the windows (the reward window's
@@ -385,6 +405,17 @@ public static class Scenes
 			game.rewardWindow = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Reward/rewardWindow"))).GetComponent<RewardsPF>();
 			game.rewardWindow.starObjects = Enumerable.Range(1, 3).Select(i => Part<SpriteRenderer>(game.rewardWindow.transform, "star" + i).gameObject).ToArray();
 			game.shownItemPosArr = Enumerable.Range(0, 6).Select(i => Part<Transform>(go.transform, "Item " + i).gameObject).ToArray();
+			// the background's camera, at its farthest zoom; the tapped buttons, each at its own place: hint, tutorial, back;
+			// the items hide about the background, each at its own spot (a grid by their number)
+			game.cameraBG.transform.position = new Vector3(0, 0, -6.17f);
+			game.hint.gameObject.AddComponent<BoxCollider>().transform.localPosition = new Vector3(7f, -4f, 0);
+			game.tutorialBtnObj.AddComponent<BoxCollider>().transform.localPosition = new Vector3(6f, 4f, 0);
+			game.backBtn.gameObject.AddComponent<BoxCollider>().transform.localPosition = new Vector3(-6.5f, 4.2f, 0);
+			game.backBtn.gameObject.SetActive(true);
+			for (int bg = 1; bg <= 5; bg++)
+				for (int n = 1; n <= 42; n++)
+					if (Resources.Load<GameObject>("prefabs/hiddenObject/BG" + bg + "/" + n) is GameObject item)
+						item.transform.position = new Vector3(-4.5f + (n - 1) % 7 * 1.5f, 3f - (n - 1) / 7 * 1.2f, 0);
 		}
 		if (scene == "Debug") {
 			// the player button prefab, a labelled button; the card type button's label
