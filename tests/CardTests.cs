@@ -469,7 +469,7 @@ public class CardTests
 	{
 		World.Frames(60);
 		Assert.True(window.closeMsgBtn.gameObject.activeInHierarchy);
-		window.closeMsgBtn.SendMessage("OnMouseDown");
+		World.Tap(window.closeMsgBtn);
 		World.Frames(60);
 	}
 

@@ -414,9 +414,9 @@ public class HomeTests
 		ParseObject row = PlayerRow();
 		Assert.Equal((3, 250 + 30, 4200 + 300), (row.Get<int>("consDailyReceived"), row.Get<int>("gold"), row.Get<int>("silver")));
 		RewardsNextButton next = World.Find<RewardsNextButton>();
-		next.SendMessage("OnMouseUp");
+		World.Tap(next);
 		World.Find<ConfirmationManager>().closeButton.onClick.Invoke();	// "Enjoying Grimm? Please rate us!"
-		next.SendMessage("OnMouseUp");
+		World.Tap(next);
 		World.Frames(30);
 		Assert.Equal(("280", "4500"), (Top.goldText.text, Top.silverText.text));
 	}

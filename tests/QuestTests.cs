@@ -181,28 +181,32 @@ public class QuestTests
 		Assert.Equal(250, World.Server.my_player.gold);
 	}
 
-	// A tap that hits a collider so tagged (the popup's play button, its arrows).
-	static RaycastHit Tap(string tag)
-	{
-		BoxCollider hit = new GameObject(tag).AddComponent<BoxCollider>();
-		hit.tag = tag;
-		return new RaycastHit { collider = hit };
-	}
-
-	// On the quest map (for a player with the energy given), the location's building opens its popup; it turns to the quest's page and plays it.
+	// On the quest map (for a player with the energy given), a tap on the location's building opens its popup; taps turn it to the quest's page and play it.
 	static void PlayQuest(string location, int page, int? energy = null, string data = null)
 	{
 		World.Start("Quests", data);
 		PlayerPrefs.SetInt("showHiddenObjectTutorial", 0);
 		World.Load("Quests");
 		World.Server.my_player.energy_current = energy ?? World.Server.my_player.energy_current;
-		PopupObj popup = Building(location).popUp;
-		popup.show();
-		World.Frames(30);
+		Play(World.Find<Quests>(), location, page);
+	}
+
+	// Taps on the idle map: the location's building, then its popup's right arrow to the quest's page, then play.
+	static void Play(Quests quests, string location, int page)
+	{
+		TapMap(quests, Building(location));
+		PopupObj popup = Opened(quests);
 		for (int i = 0; i < page; i++)
-			popup.checkPopupCollision(Tap("arrowRight"));
-		popup.checkPopupCollision(Tap("playBtn"));
-		World.Frames(2);
+			World.Tap(popup.transform.Find("arrowRight"));
+		World.Tap(popup.transform.Find("playButtonWobble"));
+	}
+
+	// The popup that a tap opened, once it has come to its place.
+	static PopupObj Opened(Quests quests)
+	{
+		PopupObj popup = quests.activePopup;
+		Assert.True(HostLoop.RunUntil(() => !popup.moving, 600));
+		return popup;
 	}
 
 	[Fact]
@@ -239,13 +243,12 @@ public class QuestTests
 		}
 	});
 
-	// A tap on the quest map (its title arrows, its buildings) once the map is idle, as Quests.Update hands it on.
+	// A tap on the quest map (its title arrows, its buildings) once the map is idle.
 	static void TapMap(Quests quests, Component target)
 	{
 		Assert.True(HostLoop.RunUntil(() => quests.state == Quests.s_map, 600));
 		Assert.True(target.gameObject.activeInHierarchy);
-		quests.SendMessage("checkMapCollision", new RaycastHit { collider = target.GetComponent<Collider>() });
-		World.Frames(2);
+		World.Tap(target);
 	}
 
 	[Fact]
@@ -269,6 +272,18 @@ public class QuestTests
 		Assert.False(episodes.seasonArrowRight.gameObject.activeSelf);
 	}
 
+	[Fact]
+	public void TheEpisodeMapsSeasonArrowShowsTheNextSeason()
+	{
+		World.Start("EpisodeSelection", ThreeSeasons());
+		World.Load("EpisodeSelection");
+		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
+		Assert.Equal("Season 1", episodes.seasonText.text);
+		World.Tap(episodes.seasonArrowRight);
+		Assert.Equal("Season 2", episodes.seasonText.text);
+		Assert.True(episodes.seasonArrowLeft.gameObject.activeSelf);
+	}
+
 	// The building of that location on the quest map.
 	static BuildingObj Building(string location) => ((BuildingObj[])Object.FindObjectsOfType(typeof(BuildingObj))).Single(b => b.locationData?.name == location);
 
@@ -279,10 +294,9 @@ public class QuestTests
 		World.Load("Quests");
 		Quests quests = World.Find<Quests>();
 		TapMap(quests, Building("Exotic Spice Shop"));
-		PopupObj popup = quests.activePopup;
+		PopupObj popup = Opened(quests);
 		Assert.Equal(("Match 3", "Rewards: 3/3"), (popup.heading.text, popup.rewards.text));
-		popup.checkPopupCollision(Tap("arrowRight"));
-		World.Frames(2);
+		World.Tap(popup.transform.Find("arrowRight"));
 		Assert.True(popup.gameObject.activeInHierarchy);
 		Assert.Equal(("Hidden Object", "Rewards: 1/3"), (popup.heading.text, popup.rewards.text));
 	}
@@ -319,6 +333,8 @@ public class QuestTests
 		World.Load("HiddenObject");
 		HiddenGame game = World.Find<HiddenGame>();
 		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
+		string clock = game.timeMesh.text;
+		Assert.True(HostLoop.RunUntil(() => game.timeMesh.text != clock, 600)); // the clock runs: the game has begun
 		return game;
 	}
 
@@ -328,7 +344,9 @@ public class QuestTests
 		HiddenGame game = ToHiddenObject();
 		PlayerData player = World.Server.my_player;
 		int silver = player.silver, gold = player.gold, cards = player.GetCardTotal();
-		game.Cheat(); // every item found: no ray hits anything here, so no tap can find them one by one
+		foreach (HOScript item in Object.FindObjectsOfType(typeof(HOScript)))
+			World.Tap(item);
+		Assert.Equal("6/6", game.itemsMesh.text);
 		World.Frames(600);
 		Assert.Equal("VICTORY", game.rewardWindow.resultText.text);
 		Assert.Equal(3, game.rewardWindow.starObjects.Count(star => star.activeInHierarchy)); // won in no time
@@ -340,6 +358,18 @@ public class QuestTests
 		game.rewardWindow.CloseRewardsWindow();
 		World.Frames(2);
 		Assert.Equal("Quests", HostLoop.LoadedLevels.Last());
+	}
+
+	[Fact]
+	public void AHintCostsTenSecondsAndCirclesAnItem()
+	{
+		HiddenGame game = ToHiddenObject();
+		System.Func<int> seconds = () => (int)System.TimeSpan.Parse("00:" + game.timeMesh.text).TotalSeconds; // the clock's mm:ss
+		int before = seconds();
+		World.Tap(game.hint);
+		Assert.InRange(before - seconds(), 10, 11);
+		Assert.True(game.hintArea.gameObject.activeSelf);
+		Assert.Equal(1, PlayerPrefs.GetInt(Values.hintCount));
 	}
 
 	[Theory]
@@ -392,11 +422,7 @@ public class QuestTests
 		Quests quests = World.Find<Quests>();
 		TapMap(quests, quests.titleArrowLeft);
 		Assert.Equal(0, World.Server.my_player.seasonIdx);
-		PopupObj popup = Building("Exotic Spice Shop").popUp;
-		popup.show();
-		World.Frames(30);
-		popup.checkPopupCollision(Tap("arrowRight"));
-		popup.checkPopupCollision(Tap("playBtn"));
+		Play(quests, "Exotic Spice Shop", 1);
 		World.Load("HiddenObject");
 		HiddenGame game = World.Find<HiddenGame>();
 		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));

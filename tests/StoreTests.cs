@@ -239,7 +239,7 @@ public class StoreTests
 
 	static void Ok(CardCollectionTutorial tut)
 	{
-		tut.genericMessage.closeMsgBtn.SendMessage("OnMouseDown");
+		World.Tap(tut.genericMessage.closeMsgBtn);
 		World.Frames(30);
 	}
 

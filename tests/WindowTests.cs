@@ -40,8 +40,7 @@ public class WindowTests
 	{
 		World.Frames(60);
 		Assert.True(window.closeMsgBtn.gameObject.activeInHierarchy);
-		window.closeMsgBtn.SendMessage("OnMouseDown");
-		World.Frames(2);
+		World.Tap(window.closeMsgBtn);
 	}
 
 	[Fact]

@@ -49,6 +49,8 @@ public static class World
 		HomeScreenManager.loaded = false;
 		HomeScreenManager.showOnce = true;
 		DeckBuilder.canOpenCard = true; // a drag leaves it false until the next tap
+		Util.resetTouch(); // no finger down
+		Util.btn1Pressed = false;
 		// the Twitter listener keeps the first of its kind: the new home screen's is that first one
 		typeof(TwitterSNSListener).GetField("_instanceFound", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		// a new process has no billing listeners: each uniBillData.InitUnibill adds its own
@@ -70,6 +72,13 @@ public static class World
 	}
 
 	public static void Frames(int n) => HostLoop.RunUntil(() => false, n);
+
+	// A finger's tap on the object, where the camera shows it, and the frames until the finger is lifted.
+	public static void Tap(Component target)
+	{
+		HostLoop.Tap(Camera.main.WorldToScreenPoint(target.transform.position));
+		Frames(2);
+	}
 
 	public static T Find<T>() where T : Object => Object.FindObjectOfType(typeof(T)) as T;
 
