@@ -38,6 +38,8 @@ public static class Scenes
 		foreach (GameObject hidden in new[] { detail.refillPopUp, detail.fullCharImage.gameObject, detail.fullCharBG })
 			hidden.SetActive(false);
 		detail.goldCostText.text = Values.speedUpCost.ToString();
+		// the match panel, which the news feed and the PvP and tournament menus open: its friend-added note waits hidden
+		Resources.Load<GameObject>("Prefabs/PVPMain/Rematch_Panel").GetComponent<Rematch_panel>().friendAddPanel.SetActive(false);
 		if (scene == "HomeScreen") {
 			HomeScreenManager home = go.GetComponent<HomeScreenManager>();
 			home.mainPanel.gameObject.AddComponent<Canvas>();

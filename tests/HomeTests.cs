@@ -55,6 +55,7 @@ public class HomeTests
 		Item(home, "Blutbad").OnPointerUp(null);
 		World.Frames(5);
 		Assert.Equal("Blutbad", World.Find<Rematch_panel>().enemyNameText.text);
+		Assert.False(World.Find<Rematch_panel>().friendAddPanel.activeSelf); // till a friend is added
 		Assert.Null(Item(home, "Blutbad"));
 		Assert.DoesNotContain(Player.listOfNotis, n => n.attackerName == "Blutbad");
 		Assert.DoesNotContain(StandInServer.Rows("playerNotification"), r => r.ObjectId == "nt_1");

@@ -377,6 +377,19 @@ public class QuestTests
 		Assert.Equal(1, PlayerPrefs.GetInt(Values.hintCount));
 	}
 
+	[Fact]
+	public void AQuestsListedItemsAreFoundUpToTheBackgroundsLast()
+	{
+		// a first try at the spice shop on BG1 (32 items), listing four items, the last of them its 32nd
+		HiddenGame game = ToHiddenObject(World.SampleWith(d => {
+			d["classes"]["QuestMap"][1]["hiddenObjItems"] = new JsonArray(1, 4, 7, 12, 32);
+			d["classes"]["playerQuests"][1]["rewardsArray"] = new JsonArray();
+		}));
+		Assert.Equal("0/4", game.itemsMesh.text);
+		World.Tap(Object.FindObjectsOfType(typeof(HOScript)).Cast<HOScript>().Single(item => item.name == "32"));
+		Assert.Equal("1/4", game.itemsMesh.text);
+	}
+
 	[Theory]
 	[InlineData(2)]
 	[InlineData(3)]
