@@ -38,6 +38,10 @@ public static class Scenes
 		foreach (GameObject hidden in new[] { detail.refillPopUp, detail.fullCharImage.gameObject, detail.fullCharBG })
 			hidden.SetActive(false);
 		detail.goldCostText.text = Values.speedUpCost.ToString();
+		// its refill window's silver price sits on the window's silver button, and the card detail reads it too
+		RefillPopUp refill = detail.refillPopUp.GetComponent<RefillPopUp>();
+		refill.silverCostText.transform.SetParent(detail.silverRefillButton.transform, false);
+		detail.refillSilverCostText = refill.silverCostText;
 		// the match panel, which the news feed and the PvP and tournament menus open: its friend-added note waits hidden
 		Resources.Load<GameObject>("Prefabs/PVPMain/Rematch_Panel").GetComponent<Rematch_panel>().friendAddPanel.SetActive(false);
 		if (scene == "HomeScreen") {
@@ -46,11 +50,14 @@ public static class Scenes
 			home.mainPanel.name = "Canvas"; // the news feed's panels open on it by name
 			HostLoop.BuildSceneRoot("TwitterSNSListener", typeof(TwitterSNSListener)); // the plugin's answers reach the windows through it
 			new GameObject("Text").AddComponent<Text>().transform.SetParent(home.dailyQuestNoti.transform, false);
-			// the news feed's content sits in a scroll view's viewport
-			Transform viewport = new GameObject("Viewport").transform;
-			viewport.SetParent(new GameObject("News Scroll View").AddComponent<ScrollRect>().transform, false);
-			viewport.parent.SetParent(home.mainPanel, false);
-			home.newsFeedScrollPanel.SetParent(viewport, false);
+			// the news feed's content sits in a scroll view (its entries pass their drags to it), above the four big buttons; its
+			// vertical scrollbar is the one that the pull-down refresh reads
+			ScrollRect news = new GameObject("News Scroll View").AddComponent<ScrollRect>();
+			news.transform.SetParent(home.mainPanel, false);
+			news.transform.localPosition = new Vector3(0, 2, 0);
+			home.newsFeedScrollPanel.SetParent(news.transform, false);
+			news.content = home.newsFeedScrollPanel;
+			news.verticalScrollbar = home.dailyNewsScroll;
 			TopBar_Canvas top = TopBar();
 			home.topBarCanvas = top.GetComponent<Canvas>();
 			UnityEngine.Object.DestroyImmediate(home.chatButton);
@@ -108,6 +115,7 @@ public static class Scenes
 			Part<Button>(profile.transform, "Close Button").onClick.AddListener(() => profile.gameObject.SetActive(false));
 			// the four big buttons (the tutorials grey out all but one by its index): Battle, Quests, My Cards, Collect
 			home.buttonPanels.transform.SetParent(home.mainPanel, false);
+			home.buttonPanels.transform.localPosition = new Vector3(0, -3, 0);
 			int[] sceneOf = { Values.scn_pvpMenu, Values.scn_epiSelection, Values.scn_deckBuilder, Values.scn_cardCollection };
 			Button[] big = { Part<Button>(home.buttonPanels.transform, "Battle"), Part<Button>(home.buttonPanels.transform, "Quests"), Part<Button>(home.buttonPanels.transform, "My Cards"), home.collectButton };
 			for (int i = 0; i < 4; i++) {
@@ -221,9 +229,11 @@ public static class Scenes
 			Button stronger = Part<Button>(go.transform, "Show Stronger Button");
 			pvp.showOpponentText.transform.SetParent(stronger.transform, false);
 			stronger.onClick.AddListener(pvp.OnShowOpponentButtonPressed);
-			// the search: a field's text and its button; the alert that no one was found, with its text, hidden
-			Text searchField = Part<Text>(go.transform, "Search Field");
-			pvp.searchButton.AddComponent<Button>().onClick.AddListener(() => pvp.OnButtonSearch(searchField));
+			// the search: an input field, its text showing what is typed, and its button, which hands that text on; the alert that
+			// no one was found, with its text, hidden
+			InputField searchField = Part<InputField>(go.transform, "Search Field");
+			searchField.textComponent = Part<Text>(searchField.transform, "Text");
+			pvp.searchButton.AddComponent<Button>().onClick.AddListener(() => pvp.OnButtonSearch(searchField.textComponent));
 			Part<Text>(pvp.alertMessage.transform, "Text");
 			Part<Button>(pvp.alertMessage.transform, "OK Button").onClick.AddListener(pvp.CloseAlertMessage);
 			pvp.alertMessage.SetActive(false);
@@ -312,6 +322,8 @@ public static class Scenes
 			new GameObject("CardCount Text");
 			(evolve.deckPanel = tabs.topScrollPanel.gameObject).name = "Deck Panel";
 			(evolve.cardPanel = tabs.botScrollPanel.gameObject).name = "PanelAllCards";
+			tabs.topScrollPanel.transform.localPosition = new Vector3(0, 2, 0);
+			tabs.botScrollPanel.transform.localPosition = new Vector3(0, -2, 0);
 			string[] kinds = { "Character", "Abilities", "Artifacts" };
 			Transform[] decks = { deck.characterDeckPanel, deck.abilitiesDeckPanel, deck.artifactsDeckPanel };
 			Transform[] cards = { deck.characterPanel, deck.abilitiesPanel, deck.artifactsPanel };
@@ -393,7 +405,7 @@ public static class Scenes
 			enhance.typeButton.onClick.AddListener(enhance.TypeButton);
 			enhance.filterButton.onClick.AddListener(enhance.FilterButton);
 			sorts.gameObject.SetActive(false);
-			TopBar();
+			go.GetComponent<MyCardTutorial>().topBarCanvas = TopBar().GetComponent<Canvas>(); // the refill tutorial shows its silver gift on it
 			Part<BackButton>(go.transform, "BackButton").tag = "UI";
 		}
 		if (scene == "CardCollections") {

@@ -263,7 +263,7 @@ public class ArenaTests
 	{
 		World.Start();
 		World.Load();
-		World.Find<HomeScreenManager>().newsFeedScrollPanel.GetComponentsInChildren<NewsFeedManager>().First(n => n.newsFeedText.text.Contains("Blutbad")).OnPointerUp(null);
+		World.TapUI(World.Find<HomeScreenManager>().newsFeedScrollPanel.GetComponentsInChildren<NewsFeedManager>().First(n => n.newsFeedText.text.Contains("Blutbad")));
 		World.Frames(5);
 		Rematch_panel rematch = World.Find<Rematch_panel>();
 		Assert.Equal("REMATCH?", rematch.rematchText.text);
@@ -283,6 +283,20 @@ public class ArenaTests
 		Assert.Equal("kbqNSQakBp", StandInServer.Rows("PVPHistory").Single().Get<ParseObject>("enemyId").ObjectId);
 	}
 
+	[Fact]
+	public void ATypedNameFindsThePlayerToFight()
+	{
+		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
+		World.Frames(30);
+		InputField search = pvp.transform.Find("Search Field").GetComponent<InputField>();
+		search.text = "Eisbiber";
+		Assert.Equal("Eisbiber", search.textComponent.text);
+		pvp.searchButton.GetComponent<Button>().onClick.Invoke();
+		World.Frames(60);
+		Assert.True(pvp.rematchPanel.gameObject.activeInHierarchy);
+		Assert.Equal("Eisbiber", pvp.rematchPanel.enemyNameText.text);
+	}
+
 	[Theory]
 	[InlineData("Grimmster")]
 	[InlineData("Blutbad")] // a bot is not found by name
@@ -290,7 +304,7 @@ public class ArenaTests
 	{
 		PVPMain_Canvas pvp = Open<PVPMain_Canvas>("PVPMenu");
 		World.Frames(30);
-		pvp.transform.Find("Search Field").GetComponent<Text>().text = name;
+		pvp.transform.Find("Search Field").GetComponent<InputField>().text = name;
 		pvp.searchButton.GetComponent<Button>().onClick.Invoke();
 		World.Frames(30);
 		Assert.True(pvp.alertMessage.activeInHierarchy);

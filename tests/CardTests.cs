@@ -2,7 +2,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Parse;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -30,7 +29,7 @@ public class CardTests
 	// A tap on a card: it opens (or in sell mode selects) a moment later.
 	static void Tap(CardMover card)
 	{
-		card.OnPointerUp(new PointerEventData());
+		World.TapUI(card);
 		World.Frames(10);
 	}
 
@@ -47,14 +46,7 @@ public class CardTests
 	// A finger drags the card up or down and lets it go over a panel.
 	static void Drag(CardMover card, Transform onto)
 	{
-		PointerEventData data = new PointerEventData();
-		card.OnPointerDown(data);
-		card.OnBeginDrag(data);
-		data.position = new Vector2(0, 100);
-		card.OnDrag(data);
-		World.Frames(1);
-		onto.GetComponent<OnDropHandler>().OnDrop(data);
-		card.OnEndDrag(data);
+		World.Drag(card, onto);
 		World.Frames(10);
 	}
 
@@ -187,7 +179,7 @@ public class CardTests
 	public void EvolvingMergesTwoCardsIntoTheNextStage()
 	{
 		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe");
-		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		World.TapUI(evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>());
 		int silver = Player.silver;
 		evolution.evolveButton.onClick.Invoke();
 		Confirm();
@@ -242,16 +234,40 @@ public class CardTests
 		Assert.False(enhancement.layoverScreen.gameObject.activeSelf);
 	}
 
-	[Fact]
-	public void AnEmptyWeaponStaysOutOfTheDeck()
+	[Theory]
+	[InlineData("pc_kanabo", "This equipment has 0 durability. Repair it!")]
+	[InlineData("pc_frosthex", "This potion is empty. Refill it!")]
+	public void AnEmptyWeaponOrPotionStaysOutOfTheDeck(string id, string says)
 	{
 		DeckBuilder deck = Deck(Sample("playerCards", "pc_kanabo", c => { c["numConsumable"] = 0; c["isEvolving"] = false; }));
-		Tab(deck.artifactsTabButton);
-		CardMover kanabo = Card(deck.artifactsPanel, "pc_kanabo");
-		Drag(kanabo, deck.artifactsDeckPanel);
-		Assert.Equal(deck.artifactsPanel, kanabo.transform.parent);
-		Assert.Equal("This equipment has 0 durability. Repair it!", World.Find<CardEvolutionDisplay>().notiText.text);
-		Assert.False(Row("playerCards", "pc_kanabo").Get<bool>("inDeck"));
+		bool weapon = id == "pc_kanabo";
+		Tab(weapon ? deck.artifactsTabButton : deck.abilitiesTabButton);
+		Transform inventory = weapon ? deck.artifactsPanel : deck.abilitiesPanel;
+		CardMover card = Card(inventory, id);
+		Drag(card, weapon ? deck.artifactsDeckPanel : deck.abilitiesDeckPanel);
+		Assert.Equal(inventory, card.transform.parent);
+		Assert.Equal(says, World.Find<CardEvolutionDisplay>().notiText.text);
+		Assert.False(Row("playerCards", id).Get<bool>("inDeck"));
+	}
+
+	[Fact]
+	public void AFullDeckTakesNoEleventhCard()
+	{
+		DeckBuilder deck = Deck(World.SampleWith(w => {
+			JsonArray cards = w["classes"]["playerCards"].AsArray();
+			for (int i = 0; i < 6; i++) { // four characters in the deck, and six more
+				JsonNode copy = cards.First(r => (string)r["objectId"] == "pc_rosalee").DeepClone();
+				copy["objectId"] = "pc_rosalee" + i;
+				cards.Add(copy);
+				w["functions"]["loadUserData"]["card_instances"].AsArray().Add(JsonNode.Parse("{\"__type\":\"Pointer\",\"className\":\"playerCards\",\"objectId\":\"pc_rosalee" + i + "\"}"));
+			}
+		}));
+		Assert.Equal(10, deck.characterDeckPanel.childCount);
+		CardMover hank = Card(deck.characterPanel, "pc_hank");
+		Drag(hank, deck.characterDeckPanel);
+		Assert.Equal(deck.characterPanel, hank.transform.parent);
+		Assert.Equal(10, deck.characterDeckPanel.childCount);
+		Assert.False(Row("playerCards", "pc_hank").Get<bool>("inDeck"));
 	}
 
 	[Fact]
@@ -295,7 +311,7 @@ public class CardTests
 	public void EvolvingNeedsAConnectionAndTheSilver()
 	{
 		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe", Sample("player", "pHexHunter", p => p["silver"] = 100));
-		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		World.TapUI(evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>());
 		string online = Values.internetCheckURL;
 		Values.internetCheckURL = "http://127.0.0.1:1/";
 		evolution.evolveButton.onClick.Invoke();
@@ -365,7 +381,7 @@ public class CardTests
 	public void EvolvingAPotionOrAWeaponMergesItsTwin(string id)
 	{
 		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", id, Twins(55, id));
-		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		World.TapUI(evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>());
 		evolution.evolveButton.onClick.Invoke();
 		Confirm();
 		Assert.Equal(2, Row("playerCards", id).Get<int>("stage"));
@@ -405,7 +421,7 @@ public class CardTests
 	public void TheEvolvingCardsNewsOpensTheEvolutionView()
 	{
 		HomeScreenManager home = Home();
-		home.newsFeedScrollPanel.GetComponentsInChildren<NewsFeedManager>().First(n => n.newsFeedText.text.Contains("Kanabo")).OnPointerUp(null);
+		World.TapUI(home.newsFeedScrollPanel.GetComponentsInChildren<NewsFeedManager>().First(n => n.newsFeedText.text.Contains("Kanabo")));
 		World.Load("DeckBuilder");
 		CardEvolutionDisplay evolve = World.Find<CardEvolutionDisplay>();
 		Assert.Equal("MY EVOLVING CARDS", evolve.upperText.text);
@@ -493,11 +509,29 @@ public class CardTests
 		Assert.Equal("The bottom panel shows cards in your inventory which are not used in battle", Said(tutorial.genericMessage));
 		Ok(tutorial.genericMessage);
 		Assert.Equal("Let's drag a card from your inventory to your deck for battle", Said(tutorial.genericMessage_drag));
-		Drag(deck.characterPanel.GetChild(deck.characterPanel.childCount - 1).GetComponent<CardMover>(), deck.characterDeckPanel);
+		Drag(deck.characterPanel.GetChild(0).GetComponent<CardMover>(), deck.characterDeckPanel); // the card that the tutorial lets be touched
 		Assert.StartsWith("You have learned the basics of My Deck", Said(tutorial.genericMessage));
 		Ok(tutorial.genericMessage);
 		Assert.False(DeckBuilder.isTutorialModeOn);
 		Assert.Equal(0, Row("player", "pHexHunter").Get<int>("mainTutProgress"));
+	}
+
+	[Fact]
+	public void TheRefillTutorialRefillsTheEmptyPotion()
+	{
+		DeckBuilder deck = Deck(Sample("player", "pHexHunter", p => p["refillTutDone"] = false));
+		MyCardTutorial tutorial = World.Find<MyCardTutorial>();
+		Assert.Equal("One of your potions is empty. Let's refill it up. Tap on this grayed out card", Said(tutorial.genericMessage));
+		Tap(Card(deck.abilitiesPanel, "pc_frosthex"));
+		World.Frames(60);
+		Assert.Equal("Tap the REFILL button.", Said(tutorial.genericMessage));
+		Detail.potionRefillButton.onClick.Invoke();
+		Assert.StartsWith("Awesome! We have rewarded you", Said(tutorial.genericMessage));
+		Detail.silverRefillButton.onClick.Invoke();
+		World.Frames(10);
+		Assert.Equal("Congratulations! Your potion has been successfully refilled. Go to MY DECK to equip it.", Said(tutorial.genericMessage));
+		Assert.Equal(Values.potionRefillAmount, Row("playerCards", "pc_frosthex").Get<int>("numConsumable"));
+		Assert.Equal(4200, Row("player", "pHexHunter").Get<int>("silver")); // the refill's silver was given
 	}
 
 	[Fact]
@@ -508,7 +542,7 @@ public class CardTests
 		Assert.StartsWith("Welcome to card evolution!", Said(tutorial.genericMessage));
 		Ok(tutorial.genericMessage);
 		Assert.Equal("Now select this card to start the evolution.", Said(tutorial.genericMessage));
-		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		World.TapUI(evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>());
 		World.Frames(60);
 		Assert.Equal("Tap the EVOLVE button.", Said(tutorial.genericMessage));
 		Assert.True(Row("player", "pHexHunter").Get<bool>("evolveTutDone"));

@@ -52,7 +52,7 @@ public class HomeTests
 	public void OpeningAnAttackShowsTheRematchAndRemovesTheNotification()
 	{
 		HomeScreenManager home = Home();
-		Item(home, "Blutbad").OnPointerUp(null);
+		World.TapUI(Item(home, "Blutbad"));
 		World.Frames(5);
 		Assert.Equal("Blutbad", World.Find<Rematch_panel>().enemyNameText.text);
 		Assert.False(World.Find<Rematch_panel>().friendAddPanel.activeSelf); // till a friend is added
@@ -61,9 +61,65 @@ public class HomeTests
 		Assert.DoesNotContain(StandInServer.Rows("playerNotification"), r => r.ObjectId == "nt_1");
 	}
 
+	[Fact]
+	public void TheFacebookReferralPaysItsGoldOnce()
+	{
+		World.Reset();
+		PlayerPrefs.SetString("playerID", "pHexHunter");
+		PlayerPrefs.SetString("fbid", "1000000000000001"); // the device signed in with Facebook before
+		Program.StartGame("HomeScreen");
+		World.Load();
+		HomeScreenManager home = World.Find<HomeScreenManager>();
+		World.TapUI(Item(home, "Claim your 100 gold"));
+		World.Frames(30);
+		Assert.Equal(250 + Values.facebookGold, Player.gold);
+		Assert.True(World.Row("facebookInvites", "fi_1").Get<bool>("goldClaimed"));
+		Assert.Null(Item(home, "Claim your 100 gold"));
+	}
+
+	[Fact]
+	public void PullingTheNewsDownShowsAnAttackMadeSinceTheStart()
+	{
+		HomeScreenManager home = Home();
+		ParseObject attack = new ParseObject("playerNotification");
+		attack["playerId"] = ParseObject.CreateWithoutData("player", "pHexHunter");
+		attack["type"] = Values.n_PVPBattle;
+		attack["message"] = "Eisbiber attacked you";
+		attack["enemyId"] = ParseObject.CreateWithoutData("player", "pEisbiber");
+		attack["enemyName"] = "Eisbiber";
+		attack["enemyAvatarMetaId"] = ParseObject.CreateWithoutData("cards", "c_rosalee");
+		attack["enemyAvatarCardId"] = ParseObject.CreateWithoutData("playerCards", "pc_eis_rosalee");
+		attack["playerWon"] = false;
+		attack.SaveAsync();
+		World.Frames(2);
+		System.Func<bool> shown = () => Feed(home).Any(n => n.newsFeedText.text == "You lost to <color=#C70000ff>Eisbiber</color>");
+		Assert.False(shown());
+		World.Drag(Feed(home)[0], home.buttonPanels.transform); // from the top entry down to the big buttons
+		World.Frames(30);
+		Assert.True(shown());
+		Assert.Equal(1, home.dailyNewsScroll.size);
+	}
+
+	[Fact]
+	public void TheBackgroundAndQuittingScheduleTheNotificationsAndComingBackCancelsThem()
+	{
+		Home(Sample("player", "pHexHunter", "LastEnergyUsedAt", Date("2026-12-10T11:59:00.000Z"))); // energy fills in a while
+		UTNotifications.Manager notifications = UTNotifications.Manager.Instance;
+		int cancelled = notifications.cancelled.Count;
+		HostLoop.Pause();
+		Assert.Contains(Values.ln_energy, notifications.cancelled.Skip(cancelled));
+		Assert.Empty(notifications.scheduled);
+		HostLoop.PressKey(KeyCode.Escape); // closes the daily quests
+		World.Frames(3);
+		HostLoop.PressKey(KeyCode.Escape);
+		World.Frames(3);
+		Assert.True(HostLoop.QuitRequested);
+		Assert.Equal("Your Energy is full", notifications.scheduled[Values.ln_energy].title);
+	}
+
 	static DailyRewardPanel OpenDailyReward(HomeScreenManager home)
 	{
-		Feed(home).First(n => n.newsFeedType == Values.n_dailyReward).OnPointerUp(null);
+		World.TapUI(Feed(home).First(n => n.newsFeedType == Values.n_dailyReward));
 		World.Frames(3);
 		return World.Find<DailyReward>().mainPanel.GetComponentsInChildren<DailyRewardPanel>().FirstOrDefault(d => d.claimButton.gameObject.activeSelf);
 	}

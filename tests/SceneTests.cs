@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Parse;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -119,7 +118,7 @@ public class SceneTests
 		PlayerPrefs.SetString("CardDataID", "pc_monroe");
 		World.Load("EvolveScreen");
 		EvolutionManager evolution = World.Find<EvolutionManager>();
-		evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>().OnPointerUp(new PointerEventData());
+		World.TapUI(evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>());
 		evolution.evolveButton.onClick.Invoke();
 		World.Find<ConfirmationManager>().actionButton.onClick.Invoke();
 		World.Frames(60 * 2);

@@ -49,6 +49,7 @@ public static class World
 		HomeScreenManager.loaded = false;
 		HomeScreenManager.showOnce = true;
 		DeckBuilder.canOpenCard = true; // a drag leaves it false until the next tap
+		DeckBuilder.goToAbilitiesTab = DeckBuilder.goToArtifactsTab = OpenCardDetail.justSetAvatar = false; // the refill tutorial's way back
 		Util.resetTouch(); // no finger down
 		Util.btn1Pressed = false;
 		// the Twitter listener keeps the first of its kind: the new home screen's is that first one
@@ -78,6 +79,20 @@ public static class World
 	{
 		HostLoop.Tap(Camera.main.WorldToScreenPoint(target.transform.position));
 		Frames(2);
+	}
+
+	// A finger's tap on a UI object, as the event system sends it, and the frames until the finger is lifted.
+	public static void TapUI(Component target)
+	{
+		HostLoop.Tap(target.gameObject);
+		Frames(2);
+	}
+
+	// A finger's drag of a UI object onto another, and the frames until the finger is lifted.
+	public static void Drag(Component target, Component onto)
+	{
+		HostLoop.Drag(target.gameObject, onto.gameObject);
+		Frames(6);
 	}
 
 	public static T Find<T>() where T : Object => Object.FindObjectOfType(typeof(T)) as T;

@@ -1,10 +1,12 @@
-// Not a Unity API: Unity's player loop, which only the host and the tests call: frames, scene roots, level loads, key presses, taps.
+// Not a Unity API: Unity's player loop, which only the host and the tests call: frames, scene roots, level loads, key presses, taps,
+// a finger's taps and drags on the UI as the event system sends them, the app's pause and quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
@@ -18,6 +20,12 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
 		static readonly Queue<Vector2> taps = new Queue<Vector2>();
 		static GameObject mouseDown;
+		static readonly Queue<Action> pointerSteps = new Queue<Action>(); // a finger on the UI: a step a frame
+		static PointerEventData pointer; // the finger down on the UI, what it touched and where
+		static GameObject touched;
+		static Vector2 pressedAt;
+		const int dragFrames = 4;
+		static bool quitSent;
 		static readonly List<Action> starts = new List<Action>();
 		static int work;
 		internal static string pendingLevel;
@@ -50,6 +58,42 @@ namespace UnityEngine
 		{
 			lock (sync)
 				taps.Enqueue(screenPoint);
+		}
+
+		// A finger's tap on a UI object: the event system sends OnPointerDown as it touches, at the next frame, and OnPointerUp
+		// as it lifts, at the frame after, each to the first handler up the parents of what it touched.
+		public static void Tap(GameObject ui)
+		{
+			lock (sync) {
+				pointerSteps.Enqueue(() => Press(ui));
+				pointerSteps.Enqueue(() => Lift(null));
+			}
+		}
+
+		// A finger's drag of a UI object onto another: it touches the first, moves to the second over four frames (OnBeginDrag,
+		// then OnDrag, to the dragged object's handlers) and lifts there: OnPointerUp, OnDrop to the drop handler there (with
+		// pointerDrag the dragged object), OnEndDrag.
+		public static void Drag(GameObject ui, GameObject onto)
+		{
+			lock (sync) {
+				pointerSteps.Enqueue(() => Press(ui));
+				for (int i = 1; i <= dragFrames; i++) {
+					int step = i;
+					pointerSteps.Enqueue(() => Move(onto, step));
+				}
+				pointerSteps.Enqueue(() => Lift(onto));
+			}
+		}
+
+		// The app sent to the background and brought back, as a phone's OS does: OnApplicationPause(true), then (false), to
+		// every active script.
+		public static void Pause()
+		{
+			Settle();
+			foreach (bool paused in new[] { true, false })
+				foreach (var m in Components(false).OfType<MonoBehaviour>().ToArray())
+					if (Runs(m))
+						m.Call("OnApplicationPause", paused);
 		}
 
 		internal static void Register(GameObject g) { lock (sync) objects.Add(g); }
@@ -93,6 +137,7 @@ namespace UnityEngine
 				if (message == "Update") {
 					Rigidbody2D.Step(); // the 2D physics step, between FixedUpdate and Update as in Unity
 					SendMouseEvents();
+					SendPointerEvents();
 				}
 				foreach (var m in live)
 					if (Runs(m) && m.started)
@@ -113,6 +158,13 @@ namespace UnityEngine
 			if (Interlocked.Exchange(ref pendingLevel, null) is string level)
 				Load(level);
 			Input.keysDown.Clear();
+			// Application.Quit: the scripts hear it at the end of the frame, as the app quits
+			if (QuitRequested && !quitSent) {
+				quitSent = true;
+				foreach (var m in Components(false).OfType<MonoBehaviour>().ToArray())
+					if (Runs(m))
+						m.Call("OnApplicationQuit");
+			}
 		}
 
 		// Starts the work begun since the last frame, then waits until no work is in flight.
@@ -148,6 +200,88 @@ namespace UnityEngine
 					mouseDown.SendMessage("OnMouseUp");
 				mouseDown = null;
 			}
+		}
+
+		// The event system's step of this frame, for a finger on the UI.
+		static void SendPointerEvents()
+		{
+			Action step = null;
+			lock (sync)
+				if (pointerSteps.Count > 0)
+					step = pointerSteps.Dequeue();
+			step?.Invoke();
+		}
+
+		static void Press(GameObject ui)
+		{
+			touched = ui && ui.activeInHierarchy ? Touched(ui) : null;
+			if (!touched)
+				return;
+			pressedAt = At(ui);
+			pointer = new PointerEventData { position = pressedAt, pointerDrag = Handler<IDragHandler>(touched) };
+			Send<IPointerDownHandler>(Handler<IPointerDownHandler>(touched), h => h.OnPointerDown(pointer));
+		}
+
+		static void Move(GameObject onto, int step)
+		{
+			if (!touched)
+				return;
+			Vector2 to = At(onto);
+			float f = (float)step / dragFrames;
+			pointer.position = new Vector2(pressedAt.x + (to.x - pressedAt.x) * f, pressedAt.y + (to.y - pressedAt.y) * f);
+			if (step == 1)
+				Send<IBeginDragHandler>(pointer.pointerDrag, h => h.OnBeginDrag(pointer));
+			Send<IDragHandler>(pointer.pointerDrag, h => h.OnDrag(pointer));
+		}
+
+		static void Lift(GameObject onto)
+		{
+			if (!touched)
+				return;
+			Send<IPointerUpHandler>(Handler<IPointerUpHandler>(touched), h => h.OnPointerUp(pointer));
+			if (onto) {
+				if (onto.activeInHierarchy && Touched(onto) is GameObject under)
+					Send<IDropHandler>(Handler<IDropHandler>(under), h => h.OnDrop(pointer));
+				Send<IEndDragHandler>(pointer.pointerDrag, h => h.OnEndDrag(pointer));
+			}
+			touched = null;
+		}
+
+		// Where the camera shows a UI object.
+		static Vector2 At(GameObject ui) => Camera.main.WorldToScreenPoint(ui.transform.position);
+
+		// What a finger on g touches: g, or what lies behind it where a canvas group at or above it lets rays through.
+		static GameObject Touched(GameObject g)
+		{
+			for (var t = g.transform; t; t = t.parent)
+				if (t.GetComponent<CanvasGroup>() is CanvasGroup group && !group.blocksRaycasts)
+					return t.parent ? Touched(t.parent.gameObject) : null;
+			return g;
+		}
+
+		// The first object from g up its parents with an enabled handler of that kind, as Unity's event system finds it.
+		static GameObject Handler<T>(GameObject g)
+		{
+			for (var t = g ? g.transform : null; t; t = t.parent)
+				if (Handlers<T>(t.gameObject).Any())
+					return t.gameObject;
+			return null;
+		}
+
+		static IEnumerable<T> Handlers<T>(GameObject g) => g.comps.ToArray().Where(c => c is T && (c is not Behaviour b || b.enabled)).Cast<T>();
+
+		// Sends the event to each handler on g; an exception is printed, as Unity prints it, and the others still hear it.
+		static void Send<T>(GameObject g, Action<T> call)
+		{
+			if (!g)
+				return;
+			foreach (var h in Handlers<T>(g).ToArray())
+				try {
+					call(h);
+				}
+				catch (Exception e) {
+					Debug.LogError(e.ToString());
+				}
 		}
 
 		static bool Runs(MonoBehaviour m) => m && m.enabled && m.gameObject.activeInHierarchy;
@@ -210,6 +344,7 @@ namespace UnityEngine
 				doomed.Clear();
 				pressed.Clear();
 				taps.Clear();
+				pointerSteps.Clear();
 				LoadedLevels.Clear();
 				OpenedURLs.Clear();
 			}
@@ -218,6 +353,8 @@ namespace UnityEngine
 			Input.touching = new Touch[0];
 			Input.mouse = Vector3.zero;
 			mouseDown = null;
+			touched = null;
+			quitSent = false;
 			Time.now = 0;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;

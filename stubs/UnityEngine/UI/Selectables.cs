@@ -98,8 +98,10 @@ namespace UnityEngine.UI
 		string m_Text = "";
 
 		public UnityEvent<string> onValueChange { get; set; } = new UnityEvent<string>();
+		// The Text that shows what is typed.
+		public Text textComponent { get; set; }
 
-		// Setting the text sends onValueChange, as typing does.
+		// Setting the text shows it and sends onValueChange, as typing does.
 		public string text
 		{
 			get => m_Text;
@@ -107,6 +109,7 @@ namespace UnityEngine.UI
 			{
 				if (m_Text == (value ?? "")) return;
 				m_Text = value ?? "";
+				if (textComponent) textComponent.text = m_Text;
 				onValueChange.Invoke(m_Text);
 			}
 		}
