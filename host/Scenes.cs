@@ -33,13 +33,17 @@ public static class Scenes
 	public static void Wire(string scene, GameObject go)
 	{
 		// the card detail, which many scenes open: its refill window and its full image wait hidden; evolving now costs
-		// the speed-up's gold (the price that the evolution tutorial gives for it)
+		// the speed-up's gold (the price that the evolution tutorial gives for it); its close button is the card panel's
 		GetCard detail = Resources.Load<GameObject>("Prefabs/DeckBuilder/Card Details Canvas").GetComponent<GetCard>();
 		foreach (GameObject hidden in new[] { detail.refillPopUp, detail.fullCharImage.gameObject, detail.fullCharBG })
 			hidden.SetActive(false);
 		detail.goldCostText.text = Values.speedUpCost.ToString();
+		detail.closeButton = detail.transform.Find("Card Panel/Close Button").GetComponent<Button>();
 		// the match panel, which the news feed and the PvP and tournament menus open: its friend-added note waits hidden
 		Resources.Load<GameObject>("Prefabs/PVPMain/Rematch_Panel").GetComponent<Rematch_panel>().friendAddPanel.SetActive(false);
+		// an opponent's card in those menus is itself the button that picks the opponent
+		PVP_cardUI opponent = Resources.Load<GameObject>("Prefabs/PVPMain/NewPlayer_Object").GetComponent<PVP_cardUI>();
+		opponent.cardButton = opponent.GetComponent<Button>();
 		if (scene == "HomeScreen") {
 			HomeScreenManager home = go.GetComponent<HomeScreenManager>();
 			home.mainPanel.gameObject.AddComponent<Canvas>();
@@ -139,8 +143,9 @@ public static class Scenes
 		if (scene == "Store") {
 			// a tab each: its button, a scroll view whose content fits the packs, a sale badge; a window a reward screen
 			Store_Canvas store = go.GetComponent<Store_Canvas>();
+			go.name = "Canvas"; // the "you need more" prompt finds the store by it
 			store.topBar = TopBar().gameObject;
-			store.backBttn.AddComponent<BackButton>().tag = "UI"; // the device's back key finds it
+			Back(store.backBttn);
 			for (int i = 0; i < 4; i++) {
 				Button tab = TabButton(go.transform, "Tab " + i);
 				tab.onClick.AddListener(() => store.OnButtonPressTab(tab));
@@ -155,6 +160,8 @@ public static class Scenes
 			store.rewardSprites = new Sprite[10];
 			Func<string, GameObject[]> windows = name => new[] { Part<Transform>(go.transform, name + " 0").gameObject, Part<Transform>(go.transform, name + " 1").gameObject };
 			store.rewardsPanels = windows("Rewards");
+			foreach (GameObject rewards in store.rewardsPanels)
+				rewards.SetActive(false); // opened by a purchase
 			store.match3ParentPanel = windows("Match3 Panel");
 			store.match3PowerUpPanel = windows("Match3 PowerUps");
 			store.memoryParentPanel = windows("Memory Panel");
@@ -177,8 +184,9 @@ public static class Scenes
 			Part<Button>(store.rewardsPanels[1].transform, "Claim Button").onClick.AddListener(store.OnButtonPressClaim);
 			store.myCardButton.transform.SetParent(store.rewardsPanels[0].transform, false);
 			store.myCardButton.onClick.AddListener(store.OnButtonPressMyCards);
-			// the bought locks' panel and the card limit message (its button opens My Cards) wait hidden
+			// the bought locks' panel (its close button hides it) and the card limit message (its button opens My Cards) wait hidden
 			store.lockPanelText.transform.SetParent(store.lockPanel.transform, false);
+			Part<Button>(store.lockPanel.transform, "Close Button").onClick.AddListener(() => store.lockPanel.SetActive(false));
 			store.lockPanel.SetActive(false);
 			Part<Button>(store.confPanel.transform, "OK Button").onClick.AddListener(store.OnButton_LoadMyCards);
 			store.confPanel.SetActive(false);
@@ -201,7 +209,7 @@ public static class Scenes
 			Part<Transform>(go.transform, "blocker").gameObject.SetActive(false);
 			PVPMain_Canvas pvp = go.GetComponent<PVPMain_Canvas>();
 			pvp.topBar = TopBar();
-			pvp.backButton.AddComponent<BackButton>().tag = "UI";
+			Back(pvp.backButton);
 			pvp.showOpponentText.text = "SHOW STRONGER"; // the toggle's first label
 			pvp.PVPRecentObject = Resources.Load<GameObject>("Prefabs/PVPMain/Recent_Object");
 			// the rematch panel's loading screen fades its image and text
@@ -252,7 +260,7 @@ public static class Scenes
 			tour.mainPanel.name = "Tournament_Canvas";
 			Part<Transform>(tour.mainPanel.transform, "blocker").gameObject.SetActive(false);
 			TopBar();
-			Part<BackButton>(go.transform, "BackButton").tag = "UI";
+			Back(Part<Transform>(go.transform, "BackButton").gameObject);
 			tour.showButton.AddComponent<Text>().text = "SHOW STRONGER";
 			tour.showButton.AddComponent<Button>().onClick.AddListener(tour.OnShowOpponentButtonPressed);
 			tour.cardUI = Resources.Load<GameObject>("Prefabs/PVPMain/NewPlayer_Object");
@@ -300,7 +308,7 @@ public static class Scenes
 			leaderboards_UI board = go.AddComponent<leaderboards_UI>();
 			board.leaderboardPanel = Part<VerticalLayoutGroup>(go.transform, "Leaderboard Panel").gameObject;
 			board.playerPanel = Resources.Load<GameObject>("Prefabs/Leaderboards/PlayerPanel");
-			Part<BackButton>(go.transform, "BackButton").tag = "UI";
+			Back(Part<Transform>(go.transform, "BackButton").gameObject);
 		}
 		if (scene == "DeckBuilder") {
 			// the scene's "Script" object; the deck panels sit in the upper scroll view, the inventory in the lower, a tab each
@@ -354,12 +362,18 @@ public static class Scenes
 			evolveButton.GetComponent<Button>().onClick.AddListener(evolve.GoToCardEvolution);
 			evolve.buttonName.transform.SetParent(evolveButton.transform, false);
 			evolve.buttonName.text = "EVOLVE";
+			// the my cards tutorial greys out the real evolution and enhancement buttons, which the enhancement view names too
+			MyCardTutorial tutorial = go.GetComponent<MyCardTutorial>();
+			EnhanceStatusDisplay enhance = go.GetComponent<EnhanceStatusDisplay>();
+			foreach (Button placeholder in new[] { tutorial.evolveButton, tutorial.enhanceButton, enhance.evolveStatusButton })
+				UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
+			tutorial.evolveButton = enhance.evolveStatusButton = evolveButton.GetComponent<Button>();
+			tutorial.enhanceButton = enhance.enhanceStatusButton;
 			// the notification window, hidden till a card move is refused, with its text and its OK
 			evolve.notiText.transform.SetParent(evolve.notiPanel, false);
 			Part<Button>(evolve.notiPanel, "OK Button").onClick.AddListener(evolve.CloseNotification);
 			evolve.notiPanel.gameObject.SetActive(false);
 			// the evolution and enhancement views switch the scroll views' masks on and show panels of their own in them, hidden till then
-			EnhanceStatusDisplay enhance = go.GetComponent<EnhanceStatusDisplay>();
 			foreach (ScrollRect view in new[] { tabs.topScrollPanel, tabs.botScrollPanel })
 				view.gameObject.AddComponent<Mask>();
 			evolve.evolveDeckPanel.name = "Evolving Deck Panel";
@@ -394,7 +408,9 @@ public static class Scenes
 			enhance.filterButton.onClick.AddListener(enhance.FilterButton);
 			sorts.gameObject.SetActive(false);
 			TopBar();
-			Part<BackButton>(go.transform, "BackButton").tag = "UI";
+			// the back button, at whose place the evolution and enhancement views put their buttons
+			Back(evolve.backButton.gameObject);
+			enhance.backButton = evolve.backButton;
 		}
 		if (scene == "CardCollections") {
 			// the scene's "Script" object; each tab's list sits in its own scroll view above a "Load More" row
@@ -412,7 +428,7 @@ public static class Scenes
 			collections.claimedButton.onClick.AddListener(collections.GoToClaim);
 			collections.limitedButton.onClick.AddListener(collections.GoToLimited);
 			Part<Text>(collections.limitedNotiImage.transform, "Text");
-			Part<BackButton>(go.transform, "BackButton").tag = "UI";
+			Back(Part<Transform>(go.transform, "BackButton").gameObject);
 			// the collection panel prefab's card slots, an array that its manifest lines cannot set; a slot's card starts faded
 			// (a missing card) and opens the panel's sub-menu panel, which waits hidden; the sub-menu is a prefab of its own
 			CollectionDetail panel = Resources.Load<GameObject>("Prefabs/CardCollections/Collection Panel").GetComponent<CollectionDetail>();
@@ -455,7 +471,7 @@ public static class Scenes
 			evolution.spinButton.onClick.AddListener(evolution.SpinButton);
 			evolution.spinButton.gameObject.SetActive(false);
 			evolution.notEnoughPanel.gameObject.SetActive(false);
-			go.GetComponent<EvolutionTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
+			Back(go.GetComponent<EvolutionTutorial>().backButton.gameObject);
 		}
 		if (scene == "EnhanceScreen") {
 			EnhancementManager enhancement = go.GetComponent<EnhancementManager>();
@@ -488,12 +504,13 @@ public static class Scenes
 			enhancement.spinButton.onClick.AddListener(enhancement.StoreButton);
 			enhancement.spinButton.gameObject.SetActive(false);
 			enhancement.notEnoughPanel.gameObject.SetActive(false);
-			go.GetComponent<EnhancementTutorial>().backButton.gameObject.AddComponent<BackButton>().tag = "UI";
+			Back(go.GetComponent<EnhancementTutorial>().backButton.gameObject);
 		}
 		if (scene == "EpisodeSelection") {
 			// the episode button prefab, the season reset button's too
 			GenerateEpisodes episodes = go.GetComponent<GenerateEpisodes>();
 			episodes.episodeButton = episodes.seasonReset = Resources.Load<GameObject>("Prefabs/EpisodeSelection/EpisodeButton");
+			episodes.twoBtnDialog = TwoButtons(episodes.twoBtnDialog); // the season reset's question
 			episodes.backBtn.gameObject.AddComponent<BackButton>();
 			// the tapped buttons, each at its own place: back, next mission (a box of its own), event quests; the season arrows above
 			episodes.backBtn.transform.localPosition = new Vector3(-6.5f, 4.2f, 0);
@@ -514,7 +531,7 @@ public static class Scenes
 			go.name = "Scripts";
 			Quests quests = go.GetComponent<Quests>();
 			TopBar();
-			Part<btnWobble>(quests.videoPopupObj.transform, "playButton");
+			Part<btnWobble>(quests.videoPopupObj.transform, "playButton", typeof(BoxCollider)).tag = "playBtn"; // the tag by which the popup knows it
 			Part<SpriteRenderer>(quests.videoPopupObj.transform, "episodeImage");
 			quests.episodeText.gameObject.AddComponent<TextMeshWrap>();
 			quests.animLockBuildObj = null; // left empty in the scene: the code sets them (unlock animation, open popup)
@@ -553,7 +570,6 @@ public static class Scenes
 			game.removedTimeFadeOut.gameObject.AddComponent<Renderer>();
 			game.introBG.AddComponent<SpriteRenderer>();
 			game.introBG.AddComponent<FadeOut>();
-			game.rewardWindow = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Reward/rewardWindow"))).GetComponent<RewardsPF>();
 			game.rewardWindow.starObjects = Enumerable.Range(1, 3).Select(i => Part<SpriteRenderer>(game.rewardWindow.transform, "star" + i).gameObject).ToArray();
 			game.shownItemPosArr = Enumerable.Range(0, 6).Select(i => Part<Transform>(go.transform, "Item " + i).gameObject).ToArray();
 			// the background's camera, at its farthest zoom; the tapped buttons, each at its own place: hint, tutorial, back;
@@ -563,6 +579,9 @@ public static class Scenes
 			game.tutorialBtnObj.AddComponent<BoxCollider>().transform.localPosition = new Vector3(6f, 4f, 0);
 			game.backBtn.gameObject.AddComponent<BoxCollider>().transform.localPosition = new Vector3(-6.5f, 4.2f, 0);
 			game.backBtn.gameObject.SetActive(true);
+			// the out-of-time offer and the gold offer ask with two buttons
+			game.outOfTimeDialog = TwoButtons(game.outOfTimeDialog);
+			game.youNeedDialog = TwoButtons(game.youNeedDialog);
 			for (int bg = 1; bg <= 5; bg++)
 				for (int n = 1; n <= 42; n++)
 					if (Resources.Load<GameObject>("prefabs/hiddenObject/BG" + bg + "/" + n) is GameObject item)
@@ -628,6 +647,7 @@ public static class Scenes
 			avatar.nameTakenObject.SetActive(false);
 			Part<Button>(avatar.namePanel.transform, "OK Button").onClick.AddListener(avatar.SubmitName);
 			HostLoop.Join(avatar.cardTemplate.cardButton.onClick, avatar.cardTemplate, "OnButtonPressed"); // each starter card turns on a tap
+			avatar.cardTemplate.gameObject.AddComponent<OpenCardDetail>(); // then opens its detail
 		}
 	}
 
@@ -637,6 +657,25 @@ public static class Scenes
 		GameObject g = HostLoop.BuildSceneRoot(name, more.Prepend(typeof(T)).ToArray());
 		g.transform.SetParent(parent, false);
 		return g.GetComponent<T>();
+	}
+
+	// An on-screen back button of the UI (the tag by which its script knows it), which goes back when tapped.
+	static void Back(GameObject button)
+	{
+		BackButton back = button.AddComponent<BackButton>();
+		back.tag = "UI";
+		(button.GetComponent<Button>() ?? button.AddComponent<Button>()).onClick.AddListener(back.OnBackButtonPressed);
+	}
+
+	// A two-button message window in place of the one-button one that the scene's reference first holds: a copy of the two-button prefab, hidden.
+	static GenericMsgScr TwoButtons(GenericMsgScr placeholder)
+	{
+		GameObject window = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Utilities/2BtnGenericMessage"));
+		window.name = placeholder.name;
+		window.transform.SetParent(placeholder.transform.parent, false);
+		window.SetActive(false);
+		UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
+		return window.GetComponent<GenericMsgScr>();
 	}
 
 	// The top bar canvas, found by name; its refill question shows the price's coin (storePriceTypes).

@@ -89,10 +89,23 @@ public class ArenaTests
 	[InlineData("bpRefill")]
 	public void WithoutEnoughGoldNothingIsBoughtAndTheStoreOffersGold(string pack)
 	{
-		Buy(pack, Low(10));
+		Store_Canvas store = Buy(pack, Low(10));
 		Assert.Equal(new[] { 10, 2, 10 }, new[] { Player.gold, Player.bloodPoints_current, Player.GetCardTotal() });
 		Assert.False(Called("getCardPacks"));
-		Assert.True(World.Find<TopBar_Canvas>().storeMessage.gameObject.activeSelf);
+		StoreMessage prompt = World.Find<TopBar_Canvas>().storeMessage;
+		Assert.True(prompt.gameObject.activeSelf);
+		prompt.buttonText.GetComponentInParent<Button>().onClick.Invoke(); // STORE: the gold tab
+		Assert.False(prompt.gameObject.activeSelf);
+		Assert.False(store.tabButtons[1].interactable);
+	}
+
+	[Fact]
+	public void BoughtLocksShowTheirPanelWhichItsCloseButtonHides()
+	{
+		Store_Canvas store = Buy("locks3");
+		Assert.Equal(("3", 5), (store.lockPanelText.text, Player.locks));
+		store.lockPanel.transform.Find("Close Button").GetComponent<Button>().onClick.Invoke();
+		Assert.False(store.lockPanel.activeSelf);
 	}
 
 	[Fact]
@@ -104,6 +117,7 @@ public class ArenaTests
 		store.yesNoNoButton.onClick.Invoke();
 		World.Frames(200);
 		Assert.False(store.yesNoButton.transform.parent.gameObject.activeSelf);
+		Assert.DoesNotContain(store.rewardsPanels, window => window.activeSelf);
 		Assert.Equal(250, Player.gold);
 		Assert.False(Called("getCardPacks"));
 	}
@@ -241,6 +255,21 @@ public class ArenaTests
 		Assert.Equal(new[] { "pc_hex_renard", "pc_hex_blutbad", "pc_hex_fire" }, battle.Get<IList<string>>("enemyDeckIds"));
 	}
 
+	[Theory]
+	[InlineData("PVPMenu")]
+	[InlineData("TourMenu")]
+	public void TheMatchPanelsCloseButtonClosesItWithoutABattle(string scene)
+	{
+		World.Start(scene);
+		World.Load(scene);
+		World.Find<PVP_cardUI>().GetComponent<Button>().onClick.Invoke();
+		Rematch_panel panel = World.Find<Rematch_panel>();
+		panel.closeButton.onClick.Invoke();
+		World.Frames(10);
+		Assert.False(panel.gameObject.activeInHierarchy);
+		Assert.Empty(HostLoop.LoadedLevels);
+	}
+
 	[Fact]
 	public void ThePvPTutorialLeadsFromTheAttackThroughTheRecentTabToTheRematch()
 	{
@@ -325,7 +354,7 @@ public class ArenaTests
 			World.Find<HomeScreenManager>().ChangeToScene(Values.scn_leaderboardScreen);
 			World.Frames(60);
 			Assert.Equal(new[] { "Hexenbiest", "HexHunter" }, World.Find<leaderboards_UI>().leaderboardPanel.GetComponentsInChildren<leaderboard_PlayerPanel>().Select(p => p.playerNameText.text));
-			World.Find<BackButton>().OnBackButtonPressed();
+			World.Find<BackButton>().GetComponent<Button>().onClick.Invoke();
 			World.Load();
 		}
 	}
@@ -345,7 +374,7 @@ public class ArenaTests
 	[InlineData("LeaderBoards")]
 	public void TheBackButtonReturnsHome(string scene)
 	{
-		Open<BackButton>(scene).OnBackButtonPressed();
+		Open<BackButton>(scene).GetComponent<Button>().onClick.Invoke();
 		World.Frames(2);
 		Assert.Equal(new[] { "HomeScreen" }, HostLoop.LoadedLevels);
 		Assert.NotNull(World.Find<HomeScreenManager>());

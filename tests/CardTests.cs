@@ -116,15 +116,18 @@ public class CardTests
 		Assert.Equal(3 + Values.weaponRefillAmount, Row("playerCards", "pc_crossbow").Get<int>("numConsumable"));
 	}
 
-	[Fact]
-	public void TheBackButtonGoesHome()
+	[Theory]
+	[InlineData("DeckBuilder", "HomeScreen")]
+	[InlineData("CardCollections", "HomeScreen")]
+	[InlineData("EvolveScreen", "DeckBuilder")]
+	[InlineData("EnhanceScreen", "DeckBuilder")]
+	public void TheBackButtonGoesBack(string scene, string to)
 	{
-		Deck();
-		World.Find<BackButton>().OnBackButtonPressed();
-		World.Load();
-		Assert.Contains("HomeScreen", HostLoop.LoadedLevels);
-		Assert.NotNull(World.Find<HomeScreenManager>());
-		Assert.Null(World.Find<DeckBuilder>());
+		World.Start(scene);
+		World.Load(scene);
+		World.Find<BackButton>().GetComponent<Button>().onClick.Invoke();
+		World.Load(to);
+		Assert.Equal(to, HostLoop.LoadedLevels.Single());
 	}
 
 	internal static CardCollectionsManager Collections(string data = null)
@@ -213,7 +216,7 @@ public class CardTests
 		EnhancementManager enhancement = Opened<EnhancementManager>("EnhanceScreen", "pc_monroe");
 		foreach (EnhanceCardInfo card in enhancement.enhanceCardPanel.GetComponentsInChildren<EnhanceCardInfo>())
 			if (card.cardData.cardDataObjectId == "pc_hank" || card.cardData.cardDataObjectId == "pc_reaper")
-				card.OnCardTap();
+				card.GetComponent<Button>().onClick.Invoke();
 		int silver = Player.silver;
 		enhancement.enhanceButton.onClick.Invoke();
 		Confirm();
@@ -233,7 +236,7 @@ public class CardTests
 	{
 		EnhancementManager enhancement = Opened<EnhancementManager>("EnhanceScreen", "pc_frosthex");
 		Assert.True(enhancement.enhancingCardInfo.gameObject.activeInHierarchy);
-		enhancement.enhanceCardPanel.GetComponentInChildren<EnhanceCardInfo>().OnCardTap(); // the Healing Tincture
+		enhancement.enhanceCardPanel.GetComponentInChildren<EnhanceCardInfo>().GetComponent<Button>().onClick.Invoke(); // the Healing Tincture
 		enhancement.enhanceButton.onClick.Invoke();
 		Confirm();
 		World.Frames(60 * 20);
@@ -313,8 +316,8 @@ public class CardTests
 	{
 		EnhancementManager enhancement = Opened<EnhancementManager>("EnhanceScreen", "pc_monroe", Sample("playerCards", "pc_monroe", c => c["level"] = 9)); // one short of stage 1's 10
 		EnhanceCardInfo[] cards = enhancement.enhanceCardPanel.GetComponentsInChildren<EnhanceCardInfo>();
-		cards[0].OnCardTap();
-		cards[1].OnCardTap();
+		cards[0].GetComponent<Button>().onClick.Invoke();
+		cards[1].GetComponent<Button>().onClick.Invoke();
 		Assert.Equal(new[] { cards[0].cardData }, enhancement.chosenCards);
 		Assert.Equal("This card is already at the maximum level for its stage.", World.Find<ConfirmationManager>().mainMessage.text);
 	}
@@ -501,6 +504,21 @@ public class CardTests
 	}
 
 	[Fact]
+	public void TheRefillTutorialGreysOutTheRealButtons()
+	{
+		DeckBuilder deck = Deck(World.SampleWith(w => {
+			w["classes"]["player"][0]["refillTutDone"] = false;
+			JsonNode kanabo = w["classes"]["playerCards"].AsArray().First(r => (string)r["objectId"] == "pc_kanabo");
+			kanabo["numConsumable"] = 0; // a broken weapon
+			kanabo["isEvolving"] = false;
+		}));
+		Assert.False(GameObject.Find("Card Evolution Button").GetComponent<Button>().enabled);
+		Assert.False(World.Find<EnhanceStatusDisplay>().enhanceStatusButton.enabled);
+		Tap(Card(deck.artifactsPanel, "pc_kanabo"));
+		Assert.False(Detail.transform.Find("Card Panel/Close Button").GetComponent<Button>().interactable);
+	}
+
+	[Fact]
 	public void TheEvolutionTutorialStepsThroughAnEvolution()
 	{
 		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe", Sample("player", "pHexHunter", p => p["evolveTutDone"] = false));
@@ -537,7 +555,7 @@ public class CardTests
 		Assert.StartsWith("The Bottom panel displays all the cards that can be sacrificed.", Said(tutorial.genericMessage));
 		Ok(tutorial.genericMessage);
 		Assert.Equal("Tap on any of these cards at the bottom to start the enhancement.", Said(tutorial.genericMessage));
-		enhancement.enhanceCardPanel.GetComponentsInChildren<EnhanceCardInfo>().First(c => c.cardData.cardDataObjectId == "pc_hank").OnCardTap();
+		enhancement.enhanceCardPanel.GetComponentsInChildren<EnhanceCardInfo>().First(c => c.cardData.cardDataObjectId == "pc_hank").GetComponent<Button>().onClick.Invoke();
 		World.Frames(60);
 		Assert.Equal("Tap the ENHANCE button to begin the sacrifice.", Said(tutorial.genericMessage));
 		Assert.True(Row("player", "pHexHunter").Get<bool>("enhanceTutDone"));

@@ -23,6 +23,13 @@ public class QuestTests
 
 	internal static void Click(string button) => GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
 
+	// A message window's button, its first or "btn2", tapped once the window has opened.
+	static void Answer(GenericMsgScr window, string button = "closeMsgBtn")
+	{
+		World.Frames(60);
+		World.Tap(window.transform.Find(button));
+	}
+
 	// The new player plays as a guest, reveals the starter cards, takes the second character as avatar and comes to the name.
 	static ChooseAvatar ToNamePanel(bool nameTaken = false)
 	{
@@ -35,6 +42,8 @@ public class QuestTests
 		Store_Card first = avatar.cardTemplate.transform.parent.GetComponentsInChildren<Store_Card>().First();
 		first.cardButton.onClick.Invoke();
 		Assert.True(first.isFlipped);
+		first.cardButton.onClick.Invoke(); // turned, it opens its detail
+		Assert.NotNull(GameObject.Find("CardDetailCanvas"));
 		Click("Reveal Button");
 		Assert.Equal("CHOOSE AVATAR", avatar.revealText.text);
 		Click("Reveal Button");
@@ -123,14 +132,24 @@ public class QuestTests
 	{
 		GenerateEpisodes episodes = PressSeasonReset(SeasonDone());
 		Assert.StartsWith("Are you sure", episodes.twoBtnDialog.mgsTextMesh.text);
-		episodes.twoBtnDialog.returnOnClose(); // yes
+		Answer(episodes.twoBtnDialog); // yes
 		World.Frames(10);
 		Assert.Contains(StandInServer.Calls, c => c.Name == "resetSeason" && (int)c.Parameters["cost"] == 100);
 		Assert.Equal(150, World.Server.my_player.gold);
 		Assert.Equal("Season Reset Complete.", episodes.tutorialMsgScr.mgsTextMesh.text);
-		episodes.tutorialMsgScr.returnOnClose();
+		Answer(episodes.tutorialMsgScr);
 		World.Frames(2);
 		Assert.Equal("EpisodeSelection", HostLoop.LoadedLevels.Single());
+	}
+
+	[Fact]
+	public void NoKeepsTheFinishedSeason()
+	{
+		GenerateEpisodes episodes = PressSeasonReset(SeasonDone());
+		Answer(episodes.twoBtnDialog, "btn2"); // no
+		World.Frames(60);
+		Assert.False(episodes.twoBtnDialog.gameObject.activeSelf);
+		Assert.DoesNotContain(StandInServer.Calls, c => c.Name == "resetSeason");
 	}
 
 	[Fact]
@@ -173,7 +192,7 @@ public class QuestTests
 			SeasonDoneEdit(d);
 			d["functions"]["resetSeason"] = JsonNode.Parse("{\"result\":\"Not enough gold\"}");
 		}));
-		episodes.twoBtnDialog.returnOnClose(); // yes
+		Answer(episodes.twoBtnDialog); // yes
 		World.Frames(10);
 		StoreMessage prompt = World.Find<TopBar_Canvas>().storeMessage;
 		Assert.True(prompt.gameObject.activeInHierarchy);
@@ -269,7 +288,7 @@ public class QuestTests
 		Assert.Equal(("Season 3", "Episode 1"), (quests.seasonText.text, quests.titleText.text));
 		Assert.True(HostLoop.RunUntil(() => quests.state == Quests.s_map, 600));
 		Assert.False(quests.titleArrowRight.gameObject.activeSelf);
-		quests.backBtn.GetComponent<BackButton>().OnBackButtonPressed();
+		World.Tap(quests.backBtn.transform);
 		World.Load("EpisodeSelection");
 		GenerateEpisodes episodes = World.Find<GenerateEpisodes>();
 		Assert.Equal("Season 3", episodes.seasonText.text);
@@ -287,6 +306,21 @@ public class QuestTests
 		World.Tap(episodes.seasonArrowRight);
 		Assert.Equal("Season 2", episodes.seasonText.text);
 		Assert.True(episodes.seasonArrowLeft.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheVideoPopupsPlayOpensTheEpisodesVideo()
+	{
+		World.Start("Quests", World.SampleWith(d => {
+			foreach (JsonNode quest in d["classes"]["QuestMap"].AsArray())
+				quest["videoURLShowtime"] = "https://video.example/grimm";
+		}));
+		World.Load("Quests");
+		Quests quests = World.Find<Quests>();
+		TapMap(quests, quests.watchEpisodeBtn);
+		World.Frames(60); // the popup comes to its place
+		World.Tap(quests.videoPopupObj.transform.Find("playButton"));
+		Assert.Equal(new[] { "https://video.example/grimm" }, HostLoop.OpenedURLs);
 	}
 
 	// The building of that location on the quest map.
@@ -347,6 +381,7 @@ public class QuestTests
 	public void WinningTheHiddenObjectGameGrantsItsReward()
 	{
 		HiddenGame game = ToHiddenObject();
+		Assert.False(game.rewardWindow.gameObject.activeSelf); // till the end
 		PlayerData player = World.Server.my_player;
 		int silver = player.silver, gold = player.gold, cards = player.GetCardTotal();
 		foreach (HOScript item in Object.FindObjectsOfType(typeof(HOScript)))
@@ -360,7 +395,11 @@ public class QuestTests
 		Assert.Equal(silver + 100, Row("player", "pHexHunter").Get<int>("silver"));
 		Assert.Equal(cards + 1, player.GetCardTotal());
 		Assert.Equal(2, Row("playerQuests", "pq_2").Get<int>("numWins"));
-		game.rewardWindow.CloseRewardsWindow();
+		World.Tap(game.rewardWindow.transform.Find("CardObj collider")); // the reward card's detail
+		World.Frames(60);
+		GameObject.Find("CardDetailCanvas").transform.Find("Card Panel/Close Button").GetComponent<Button>().onClick.Invoke();
+		World.Tap(game.rewardWindow.transform.Find("button")); // next, then RATE on the rating question it asks first
+		World.Find<ConfirmationManager>().actionButton.onClick.Invoke();
 		World.Frames(2);
 		Assert.Equal("Quests", HostLoop.LoadedLevels.Last());
 	}
@@ -449,6 +488,10 @@ public class QuestTests
 		Assert.True(game.rewardWindow.nextButton.activeInHierarchy); // the window waits for next
 		Assert.Null(World.Find<LevelUpCard>());
 		Assert.Equal(2, Row("playerQuests", "pq_2").Get<int>("numWins"));
+		PlayerPrefs.SetInt("RatingShown", 1); // rated before: no rating question
+		World.Tap(game.rewardWindow.myCardButton.transform); // MY CARDS
+		World.Load("DeckBuilder");
+		Assert.Equal("DeckBuilder", HostLoop.LoadedLevels.Last());
 	}
 
 	[Fact]
@@ -458,21 +501,34 @@ public class QuestTests
 		PlayerData player = World.Server.my_player;
 		int silver = player.silver;
 		Assert.True(HostLoop.RunUntil(() => game.outOfTimeDialog.gameObject.activeSelf, 60 * 125));
-		game.outOfTimeDialog.close();
-		game.outOfTimeDialog.returnOnClose2(); // yes: a minute more for gold
-		World.Frames(60 * 30);
+		Answer(game.outOfTimeDialog, "btn2"); // yes: a minute more for gold
+		World.Frames(60 * 30 - 2); // half of it, with the tap's two frames
 		Assert.Equal("00:30", game.timeMesh.text);
 		Assert.Equal(250 - Values.bonusTimeGoldCost, Row("player", "pHexHunter").Get<int>("gold"));
 		Assert.True(HostLoop.RunUntil(() => game.outOfTimeDialog.gameObject.activeSelf, 60 * 35));
-		game.outOfTimeDialog.returnOnClose(); // no
+		Answer(game.outOfTimeDialog); // no
 		World.Frames(600);
 		Assert.Equal("DEFEAT", game.rewardWindow.resultText.text);
 		Assert.Equal(silver + 50, player.silver);
 		Assert.Equal(1, Row("playerQuests", "pq_2").Get<int>("numLoses"));
 	}
 
+	[Fact]
+	public void WithoutTheGoldForMoreTimeAnUnpaidPurchaseGrantsNothing()
+	{
+		HiddenGame game = ToHiddenObject(World.SampleWith(d => d["classes"]["player"][0]["gold"] = 0));
+		Assert.True(HostLoop.RunUntil(() => game.outOfTimeDialog.gameObject.activeSelf, 60 * 125));
+		Answer(game.outOfTimeDialog, "btn2"); // yes
+		Assert.True(game.youNeedDialog.gameObject.activeSelf);
+		Answer(game.youNeedDialog, "btn2"); // yes: buy gold; the store answers unpaid
+		World.Frames(60);
+		Assert.Equal(0, World.Server.my_player.gold);
+		Assert.Equal("00:00", game.timeMesh.text);
+		Assert.True(game.youNeedDialog.gameObject.activeSelf); // asked again
+	}
+
 	[Theory]
-	[InlineData("EpisodeSelection", "MainMenu")]
+	[InlineData("EpisodeSelection", "HomeScreen")]
 	[InlineData("Quests", "EpisodeSelection")]
 	[InlineData("HiddenObject", "HomeScreen")] // started here: the back history holds the home screen
 	[InlineData("Debug", "MainMenu")]
@@ -483,12 +539,17 @@ public class QuestTests
 		World.Start(scene);
 		World.Load(scene);
 		if (scene == "EpisodeSelection")
-			World.Find<GenerateEpisodes>().EpisodeSelectionBackButton();
+			World.Tap(World.Find<GenerateEpisodes>().backBtn);
 		if (scene == "Quests")
-			World.Find<Quests>().backBtn.GetComponent<BackButton>().OnBackButtonPressed();
+			World.Tap(World.Find<Quests>().backBtn.transform);
 		if (scene == "HiddenObject") {
-			World.Find<HiddenGame>().backBtn.OnBackButtonPressed();
-			World.Find<GenericMsgScr>().returnOnClose2(); // "leave?" yes
+			HiddenGame game = World.Find<HiddenGame>();
+			System.Func<GenericMsgScr> leave = () => GameObject.Find("2BtnGenericMessage(Clone)").GetComponent<GenericMsgScr>();
+			World.Tap(game.backBtn);
+			Answer(leave()); // "leave?" no: the game goes on
+			Assert.True(game.backBtn.gameObject.activeSelf);
+			World.Tap(game.backBtn);
+			Answer(leave(), "btn2"); // yes
 		}
 		if (scene == "Debug")
 			Click("Back Button");

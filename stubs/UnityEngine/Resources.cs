@@ -45,8 +45,9 @@ namespace UnityEngine
 				loaded.Clear();
 		}
 
-		// "path: Type, Type" puts components on the prefab's root, "path > child/name: Type" on a named child; # starts a comment;
-		// "-> Type.Method" or "-> Type.Method(argument)" at the end joins the control's event to a method of a component on the prefab.
+		// "path: Type, Type" puts components on the prefab's root, "path > child/name: Type" on a named child ("child/name @ x, y"
+		// places it there in its parent); # starts a comment; "-> Type.Method" or "-> Type.Method(argument)" at the end joins the
+		// control's event to a method of a component on the prefab.
 		static Dictionary<string, List<(string child, string[] types, string call)>> Manifest()
 		{
 			if (manifest != null)
@@ -76,9 +77,14 @@ namespace UnityEngine
 			var calls = new List<(Transform, string)>();
 			foreach (var (child, names, call) in manifest[path]) {
 				var t = root.transform;
+				var at = child.Split('@'); // "child/name @ x, y": the child, then its place
 				if (child != "")
-					foreach (var part in child.Split('/'))
+					foreach (var part in at[0].Trim().Split('/'))
 						t = t.Find(part) ?? NewChild(t, part).transform;
+				if (at.Length > 1) {
+					var xy = at[1].Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+					t.localPosition = new Vector3(xy[0], xy[1], 0);
+				}
 				foreach (var name in names)
 					t.gameObject.AddComponent(name);
 				if (call != null)
