@@ -166,7 +166,7 @@ public class ArenaTests
 		tour.UIButtons[2].onClick.Invoke();
 		World.Frames(60);
 		Assert.Equal("YOUR RANK: 2", tour.yourRankText.text);
-		Assert.Equal(new[] { "HexHunter", "Hexenbiest", "Eisbiber" }, tour.playerRankPanel.GetComponentsInChildren<RankItem>().Select(r => r.userNameText.text));
+		Assert.Equal(new[] { "1 Hexenbiest 9", "2 HexHunter 5", "3 Eisbiber 3" }, tour.playerRankPanel.GetComponentsInChildren<RankItem>().Select(r => r.rankText.text + " " + r.userNameText.text + " " + r.winsText.text));
 		Assert.True(Called("tmt_GetLeaderboardAroundPlayer"));
 	}
 

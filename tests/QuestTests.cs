@@ -89,14 +89,14 @@ public class QuestTests
 		Assert.Equal("Episode 2", World.Find<Quests>().titleText.text);
 	}
 
-	// Every quest of the season won with all three rewards.
+	// Every quest of the map won with all three rewards.
 	static string SeasonDone() => World.SampleWith(SeasonDoneEdit);
 
 	static void SeasonDoneEdit(JsonNode d)
 	{
 		JsonArray rows = d["classes"]["playerQuests"].AsArray();
 		JsonNode load = d["functions"]["loadUserData"];
-		foreach (string quest in new[] { "qm_s1e2q1", "qm_s1e2q2" }) {
+		foreach (string quest in d["classes"]["QuestMap"].AsArray().Skip(rows.Count).Select(q => (string)q["objectId"]).ToList()) {
 			JsonNode row = rows[0].DeepClone();
 			row["objectId"] = quest;
 			row["questId"]["objectId"] = quest;
@@ -105,7 +105,7 @@ public class QuestTests
 		}
 		foreach (JsonNode row in rows)
 			row["rewardsArray"] = rows[0]["rewardsArray"].DeepClone();
-		load["questsCount"] = 5;
+		load["questsCount"] = rows.Count;
 	}
 
 	static GenerateEpisodes PressSeasonReset(string data = null)
@@ -187,13 +187,16 @@ public class QuestTests
 	}
 
 	// On the quest map (for a player with the energy given), a tap on the location's building opens its popup; taps turn it to the quest's page and play it.
-	static void PlayQuest(string location, int page, int? energy = null, string data = null)
+	static void PlayQuest(string location, int page, int? energy = null, string data = null, int episode = 0)
 	{
 		World.Start("Quests", data);
 		PlayerPrefs.SetInt("showHiddenObjectTutorial", 0);
 		World.Load("Quests");
 		World.Server.my_player.energy_current = energy ?? World.Server.my_player.energy_current;
-		Play(World.Find<Quests>(), location, page);
+		Quests quests = World.Find<Quests>();
+		for (int i = 0; i < episode; i++) // the title's right arrow to a later episode
+			TapMap(quests, quests.titleArrowRight);
+		Play(quests, location, page);
 	}
 
 	// Taps on the idle map: the location's building, then its popup's right arrow to the quest's page, then play.
@@ -235,7 +238,10 @@ public class QuestTests
 	}
 
 	// Seasons 2 and 3 of one episode each (a copy of season 1's last quest) after the sample's season 1.
-	static string ThreeSeasons() => World.SampleWith(d => {
+	static string ThreeSeasons() => World.SampleWith(ThreeSeasonsEdit);
+
+	static void ThreeSeasonsEdit(JsonNode d)
+	{
 		JsonArray quests = d["classes"]["QuestMap"].AsArray();
 		foreach (int season in new[] { 2, 3 }) {
 			JsonNode row = quests[4].DeepClone();
@@ -246,7 +252,7 @@ public class QuestTests
 			quests.Add(row);
 			d["functions"]["getAllMetadata"]["quests"].AsArray().Add(JsonNode.Parse("{\"__type\":\"Pointer\",\"className\":\"QuestMap\",\"objectId\":\"qm_s" + season + "e1q1\"}"));
 		}
-	});
+	}
 
 	// A tap on the quest map (its title arrows, its buildings) once the map is idle.
 	static void TapMap(Quests quests, Component target)
@@ -402,30 +408,37 @@ public class QuestTests
 		Assert.Equal(6, Object.FindObjectsOfType(typeof(HOScript)).Length); // the intro reached "Go!" with six items to find
 	}
 
-	// The season done but the spice shop's first quest, here a hidden-object game, whose third reward is the season's last; two season rounds claimed.
+	// Every season done but one quest, here a hidden-object game, whose third reward is its season's last; two of that season's rounds claimed.
+	// Season 1's is the spice shop's first; season 2's (for a player of its level) is in the Black Forest, past season 1's two episodes.
 	[Theory]
-	[InlineData(2, true)]
-	[InlineData(1, false)] // the win brings its second reward: the third round is not reached
-	public void TheSeasonsLastRewardBringsTheSeasonRewardCard(int rewards, bool roundReached)
+	[InlineData(1, 2, "c_nick")]
+	[InlineData(1, 1, null)] // the win brings its second reward: the third round is not reached
+	[InlineData(2, 2, "c_monroe")]
+	public void TheSeasonsLastRewardBringsTheSeasonRewardCard(int season, int rewards, string card)
 	{
-		PlayQuest("Exotic Spice Shop", 0, data: World.SampleWith(d => {
+		string quest = season == 1 ? "qm_s1e1q1" : "qm_s2e1q1";
+		int[] claimed = Enumerable.Repeat(3, season - 1).Append(2).ToArray();
+		PlayQuest(season == 1 ? "Exotic Spice Shop" : "Black Forest", 0, episode: (season - 1) * 2, data: World.SampleWith(d => {
+			ThreeSeasonsEdit(d);
 			SeasonDoneEdit(d);
-			d["classes"]["QuestMap"][0]["minigame"] = 2;
-			d["classes"]["QuestMap"][0]["hiddenObjItems"] = new JsonArray(1);
-			JsonArray won = d["classes"]["playerQuests"][0]["rewardsArray"].AsArray();
+			JsonNode map = d["classes"]["QuestMap"].AsArray().Single(q => (string)q["objectId"] == quest);
+			map["minigame"] = 2;
+			map["hiddenObjItems"] = new JsonArray(1);
+			JsonArray won = d["classes"]["playerQuests"].AsArray().Single(q => (string)q["questId"]["objectId"] == quest)["rewardsArray"].AsArray();
 			while (won.Count > rewards)
 				won.RemoveAt(won.Count - 1);
-			d["classes"]["player"][0]["seasonRewardClaimed"] = new JsonArray(2);
+			d["classes"]["player"][0]["level"] = 8;
+			d["classes"]["player"][0]["seasonRewardClaimed"] = new JsonArray(claimed.Select(n => (JsonNode)n).ToArray());
 		}));
 		World.Load("HiddenObject");
 		HiddenGame game = World.Find<HiddenGame>();
 		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
 		game.Cheat();
 		bool shown = HostLoop.RunUntil(() => (World.Find<LevelUpCard>()?.titleText.text ?? "") != "", 600); // revealed
-		Assert.Equal(roundReached, shown);
-		if (shown)
-			Assert.Equal("Season 1\n 3/3 Rewards Completed", World.Find<LevelUpCard>().titleText.text);
-		Assert.Equal(roundReached ? new[] { 3, 0 } : new[] { 2 }, Row("player", "pHexHunter").Get<IList<int>>("seasonRewardClaimed"));
+		Assert.Equal(card != null, shown);
+		if (shown) // the round's card, given to the player
+			Assert.Equal(("Season " + season + "\n 3/3 Rewards Completed", card), (World.Find<LevelUpCard>().titleText.text, World.Server.my_player.newCards.Last().cardMetaId));
+		Assert.Equal(claimed.Take(season - 1).Concat(shown ? new[] { 3, 0 } : new[] { 2 }), Row("player", "pHexHunter").Get<IList<int>>("seasonRewardClaimed"));
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 // Not a Parse API: the stand-in's in-memory server (rows per class, cloud answers) loaded from the data file, and its entry for tests.
 // The data file: {"classes": {"player": [{row}, ...], ...}, "functions": {"name": answer, ...}}, pointers, dates and files as
-// Parse's REST JSON writes them. A cloud call answers what is stored under "name(parameter=value)" for one of its parameters
+// Parse's REST JSON writes them; its dates are written against loadUserData's timeStamp and move on load by the time from it to now,
+// so the server's clock is the current time. A cloud call answers what is stored under "name(parameter=value)" for one of its parameters
 // (e.g. "getPVPOpponentData(playerId=pEisbiber)", "loadPVPUsers(getStronger=true)"), else what is stored under its plain name.
 using System;
 using System.Collections;
@@ -30,6 +31,8 @@ namespace Parse {
 		static Dictionary<string, object> functions;
 		static string folder;
 		static DateTime loadTime;
+		static TimeSpan shift;	// now less the data's own timeStamp (loadUserData's): every date of the data moves by it as it is read
+		const string stampFormat = "ddd MMM dd yyyy HH:mm:ss 'GMT+0000 (UTC)'";	// the server's timeStamp, as its JavaScript Date writes it
 		static readonly string[] meta = { "__type", "className", "objectId", "createdAt", "updatedAt" };
 
 		// (Re)loads the store from path, else GRIMM_SERVER_DATA, else the sample beside this assembly.
@@ -41,6 +44,8 @@ namespace Parse {
 					folder = Path.GetDirectoryName(Path.GetFullPath(path));
 					loadTime = DateTime.UtcNow;
 					JsonElement root = doc.RootElement;
+					shift = root.GetProperty("functions").TryGetProperty("loadUserData", out JsonElement load) && load.TryGetProperty("timeStamp", out JsonElement stamp)
+						&& Stamp(stamp.GetString(), out DateTime then) ? loadTime - then : TimeSpan.Zero;
 					classes = root.GetProperty("classes").EnumerateObject().ToDictionary(c => c.Name, c => c.Value.EnumerateArray().Select(r => Row(c.Name, r, false)).ToList());
 					functions = root.GetProperty("functions").EnumerateObject().ToDictionary(f => f.Name, f => Read(f.Value));
 				}
@@ -204,7 +209,7 @@ namespace Parse {
 						default: return Row(e.GetProperty("className").GetString(), e, type.GetString() == "Pointer");
 					}
 				case JsonValueKind.Array: return e.EnumerateArray().Select(Read).ToList();
-				case JsonValueKind.String: return e.GetString();
+				case JsonValueKind.String: return Stamp(e.GetString(), out DateTime t) ? (t + shift).ToString(stampFormat, CultureInfo.InvariantCulture) : e.GetString();
 				case JsonValueKind.Number: return e.TryGetInt64(out long n) ? (object)n : e.GetDouble();
 				case JsonValueKind.True: return true;
 				case JsonValueKind.False: return false;
@@ -222,10 +227,15 @@ namespace Parse {
 			};
 		}
 
-		// A {"__type":"Date","iso":...} or a plain ISO string, as UTC.
+		// A {"__type":"Date","iso":...} or a plain ISO string, as UTC, moved with the clock.
 		static DateTime Date(JsonElement e) {
 			string iso = e.ValueKind == JsonValueKind.String ? e.GetString() : e.GetProperty("iso").GetString();
-			return DateTime.Parse(iso, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
+			return DateTime.Parse(iso, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal) + shift;
+		}
+
+		// A string in the form of the server's timeStamp ("Thu Dec 10 2026 12:00:00 GMT+0000 (UTC)").
+		static bool Stamp(string s, out DateTime t) {
+			return DateTime.TryParseExact(s, stampFormat, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out t);
 		}
 	}
 }
