@@ -472,7 +472,10 @@ public class QuestTests
 		World.Load("HiddenObject");
 		HiddenGame game = World.Find<HiddenGame>();
 		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
-		game.Cheat();
+		string clock = game.timeMesh.text;
+		HostLoop.RunUntil(() => game.timeMesh.text != clock, 600); // the game has begun
+		foreach (HOScript item in Object.FindObjectsOfType(typeof(HOScript))) // each item found
+			World.Tap(item);
 		bool shown = HostLoop.RunUntil(() => (World.Find<LevelUpCard>()?.titleText.text ?? "") != "", 600); // revealed
 		Assert.Equal(card != null, shown);
 		if (shown) // the round's card, given to the player
@@ -496,7 +499,10 @@ public class QuestTests
 		World.Load("HiddenObject");
 		HiddenGame game = World.Find<HiddenGame>();
 		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
-		game.Cheat();
+		string clock = game.timeMesh.text;
+		HostLoop.RunUntil(() => game.timeMesh.text != clock, 600); // the game has begun
+		foreach (HOScript item in Object.FindObjectsOfType(typeof(HOScript))) // each item found
+			World.Tap(item);
 		World.Frames(600);
 		Assert.True(game.rewardWindow.nextButton.activeInHierarchy); // the window waits for next
 		Assert.Null(World.Find<LevelUpCard>());

@@ -48,6 +48,7 @@ public static class World
 		Util.ResetPhysicalBackButton(); // the back key has no window to close
 		HomeScreenManager.loaded = false;
 		HomeScreenManager.showOnce = true;
+		HomeScreenManager.isScrolling = false; // a drag on the news leaves it set
 		DeckBuilder.canOpenCard = true; // a drag leaves it false until the next tap
 		DeckBuilder.goToAbilitiesTab = DeckBuilder.goToArtifactsTab = OpenCardDetail.justSetAvatar = false; // the refill tutorial's way back
 		Util.resetTouch(); // no finger down
