@@ -1,7 +1,7 @@
 // Not a Parse API: the stand-in's in-memory server (rows per class, cloud answers) loaded from the data file, and its entry for tests.
 // The data file: {"classes": {"player": [{row}, ...], ...}, "functions": {"name": answer, ...}}, pointers, dates and files as
 // Parse's REST JSON writes them; its dates are written against loadUserData's timeStamp and move on load by the time from it to now,
-// so the server's clock is the current time. A cloud call answers what is stored under "name(parameter=value)" for one of its parameters
+// and a timeStamp of that moment answers the server's clock as it answers, so the server's clock is the current time. A cloud call answers what is stored under "name(parameter=value)" for one of its parameters
 // (e.g. "getPVPOpponentData(playerId=pEisbiber)", "loadPVPUsers(getStronger=true)"), else what is stored under its plain name.
 using System;
 using System.Collections;
@@ -33,6 +33,7 @@ namespace Parse {
 		static DateTime loadTime;
 		static TimeSpan shift;	// now less the data's own timeStamp (loadUserData's): every date of the data moves by it as it is read
 		const string stampFormat = "ddd MMM dd yyyy HH:mm:ss 'GMT+0000 (UTC)'";	// the server's timeStamp, as its JavaScript Date writes it
+		static readonly object serverNow = new object();	// a timeStamp of the data's own moment: the server's clock when it answers
 		static readonly string[] meta = { "__type", "className", "objectId", "createdAt", "updatedAt" };
 
 		// (Re)loads the store from path, else GRIMM_SERVER_DATA, else the sample beside this assembly.
@@ -153,7 +154,7 @@ namespace Parse {
 				case Record r: return ParseObject.Of(r);
 				case List<object> l: return l.Select(Live).ToList();
 				case Dictionary<string, object> d: return d.ToDictionary(e => e.Key, e => Live(e.Value));
-				default: return v;
+				default: return v == serverNow ? DateTime.UtcNow.ToString(stampFormat, CultureInfo.InvariantCulture) : v;
 			}
 		}
 
@@ -209,7 +210,10 @@ namespace Parse {
 						default: return Row(e.GetProperty("className").GetString(), e, type.GetString() == "Pointer");
 					}
 				case JsonValueKind.Array: return e.EnumerateArray().Select(Read).ToList();
-				case JsonValueKind.String: return Stamp(e.GetString(), out DateTime t) ? (t + shift).ToString(stampFormat, CultureInfo.InvariantCulture) : e.GetString();
+				case JsonValueKind.String:
+					if (!Stamp(e.GetString(), out DateTime t))
+						return e.GetString();
+					return t + shift == loadTime ? serverNow : (t + shift).ToString(stampFormat, CultureInfo.InvariantCulture);
 				case JsonValueKind.Number: return e.TryGetInt64(out long n) ? (object)n : e.GetDouble();
 				case JsonValueKind.True: return true;
 				case JsonValueKind.False: return false;
