@@ -375,12 +375,25 @@ public class QuestTests
 	static HiddenGame ToHiddenObject(string data = null)
 	{
 		PlayQuest("Exotic Spice Shop", 1, data: data);
+		return Begun();
+	}
+
+	// The hidden-object game that a quest loads, once its items are to be found.
+	static HiddenGame Begun()
+	{
 		World.Load("HiddenObject");
 		HiddenGame game = World.Find<HiddenGame>();
 		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
 		string clock = game.timeMesh.text;
 		Assert.True(HostLoop.RunUntil(() => game.timeMesh.text != clock, 600)); // the clock runs: the game has begun
 		return game;
+	}
+
+	// Each item found by a tap.
+	static void FindAll()
+	{
+		foreach (HOScript item in Object.FindObjectsOfType(typeof(HOScript)))
+			World.Tap(item);
 	}
 
 	[Fact]
@@ -390,8 +403,7 @@ public class QuestTests
 		Assert.False(game.rewardWindow.gameObject.activeSelf); // till the end
 		PlayerData player = World.Server.my_player;
 		int silver = player.silver, gold = player.gold, cards = player.GetCardTotal();
-		foreach (HOScript item in Object.FindObjectsOfType(typeof(HOScript)))
-			World.Tap(item);
+		FindAll();
 		Assert.Equal("6/6", game.itemsMesh.text);
 		World.Frames(600);
 		Assert.Equal("VICTORY", game.rewardWindow.resultText.text);
@@ -469,13 +481,8 @@ public class QuestTests
 			d["classes"]["player"][0]["level"] = 8;
 			d["classes"]["player"][0]["seasonRewardClaimed"] = new JsonArray(claimed.Select(n => (JsonNode)n).ToArray());
 		}));
-		World.Load("HiddenObject");
-		HiddenGame game = World.Find<HiddenGame>();
-		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
-		string clock = game.timeMesh.text;
-		HostLoop.RunUntil(() => game.timeMesh.text != clock, 600); // the game has begun
-		foreach (HOScript item in Object.FindObjectsOfType(typeof(HOScript))) // each item found
-			World.Tap(item);
+		HiddenGame game = Begun();
+		FindAll();
 		bool shown = HostLoop.RunUntil(() => (World.Find<LevelUpCard>()?.titleText.text ?? "") != "", 600); // revealed
 		Assert.Equal(card != null, shown);
 		if (shown) // the round's card, given to the player
@@ -496,13 +503,8 @@ public class QuestTests
 		TapMap(quests, quests.titleArrowLeft);
 		Assert.Equal(0, World.Server.my_player.seasonIdx);
 		Play(quests, "Exotic Spice Shop", 1);
-		World.Load("HiddenObject");
-		HiddenGame game = World.Find<HiddenGame>();
-		Assert.True(HostLoop.RunUntil(() => game.introText.text == "Go!", 3000));
-		string clock = game.timeMesh.text;
-		HostLoop.RunUntil(() => game.timeMesh.text != clock, 600); // the game has begun
-		foreach (HOScript item in Object.FindObjectsOfType(typeof(HOScript))) // each item found
-			World.Tap(item);
+		HiddenGame game = Begun();
+		FindAll();
 		World.Frames(600);
 		Assert.True(game.rewardWindow.nextButton.activeInHierarchy); // the window waits for next
 		Assert.Null(World.Find<LevelUpCard>());

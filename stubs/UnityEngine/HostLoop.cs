@@ -90,10 +90,16 @@ namespace UnityEngine
 		public static void Pause()
 		{
 			Settle();
-			foreach (bool paused in new[] { true, false })
-				foreach (var m in Components(false).OfType<MonoBehaviour>().ToArray())
-					if (Runs(m))
-						m.Call("OnApplicationPause", paused);
+			Broadcast("OnApplicationPause", true);
+			Broadcast("OnApplicationPause", false);
+		}
+
+		// A message to every active script, as Unity sends the app's.
+		static void Broadcast(string message, params object[] args)
+		{
+			foreach (var m in Components(false).OfType<MonoBehaviour>().ToArray())
+				if (Runs(m))
+					m.Call(message, args);
 		}
 
 		internal static void Register(GameObject g) { lock (sync) objects.Add(g); }
@@ -161,9 +167,7 @@ namespace UnityEngine
 			// Application.Quit: the scripts hear it at the end of the frame, as the app quits
 			if (QuitRequested && !quitSent) {
 				quitSent = true;
-				foreach (var m in Components(false).OfType<MonoBehaviour>().ToArray())
-					if (Runs(m))
-						m.Call("OnApplicationQuit");
+				Broadcast("OnApplicationQuit");
 			}
 		}
 
