@@ -228,6 +228,7 @@ public static class Scenes
 				pvp.UIButtons.Add(TabButton(go.transform, "Tab " + i));
 				pvp.UIButtons[i].onClick.AddListener(tabs[i]);
 				ScrollRect view = Part<ScrollRect>(go.transform, "Scroll View " + i);
+				view.verticalScrollbar = i == 0 ? pvp.scrollBar : null; // the opponents' list is pulled down to refresh it
 				pvp.scrollPanelList.Add(view.gameObject);
 				(i == 0 ? pvp.defaultPlayerPanel : view.content.gameObject).AddComponent<GridLayoutGroup>().transform.SetParent(view.transform, false);
 			}
@@ -235,6 +236,7 @@ public static class Scenes
 			pvp.strongerPlayerPanel.AddComponent<GridLayoutGroup>().transform.SetParent(pvp.scrollPanelList[0].transform, false);
 			pvp.strongerPlayerPanel.SetActive(false);
 			Button stronger = Part<Button>(go.transform, "Show Stronger Button");
+			stronger.transform.localPosition = new Vector3(0, -4, 0); // below the list
 			pvp.showOpponentText.transform.SetParent(stronger.transform, false);
 			stronger.onClick.AddListener(pvp.OnShowOpponentButtonPressed);
 			// the search: an input field, its text showing what is typed, and its button, which hands that text on; the alert that
@@ -300,6 +302,7 @@ public static class Scenes
 				list.SetActive(false);
 			}
 			// the register button, the registered text and the claim button wait hidden on the registration panel
+			tour.userRegisteredText.text = "You are registered!";
 			foreach (GameObject part in new[] { tour.registationBtn, tour.userRegisteredText.gameObject, tour.claimRewardButton.gameObject }) {
 				part.transform.SetParent(tour.tourRegisterPanel.transform, false);
 				part.SetActive(false);
@@ -473,6 +476,9 @@ public static class Scenes
 			shelf.gameObject.SetActive(false);
 			EvolveCardInfo template = Part<EvolveCardInfo>(shelf, "eCard");
 			evolution.eCard = template.gameObject;
+			// the evolvable cards sit in a scroll view, which their drags move; the picked card in the second card's panel
+			evolution.evolveCardPanel.SetParent(Part<ScrollRect>(go.transform, "Scroll View").transform, false);
+			evolution.evolveCardInfo.transform.SetParent(evolution.card2Panel.transform, false);
 			foreach (EvolveCardInfo card in new[] { evolution.evolveCardInfo, evolution.evolvingCardInfo, template })
 				Faded(card.gameObject, card.selectedText, card.attackText, card.defenseText);
 			evolution.evolvingCardInfo.gameObject.SetActive(true);

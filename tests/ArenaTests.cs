@@ -171,6 +171,7 @@ public class ArenaTests
 		TournamentScene tour = Open<TournamentScene>("TourMenu", data);
 		World.Frames(30);
 		Assert.Equal(new[] { register, registered, claim }, new[] { tour.registationBtn, tour.userRegisteredText.gameObject, tour.claimRewardButton.gameObject }.Select(g => g.activeInHierarchy));
+		Assert.True(!registered || tour.userRegisteredText.text == "You are registered!");
 	}
 
 	[Fact]
@@ -216,6 +217,10 @@ public class ArenaTests
 		World.Frames(30);
 		Assert.Equal(new[] { "Hexenbiest\nLevel 9", "Eisbiber\nLevel 5" }, pvp.defaultPlayerPanel.GetComponentsInChildren<PVP_cardUI>().Select(c => c.levelText.text));
 		Assert.True(Called("loadPVPUsers"));
+		int loads = StandInServer.Calls.Count(c => c.Name == "loadPVPUsers");
+		World.Drag(pvp.defaultPlayerPanel.GetComponentInChildren<PVP_cardUI>(), pvp.showOpponentText); // pulled down past its top
+		World.Frames(30);
+		Assert.Equal(loads + 1, StandInServer.Calls.Count(c => c.Name == "loadPVPUsers"));
 	}
 
 	[Fact]
@@ -298,16 +303,10 @@ public class ArenaTests
 		Assert.Equal("REMATCH?", rematch.rematchText.text);
 		Assert.False(rematch.addFriendButton.activeInHierarchy);
 		// YES fades in the panel's loading screen, without an error in the log
-		System.IO.TextWriter log = System.Console.Error;
-		System.IO.StringWriter errors = new System.IO.StringWriter();
-		System.Console.SetError(errors);
-		try {
+		Assert.Equal("", World.Errors(() => {
 			rematch.yesButton.onClick.Invoke();
 			World.Frames(60);
-		} finally {
-			System.Console.SetError(log);
-		}
-		Assert.Equal("", errors.ToString());
+		}));
 		Assert.Equal("Battle", HostLoop.LoadedLevels.Last());
 		Assert.Equal("kbqNSQakBp", StandInServer.Rows("PVPHistory").Single().Get<ParseObject>("enemyId").ObjectId);
 	}

@@ -77,6 +77,20 @@ public class CardTests
 	}
 
 	[Fact]
+	public void ADraggedCardGoesLastOrTakesThePlaceOfTheDeckCardItIsDroppedOn()
+	{
+		DeckBuilder deck = Deck();
+		Transform panel = deck.characterDeckPanel, avatar = panel.GetChild(0);
+		CardMover hank = Card(deck.characterPanel, "pc_hank"), twin = Card(deck.characterPanel, "pc_monroe2");
+		Drag(hank, panel); // onto the deck's free space
+		Assert.Equal(panel.childCount - 1, hank.transform.GetSiblingIndex());
+		Transform third = panel.GetChild(2);
+		Drag(twin, third);
+		Assert.Equal((panel, 2, 3), (twin.transform.parent, twin.transform.GetSiblingIndex(), third.GetSiblingIndex()));
+		Assert.Equal(avatar, panel.GetChild(0));
+	}
+
+	[Fact]
 	public void SellingSelectedCardsPaysTheirSilver()
 	{
 		DeckBuilder deck = Deck();
@@ -192,6 +206,20 @@ public class CardTests
 		Assert.True(monroe.Get<bool>("isEvolving"));
 		Assert.Null(Row("playerCards", "pc_monroe2"));
 		Ended(evolution);
+	}
+
+	[Fact]
+	public void ATapOnThePickedTwinPutsItBack()
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe");
+		EvolveCardInfo twin = evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>();
+		Assert.Equal("", World.Errors(() => World.TapUI(twin)));
+		World.Frames(1);
+		Assert.True(evolution.evolveButton.interactable && !twin.gameObject.activeSelf);
+		World.TapUI(evolution.evolveCardInfo);
+		World.Frames(1);
+		Assert.False(evolution.evolveButton.interactable);
+		Assert.True(twin.gameObject.activeInHierarchy);
 	}
 
 	// The evolve animation has ended: the layover closed, the evolved card shown.

@@ -72,7 +72,7 @@ public class HomeTests
 		HomeScreenManager home = World.Find<HomeScreenManager>();
 		World.TapUI(Item(home, "Claim your 100 gold"));
 		World.Frames(30);
-		Assert.Equal(250 + Values.facebookGold, Player.gold);
+		Assert.Equal(250 + 100, Player.gold); // as the entry promises
 		Assert.True(World.Row("facebookInvites", "fi_1").Get<bool>("goldClaimed"));
 		Assert.Null(Item(home, "Claim your 100 gold"));
 	}
@@ -106,7 +106,10 @@ public class HomeTests
 		Home(Sample("player", "pHexHunter", "LastEnergyUsedAt", Date("2026-12-10T11:59:00.000Z"))); // energy fills in a while
 		UTNotifications.Manager notifications = UTNotifications.Manager.Instance;
 		int cancelled = notifications.cancelled.Count;
-		HostLoop.Pause();
+		ServerData server = World.Server;
+		System.DateTime clock = server.GetCurrentServerTime();
+		HostLoop.Pause(2); // two seconds away: the game goes on where it was, its clock moved on by them
+		Assert.True(server && server.GetCurrentServerTime() >= clock.AddSeconds(2));
 		Assert.Contains(Values.ln_energy, notifications.cancelled.Skip(cancelled));
 		Assert.Empty(notifications.scheduled);
 		HostLoop.PressKey(KeyCode.Escape); // closes the daily quests
@@ -213,7 +216,12 @@ public class HomeTests
 		Assert.Equal(250 + 5 + 15, row.Get<int>("gold"));	// and level 7's gold and silver
 		Assert.Equal(4200 + 100 + 600, row.Get<int>("silver"));
 		Assert.Equal(cardRows + 1, StandInServer.Rows("playerCards").Count);
-		Assert.NotNull(World.Find<CardSpread>());
+		CardSpread spread = World.Find<CardSpread>();
+		Assert.True(HostLoop.RunUntil(() => spread.canDestroy, 600));
+		World.Tap(spread.transform.Find("backdrop"));	// on the backdrop, over the reward's card
+		World.Frames(1);
+		Assert.False(spread);
+		Assert.True(World.Find<RewardsPF>().nextButton.activeInHierarchy);
 	}
 
 	[Fact]

@@ -96,6 +96,20 @@ public static class World
 		Frames(6);
 	}
 
+	// What the game prints as errors while it does that.
+	public static string Errors(System.Action play)
+	{
+		System.IO.TextWriter log = System.Console.Error;
+		System.IO.StringWriter errors = new System.IO.StringWriter();
+		System.Console.SetError(errors);
+		try {
+			play();
+		} finally {
+			System.Console.SetError(log);
+		}
+		return errors.ToString();
+	}
+
 	public static T Find<T>() where T : Object => Object.FindObjectOfType(typeof(T)) as T;
 
 	public static ServerData Server => Find<ServerData>();

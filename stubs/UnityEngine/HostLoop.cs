@@ -22,7 +22,7 @@ namespace UnityEngine
 		static GameObject mouseDown;
 		static readonly Queue<Action> pointerSteps = new Queue<Action>(); // a finger on the UI: a step a frame
 		static PointerEventData pointer; // the finger down on the UI, what it touched and where
-		static GameObject touched;
+		static GameObject touched, hovered;
 		static Vector2 pressedAt;
 		const int dragFrames = 4;
 		static bool quitSent;
@@ -61,7 +61,8 @@ namespace UnityEngine
 		}
 
 		// A finger's tap on a UI object: the event system sends OnPointerDown as it touches, at the next frame, and OnPointerUp
-		// as it lifts, at the frame after, each to the first handler up the parents of what it touched.
+		// as it lifts, at the frame after, each to the first handler up the parents of what it touched (the finger enters it
+		// as it touches and leaves it as it lifts).
 		public static void Tap(GameObject ui)
 		{
 			lock (sync) {
@@ -71,8 +72,8 @@ namespace UnityEngine
 		}
 
 		// A finger's drag of a UI object onto another: it touches the first, moves to the second over four frames (OnBeginDrag,
-		// then OnDrag, to the dragged object's handlers) and lifts there: OnPointerUp, OnDrop to the drop handler there (with
-		// pointerDrag the dragged object), OnEndDrag.
+		// then OnDrag, to the dragged object's handlers; at the last, it passes from the first onto the second) and lifts there:
+		// OnPointerUp, OnDrop to the drop handler there (with pointerDrag the dragged object), OnEndDrag.
 		public static void Drag(GameObject ui, GameObject onto)
 		{
 			lock (sync) {
@@ -85,12 +86,13 @@ namespace UnityEngine
 			}
 		}
 
-		// The app sent to the background and brought back, as a phone's OS does: OnApplicationPause(true), then (false), to
-		// every active script.
-		public static void Pause()
+		// The app sent to the background and brought back that many seconds later by the phone's clock, as a phone's OS does:
+		// OnApplicationPause(true), then (false), to every active script.
+		public static void Pause(double secondsAway = 0)
 		{
 			Settle();
 			Broadcast("OnApplicationPause", true);
+			Thread.Sleep(TimeSpan.FromSeconds(secondsAway));
 			Broadcast("OnApplicationPause", false);
 		}
 
@@ -223,6 +225,7 @@ namespace UnityEngine
 				return;
 			pressedAt = At(ui);
 			pointer = new PointerEventData { position = pressedAt, pointerDrag = Handler<IDragHandler>(touched) };
+			Hover(touched);
 			Send<IPointerDownHandler>(Handler<IPointerDownHandler>(touched), h => h.OnPointerDown(pointer));
 		}
 
@@ -233,6 +236,8 @@ namespace UnityEngine
 			Vector2 to = At(onto);
 			float f = (float)step / dragFrames;
 			pointer.position = new Vector2(pressedAt.x + (to.x - pressedAt.x) * f, pressedAt.y + (to.y - pressedAt.y) * f);
+			if (step == dragFrames)
+				Hover(onto && onto.activeInHierarchy ? Touched(onto) : null);
 			if (step == 1)
 				Send<IBeginDragHandler>(pointer.pointerDrag, h => h.OnBeginDrag(pointer));
 			Send<IDragHandler>(pointer.pointerDrag, h => h.OnDrag(pointer));
@@ -248,7 +253,29 @@ namespace UnityEngine
 					Send<IDropHandler>(Handler<IDropHandler>(under), h => h.OnDrop(pointer));
 				Send<IEndDragHandler>(pointer.pointerDrag, h => h.OnEndDrag(pointer));
 			}
+			Hover(null);
 			touched = null;
+		}
+
+		// The finger passes onto g: OnPointerExit to what it leaves and OnPointerEnter to what it enters, up their parents to
+		// the first that both share, as Unity's event system sends them.
+		static void Hover(GameObject g)
+		{
+			var left = Parents(hovered);
+			var entered = Parents(g);
+			foreach (var o in left.Except(entered))
+				Send<IPointerExitHandler>(o, h => h.OnPointerExit(pointer));
+			foreach (var o in entered.Except(left))
+				Send<IPointerEnterHandler>(o, h => h.OnPointerEnter(pointer));
+			hovered = g;
+		}
+
+		static List<GameObject> Parents(GameObject g)
+		{
+			var all = new List<GameObject>();
+			for (var t = g ? g.transform : null; t; t = t.parent)
+				all.Add(t.gameObject);
+			return all;
 		}
 
 		// Where the camera shows a UI object.

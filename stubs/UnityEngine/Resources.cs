@@ -46,7 +46,7 @@ namespace UnityEngine
 		}
 
 		// "path: Type, Type" puts components on the prefab's root, "path > child/name: Type" on a named child ("child/name @ x, y"
-		// places it there in its parent); # starts a comment; "-> Type.Method" or "-> Type.Method(argument)" at the end joins the
+		// places it there in its parent, "@ x, y, z * width, height" there and scaled to that size); # starts a comment; "-> Type.Method" or "-> Type.Method(argument)" at the end joins the
 		// control's event to a method of a component on the prefab.
 		static Dictionary<string, List<(string child, string[] types, string call)>> Manifest()
 		{
@@ -82,8 +82,10 @@ namespace UnityEngine
 					foreach (var part in at[0].Trim().Split('/'))
 						t = t.Find(part) ?? NewChild(t, part).transform;
 				if (at.Length > 1) {
-					var xy = at[1].Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-					t.localPosition = new Vector3(xy[0], xy[1], 0);
+					var place = at[1].Split('*').Select(p => p.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToArray();
+					t.localPosition = new Vector3(place[0][0], place[0][1], place[0].Length > 2 ? place[0][2] : 0);
+					if (place.Length > 1)
+						t.localScale = new Vector3(place[1][0], place[1][1], 1);
 				}
 				foreach (var name in names)
 					t.gameObject.AddComponent(name);
