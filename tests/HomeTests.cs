@@ -216,11 +216,7 @@ public class HomeTests
 		Assert.Equal(250 + 5 + 15, row.Get<int>("gold"));	// and level 7's gold and silver
 		Assert.Equal(4200 + 100 + 600, row.Get<int>("silver"));
 		Assert.Equal(cardRows + 1, StandInServer.Rows("playerCards").Count);
-		CardSpread spread = World.Find<CardSpread>();
-		Assert.True(HostLoop.RunUntil(() => spread.canDestroy, 600));
-		World.Tap(spread.transform.Find("backdrop"));	// on the backdrop, over the reward's card
-		World.Frames(1);
-		Assert.False(spread);
+		Assert.False(World.TapTheSpreadsBackdrop());	// over the reward's card
 		Assert.True(World.Find<RewardsPF>().nextButton.activeInHierarchy);
 	}
 

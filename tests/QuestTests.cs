@@ -487,11 +487,8 @@ public class QuestTests
 		Assert.Equal(card != null, shown);
 		if (shown) { // the round's card, given to the player; once shown, a tap on the spread's backdrop closes it
 			Assert.Equal(("Season " + season + "\n 3/3 Rewards Completed", card), (World.Find<LevelUpCard>().titleText.text, World.Server.my_player.newCards.Last().cardMetaId));
-			CardSpread spread = World.Find<CardSpread>();
-			Assert.True(HostLoop.RunUntil(() => spread.canDestroy, 600));
-			World.Tap(spread.transform.Find("backdrop"));
-			World.Frames(1);
-			Assert.True(!spread && World.Find<RewardsPF>().nextButton.activeInHierarchy);
+			Assert.False(World.TapTheSpreadsBackdrop());
+			Assert.True(World.Find<RewardsPF>().nextButton.activeInHierarchy);
 		}
 		Assert.Equal(claimed.Take(season - 1).Concat(shown ? new[] { 3, 0 } : new[] { 2 }), Row("player", "pHexHunter").Get<IList<int>>("seasonRewardClaimed"));
 	}

@@ -96,6 +96,16 @@ public static class World
 		Frames(6);
 	}
 
+	// Once the level-up spread's cards are done, a finger's tap on its backdrop; the spread that it was.
+	public static CardSpread TapTheSpreadsBackdrop()
+	{
+		CardSpread spread = Find<CardSpread>();
+		Assert.True(HostLoop.RunUntil(() => spread.canDestroy, 600));
+		Tap(spread.transform.Find("backdrop"));
+		Frames(1);
+		return spread;
+	}
+
 	// What the game prints as errors while it does that.
 	public static string Errors(System.Action play)
 	{

@@ -46,8 +46,9 @@ namespace UnityEngine
 		}
 
 		// "path: Type, Type" puts components on the prefab's root, "path > child/name: Type" on a named child ("child/name @ x, y"
-		// places it there in its parent, "@ x, y, z * width, height" there and scaled to that size); # starts a comment; "-> Type.Method" or "-> Type.Method(argument)" at the end joins the
-		// control's event to a method of a component on the prefab.
+		// places it there in its parent, "@ x, y, z * width, height" there and scaled to that size); # starts a comment;
+		// "-> Type.Method" or "-> Type.Method(argument)" at the end joins the control's event to a method of a component on the
+		// prefab.
 		static Dictionary<string, List<(string child, string[] types, string call)>> Manifest()
 		{
 			if (manifest != null)
