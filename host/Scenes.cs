@@ -682,7 +682,7 @@ public static class Scenes
 	{
 		BackButton back = button.AddComponent<BackButton>();
 		back.tag = "UI";
-		(button.GetComponent<Button>() ?? button.AddComponent<Button>()).onClick.AddListener(back.OnBackButtonPressed);
+		(button.GetComponent<Button>() ? button.GetComponent<Button>() : button.AddComponent<Button>()).onClick.AddListener(back.OnBackButtonPressed);
 	}
 
 	// A two-button message window in place of the one-button one that the scene's reference first holds: a copy of the two-button prefab, hidden.
