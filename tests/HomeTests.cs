@@ -304,6 +304,17 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void EnergyBackSinceTheLastStartKeepsTheTimeTowardTheNextPoint()
+	{
+		Home(World.SampleWith(r => { // 10 energy, spent 15 minutes ago: one point back and 5 minutes toward the next
+			Row(r, "player", "pHexHunter")["energyCurrent"] = 10;
+			Row(r, "player", "pHexHunter")["LastEnergyUsedAt"] = Date("2026-12-10T11:45:00.000Z");
+		}));
+		Assert.Equal(11, PlayerRow().Get<int>("energyCurrent"));
+		Assert.InRange((World.Server.GetCurrentServerTime() - PlayerRow().Get<System.DateTime>("LastEnergyUsedAt")).TotalSeconds, 300, 360);
+	}
+
+	[Fact]
 	public void ARefillWithoutEnoughGoldAsksToBuyGold()
 	{
 		Home(Sample("player", "pHexHunter", "gold", 5));

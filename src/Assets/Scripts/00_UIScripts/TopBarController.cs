@@ -918,7 +918,7 @@ public class TopBar_Canvas : MonoBehaviour
         //we can increase energy
         if (canIncreaseEnergy && dayCount > 0)
         {
-            player.lastEnergyUsedDate = ServerData.Instance.GetCurrentServerTime();
+            player.lastEnergyUsedDate = thisMomentNow.AddSeconds(-remainderSeconds);
             player.AddEnergy(dayCount);
             ChangeEnergy();
         }
@@ -968,7 +968,7 @@ public class TopBar_Canvas : MonoBehaviour
         if (canIncreaseBP && dayCount > 0)
         {
             
-            player.lastBPUsedDate = ServerData.Instance.GetCurrentServerTime();
+            player.lastBPUsedDate = thisMomentNow.AddSeconds(-remainderSeconds);
             player.AddBP(dayCount);
             ChangeBP();
         }
