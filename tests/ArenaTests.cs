@@ -193,10 +193,16 @@ public class ArenaTests
 		Assert.Equal(new[] { "500", "100", "10" }, tour.prizeMainPanel.GetComponentsInChildren<PrizePanel>().Select(p => p.goldText.text));
 	}
 
-	[Fact]
-	public void AFinishedTournamentsAwardIsClaimedOnTheHomeScreen()
+	[Theory]
+	[InlineData(0)]
+	[InlineData(3)] // a message was waiting, which the server no longer has
+	public void AFinishedTournamentsAwardIsClaimedOnTheHomeScreen(int customerServiceMessageType)
 	{
-		TournamentScene tour = Open<TournamentScene>("TourMenu", World.SampleWith(root => root["classes"]["tournaments"][0]["endDate"]["iso"] = "2026-12-09T00:00:00.000Z"));
+		TournamentScene tour = Open<TournamentScene>("TourMenu", World.SampleWith(root => {
+			root["classes"]["tournaments"][0]["endDate"]["iso"] = "2026-12-09T00:00:00.000Z";
+			root["classes"]["player"][0]["customerServiceMessageType"] = customerServiceMessageType;
+			root["functions"]["GetCustomerServiceMessage"] = new JsonObject();
+		}));
 		Assert.True(tour.claimRewardButton.gameObject.activeInHierarchy);
 		tour.claimRewardButton.onClick.Invoke();
 		World.Load();

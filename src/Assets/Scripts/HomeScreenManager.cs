@@ -1858,6 +1858,8 @@ public class HomeScreenManager : MonoBehaviour {
 			confManager.Init (message, ()=>{
 				CloseCustomerService(confPanel);
 			},"", 0,buttonText);
+		} else {
+			ServerData.Instance.my_player.customerServiceMessageType = 0;
 		}
 
 	}
@@ -1998,7 +2000,7 @@ public class HomeScreenManager : MonoBehaviour {
 
 						// Somehow the total wins might be higher than the last tour in leaderboard. If so, then player will still be 101
 						if (server.tourServerData.playerRank < 100 &&
-						   server.tourServerData.tourUserMeta.totalWins < lowestScoreInLB) {
+						   tourUser.totalWins < lowestScoreInLB) {
 							server.tourServerData.playerRank = 101;
 						}
 
