@@ -1,4 +1,4 @@
-// Stand-in for Unity's Quaternion: a real rotation (Euler angles in Unity's Z, X, Y order, product, RotateTowards).
+// Stand-in for Unity's Quaternion: a real rotation (Euler angles in Unity's Z, X, Y order, product, equality, RotateTowards).
 using System;
 
 namespace UnityEngine
@@ -43,6 +43,10 @@ namespace UnityEngine
 			a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
 			a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
 			a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+
+		// The same rotation to within a hair: their dot product is all but 1.
+		public static bool operator ==(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w > 1 - 1e-6f;
+		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
 		// Turns from towards to by at most maxDegreesDelta degrees (spherical interpolation).
 		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)

@@ -28,7 +28,7 @@ public class HourGlassScript : MonoBehaviour {
 		{
 			hourGlassRect.rotation = Quaternion.RotateTowards(hourGlassRect.rotation, curRot, 100 * Time.deltaTime);
 		}
-		if(hourGlassRect.rotation.eulerAngles.z == curRot.eulerAngles.z && runOnce)
+		if(hourGlassRect.rotation == curRot && runOnce)
 		{
 			canRotate = false;
 			StartCoroutine( UpdateRotation() );
