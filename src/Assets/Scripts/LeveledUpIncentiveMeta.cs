@@ -50,6 +50,12 @@ public class LeveledUpIncentiveMeta : MonoBehaviour {
 		} else {
 				unlockFuse = false;
 		}
+
+		if (p.ContainsKey ("unlockSeason2")) {
+				unlockSeason2 = p.Get<bool>("unlockSeason2");
+		} else {
+				unlockSeason2 = false;
+		}
 	}
 
 
