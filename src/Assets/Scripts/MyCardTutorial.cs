@@ -67,6 +67,7 @@ public class MyCardTutorial : MonoBehaviour
     private string altRefillTutText4 = "Congratulations! Your potion has been successfully refilled. Go to MY DECK to equip it.";
     private static Dictionary<string, int> tx;
     private bool isArtifactTut = true;
+    private Coroutine animateArrowRoutine;
     void Awake()
     {
         arrow.transform.position = Vector3.zero;
@@ -195,7 +196,7 @@ public class MyCardTutorial : MonoBehaviour
         tutorialMask_btm.SetActive(false);
         genericMessage_drag.init(cardDraggingTutText2);
         genericMessage_drag.transform.localScale = new Vector3(2.7f, 2.7f, 2.7f);
-        StartCoroutine(AnimateArrow(deckBuilder.characterPanel.GetChild(deckBuilder.characterPanel.childCount - 1).gameObject, deckBuilder.characterDeckPanel.gameObject));
+        animateArrowRoutine = StartCoroutine(AnimateArrow(deckBuilder.characterPanel.GetChild(deckBuilder.characterPanel.childCount - 1).gameObject, deckBuilder.characterDeckPanel.gameObject));
     }
     public void ShowDraggingTutorial3()
     {
@@ -525,7 +526,11 @@ public class MyCardTutorial : MonoBehaviour
     }
     public void StopDragging()
     {
-        StopCoroutine("AnimateArrow");
+        if (animateArrowRoutine != null)
+        {
+            StopCoroutine(animateArrowRoutine);
+            animateArrowRoutine = null;
+        }
     }
     public void DisableTutorial()
     {
