@@ -370,7 +370,7 @@ public class Rematch_panel : MonoBehaviour {
                 if(_data.attackerWon && _data.playerIsAttacker){
                     final = _data.bragMessage.TrimEnd();
 
-                    if(_stolenCardMetaId != null){
+                    if(!string.IsNullOrEmpty(_stolenCardMetaId)){
                         final += "\n<color=#1BE800>" + srvr.cardsMetaList[_stolenCardMetaId].name + "</color> was stolen";
                     }
                     
@@ -378,7 +378,7 @@ public class Rematch_panel : MonoBehaviour {
                 }else{
                     final = _data.bragMessage.TrimEnd();
 
-                    if(_stolenCardMetaId != null){
+                    if(!string.IsNullOrEmpty(_stolenCardMetaId)){
                         final += "\n<color=#E80000>" + srvr.cardsMetaList[_stolenCardMetaId].name + "</color> was stolen";
                     }
 
