@@ -838,7 +838,10 @@ public class EnhancementManager : MonoBehaviour
 	{
 		card.enhanceDate = DateTime.MinValue;
 		card.isEnhancing = false;
-		card.saveToServerObject(myPlayer.myCards);
+		if(card.inDeck)
+			card.saveToServerObject(myPlayer.myDeck);
+		else
+			card.saveToServerObject(myPlayer.myCards);
 	}
 	
 	//Method Setter on Timer 
