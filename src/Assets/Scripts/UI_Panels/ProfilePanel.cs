@@ -104,6 +104,11 @@ public class ProfilePanel : MonoBehaviour {
 	
 	void Update () {
 		
+		if(srvr == null)
+		{
+			srvr = ServerData.Instance;
+		}
+		
 		if(srvr.my_player.isValid && !isReady)
 		{
 			isReady = true;
