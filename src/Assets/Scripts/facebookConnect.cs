@@ -125,7 +125,7 @@ public class facebookConnect : MonoBehaviour {
 		if (accessToken != string.Empty) {
 			FB.Login ("email,public_profile,user_friends", LoginCallback);
 		} else {
-			FB.Login (accessToken, LoginCallback);
+			FB.Login ("email,public_profile,user_friends", LoginCallback);
 		}
 	}
 	
@@ -340,7 +340,7 @@ public class facebookConnect : MonoBehaviour {
 			if (accessToken != string.Empty) {
 				FB.Login ("email,publish_actions,user_friends", BragBattleLoginCallBack);
 			} else {
-				FB.Login (accessToken, BragBattleLoginCallBack);
+				FB.Login ("email,publish_actions,user_friends", BragBattleLoginCallBack);
 			}
 		}
 		
@@ -348,8 +348,10 @@ public class facebookConnect : MonoBehaviour {
 	
 	void BragBattleLoginCallBack(FBResult result)
 	{
-		LoginForFriends();
-		PostBattle(result);
+		if (FB.IsLoggedIn) {
+			LoginForFriends();
+			PostBattle(result);
+		}
 	}
 	
 	
@@ -395,15 +397,17 @@ public class facebookConnect : MonoBehaviour {
 			if (accessToken != string.Empty) {
 				FB.Login ("email,publish_actions,user_friends", BragAvatarLoginCallBack);
 			} else {
-				FB.Login (accessToken, BragAvatarLoginCallBack);
+				FB.Login ("email,publish_actions,user_friends", BragAvatarLoginCallBack);
 			}
 		}
 	}
 	
 	void BragAvatarLoginCallBack(FBResult result)
 	{
-		LoginForFriends();
-		PostAvatar(result);
+		if (FB.IsLoggedIn) {
+			LoginForFriends();
+			PostAvatar(result);
+		}
 	}
 	
 	void PostAvatar (FBResult result)
