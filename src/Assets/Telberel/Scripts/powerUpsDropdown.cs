@@ -26,7 +26,7 @@ public class powerUpsDropdown : MonoBehaviour {
 	}
 	
 	void Update () {
-		if(srvr.my_player.isValid && !isReady && srvr.my_player.elitePowerUps.Count>0){
+		if(srvr.my_player.isValid && !isReady && (srvr.my_player.elitePowerUps.Count>0 || srvr.my_player.commonPowerUps.Count>0)){
 			isReady = true;
 			CreateDropDown();
 		}
