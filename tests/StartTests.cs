@@ -33,4 +33,13 @@ public class StartTests
 		// the window's text is word-wrapped to its width
 		Assert.Equal("Internet Connection Error.\nPlease check your connection\nand try again.", message.mgsTextMesh.text);
 	}
+
+	[Fact]
+	public void APlayerTheServerFailsToLoadIsTriedThreeTimesThenTheGameSaysSo()
+	{
+		World.Start(data: World.SampleWith(r => r["functions"].AsObject().Remove("loadUserData")));
+		World.Frames(60 * 45);
+		Assert.Equal(3, StandInServer.Calls.Count(c => c.Name == "loadUserData"));
+		Assert.StartsWith("Server connection issue.", GameObject.Find(Values.internetErrorObjName).GetComponent<GenericMsgScr>().mgsTextMesh.text);
+	}
 }

@@ -696,6 +696,8 @@ public class ServerData: MonoBehaviour,IChatClientListener {
             }
             else if (state == this.s_loadPlayer)
             {
+                checkForTimeOut(this.state);
+
                 if (playerDataLoaded)
                 {
                     if (my_player.avatarCardID == string.Empty || my_player.avatarCardID == null)
@@ -1412,9 +1414,11 @@ public class ServerData: MonoBehaviour,IChatClientListener {
         c.myTexture = new Texture2D(4, 4, TextureFormat.RGB24, false);
         string url = c.url.AbsoluteUri;
         bool downloadComplete = false;
+        int retryAmount = 0;
 
-        while (!downloadComplete)
+        while (!downloadComplete && retryAmount < 3)
         {
+            retryAmount += 1;
             WWW www = null;
             try {
                 www = new WWW(url);
@@ -1445,6 +1449,13 @@ public class ServerData: MonoBehaviour,IChatClientListener {
         DeckBuilder.totalLoaded++;
         CardCollectionsManager.totalLoaded++;
         Values.totalImageLoaded++;
+
+        if (!downloadComplete)
+        {
+            c.myTexture = null;
+            curDownloadingCardList.Remove(c);
+            yield break;
+        }
 
         int choice = frameType;
         if (c.type != 2) //type 2 is act
@@ -3297,9 +3308,9 @@ public class ServerData: MonoBehaviour,IChatClientListener {
 
                     }
 
-                    doneLoadingFacebookInvites = true;
                     fbLoadingTime = runningTime - startTime;
                 }
+                doneLoadingFacebookInvites = true;
             });
         }
         catch (Exception e)
