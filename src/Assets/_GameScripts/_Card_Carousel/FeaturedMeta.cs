@@ -114,7 +114,8 @@ public class FeaturedMeta
         // add pack to store data
         if (p.ContainsKey("packId"))
         {
-            packId = p.Get<Parse.ParseObject>("packId").ObjectId;
+            Parse.ParseObject pack = p.Get<Parse.ParseObject>("packId");
+            packId = pack != null ? pack.ObjectId : string.Empty;
         }
         else
             packId = string.Empty;
