@@ -298,7 +298,7 @@ public class CardCollectionsManager : MonoBehaviour {
         {
             foreach (string card in coll.cards)
             {
-                if (card != null)
+                if (card != null && card != string.Empty)
                 {
                    numberOfCards++;
 
