@@ -62,6 +62,8 @@ public class EvolveCardInfo : MonoBehaviour, IPointerDownHandler, IEventSystemHa
 
 		attackText.text = cardData.attack.ToString();
 		defenseText.text = cardData.defense.ToString();
+		attackText.transform.parent.gameObject.SetActive(true);
+		defenseText.transform.parent.gameObject.SetActive(true);
 
 		if(cardData.attack == 0)
 		{
