@@ -71,9 +71,11 @@ public static class sUtil  {
 			
 			if (t.Exception != null) {
 				foreach (var e in t.Exception.InnerExceptions) {
-					ParseException parseException = (ParseException) e;
-					Debug.Log("Error message: " + parseException.Message);
-					Debug.Log("Error code: " + parseException.Code);
+					ParseException parseException = e as ParseException;
+					Debug.Log("Error message: " + e.Message);
+					if (parseException != null) {
+						Debug.Log("Error code: " + parseException.Code);
+					}
 				}
 			}
 			return false;
