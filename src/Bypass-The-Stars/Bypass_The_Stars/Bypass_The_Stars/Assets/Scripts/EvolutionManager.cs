@@ -73,6 +73,7 @@ public class EvolutionManager : MonoBehaviour
 	public bool isTutorialModeOn = false;
 	private EvolutionTutorial tutorial;
 	private CardData strongestCard;
+	private Coroutine countDown;
 	private CardData pickedCard;
 
 	public Text evolveCostText;
@@ -179,7 +180,7 @@ public class EvolutionManager : MonoBehaviour
 		if(cardData.isEvolving)
 			{
 			timePanel.SetActive(true);
-			StartCoroutine(CountDown(GetRemainingTime(cardData, ServerData.Instance.my_player), hour, cardData, player));
+			countDown = StartCoroutine(CountDown(GetRemainingTime(cardData, ServerData.Instance.my_player), hour, cardData, player));
 			evolveCardPanel.gameObject.SetActive(false);
 		}else{
 			if(evolvableCards.Count < 1)
@@ -435,7 +436,8 @@ public class EvolutionManager : MonoBehaviour
 			Util.LogEvents(Values.al_silverSpent, _events);
 			
 			//Change avatar card
-			if(cardData.cardDataObjectId == player.avatarCardID || selectedCardData.cardDataObjectId == player.avatarCardID)
+			bool _wasAvatar = cardData.cardDataObjectId == player.avatarCardID || selectedCardData.cardDataObjectId == player.avatarCardID;
+			if(_wasAvatar)
 			{
 				if(strongestCard != null)
 				{
@@ -445,8 +447,14 @@ public class EvolutionManager : MonoBehaviour
 					if(isTutorialModeOn)
 					{
 						strongestCard = player.FindStrongestCard(cardData, selectedCardData, null);
-						player.avatarCardID = strongestCard.cardDataObjectId;
-						player.avatarCardMetaID = strongestCard.cardMetaId;
+						if(strongestCard != null)
+						{
+							player.avatarCardID = strongestCard.cardDataObjectId;
+							player.avatarCardMetaID = strongestCard.cardMetaId;
+						}else{
+							player.avatarCardID = null;
+							player.avatarCardMetaID = null;
+						}
 					}else{
 						player.avatarCardID = null;
 						player.avatarCardMetaID = null;
@@ -464,9 +472,9 @@ public class EvolutionManager : MonoBehaviour
 
 			SetSpeedUpCost(cardData.stage);
 
-			StartCoroutine(CountDown(GetTimer(cardData), hour, cardData, player));
+			countDown = StartCoroutine(CountDown(GetTimer(cardData), hour, cardData, player));
 
-			if(cardData.cardDataObjectId == player.avatarCardID || selectedCardData.cardDataObjectId == player.avatarCardID)
+			if(_wasAvatar)
 			{
 				if(strongestCard != null)
 				{
@@ -868,7 +876,7 @@ public class EvolutionManager : MonoBehaviour
 				player.savePlayer();
 				topBar.ChangeGold();
 				
-				StopCoroutine("CountDown");
+				StopCoroutine(countDown);
 				
 				ChangeEvolveStatus(cardData, player);
 				cardData.justEvolved = true;
@@ -956,6 +964,7 @@ public class EvolutionManager : MonoBehaviour
 			timerText.gameObject.transform.parent.gameObject.SetActive(false);
 		}
 
+		ChangeEvolveStatus(evolvingCard, playerData);
 		LocalNotificationUtil.CancelLocalNotification(Values.ln_evolve);
 		Debug.Log("Done Evolving Card");
 	}
