@@ -187,7 +187,7 @@ public class CardCollectionsPanelManager : MonoBehaviour
 					detail.UpdateCollectionState (detail.collectionState);
 				}
 
-				if (collection.rewardCard != null) {
+				if (collection.rewardCard != null && cardMetaInfo.ContainsKey (collection.rewardCard)) {
 					CardMeta rewardCardMeta = cardMetaInfo [collection.rewardCard];
 					CardData rewardCardData = null;
 
