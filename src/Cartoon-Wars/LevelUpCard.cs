@@ -54,7 +54,7 @@ public class LevelUpCard : MonoBehaviour {
 			if(collections.Count > 0){
 				foreach(string s in collections){
 					string s2 = string.Empty;
-					if(s.Length >= 23){
+					if(s.Length >= 23 && s.IndexOf(" ") != s.LastIndexOf(" ")){
 						int lastIndexSpace = s.LastIndexOf(" ");
 						string tempStr = string.Empty;
 						tempStr = s.Substring(0, lastIndexSpace);
