@@ -63,10 +63,10 @@ public class MainMenu : MonoBehaviour {
 		isSubPanelOpen = !isSubPanelOpen;
 		if(!isSubPanelOpen){
 			StopCoroutine("Close");
-			StartCoroutine(Open());
+			StartCoroutine("Open");
 		} else {
 			StopCoroutine("Open");
-			StartCoroutine(Close());
+			StartCoroutine("Close");
 		}
 	}
 
