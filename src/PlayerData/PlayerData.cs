@@ -663,11 +663,11 @@ public class PlayerData
         
         if (playerRecord.ContainsKey("energyCurrent"))
             energy_current = playerRecord.Get<int>("energyCurrent");
-        else
+        if (playerRecord.ContainsKey("energyMax"))
             energy_max = playerRecord.Get<int>("energyMax");
         if (playerRecord.ContainsKey("bloodPointsCurrent"))
             bloodPoints_current = playerRecord.Get<int>("bloodPointsCurrent");
-        else
+        if (playerRecord.ContainsKey("bloodPointsMax"))
             bloodPoints_max = playerRecord.Get<int>("bloodPointsMax");
         paidUser = sUtil.getBoolServerObject(playerRecord, "paidUser");
         purchasedSilver = sUtil.getIntServerObject(playerRecord, "purchasedSilver");
@@ -899,7 +899,7 @@ public class PlayerData
 
     public void VerifyCardLocations()
     {
-        foreach (KeyValuePair<string, CardData> p in myCards.Cards)
+        foreach (KeyValuePair<string, CardData> p in new List<KeyValuePair<string, CardData>>(myCards.Cards))
         {
             if (p.Value.inDeck)
             {
@@ -909,7 +909,7 @@ public class PlayerData
             }
         }
 
-        foreach (KeyValuePair<string, CardData> p in myDeck.Cards)
+        foreach (KeyValuePair<string, CardData> p in new List<KeyValuePair<string, CardData>>(myDeck.Cards))
         {
             if (!p.Value.inDeck)
             {
@@ -1200,7 +1200,7 @@ public class PlayerData
                 }
             }
         }
-        CardData strongest = all_cards[0];
+        CardData strongest = all_cards.Count > 0 ? all_cards[0] : null;
         for (int i = 1; i < all_cards.Count; i++)
         {
             if (strongest.defense <= all_cards[i].defense)
@@ -1527,17 +1527,27 @@ public class PlayerData
             }
             else
             {
-                onComplete("Network error. Please try again or contact us through the Settings screen.", false, true);
+                resetSeasonError = "Network error. Please try again or contact us through the Settings screen.";
+                this.resetSeasonAction = onComplete;
+                checkResetSeasonResults = true;
             }
         });
     }
 
     private IDictionary<string, object> resetSeasonsResults;
+    private string resetSeasonError;
     public bool checkResetSeasonResults = false;
     public Action<string, bool, bool> resetSeasonAction;
 
     public void processResetSeasonResults()
     {
+        if (resetSeasonError != null)
+        {
+            string error = resetSeasonError;
+            resetSeasonError = null;
+            resetSeasonAction(error, false, true);
+            return;
+        }
         TopBar_Canvas baseCanvas = null;
         if(GameObject.Find("TopBar_Canvas"))
         {
