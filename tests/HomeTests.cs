@@ -36,6 +36,13 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void AnAttackWhoseMessageEndsInTheBragShows()
+	{
+		HomeScreenManager home = Home(Sample("playerNotification", "nt_1", "message", "Blutbad attacked you: \"Too slow, Grimm!\""));
+		Assert.Equal("You were attacked", Item(home, "You lost to <color=#C70000ff>Blutbad</color>").headlineText.text);
+	}
+
+	[Fact]
 	public void TheSameNotificationTwiceShowsOnce()
 	{
 		HomeScreenManager home = Home(World.SampleWith(r => {

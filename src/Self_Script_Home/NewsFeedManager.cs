@@ -419,7 +419,7 @@ public class NewsFeedManager : MonoBehaviour, IEventSystemHandler, IDragHandler,
         if (quote_Index > 0)
         {
             string comment = test.Substring(0, quote_Index + 1).Trim().Replace("\n", " ");
-            string trimMessage = test.Remove(0, comment.Length + 2);
+            string trimMessage = test.Remove(0, Math.Min(comment.Length + 2, test.Length));
 
             string defender = ServerData.Instance.my_player.username;
             string attacker = notiMeta.attackerName;
@@ -561,15 +561,22 @@ public class NewsFeedManager : MonoBehaviour, IEventSystemHandler, IDragHandler,
         if (internetConnected)
         {
             bool isDone = false;
+            bool saved = false;
             fbInviteMeta.recordPO["goldClaimed"] = true;
             fbInviteMeta.recordPO.SaveAsync().ContinueWith(t =>
             {
+                saved = sUtil.isNotParseError(t);
                 isDone = true;
             });
 
             while (!isDone)
             {
                 yield return null;
+            }
+
+            if (!saved)
+            {
+                yield break;
             }
 
             fbInviteMeta.recordPO["goldClaimed"] = true;
