@@ -77,6 +77,7 @@ public class cardMaxWarning : MonoBehaviour {
 
 	private void GetOldCard()
 	{
+		oldCardData = null;
 		switch(newCardMeta.type)
 		{
 		case 1:
@@ -115,7 +116,7 @@ public class cardMaxWarning : MonoBehaviour {
 		}
 
 		if(oldCardData == null){
-			SetupCharacters(5);
+			if(newCardMeta.type != 5) SetupCharacters(5);
 		}
 		else
 		{
@@ -172,7 +173,7 @@ public class cardMaxWarning : MonoBehaviour {
 			}
 		}
 		if(oldCardData == null){
-			SetupArtifacts();
+			if(newCardMeta.type != 3) SetupArtifacts();
 		}
 		else
 		{
@@ -207,7 +208,7 @@ public class cardMaxWarning : MonoBehaviour {
 		}
 		if(oldCardData == null)
 		{
-			SetupAbilities();
+			if(val == newCardMeta.type || newCardMeta.type == 3) SetupAbilities();
 		}
 		else
 		{
