@@ -294,7 +294,7 @@ public class HiddenGame : MonoBehaviour
                     {
                         selMetaIndex = subLocationMeta.hiddenObjItems[0]-1;
                     }
-                    if (subLocationMeta.hiddenObjItems.Count > 1 && playerQuestData.rewardsArray.Count == 0)
+                    if (subLocationMeta.hiddenObjItems.Count > 1 && (playerQuestData == null || playerQuestData.rewardsArray.Count == 0))
                     {
                         useRandom = false;
                         for (int i = 1; i < Math.Min(subLocationMeta.hiddenObjItems.Count,7); i++)
@@ -315,7 +315,7 @@ public class HiddenGame : MonoBehaviour
                         {
                             if (subLocationMeta.battleDifficulty[1] <=0)
                             {
-                                if (playerQuestData.rewardsArray.Count == 0 || subLocationMeta.battleDifficulty[1] == 0)
+                                if (playerQuestData == null || playerQuestData.rewardsArray.Count == 0 || subLocationMeta.battleDifficulty[1] == 0)
                                 {
                                     enableTurns = false;
                                 }
@@ -1088,7 +1088,10 @@ public class HiddenGame : MonoBehaviour
         Util.handleTouch();
         string returnReward = null;
         int rewardStar = 0;
-        player.CheckAndUpdateDailyQuest(Values.dq_playHO, 1);
+        if (player != null)
+        {
+            player.CheckAndUpdateDailyQuest(Values.dq_playHO, 1);
+        }
         if (foundItems == totalItems)
         {
             if (gameMusic != null)
@@ -1107,7 +1110,10 @@ public class HiddenGame : MonoBehaviour
             {
                 rewardStar = 1;
             }
-            player.CheckAndUpdateDailyQuest(Values.dq_winHO, 1);
+            if (player != null)
+            {
+                player.CheckAndUpdateDailyQuest(Values.dq_winHO, 1);
+            }
 
 
             if (!PlayerPrefs.HasKey(Values.hOCount))
@@ -1162,11 +1168,11 @@ public class HiddenGame : MonoBehaviour
             if (subLocationMeta != null)
             {
                 rewardWindow.init(subLocationMeta.rewardSilver, subLocationMeta.rewardGold, subLocationMeta.rewardXP,true, returnReward,rewardStar, false);
+                Dictionary<string, object> dict = new Dictionary<string, object>();
+                string valString = "W" + "_" + "HO" + "_" + subLocationMeta.episode + "_" + subLocationMeta.locationName;
+                dict.Add("questResult", valString);
+                Util.LogEvents(Values.al_quest, dict);
             }
-            Dictionary<string, object> dict = new Dictionary<string, object>();
-            string valString = "W" + "_" + "HO" + "_" + subLocationMeta.episode + "_" + subLocationMeta.locationName;
-            dict.Add("questResult", valString);
-            Util.LogEvents(Values.al_quest, dict);
         }
         else
         {
@@ -1183,11 +1189,11 @@ public class HiddenGame : MonoBehaviour
             if (subLocationMeta != null)
             {
                 rewardWindow.init((subLocationMeta.rewardSilver / 2), 0, (subLocationMeta.rewardXP / 2),true, returnReward);
+                Dictionary<string, object> dict = new Dictionary<string, object>();
+                string valString = "L" + "_" + "HO" + "_" + subLocationMeta.episode + "_" + subLocationMeta.locationName;
+                dict.Add("questResult", valString);
+                Util.LogEvents(Values.al_quest, dict);
             }
-            Dictionary<string, object> dict = new Dictionary<string, object>();
-            string valString = "L" + "_" + "HO" + "_" + subLocationMeta.episode + "_" + subLocationMeta.locationName;
-            dict.Add("questResult", valString);
-            Util.LogEvents(Values.al_quest, dict);
         }
         gameEndFadeOut.gameObject.SetActive(true);
         rewardWindow.setQuestResults(foundItems == totalItems, rewardStar, restart, false);
