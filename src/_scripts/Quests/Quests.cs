@@ -113,6 +113,8 @@ public class Quests : MonoBehaviour {
 			activePopup.show();
 			setState(s_popup);
 			srvr.my_player.suggestedQuestMapObjectId = null;
+		} else {
+			setState(s_map);
 		}
 	}
 
