@@ -165,17 +165,17 @@ public class CardData {
 
     //assign data to the current card instance
     //used when constructing a new "card" from a card template
-	public void assignData(CardMeta cd, PlayerData ps) {
-		cardMetaId = cd.objectID;
-		m_cardMeta = cd;
-        name = cd.name;
-        attack = cd.attack;
+	public void assignData(CardMeta meta, PlayerData player) {
+		cardMetaId = meta.objectID;
+		m_cardMeta = meta;
+        name = meta.name;
+        attack = meta.attack;
         level = 1; //makes no sense to have 0 level, so default is 1
-        defense = cd.defense;
+        defense = meta.defense;
         stage = 1;
-        playerObjectId = ps.playerObjectId;
-        rarity = cd.rarity;
-        numConsumable = cd.numConsumable;
+        playerObjectId = player.playerObjectId;
+        rarity = meta.rarity;
+        numConsumable = meta.numConsumable;
         isNew = true;
         isValid = false;
         
@@ -185,17 +185,17 @@ public class CardData {
 	/// Assigns data to deck overrider.
 	/// Adds card straight to the deck
 	/// </summary>
-	public void assignDataToDeck(CardMeta cd, PlayerData ps) {
-		cardMetaId = cd.objectID;
-		m_cardMeta = cd;
-		name = cd.name;
-		attack = cd.attack;
+	public void assignDataToDeck(CardMeta meta, PlayerData player) {
+		cardMetaId = meta.objectID;
+		m_cardMeta = meta;
+		name = meta.name;
+		attack = meta.attack;
 		level = 1; //makes no sense to have 0 level, so default is 1
-		defense = cd.defense;
+		defense = meta.defense;
 		stage = 1;
-		playerObjectId = ps.playerObjectId;
-		rarity = cd.rarity;
-		numConsumable = cd.numConsumable;
+		playerObjectId = player.playerObjectId;
+		rarity = meta.rarity;
+		numConsumable = meta.numConsumable;
 		isNew = true;
 		inDeck = true;
 		isValid = false;
