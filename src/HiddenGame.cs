@@ -407,13 +407,13 @@ public class HiddenGame : MonoBehaviour
                Debug.Log(revealItemBG.sprite.bounds.size);
                Debug.Log(newItemObj.renderer.bounds.size);
                Debug.Log(newItemObj.GetComponent<SpriteRenderer>().sprite.bounds.size);
-               Vector3 ort = revealItemBG.transform.localScale;
+               Vector3 originalScale = revealItemBG.transform.localScale;
                float newScale = newItemObj.renderer.bounds.size.x / (revealItemBG.GetComponent<SpriteRenderer>().sprite.bounds.size.x);
                if (newScale> (newItemObj.renderer.bounds.size.y / ((SpriteRenderer)revealItemBG.GetComponent<SpriteRenderer>()).sprite.bounds.size.y))
                {
                    newScale = newItemObj.renderer.bounds.size.y / (((SpriteRenderer)revealItemBG.GetComponent<SpriteRenderer>()).sprite.bounds.size.y);
                }
-               revealItemBG.transform.localScale = new Vector3(ort.x*newScale, ort.y * newScale,1f);
+               revealItemBG.transform.localScale = new Vector3(originalScale.x*newScale, originalScale.y * newScale,1f);
                revealItemBG.color = new Color(0f, 0f, 0f, 1f);
                shownItemLink.Add(newObj.name, newItemObj.transform.FindChild("isComplete").GetComponent<SpriteRenderer>());
            }
@@ -1147,10 +1147,10 @@ public class HiddenGame : MonoBehaviour
                 {
                     while (returnReward == null)
                     {
-                        int rndSelsi = UnityEngine.Random.Range(0, srvr.cardsMetaArtifactsList.Count);
-                        if (srvr.cardsMetaArtifactsList[rndSelsi].rarity <= Values.rarityCommon)
+                        int randomArtifactIndex = UnityEngine.Random.Range(0, srvr.cardsMetaArtifactsList.Count);
+                        if (srvr.cardsMetaArtifactsList[randomArtifactIndex].rarity <= Values.rarityCommon)
                         {
-                            returnReward = srvr.cardsMetaArtifactsList[rndSelsi].objectID;
+                            returnReward = srvr.cardsMetaArtifactsList[randomArtifactIndex].objectID;
                         }
                     }
                 }

@@ -147,10 +147,10 @@ public class TourServerData {
                             }
                             
 
-                            foreach(TournamentMeta tam in pastTourMeta){
+                            foreach(TournamentMeta pastTour in pastTourMeta){
                                 for(int i = 0; i < usedList.Count; i++){
-                                    if(tam.awardSetId == usedList[i].setId){
-                                        tam.awardList.Add(usedList[i]);
+                                    if(pastTour.awardSetId == usedList[i].setId){
+                                        pastTour.awardList.Add(usedList[i]);
                                     }
                                 }
                             }

@@ -273,7 +273,7 @@ public class DebugPlayerLoader : MonoBehaviour {
 			DebugPlayerData data = new DebugPlayerData();
 			data.id = c.cardDataObjectId;
 			data.name = c.name;
-			data.cardId = c.cardMeta;
+			data.cardMeta = c.cardMeta;
 			data.parent = this;
 			data.isPlayerCard = true;
 			data.buttonID = count;

@@ -645,16 +645,16 @@ public class PVPServerData
                     IEnumerable <ParseObject> results = t.Result;
                     pvpFriendsData.Clear ();
 
-                    IEnumerator isEmpty = results.GetEnumerator ();
+                    IEnumerator resultEnumerator = results.GetEnumerator ();
 
-                    int wtf = 0;
-                    while (isEmpty.MoveNext ()) {
-                        wtf++;
-                        if (wtf == 1)
+                    int resultCount = 0;
+                    while (resultEnumerator.MoveNext ()) {
+                        resultCount++;
+                        if (resultCount == 1)
                             break;
                     }
 
-                    if (wtf >= 1) {
+                    if (resultCount >= 1) {
                         foreach (ParseObject i in results) {
                             if (i.Get<ParseObject> ("playerId").ObjectId == srvr.my_player.playerObjectId) {
                                 Debug.Log ("<color=#ffa500ff>Found Friends List</color>");

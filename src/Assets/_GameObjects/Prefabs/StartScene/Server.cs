@@ -3333,11 +3333,11 @@ public class ServerData: MonoBehaviour,IChatClientListener {
                 if (sUtil.isNotParseError(t))
                 {
                     IEnumerable<ParseObject> results = t.Result;
-                    IEnumerator<ParseObject> inviteCount = results.GetEnumerator();
+                    IEnumerator<ParseObject> inviteEnumerator = results.GetEnumerator();
 
                     int totalCount = 0;
 
-                    while(inviteCount.MoveNext())
+                    while(inviteEnumerator.MoveNext())
                     {
                         totalCount++;
                     }
