@@ -99,7 +99,7 @@ public class SceneTests
 	{
 		DebugPlayerLoader debug = Open<DebugPlayerLoader>("Debug");
 		System.Func<DebugPlayerButton> eisbiber = () => debug.playerPanel.GetComponentsInChildren<DebugPlayerButton>().SingleOrDefault(b => b.PlayerData.id == "pEisbiber");
-		for (int i = 0; i < 5 && !eisbiber(); i++) { // the list can come up empty until Refresh (issue 17)
+		for (int i = 0; i < 5 && !eisbiber(); i++) { // the list can come up empty until Refresh
 			debug.refreshButton.onClick.Invoke();
 			World.Frames(30);
 		}
