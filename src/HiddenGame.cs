@@ -402,16 +402,16 @@ public class HiddenGame : MonoBehaviour
                Util.aspectPos(newItemObj, true, true, false);
                newItemObj.transform.position = shownItemPosArr[i].transform.position;
 
-               SpriteRenderer revealItemBG = (SpriteRenderer)newItemObj.transform.FindChild("itemImg").GetComponent<SpriteRenderer>();
-               revealItemBG.sprite = (Sprite)newObj.GetComponent<SpriteRenderer>().sprite;
+               SpriteRenderer revealItemBG = newItemObj.transform.FindChild("itemImg").GetComponent<SpriteRenderer>();
+               revealItemBG.sprite = newObj.GetComponent<SpriteRenderer>().sprite;
                Debug.Log(revealItemBG.sprite.bounds.size);
                Debug.Log(newItemObj.renderer.bounds.size);
                Debug.Log(newItemObj.GetComponent<SpriteRenderer>().sprite.bounds.size);
                Vector3 originalScale = revealItemBG.transform.localScale;
                float newScale = newItemObj.renderer.bounds.size.x / (revealItemBG.GetComponent<SpriteRenderer>().sprite.bounds.size.x);
-               if (newScale> (newItemObj.renderer.bounds.size.y / ((SpriteRenderer)revealItemBG.GetComponent<SpriteRenderer>()).sprite.bounds.size.y))
+               if (newScale> (newItemObj.renderer.bounds.size.y / revealItemBG.GetComponent<SpriteRenderer>().sprite.bounds.size.y))
                {
-                   newScale = newItemObj.renderer.bounds.size.y / (((SpriteRenderer)revealItemBG.GetComponent<SpriteRenderer>()).sprite.bounds.size.y);
+                   newScale = newItemObj.renderer.bounds.size.y / (revealItemBG.GetComponent<SpriteRenderer>().sprite.bounds.size.y);
                }
                revealItemBG.transform.localScale = new Vector3(originalScale.x*newScale, originalScale.y * newScale,1f);
                revealItemBG.color = new Color(0f, 0f, 0f, 1f);

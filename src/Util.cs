@@ -384,9 +384,9 @@ public class Util : MonoBehaviour
 			for(int x = 0; x < pentagram.width; ++x) {
 				
 				Color bgColor = pentagram.GetPixel(x, y) * pentagram.GetPixel(x, y).a;
-				Color wmColor = (NewTex.GetPixel((int)(x+10+((pentagram.width+5) *i)), (int)(y+5))) * (1.0f - bgColor.a);
+				Color wmColor = (NewTex.GetPixel(x+10+((pentagram.width+5) *i), y+5)) * (1.0f - bgColor.a);
 
-				NewTex.SetPixel((int)(x+10+((pentagram.width+5) *i)), (int)(y+5), wmColor + bgColor);
+				NewTex.SetPixel(x+10+((pentagram.width+5) *i), y+5, wmColor + bgColor);
 			}
 		}
 		}
@@ -399,7 +399,7 @@ public class Util : MonoBehaviour
 	#region Loading
 	public static void showLoading(Canvas canvas = null)
 	{
-		Loading[] loading = Resources.FindObjectsOfTypeAll <Loading> () as Loading[];
+		Loading[] loading = Resources.FindObjectsOfTypeAll <Loading> ();
 		if (loading != null) {
 			if (loading.Length > 0) {
 				for (int i = 0; i < loading.Length; i++) {
@@ -415,7 +415,7 @@ public class Util : MonoBehaviour
 
 	public static void hideLoading(Canvas canvas = null)
 	{
-		Loading[] loading = Resources.FindObjectsOfTypeAll <Loading> () as Loading[];
+		Loading[] loading = Resources.FindObjectsOfTypeAll <Loading> ();
 		if (loading != null) {
 			if (loading.Length > 0) {
 				for (int i = 0; i < loading.Length; i++) {

@@ -19,7 +19,7 @@ public class battleMessageButton: MonoBehaviour {
 	void Start () {
 		if(GameObject.Find("soundObj") != null)
 		{
-			sounds = (GameSound)GameObject.Find("soundObj").GetComponent<GameSound>();	
+			sounds = GameObject.Find("soundObj").GetComponent<GameSound>();	
 		}
 	}
 

@@ -43,7 +43,7 @@ public class cardMaxWarning : MonoBehaviour {
 		}
 		else
 		{
-			symbolSprite = (Sprite)Resources.Load<Sprite> ("Sprites/Match3Symbols/i_" + Values.symbolNames[symbolType - 1]);
+			symbolSprite = Resources.Load<Sprite> ("Sprites/Match3Symbols/i_" + Values.symbolNames[symbolType - 1]);
 			newCardSymbol.sprite = symbolSprite;
 		}
 		if (newCardMeta.type != 2)
@@ -130,7 +130,7 @@ public class cardMaxWarning : MonoBehaviour {
 			}
 			else
 			{
-				symbolSprite = (Sprite)Resources.Load<Sprite>("Sprites/Match3Symbols/i_" + Values.symbolNames[symbolType - 1]);
+				symbolSprite = Resources.Load<Sprite>("Sprites/Match3Symbols/i_" + Values.symbolNames[symbolType - 1]);
 				oldCardSymbol.sprite = symbolSprite;
 			}
 			
@@ -222,7 +222,7 @@ public class cardMaxWarning : MonoBehaviour {
 			}
 			else
 			{
-				symbolSprite = (Sprite)Resources.Load<Sprite>("Sprites/Match3Symbols/i_" + Values.symbolNames[symbolType - 1]);
+				symbolSprite = Resources.Load<Sprite>("Sprites/Match3Symbols/i_" + Values.symbolNames[symbolType - 1]);
 				oldCardSymbol.sprite = symbolSprite;
 			}
 			

@@ -256,7 +256,7 @@ public class CardObj : MonoBehaviour {
 				}
 				
 				string symbolName = Values.symbolNames[symbolType];
-				Sprite symbolSprite = (Sprite)Resources.Load<Sprite>("Sprites/Match3Symbols/i_" + symbolName);
+				Sprite symbolSprite = Resources.Load<Sprite>("Sprites/Match3Symbols/i_" + symbolName);
 				
 				symbol.GetComponent<SpriteRenderer>().sprite = symbolSprite;
 			}
@@ -273,7 +273,7 @@ public class CardObj : MonoBehaviour {
 				}
 				
 				Sprite s = null;
-				s = (Sprite)Resources.Load<Sprite>("Sprites/Abilities/" + Values.abilitiesSymbols[abilityType]);				
+				s = Resources.Load<Sprite>("Sprites/Abilities/" + Values.abilitiesSymbols[abilityType]);				
 				symbol.GetComponent<SpriteRenderer>().sprite = s;
 				
 			}

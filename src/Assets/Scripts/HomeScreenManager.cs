@@ -1685,7 +1685,7 @@ public class HomeScreenManager : MonoBehaviour {
 	{
 		for (int i = 0; i < amount; i++) 
 		{
-			GameObject dot = (GameObject)Instantiate (Resources.Load<GameObject> ("Prefabs/HomeScreen/FeaturedCard Dots")) as GameObject;
+			GameObject dot = (GameObject)Instantiate (Resources.Load<GameObject> ("Prefabs/HomeScreen/FeaturedCard Dots"));
 			dot.transform.SetParent (featuredCardDotsPanel.transform, false);
 		}
 		SetAlphaForDots (0);

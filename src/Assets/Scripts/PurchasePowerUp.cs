@@ -232,7 +232,7 @@ public class PurchasePowerUp : MonoBehaviour {
 
 				m3ParentPanel.SetActive (true);
 
-				GameObject powerUpObj = (GameObject)Instantiate (powerUp) as GameObject;
+				GameObject powerUpObj = (GameObject)Instantiate (powerUp);
 				powerUpObj.SetActive (true);
 				string name = Values.match3ElitePowerUp [i] + "\n" + m3Elites [i].ToString ();
 				powerUpObj.GetComponentInChildren<Text> ().text = name;
@@ -248,7 +248,7 @@ public class PurchasePowerUp : MonoBehaviour {
 
 				m3ParentPanel.SetActive (true);
 
-				GameObject powerUpObj = (GameObject)Instantiate (powerUp) as GameObject;
+				GameObject powerUpObj = (GameObject)Instantiate (powerUp);
 				powerUpObj.SetActive (true);
 				string name = Values.match3CommonPowerUp [i] + "\n" + m3Commons [i].ToString ();
                 powerUpObj.GetComponentInChildren<Text>().text = name;

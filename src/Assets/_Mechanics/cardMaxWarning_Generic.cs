@@ -300,7 +300,7 @@ public class cardMaxWarning_Generic : MonoBehaviour {
 			}
 			
 			// Symbol
-			int symbolTypeValue = (int)srvr.cardsMetaList[card.cardMetaId].symbolType;
+			int symbolTypeValue = srvr.cardsMetaList[card.cardMetaId].symbolType;
 
 			// Match3 doesn't have a symbol defined for DEF
 			if(symbolTypeValue == 0)

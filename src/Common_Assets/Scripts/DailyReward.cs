@@ -61,6 +61,6 @@ public class DailyReward : MonoBehaviour {
     public void DestroyPanel() {
         if (GameObject.Find("soundObj") != null)
             GameObject.Find("soundObj").GetComponent<GameSound>().PlayButtonSound();
-        Destroy(gameObject as Object);
+        Destroy(gameObject);
     }
 }

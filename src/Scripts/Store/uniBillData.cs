@@ -13,7 +13,7 @@ public class uniBillData : MonoBehaviour {
 		get	{
 			if( instance == null ) {
 				GameObject instanceGO = Instantiate( Resources.Load( "Prefabs/unibillObject" ) ) as GameObject;
-				instance = instanceGO.GetComponent<uniBillData>() as uniBillData;
+				instance = instanceGO.GetComponent<uniBillData>();
 				DontDestroyOnLoad( instance.gameObject );
 			}
 			return instance;

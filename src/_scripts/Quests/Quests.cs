@@ -309,7 +309,7 @@ public class Quests : MonoBehaviour {
 			}
 			GameObject popup = GameObject.Instantiate(Resources.Load("Prefabs/Quests/popupBG")) as GameObject;
 			 
-			currBuildobj.popUp = (PopupObj)popup.GetComponent<PopupObj>();
+			currBuildobj.popUp = popup.GetComponent<PopupObj>();
 			currBuildobj.popUp.init(currBuildobj, locations[i], this, locationsIdx);
 			
 			buildingList.Add(currBuildobj);

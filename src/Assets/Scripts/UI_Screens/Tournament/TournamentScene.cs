@@ -264,7 +264,7 @@ public class TournamentScene : MonoBehaviour
             srvr.my_player.SubtractBP(1);
             GameObject.Find("TopBar_Canvas").GetComponent<TopBar_Canvas>().ChangeBP();
 
-            if ((int)srvr.my_player.bloodPoints_current == (int)(srvr.my_player.bloodPoints_max - 1))
+            if (srvr.my_player.bloodPoints_current == srvr.my_player.bloodPoints_max - 1)
                 GameObject.Find("TopBar_Canvas").GetComponent<TopBar_Canvas>().TriggerBPCountDown();
 
             srvr.pvpServerData.currentPVPState = 4;
@@ -742,7 +742,7 @@ public class TournamentScene : MonoBehaviour
 
             foreach (CardData item in srvr.tourServerData.tourPVPList)
             {
-                GameObject cardObject = (GameObject)Instantiate(cardUI) as GameObject;
+                GameObject cardObject = (GameObject)Instantiate(cardUI);
 
                 cardObject.transform.SetParent(activeScrollRect.transform, false);
 
