@@ -1131,8 +1131,7 @@ public class EvolutionManager : MonoBehaviour
 	/// <returns>The evolve cost.</returns>
 	private int GetEvolveCost(int stage)
 	{
-		int _ec = (int)((float)Values.evolveCost * Mathf.Pow(Values.evolveCostModifier, (float)(stage - 1)));
-		return _ec;
+		return (int)((float)Values.evolveCost * Mathf.Pow(Values.evolveCostModifier, (float)(stage - 1)));
 	}
 
 	/// <summary>

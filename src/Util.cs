@@ -805,8 +805,7 @@ public class Util : MonoBehaviour
 
 		string localUrl = url.ToString();
 		
-		string onlyFileName = Path.GetFileName(localUrl);
-		localUrl = onlyFileName;
+		localUrl = Path.GetFileName(localUrl);
 		Util.logR("local file name only:" + localUrl);
 
 		string folderPath = Application.persistentDataPath + "//cards//";

@@ -63,9 +63,7 @@ public class Test : MonoBehaviour {
     public void loadQuestMetadata() {
     }
     public void loadPlayerObject() {
-        string txtNm = txtPlayerName;
-        string txtPlayer_id = txtPlayerID;
-        Debug.Log("SUBMIT: name:" + txtNm+", player_id:" + txtPlayer_id);
+        Debug.Log("SUBMIT: name:" + txtPlayerName+", player_id:" + txtPlayerID);
     }
 
     public void AddCardToPlayer() {

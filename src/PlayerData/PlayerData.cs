@@ -1315,8 +1315,7 @@ public class PlayerData
         DateTime currentTime = ServerData.Instance.GetCurrentServerTime();
         TimeSpan remainingTime = currentTime.Subtract(dailyReceivedDate);
         int totalTimeLapsed = (int)remainingTime.TotalSeconds;
-        int timeRemainingForNextReward = 86400 - totalTimeLapsed;
-        return timeRemainingForNextReward;
+        return 86400 - totalTimeLapsed;
     }
 
     public void SaveToFacebookInvites(string inviteeID)

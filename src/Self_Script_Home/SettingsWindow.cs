@@ -62,8 +62,7 @@ public class SettingsWindow : MonoBehaviour
 
     public void OnToggle_uniBill()
     {
-        bool value = !srvr.isUniBillOn;
-        srvr.isUniBillOn = value;
+        srvr.isUniBillOn = !srvr.isUniBillOn;
     }
 
     public void OnButton_ResetTutorial()

@@ -1718,8 +1718,7 @@ public class HomeScreenManager : MonoBehaviour {
 	void SortFeaturesByPriority ()
 	{
 		ServerData.Instance.featuresList.Sort (delegate(FeaturedMeta x , FeaturedMeta y) {
-			int priority = x.priority.CompareTo (y.priority);
-			return priority;
+			return x.priority.CompareTo (y.priority);
 		});
 	}
 
@@ -2058,8 +2057,7 @@ public class HomeScreenManager : MonoBehaviour {
 
 		if (playerTourAwards.Count > 1) {
 			playerTourAwards.Sort (delegate(PlayerTourAward x , PlayerTourAward y) {
-				int endAtSort = x.endDate.CompareTo (y.endDate);
-				return endAtSort;
+				return x.endDate.CompareTo (y.endDate);
 			});
 		}
 

@@ -5,14 +5,12 @@ public class ReplayKitUtil : MonoBehaviour
 
     public static bool isAvailable()
     {
-        bool result = false;
-        return result;
+        return false;
     }
 
     public static bool isRecording()
     {
-        bool result = false;
-        return result;
+        return false;
     }
 
     public static void StartRecording(bool enableMic)

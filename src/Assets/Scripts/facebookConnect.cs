@@ -480,8 +480,7 @@ public class facebookConnect : MonoBehaviour {
 			object requestId = 0;
 			if (data.TryGetValue ("to", out requestId))
 			{
-				string jData = requestId.ToString ();
-				Debug.Log ("Request sent to: " + jData);
+				Debug.Log ("Request sent to: " + requestId);
 			}
 			
 		}

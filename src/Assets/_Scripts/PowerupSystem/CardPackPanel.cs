@@ -128,8 +128,7 @@ public class CardPackPanel : MonoBehaviour {
                 if (item > 0) {
                     GameObject pu = (GameObject)Instantiate(powerUpObj);
                     pu.SetActive(true);
-                    string temp = item.ToString();
-                    pu.GetComponentInChildren<Text>().text = temp;
+                    pu.GetComponentInChildren<Text>().text = item.ToString();
                     pu.GetComponentInChildren<Image>().overrideSprite = Store_Canvas.PowerUpSprite(false, powerUpNum, false);
                     pu.transform.SetParent(powerUpObj.transform.parent.transform);
                     pu.transform.localScale = Vector3.one;
@@ -142,8 +141,7 @@ public class CardPackPanel : MonoBehaviour {
                 if (item > 0) {
                     GameObject pu = (GameObject)Instantiate(powerUpObj);
                     pu.SetActive(true);
-                    string temp = item.ToString();
-                    pu.GetComponentInChildren<Text>().text = temp;
+                    pu.GetComponentInChildren<Text>().text = item.ToString();
                     pu.GetComponentInChildren<Image>().overrideSprite = Store_Canvas.PowerUpSprite(true, powerUpNum, false);
                     pu.transform.SetParent(powerUpObj.transform.parent.transform);
                     pu.transform.localScale = Vector3.one;

@@ -921,8 +921,7 @@ public class ServerData: MonoBehaviour,IChatClientListener {
 			facebookLogingIn =true;
 			FB_connect.gamestartInit();
 			my_player.fb_id = fbId;
-			string fbName = PlayerPrefs.GetString("fbname");
-			my_player.fb_fullName =fbName;
+			my_player.fb_fullName =PlayerPrefs.GetString("fbname");
 			my_player.fb_loggedIn = true;
 			Debug.Log ("FACEBOOK ID:" + fbId);
 			StartCoroutine(FB_connect.FBUserPictureLoad(fbId));
@@ -3460,8 +3459,7 @@ public class ServerData: MonoBehaviour,IChatClientListener {
             {
             if (sUtil.isNotParseError(t))
             {
-                string result = t.Result;
-                    Debug.Log(result);
+                    Debug.Log(t.Result);
             }
             }
             catch(Exception e) {
