@@ -255,7 +255,7 @@ public class CardMeta
                 type = -1; // this is none..
             }
             
-            if (type == 2)
+            if (type == Values.c_abilities)
             {
                 if (p.ContainsKey("abilityType"))
                 {
@@ -290,7 +290,7 @@ public class CardMeta
                 }
             }
 
-            if (type == 3)
+            if (type == Values.c_artifacts)
             {
                 // consumables?
                 if (Values.weaponConsumable)

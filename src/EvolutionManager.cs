@@ -269,7 +269,7 @@ public class EvolutionManager : MonoBehaviour
 		evolvingCardInfo.InitCard(cardData, cardMeta);
 
 		cardNameText.text = "Card Name: <color=red>" + cardMeta.name + "</color>";
-		if(cardMeta.type == 2)
+		if(cardMeta.type == Values.c_abilities)
 		{
 			string _abilityName = "";
 			if(cardMeta.abilityType > 0 && cardMeta.abilityType < Values.totalAbilities)
@@ -303,7 +303,7 @@ public class EvolutionManager : MonoBehaviour
 		
 		if(cardMeta.isConsumable)
 		{
-			if(cardMeta.type == 3 || cardMeta.type == 2)
+			if(cardMeta.type == Values.c_artifacts || cardMeta.type == Values.c_abilities)
 			{
 				remainingText.gameObject.SetActive(true);
 
@@ -327,7 +327,7 @@ public class EvolutionManager : MonoBehaviour
 		{
 			CardData _cardData = entry.Value;
 			//normal card
-			if(cardMeta.type != 2)
+			if(cardMeta.type != Values.c_abilities)
 			{
 				if(_cardData.cardMetaId == cardMeta.objectID && _cardData.stage == cardData.stage 
 				   && _cardData.isEvolving == false && _cardData.cardDataObjectId != cardDataID
@@ -337,7 +337,7 @@ public class EvolutionManager : MonoBehaviour
 				}
 			}
 			//ability card
-			else if(_cardData.cardMeta.type == 2)
+			else if(_cardData.cardMeta.type == Values.c_abilities)
 			{
 				if(_cardData.cardMeta.abilityType == cardMeta.abilityType && _cardData.stage == cardData.stage && _cardData.isEvolving == false && _cardData.cardDataObjectId != cardDataID && !_cardData.IsOnMission())
 				{
@@ -350,14 +350,14 @@ public class EvolutionManager : MonoBehaviour
 		{
 			CardData _cardData = entry.Value;
 			//normal card
-			if(cardMeta.type != 2)
+			if(cardMeta.type != Values.c_abilities)
 			{
 				if(_cardData.cardMetaId == cardMeta.objectID && _cardData.stage == cardData.stage && _cardData.isEvolving == false && _cardData.cardDataObjectId != cardDataID && !_cardData.IsOnMission()){
 					_listOfCards.Add(_cardData);
 				}
 			}
 			//ability card
-			else if(_cardData.cardMeta.type == 2)
+			else if(_cardData.cardMeta.type == Values.c_abilities)
 			{
 				if(_cardData.cardMeta.abilityType == cardMeta.abilityType && _cardData.stage == cardData.stage && _cardData.isEvolving == false && _cardData.cardDataObjectId != cardDataID && !_cardData.IsOnMission()){
 					_listOfCards.Add(_cardData);
@@ -601,7 +601,7 @@ public class EvolutionManager : MonoBehaviour
 					}else if(cardData.cardDataObjectId != player.avatarCardID && selectedCardData.cardDataObjectId != player.avatarCardID){
 						_description = "Do you want to evolve this card?";
 
-						if(selectedCardData.cardMeta.type == 2)
+						if(selectedCardData.cardMeta.type == Values.c_abilities)
 						{
 							bool _isBelongingToCollections = Values.IsBelongingToCollections(selectedCardData);
 							if(_isBelongingToCollections)
@@ -710,7 +710,7 @@ public class EvolutionManager : MonoBehaviour
 	
 		if(evolvingCard.cardMeta.isConsumable)
 		{
-			if(evolvingCard.cardMeta.type == 3 || evolvingCard.cardMeta.type == 2)
+			if(evolvingCard.cardMeta.type == Values.c_artifacts || evolvingCard.cardMeta.type == Values.c_abilities)
 			{
 				evolvingCard.numConsumable = CalculateNewNumConsumables(evolvingCard.numConsumable, card2.numConsumable);
 			}
@@ -784,11 +784,11 @@ public class EvolutionManager : MonoBehaviour
 	{
 		int _totalAttack = 0;
 		
-		if(mainCard.cardMeta.type == 2)
+		if(mainCard.cardMeta.type == Values.c_abilities)
 		{
 			_totalAttack = mainCard.attack + (int)((float)mergedCard.attack * Values.abilitiesEvolveRate);
 			
-		}else if(mainCard.cardMeta.type == 3){
+		}else if(mainCard.cardMeta.type == Values.c_artifacts){
 			_totalAttack = mainCard.attack + (int)((float)mergedCard.attack * Values.artifactEvolveRate);
 		}else
 		{
@@ -808,11 +808,11 @@ public class EvolutionManager : MonoBehaviour
 	{
 		int _totalDefense = 0;
 		
-		if(mainCard.cardMeta.type == 2)
+		if(mainCard.cardMeta.type == Values.c_abilities)
 		{
 			_totalDefense = mainCard.defense + (int)((float)mergedCard.defense * Values.abilitiesEvolveRate);
 			
-		}else if(mainCard.cardMeta.type == 3){
+		}else if(mainCard.cardMeta.type == Values.c_artifacts){
 			_totalDefense = mainCard.defense + (int)((float)mergedCard.defense * Values.artifactEvolveRate);
 		}else{
 			_totalDefense = mainCard.defense + (int)((float)mergedCard.defense * Values.charEvolveRate);

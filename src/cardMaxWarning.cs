@@ -37,7 +37,7 @@ public class cardMaxWarning : MonoBehaviour {
 		
 		int symbolType = newCardMeta.symbolType;
 		
-		if (symbolType - 1 < 0 || newCardMeta.type == 2)
+		if (symbolType - 1 < 0 || newCardMeta.type == Values.c_abilities)
 		{
 			newCardSymbol.color = Color.clear;
 		}
@@ -46,7 +46,7 @@ public class cardMaxWarning : MonoBehaviour {
 			symbolSprite = Resources.Load<Sprite> ("Sprites/Match3Symbols/i_" + Values.symbolNames[symbolType - 1]);
 			newCardSymbol.sprite = symbolSprite;
 		}
-		if (newCardMeta.type != 2)
+		if (newCardMeta.type != Values.c_abilities)
 		{
 			if(newCardMeta.attack < 1)
 			{
@@ -80,19 +80,19 @@ public class cardMaxWarning : MonoBehaviour {
 		oldCardData = null;
 		switch(newCardMeta.type)
 		{
-		case 1:
+		case Values.c_character:
 			SetupCharacters(newCardMeta.type);
 			break;
-		case 2:
+		case Values.c_abilities:
 			SetupAbilities();
 			break;
-		case 3:
+		case Values.c_artifacts:
 			SetupArtifacts();
 			break;
-		case 4:
+		case Values.c_charCreature:
 			SetupCharacters(newCardMeta.type);
 			break;
-		case 5:
+		case Values.c_charMinions:
 			SetupCharacters(newCardMeta.type);
 			break;
 		}
@@ -103,7 +103,7 @@ public class cardMaxWarning : MonoBehaviour {
 		foreach (KeyValuePair<string, CardData> card in ServerData.Instance.my_player.myCards.Cards)
 		{
 			CardData curCard = card.Value;
-			if(curCard.cardMeta.type == 3)
+			if(curCard.cardMeta.type == Values.c_artifacts)
 			{
 				if(oldCardData == null){
 					oldCardData = curCard;
@@ -116,7 +116,7 @@ public class cardMaxWarning : MonoBehaviour {
 		}
 
 		if(oldCardData == null){
-			if(newCardMeta.type != 5) SetupCharacters(5);
+			if(newCardMeta.type != Values.c_charMinions) SetupCharacters(Values.c_charMinions);
 		}
 		else
 		{
@@ -161,7 +161,7 @@ public class cardMaxWarning : MonoBehaviour {
 		foreach (KeyValuePair<string, CardData> card in ServerData.Instance.my_player.myCards.Cards)
 		{
 			CardData curCard = card.Value;
-			if(curCard.cardMeta.type == 2)
+			if(curCard.cardMeta.type == Values.c_abilities)
 			{
 				if(oldCardData == null){
 					oldCardData = curCard;
@@ -173,7 +173,7 @@ public class cardMaxWarning : MonoBehaviour {
 			}
 		}
 		if(oldCardData == null){
-			if(newCardMeta.type != 3) SetupArtifacts();
+			if(newCardMeta.type != Values.c_artifacts) SetupArtifacts();
 		}
 		else
 		{
@@ -208,7 +208,7 @@ public class cardMaxWarning : MonoBehaviour {
 		}
 		if(oldCardData == null)
 		{
-			if(val == newCardMeta.type || newCardMeta.type == 3) SetupAbilities();
+			if(val == newCardMeta.type || newCardMeta.type == Values.c_artifacts) SetupAbilities();
 		}
 		else
 		{

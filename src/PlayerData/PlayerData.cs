@@ -1162,7 +1162,7 @@ public class PlayerData
         foreach (KeyValuePair<string, CardData> p in myCards.Cards)
         {
             CardData cd = p.Value;
-            if (cd.cardMeta.type != 2 && cd.cardMeta.type != 3 && cd.isEvolving == false && !all_cards.Contains (cd))
+            if (cd.cardMeta.type != Values.c_abilities && cd.cardMeta.type != Values.c_artifacts && cd.isEvolving == false && !all_cards.Contains (cd))
             {
                 all_cards.Add(cd);
             }
@@ -1171,7 +1171,7 @@ public class PlayerData
         foreach (KeyValuePair<string, CardData> p in myDeck.Cards)
         {
             CardData cd = p.Value;
-            if (cd.cardMeta.type != 2 && cd.cardMeta.type != 3 && cd.isEvolving == false && !all_cards.Contains (cd))
+            if (cd.cardMeta.type != Values.c_abilities && cd.cardMeta.type != Values.c_artifacts && cd.isEvolving == false && !all_cards.Contains (cd))
             {
                 all_cards.Add(cd);
             }

@@ -75,7 +75,7 @@ public class EvolvableCardInfo : MonoBehaviour, IEventSystemHandler, IDragHandle
 			}
 		}
 
-		if (cardMeta.type == 3) {
+		if (cardMeta.type == Values.c_artifacts) {
 			RectTransform attackRect = attackText.transform.parent.gameObject.GetComponent<RectTransform>();
 			RectTransform defenseRect = defenseText.transform.parent.gameObject.GetComponent<RectTransform>();
 			RectTransform symbolRect = symbolImg.gameObject.GetComponent<RectTransform>();
@@ -99,14 +99,14 @@ public class EvolvableCardInfo : MonoBehaviour, IEventSystemHandler, IDragHandle
 			symbolRect.localPosition = symbolPos;
 		}
 
-		if (cardMeta.type == 2) {
+		if (cardMeta.type == Values.c_abilities) {
 			attackText.transform.parent.gameObject.SetActive(false);
 			defenseText.transform.parent.gameObject.SetActive(false);
 		}
 
 		this.cardMeta.loadImageToSprite(null,cardImage,cardData.stage-1);
 
-		if (cardMeta.type != 2) {
+		if (cardMeta.type != Values.c_abilities) {
 			int len = 0;
 
 			//match3 symbol type(string based) change to use the 'symbolType', 'int' based for a site

@@ -904,10 +904,10 @@ public class HomeScreenManager : MonoBehaviour {
 	public void CheckArtifacts(){
 		foreach (CardData cd in allPlayerCards) {
 			CardMeta cm = cd.cardMeta;
-			if (cm.type == 3 || cm.type == 2) {
+			if (cm.type == Values.c_artifacts || cm.type == Values.c_abilities) {
 				if (cd.numConsumable == 0) {
 					NotificationMeta noti = new NotificationMeta ();
-					if (cm.type == 3) {
+					if (cm.type == Values.c_artifacts) {
 						noti.type = Values.n_artifactsUsage;
 						noti.message = "Your <color=" + Values.newsColorHigh + ">" + cd.name + "</color> broken. Repair it now!";
 					} else {
@@ -1303,7 +1303,7 @@ public class HomeScreenManager : MonoBehaviour {
 		bool canDoTutorial = false;
 
 		foreach (KeyValuePair<string, CardData> entry in player.myCards.Cards) {
-			if (entry.Value.cardMeta.type == 2) {
+			if (entry.Value.cardMeta.type == Values.c_abilities) {
 				for (int i = 0; i < avaialbleCollections.Count; i++) {
 					if (entry.Value.cardMetaId == avaialbleCollections [i]) {
 						bool isStealable = entry.Value.IsStealable ();
@@ -1321,7 +1321,7 @@ public class HomeScreenManager : MonoBehaviour {
 
 		if (!canDoTutorial) {
 			foreach (KeyValuePair<string, CardData> entry in player.myDeck.Cards) {
-				if (entry.Value.cardMeta.type == 2) {
+				if (entry.Value.cardMeta.type == Values.c_abilities) {
 					for (int i = 0; i < avaialbleCollections.Count; i++) {
 						if (entry.Value.cardMetaId == avaialbleCollections [i]) {
 							bool isStealable = entry.Value.IsStealable ();
@@ -2255,7 +2255,7 @@ public class HomeScreenManager : MonoBehaviour {
 	public void CheckLocks ()
 	{
 		foreach (CardData cd in allPlayerCards) {
-			if (cd.cardMeta.type == 2) {
+			if (cd.cardMeta.type == Values.c_abilities) {
 				if (cd.lockedUntil.Year > 2015) {
 					TimeSpan difference = cd.lockedUntil.Subtract (ServerData.Instance.GetCurrentServerTime ());
 					int totalSeconds = (int)difference.TotalSeconds;

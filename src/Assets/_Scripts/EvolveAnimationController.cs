@@ -58,7 +58,7 @@ public class EvolveAnimationController : MonoBehaviour {
 			card2Defense.gameObject.transform.parent.gameObject.SetActive(false);
 		}
 			
-		if(cardMeta.type == 3)
+		if(cardMeta.type == Values.c_artifacts)
 		{
 			if(cardAttack != 0)
 			{
@@ -72,7 +72,7 @@ public class EvolveAnimationController : MonoBehaviour {
 			}
 		}
 
-		if(cardMeta.type == 2)
+		if(cardMeta.type == Values.c_abilities)
 		{
 			card1Attack.gameObject.transform.parent.gameObject.SetActive(false);
 			card1Defense.gameObject.transform.parent.gameObject.SetActive(false);
@@ -144,7 +144,7 @@ public class EvolveAnimationController : MonoBehaviour {
 
 		if(cardMeta != null)
 		{
-			if(cardMeta.type == 3)
+			if(cardMeta.type == Values.c_artifacts)
 			{
 				if(cardData.attack != 0)
 				{
@@ -156,7 +156,7 @@ public class EvolveAnimationController : MonoBehaviour {
 				}
 			}
 
-			if(cardMeta.type == 2)
+			if(cardMeta.type == Values.c_abilities)
 			{
 				newCardAttack.gameObject.transform.parent.gameObject.SetActive(false);
 				newCardDefense.gameObject.transform.parent.gameObject.SetActive(false);

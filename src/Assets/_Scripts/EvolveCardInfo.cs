@@ -75,7 +75,7 @@ public class EvolveCardInfo : MonoBehaviour, IPointerDownHandler, IEventSystemHa
 			defenseText.transform.parent.gameObject.SetActive(false);
 		}
 
-		if(cardMeta.type == 3)
+		if(cardMeta.type == Values.c_artifacts)
 		{
 			artifactStatImg.gameObject.transform.parent.gameObject.SetActive(true);
 			if(this.cardData.attack !=0 && this.cardData.defense == 0)
@@ -92,7 +92,7 @@ public class EvolveCardInfo : MonoBehaviour, IPointerDownHandler, IEventSystemHa
 			}
 			ShowSymbolImage(artifactSymbolImg, cardMeta.symbolType);
 		}
-		else if(cardMeta.type == 2)
+		else if(cardMeta.type == Values.c_abilities)
 		{
 			ShowAbilityTypeImage(symbolImage, cardMeta.abilityType);
 		}
@@ -101,7 +101,7 @@ public class EvolveCardInfo : MonoBehaviour, IPointerDownHandler, IEventSystemHa
 			ShowSymbolImage(symbolImage, cardMeta.symbolType);
 		}
 
-		if (cardMeta.type == 2 || cardMeta.type == 3)
+		if (cardMeta.type == Values.c_abilities || cardMeta.type == Values.c_artifacts)
 		{
 			attackText.transform.parent.gameObject.SetActive(false);
 			defenseText.transform.parent.gameObject.SetActive(false);

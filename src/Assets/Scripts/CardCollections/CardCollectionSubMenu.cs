@@ -13,7 +13,7 @@ public class CardCollectionSubMenu : MonoBehaviour
 	void Start ()
 	{
 		cardDetailCanvas = GameObject.Find ("Script").GetComponent<OpenCardDetail>();
-		if(ServerData.Instance.cardsMetaList[cardMetaID].type != 2){
+		if(ServerData.Instance.cardsMetaList[cardMetaID].type != Values.c_abilities){
 			battleForCardButton.gameObject.SetActive(false);
 		}
 		if(GameObject.Find ("soundObj") != null){

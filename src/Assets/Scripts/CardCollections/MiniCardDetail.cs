@@ -52,7 +52,7 @@ public class MiniCardDetail : MonoBehaviour
 				cardRarity = "<color=white>legendary</color>";
 			}
 			rarityText.text = "rarity: " + cardRarity;
-			if(cardMeta.type != 2){
+			if(cardMeta.type != Values.c_abilities){
 				int typeCardIndexForSymbolNames = 0;
 				typeCardIndexForSymbolNames = cardMeta.symbolType - 1;
 				if(typeCardIndexForSymbolNames >= Values.symbolNames.Length){
@@ -69,7 +69,7 @@ public class MiniCardDetail : MonoBehaviour
 				abilityName.gameObject.SetActive(true);
 				abilityName.text = Values.abilityDescribed[cardMeta.abilityType-1];
 			}
-			if(cardMeta.type==3){
+			if(cardMeta.type==Values.c_artifacts){
 				if(cardData.attack != 0 && cardData.defense != 0){
 					return;
 				}else if(cardData.attack != 0 && cardData.defense == 0){

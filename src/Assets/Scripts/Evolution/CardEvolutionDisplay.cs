@@ -165,7 +165,7 @@ public class CardEvolutionDisplay : MonoBehaviour
 		{
 			for(int j=i+1; j<allCards.Count; j++)
 			{
-				if(allCards[i].cardMeta.type != 2)
+				if(allCards[i].cardMeta.type != Values.c_abilities)
 				{
 					if(allCards[i].cardMetaId == allCards[j].cardMetaId && 
 					   allCards[i].stage == allCards[j].stage && allCards[i].stage < Values.maxStage && 
@@ -183,7 +183,7 @@ public class CardEvolutionDisplay : MonoBehaviour
 						}
 					}
 				}
-				else if(allCards[j].cardMeta.type == 2 && allCards[j].cardMeta.abilityType == allCards[i].cardMeta.abilityType &&
+				else if(allCards[j].cardMeta.type == Values.c_abilities && allCards[j].cardMeta.abilityType == allCards[i].cardMeta.abilityType &&
 						allCards[i].stage == allCards[j].stage && allCards[i].stage < Values.maxStage && 
 						allCards[j].stage < Values.maxStage && allCards[i].isEvolving == false &&
 						allCards[j].isEvolving == false && allCards[i].IsOnMission() == false &&

@@ -360,7 +360,7 @@ public class GetCard : MonoBehaviour {
 			break;
 		}
 
-		if(type != 2) {
+		if(type != Values.c_abilities) {
 			int index = 0;
 			index = cardMetaInfo.symbolType - 1;
 			if (index >= Values.symbolNames.Length) {
@@ -378,11 +378,11 @@ public class GetCard : MonoBehaviour {
 			
 		string cardTypeString = "";
 		switch (type) {
-		case 1:
+		case Values.c_character:
 		default:
 			cardTypeString = "Character";
 			break;
-		case 2:
+		case Values.c_abilities:
 			cardTypeString = "Potion";
 			cardAbility.gameObject.transform.parent.gameObject.SetActive(true);
 			setAvatarButton.interactable = false;
@@ -468,7 +468,7 @@ public class GetCard : MonoBehaviour {
 				
 			}
 			break;
-		case 3:
+		case Values.c_artifacts:
 			cardTypeString = "Equipment";
 			setAvatarButton.interactable = false;
 			
@@ -537,10 +537,10 @@ public class GetCard : MonoBehaviour {
 			
 			cardFamily.gameObject.SetActive(false);
 			break;
-		case 4:
+		case Values.c_charCreature:
 			cardTypeString = "Creature";
 			break;
-		case 5:
+		case Values.c_charMinions:
 			cardTypeString = "Wesen";
 			break;
 		}

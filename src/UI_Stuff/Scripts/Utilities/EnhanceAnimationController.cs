@@ -56,7 +56,7 @@ public class EnhanceAnimationController : MonoBehaviour
 		}
 
 		int cardType = ServerData.Instance.cardsMetaList[ enhanceManager.cardData.cardMetaId ].type;
-		if( cardType == 2 )
+		if( cardType == Values.c_abilities )
 		{
 			mainAttackText.gameObject.transform.parent.gameObject.SetActive( false );
 			mainDefenseText.gameObject.transform.parent.gameObject.SetActive( false );

@@ -70,14 +70,14 @@ public class EnhanceCardInfo : MonoBehaviour
 		}
 
 		int cardType = cardMeta.type;
-		if (cardType == 2) {
+		if (cardType == Values.c_abilities) {
 			attackText.transform.parent.gameObject.SetActive(false);
 			defenseText.transform.parent.gameObject.SetActive(false);
 		}
 
 		cardMeta.loadImageToSprite( null, GetComponent<Image>(), cardData.stage-1 );
 
-		if( symbolImage && cardType!=2 )
+		if( symbolImage && cardType!=Values.c_abilities )
 		{
 			int symbolType = 0;
 			symbolType = (cardMeta.symbolType - 1);

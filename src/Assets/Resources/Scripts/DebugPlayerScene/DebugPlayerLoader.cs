@@ -233,17 +233,17 @@ public class DebugPlayerLoader : MonoBehaviour {
 
 		foreach (KeyValuePair<string, CardData> card in srvr.my_player.myCards.Cards) {
 			if(this.cardType == this.ct_Characters){
-				if (card.Value.cardMeta.type == 1 ||
-				    card.Value.cardMeta.type == 4 || 
-				    card.Value.cardMeta.type == 5){
+				if (card.Value.cardMeta.type == Values.c_character ||
+				    card.Value.cardMeta.type == Values.c_charCreature || 
+				    card.Value.cardMeta.type == Values.c_charMinions){
 					tempCards.Add(card.Value);
 				}
 			}else if(this.cardType == this.ct_Abilities){
-				if(card.Value.cardMeta.type == 2){
+				if(card.Value.cardMeta.type == Values.c_abilities){
 					tempCards.Add (card.Value);
 				}
 			}else if(this.cardType == this.ct_Artifacts){
-				if(card.Value.cardMeta.type == 3){
+				if(card.Value.cardMeta.type == Values.c_artifacts){
 					tempCards.Add (card.Value);	
 				}
 			}
@@ -251,17 +251,17 @@ public class DebugPlayerLoader : MonoBehaviour {
 
 		foreach (KeyValuePair<string, CardData> card in srvr.my_player.myDeck.Cards) {
 			if(this.cardType == this.ct_Characters){
-				if (card.Value.cardMeta.type == 1 ||
-				    card.Value.cardMeta.type == 4 || 
-				    card.Value.cardMeta.type == 5){
+				if (card.Value.cardMeta.type == Values.c_character ||
+				    card.Value.cardMeta.type == Values.c_charCreature || 
+				    card.Value.cardMeta.type == Values.c_charMinions){
 					tempCards.Add(card.Value);
 				}
 			}else if(this.cardType == this.ct_Abilities){
-				if(card.Value.cardMeta.type == 2){
+				if(card.Value.cardMeta.type == Values.c_abilities){
 					tempCards.Add (card.Value);
 				}
 			}else if(this.cardType == this.ct_Artifacts){
-				if(card.Value.cardMeta.type == 3){
+				if(card.Value.cardMeta.type == Values.c_artifacts){
 					tempCards.Add (card.Value);	
 				}
 			}

@@ -357,18 +357,18 @@ public class EnhancementManager : MonoBehaviour
 		int type = cardMeta.type;
 		switch(type)
 		{
-		case 1:// allies
-		case 3:
-		case 4:
-		case 5:
+		case Values.c_character:// allies
+		case Values.c_artifacts:
+		case Values.c_charCreature:
+		case Values.c_charMinions:
 		default:
 			foreach (KeyValuePair<string, CardData> pair in player.myCards) {
 				CardData card = pair.Value;
 				
 				if(
-					ServerData.Instance.cardsMetaList[card.cardMetaId].type == 1 ||
-					ServerData.Instance.cardsMetaList[card.cardMetaId].type == 4 ||
-					ServerData.Instance.cardsMetaList[card.cardMetaId].type == 5 
+					ServerData.Instance.cardsMetaList[card.cardMetaId].type == Values.c_character ||
+					ServerData.Instance.cardsMetaList[card.cardMetaId].type == Values.c_charCreature ||
+					ServerData.Instance.cardsMetaList[card.cardMetaId].type == Values.c_charMinions 
 					)
 				{
 					
@@ -390,9 +390,9 @@ public class EnhancementManager : MonoBehaviour
 			foreach (KeyValuePair<string, CardData> pair in player.myDeck) {
 				CardData card = pair.Value;
 				
-				if ( ServerData.Instance.cardsMetaList[card.cardMetaId].type == 1||
-				    ServerData.Instance.cardsMetaList[card.cardMetaId].type == 4 ||
-				    ServerData.Instance.cardsMetaList[card.cardMetaId].type == 5)
+				if ( ServerData.Instance.cardsMetaList[card.cardMetaId].type == Values.c_character||
+				    ServerData.Instance.cardsMetaList[card.cardMetaId].type == Values.c_charCreature ||
+				    ServerData.Instance.cardsMetaList[card.cardMetaId].type == Values.c_charMinions)
 				{
 					if ( card.cardDataObjectId != cardDataID) {
 						if(card.cardMetaId != cardData.cardMetaId ||
@@ -408,7 +408,7 @@ public class EnhancementManager : MonoBehaviour
 				}
 			}		
 			break;
-		case 2:// Items
+		case Values.c_abilities:// Items
 			foreach (KeyValuePair<string, CardData> pair in player.myCards) {
 				CardData card = pair.Value;
 				

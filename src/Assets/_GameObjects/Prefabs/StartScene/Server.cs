@@ -1153,11 +1153,11 @@ public class ServerData: MonoBehaviour,IChatClientListener {
 
             if (currentCardMeta.isActive)
             {
-                if (currentCardMeta.type == 2)
+                if (currentCardMeta.type == Values.c_abilities)
                 {
                     cardsMetaAbilitiesList.Add(currentCardMeta);
                 }
-                else if (currentCardMeta.type == 3)
+                else if (currentCardMeta.type == Values.c_artifacts)
                 {
                     cardsMetaArtifactsList.Add(currentCardMeta);
                 }
@@ -1457,10 +1457,10 @@ public class ServerData: MonoBehaviour,IChatClientListener {
         }
 
         int choice = frameType;
-        if (c.type != 2) //type 2 is act
+        if (c.type != Values.c_abilities) //type 2 is act
         {
 
-            if (c.type == 3)
+            if (c.type == Values.c_artifacts)
             { //its a weapon
 
                 //main images for each type
