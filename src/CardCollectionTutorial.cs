@@ -250,7 +250,7 @@ public class CardCollectionTutorial : MonoBehaviour {
 				CollectionDetail detail = collManager.availablePanel.transform.GetChild(i).gameObject.GetComponent<CollectionDetail>();
 				if(detail.collectionType ==CollectionType.NORMAL){
 					for(int j=0;j<detail.cards.Length;j++){
-						if(detail.cards[j].color.a <1 && detail.cards[j].gameObject.activeInHierarchy && detail.cards[j].GetComponent<CardInfo>().cardMeta.rarity <40){
+						if(detail.cards[j].color.a <1 && detail.cards[j].gameObject.activeInHierarchy && detail.cards[j].GetComponent<CardInfo>().cardMeta.rarity <Values.rarityLegendary){
 							detail.gameObject.transform.SetAsFirstSibling();
 							grayedOut = detail.cards[j].transform.parent.gameObject;
 							cardsAmount = detail.cards.Length;

@@ -285,16 +285,16 @@ public class EvolutionManager : MonoBehaviour
 		defenseText.text = "Health: <color=red>" + cardData.defense + "</color>";
 		stageText.text = "Stage: <color=red>" + cardData.stage + "</color>";
 
-		if(cardMeta.rarity == 10)
+		if(cardMeta.rarity == Values.rarityCommon)
 		{
 			rarityText.text = "Rarity: <color=black>Common</color>";
-		}else if(cardMeta.rarity == 20)
+		}else if(cardMeta.rarity == Values.rarityUncommon)
 		{
 			rarityText.text = "Rarity: <color=blue>Uncommon</color>";
-		}else if(cardMeta.rarity == 30)
+		}else if(cardMeta.rarity == Values.rarityRare)
 		{
 			rarityText.text = "Rarity: <color=purple>Rare</color>";
-		}else if(cardMeta.rarity == 40)
+		}else if(cardMeta.rarity == Values.rarityLegendary)
 		{
 			rarityText.text = "Rarity: <color=yellow>Legendary</color>";
 		}else{
@@ -1025,10 +1025,10 @@ public class EvolutionManager : MonoBehaviour
 			break;
 		}
 
-		if(evolvingCard.cardMeta.rarity == 30)
+		if(evolvingCard.cardMeta.rarity == Values.rarityRare)
 		{
 			_timer = (int)((float)_timer * Values.evolveRarityModifier);
-		}else if(evolvingCard.cardMeta.rarity == 40)
+		}else if(evolvingCard.cardMeta.rarity == Values.rarityLegendary)
 		{
 			_timer = (int)((float)_timer * Values.evolveRarityModifier * Values.evolveRarityModifier);
 		}

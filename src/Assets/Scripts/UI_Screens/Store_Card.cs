@@ -29,7 +29,7 @@ public class Store_Card : MonoBehaviour {
 		
 		this.gameObject.SetActive (true);
 		rewardId = rewardMeta.objectID;
-		if(rewardMeta.rarity >= 40)
+		if(rewardMeta.rarity >= Values.rarityLegendary)
 		{
 			legendaryGlow.GetComponent<Image> ().color = Color.yellow;
 			legendaryGlow.SetActive (true);
@@ -54,7 +54,7 @@ public class Store_Card : MonoBehaviour {
 		
 		this.gameObject.SetActive (true);
 		rewardId = rewardMeta.objectID;
-		if(rewardMeta.rarity >= 40)
+		if(rewardMeta.rarity >= Values.rarityLegendary)
 		{
 			legendaryGlow.SetActive (true);
 		}

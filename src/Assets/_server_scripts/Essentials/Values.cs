@@ -635,7 +635,7 @@ public class Values : MonoBehaviour {
 					foreach(CardMeta cm in ServerData.Instance.activeCharCardMetas)
 					{
 						// find a common or uncommon card
-						if(cm.rarity <= 20 && !rndCardMetas.Contains(cm))
+						if(cm.rarity <= Values.rarityUncommon && !rndCardMetas.Contains(cm))
 							rndCardMetas.Add(cm);
 					}
 
