@@ -616,7 +616,7 @@ public class EvolutionManager : MonoBehaviour
 					}, "silver", evolveCost);
 					
 				}else{
-					Values.currStoreTab = 2;
+					Values.currStoreTab = (int)Values.storeItemType.silver;
 					topBar.LoadStoreMessage(storePackType.silver, 1);
 				}
 			}
@@ -927,7 +927,7 @@ public class EvolutionManager : MonoBehaviour
 				confScript.closeButton.gameObject.SetActive(false);
 			}
 		}else{
-			Values.currStoreTab = 1;
+			Values.currStoreTab = (int)Values.storeItemType.gold;
 
 			topBar.LoadStoreMessage(storePackType.gold, 1);
 		}

@@ -597,12 +597,12 @@ public class Store_Canvas : MonoBehaviour {
 
 	private bool ValidatePlayerAmounts(){
 		if (storeData.priceType == storePriceTypes.gold && srvr.my_player.gold < storeData.price) {
-			Values.currStoreTab = 1;
+			Values.currStoreTab = (int)Values.storeItemType.gold;
 			topBar.GetComponent<TopBar_Canvas>().LoadStoreMessage(storePackType.gold, 1);
 			return false;
 		}
 		if (storeData.priceType == storePriceTypes.silver && srvr.my_player.silver < storeData.price) {
-			Values.currStoreTab = 2;
+			Values.currStoreTab = (int)Values.storeItemType.silver;
 			topBar.GetComponent<TopBar_Canvas>().LoadStoreMessage(storePackType.silver, 1);
 			return false;
 		}

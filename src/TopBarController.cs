@@ -434,7 +434,7 @@ public class TopBar_Canvas : MonoBehaviour
         {
             if(Application.loadedLevelName != Values.scenes[Values.scn_storeScreen])
             {
-                Values.currStoreTab = 1;
+                Values.currStoreTab = (int)Values.storeItemType.gold;
 
                 Util.loadScene(Values.scenes[Values.scn_storeScreen]);
             }
@@ -454,7 +454,7 @@ public class TopBar_Canvas : MonoBehaviour
         {
             if (Application.loadedLevelName != Values.scenes[Values.scn_storeScreen])
             {
-                Values.currStoreTab = 2;
+                Values.currStoreTab = (int)Values.storeItemType.silver;
 
                 Util.loadScene(Values.scenes[Values.scn_storeScreen]);
             }
@@ -518,7 +518,7 @@ public class TopBar_Canvas : MonoBehaviour
             }
             else
             {
-                Values.currStoreTab = 1;
+                Values.currStoreTab = (int)Values.storeItemType.gold;
 
                 storeMessage.init(storePackType.gold, 1);
             }
@@ -552,7 +552,7 @@ public class TopBar_Canvas : MonoBehaviour
             }
             else
             {
-                Values.currStoreTab = 1;
+                Values.currStoreTab = (int)Values.storeItemType.gold;
 
                 storeMessage.init(storePackType.gold, 1);
             }
@@ -577,7 +577,7 @@ public class TopBar_Canvas : MonoBehaviour
             {
                 return;
             }
-            Values.currStoreTab = 0;
+            Values.currStoreTab = (int)Values.storeItemType.cardPacks;
 
             Util.loadScene(Values.scenes[Values.scn_storeScreen]);
 

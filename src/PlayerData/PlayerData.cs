@@ -1579,7 +1579,7 @@ public class PlayerData
             //go to buy gold store
             if(baseCanvas != null)
             {
-                Values.currStoreTab = 1;
+                Values.currStoreTab = (int)Values.storeItemType.gold;
                 baseCanvas.LoadStoreMessage(storePackType.gold, 1);
             }
         }

@@ -499,8 +499,8 @@ public class HomeScreenManager : MonoBehaviour {
 			sounds.PlayButtonSound ();
 		}
 
-		if (sceneChange == 17) {
-			Values.currStoreTab = 0;
+		if (sceneChange == Values.scn_storeScreen) {
+			Values.currStoreTab = (int)Values.storeItemType.cardPacks;
 		}
 
 		Util.loadScene (Values.scenes [sceneChange]);

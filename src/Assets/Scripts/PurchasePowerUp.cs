@@ -299,11 +299,11 @@ public class PurchasePowerUp : MonoBehaviour {
 			if(storeData.priceType == storePriceTypes.gold){
 				storeCurrencyImage.sprite = goldSprite;
 				notEnoughMessage.transform.GetChild (4).GetComponent<Text>().text = "Purchase " + realMoneyStoreItem.itemValue + " Gold Now!";
-				Values.currStoreTab = 1;
+				Values.currStoreTab = (int)Values.storeItemType.gold;
 			}else if(storeData.priceType == storePriceTypes.silver){
 				storeCurrencyImage.sprite = silverSprite;
 				notEnoughMessage.transform.GetChild (4).GetComponent<Text>().text = "Purchase " + realMoneyStoreItem.itemValue + " Silver Now!";
-				Values.currStoreTab = 2;
+				Values.currStoreTab = (int)Values.storeItemType.silver;
 			}
 
 		}

@@ -504,7 +504,7 @@ public class EnhancementManager : MonoBehaviour
 			
 		}
 		else{
-			Values.currStoreTab = 2;
+			Values.currStoreTab = (int)Values.storeItemType.silver;
 			topBar.LoadStoreMessage(storePackType.silver, 1);//full cost = 1
 		}
 	}
@@ -524,7 +524,7 @@ public class EnhancementManager : MonoBehaviour
 			scr.Init("Do you want to Finish the Enhancement of this card Now?", EnhanceNow, "gold", gold, string.Empty);
 		}
 		else{
-			Values.currStoreTab = 1;
+			Values.currStoreTab = (int)Values.storeItemType.gold;
 			topBar.LoadStoreMessage(storePackType.gold, 1);//full cost = 1
 		}
 	}
