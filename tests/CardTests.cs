@@ -209,6 +209,30 @@ public class CardTests
 	}
 
 	[Fact]
+	public void EvolvingTheAvatarPutsTheNextStrongestCardInTheDeckAsTheAvatar()
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe", World.SampleWith(w => { // Monroe is the avatar, Nick waits out of the deck
+			w["classes"]["player"][0]["avatarCardId"]["objectId"] = "pc_monroe";
+			w["classes"]["player"][0]["avatarCardMetaId"]["objectId"] = "c_monroe";
+			w["classes"]["playerCards"].AsArray().First(r => (string)r["objectId"] == "pc_nick")["inDeck"] = false;
+		}));
+		World.TapUI(evolution.evolveCardPanel.GetComponentInChildren<EvolveCardInfo>());
+		evolution.evolveButton.onClick.Invoke();
+		Confirm();
+		Assert.Equal("pc_nick", Row("player", "pHexHunter").Get<ParseObject>("avatarCardId").ObjectId);
+		Assert.True(Row("playerCards", "pc_nick").Get<bool>("inDeck"));
+	}
+
+	[Fact]
+	public void AnEvolutionDoneWhileAwayEndsAsTheScreenOpens()
+	{
+		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_kanabo", Sample("playerCards", "pc_kanabo", c => c["evolveDate"]["iso"] = "2026-12-01T09:00:00.000Z"));
+		World.Frames(10);
+		Assert.False(evolution.speedUpButton.gameObject.activeSelf);
+		Assert.False(Row("playerCards", "pc_kanabo").Get<bool>("isEvolving"));
+	}
+
+	[Fact]
 	public void ATapOnThePickedTwinPutsItBack()
 	{
 		EvolutionManager evolution = Opened<EvolutionManager>("EvolveScreen", "pc_monroe");
