@@ -121,12 +121,7 @@ public class facebookConnect : MonoBehaviour {
 
 	public void Login()
 	{
-		string accessToken = FB.AccessToken;
-		if (accessToken != string.Empty) {
-			FB.Login ("email,public_profile,user_friends", LoginCallback);
-		} else {
-			FB.Login ("email,public_profile,user_friends", LoginCallback);
-		}
+		FB.Login ("email,public_profile,user_friends", LoginCallback);
 	}
 	
 	void SetInit()
@@ -336,12 +331,7 @@ public class facebookConnect : MonoBehaviour {
 		else {
 			
 			FB.Init(SetInit, OnHideUnity);
-			string accessToken = FB.AccessToken;
-			if (accessToken != string.Empty) {
-				FB.Login ("email,publish_actions,user_friends", BragBattleLoginCallBack);
-			} else {
-				FB.Login ("email,publish_actions,user_friends", BragBattleLoginCallBack);
-			}
+			FB.Login ("email,publish_actions,user_friends", BragBattleLoginCallBack);
 		}
 		
 	}
@@ -393,12 +383,7 @@ public class facebookConnect : MonoBehaviour {
 		} 
 		else {
 			FB.Init(SetInit, OnHideUnity);
-			string accessToken = FB.AccessToken;
-			if (accessToken != string.Empty) {
-				FB.Login ("email,publish_actions,user_friends", BragAvatarLoginCallBack);
-			} else {
-				FB.Login ("email,publish_actions,user_friends", BragAvatarLoginCallBack);
-			}
+			FB.Login ("email,publish_actions,user_friends", BragAvatarLoginCallBack);
 		}
 	}
 	
