@@ -186,6 +186,16 @@ public class ArenaTests
 	}
 
 	[Fact]
+	public void ARankTabWhoseLeaderboardFailsToLoadStopsLoading()
+	{
+		TournamentScene tour = Open<TournamentScene>("TourMenu", World.SampleWith(root => root["functions"].AsObject().Remove("tmt_GetLeaderboard")));
+		tour.UIButtons[2].onClick.Invoke();
+		World.Frames(60);
+		Assert.False(tour.loading.activeSelf);
+		Assert.True(tour.UIButtons[2].enabled);
+	}
+
+	[Fact]
 	public void ThePrizesTabListsTheTournamentsAwards()
 	{
 		TournamentScene tour = Open<TournamentScene>("TourMenu");

@@ -480,13 +480,13 @@ public class TourServerData {
 
                         leaderboard.Add(lm);
                     }
-
-                    doneGettingLB = true;
-
-                    if(callback != null) {
-                        callback();
-                    }
                 }                
+
+                doneGettingLB = true;
+
+                if(callback != null) {
+                    callback();
+                }
             }
             catch(System.Exception e)
             {
