@@ -407,6 +407,21 @@ public class CardTests
 	}
 
 	[Fact]
+	public void ALockTheServerFailsToSaveIsGivenBack()
+	{
+		DeckBuilder deck = Deck();
+		Tab(deck.abilitiesTabButton);
+		CardMover card = Card(deck.abilitiesPanel, "pc_frosthex");
+		Row("playerCards", "pc_frosthex").DeleteAsync(); // the card's row is gone from the server
+		Tap(card);
+		Detail.lockButton.onClick.Invoke();
+		World.Frames(10);
+		Assert.Equal(2, Row("player", "pHexHunter").Get<int>("locks"));
+		Assert.Equal(2, Player.locks);
+		Assert.True(card.cardData.lockedUntil < ServerData.Instance.GetCurrentServerTime());
+	}
+
+	[Fact]
 	public void ALockedCardShowsItsLock()
 	{
 		DeckBuilder deck = Deck(Sample("playerCards", "pc_frosthex", c => c["lockedUntil"]["iso"] = "2027-01-10T10:00:00.000Z"));

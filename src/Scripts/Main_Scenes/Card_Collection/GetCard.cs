@@ -952,10 +952,16 @@ public class GetCard : MonoBehaviour {
 				DateTime now = ServerData.Instance.GetCurrentServerTime();
 				
 				DateTime lockTimer = now.AddSeconds(Values.lockAmount);
+				DateTime lockedBefore = cardDataInfo.lockedUntil;
 				cardDataPO["lockedUntil"] = lockTimer;
 				cardDataPO.SaveAsync().ContinueWith(t => {
 					if(sUtil.isNotParseError(t)) {
 						Debug.Log ("Done Locking Card");
+					} else {
+						// not locked on the server: the lock goes back
+						ServerData.Instance.my_player.AddLocks(1);
+						cardDataInfo.lockedUntil = lockedBefore;
+						cardDataPO["lockedUntil"] = lockedBefore;
 					}
 				});
 				
