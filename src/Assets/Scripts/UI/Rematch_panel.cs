@@ -574,6 +574,10 @@ public class Rematch_panel : MonoBehaviour {
     /// </summary>
     public void CreateRematchPanel (AttackerMeta attacker, UnityEngine.Events.UnityAction _action, CardMeta cardMeta) {
         Reset ();
+        targetName = attacker.name;
+        targetId = attacker.objectID;
+        targetCardMetaId = attacker.avatarCardID;
+        targetCardId = string.Empty;
 
         init (_action);
 
