@@ -756,6 +756,7 @@ public class HomeScreenManager : MonoBehaviour {
 				FC.Init (item, featuredCardWidth, featuredCardHeight);
 				minFeaturedCardChildIndex = FCGO.transform.GetSiblingIndex ();
 				featuredCardImg = FCGO.GetComponent<Image> ();
+				cardMeta = FC.cardMeta;
 			} else {
 				FC.Init (item, 0f, featuredCardHeight);
 			}
