@@ -11,6 +11,7 @@ public class facebookConnect : MonoBehaviour {
 	public bool isFacebookOn;
 	public bool isReady;
 	bool isProfilePicLoaded;
+	int profileRetries;
 	string jsonRequestField = "/me?fields=id,name,first_name,last_name,email,friends.limit(100).fields(name,first_name,last_name,id)";
 
 	void Awake()
@@ -171,10 +172,13 @@ public class facebookConnect : MonoBehaviour {
 			Debug.Log ("APICallback");
 			if (result.Error != null) {
 				Debug.LogError (result.Error);
-				// Let's just try again
-				FB.API (jsonRequestField, Facebook.HttpMethod.GET, APICallback);
+				// Let's just try again, up to three times
+				if (profileRetries++ < 3) {
+					FB.API (jsonRequestField, Facebook.HttpMethod.GET, APICallback);
+				}
 				return;
 			}
+			profileRetries = 0;
 			
 			IDictionary resultObject = (IDictionary)Facebook.MiniJSON.Json.Deserialize (result.Text);
 			Debug.Log ("IDictionary profile: " + result.Text);
